@@ -1,0 +1,756 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using DG.Tweening;
+using KBEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using XPlugin.Util;
+using Event = KBEngine.Event;
+
+/// <summary>
+/// Slide-in friends panel: pending requests on top, friends below, with a chat panel opened beside
+/// it. Row objects are pooled and reused on every refresh instead of destroyed.
+/// </summary>
+public class FriendPanelCtrl : MonoBehaviour
+{
+	private bool inviteFriendGame;
+
+	private RectTransform rectTrans;
+
+	private ScrollRect scrollRect;
+
+	private Image scoreImage;
+
+	private Text nameText;
+
+	private Button delFriendBtn;
+
+	private GameObject inviteTitleGO;
+
+	private GameObject friendTitleGO;
+
+	private bool bDelFriend;
+
+	private bool gameDragMode;
+
+	private bool waitting;
+
+	private float moveTime = 0.2f;
+
+	private FriendInfoItem curSelectedItem;
+
+	private Queue<FriendInviteItem> cacheFriendInviteItemQueue = new Queue<FriendInviteItem>();
+
+	private List<FriendInviteItem> curFriendInviteItemList = new List<FriendInviteItem>();
+
+	private Queue<FriendInfoItem> cacheFriendInfoItemQueue = new Queue<FriendInfoItem>();
+
+	private List<FriendInfoItem> curFriendInfoItemList = new List<FriendInfoItem>();
+
+	private Transform inviteParent;
+
+	private Transform friendParent;
+
+	private FriendTipsCtrl friendTipsCtrl;
+
+	private float waitTime = 0.2f;
+
+	/// <summary>
+	/// Starts at -1 so the first score read always loads an icon, since real scores are compared
+	/// against it.
+	/// </summary>
+	private int backupScore = -1;
+
+	public FriendChatCtrl friendChatCtrl { get; private set; }
+
+	/// <summary>
+	/// Friend to open a chat with once that friend's row exists; 0 means none. It is consumed in
+	/// updateFriendInfoItem when the matching row is filled.
+	/// </summary>
+	private ulong chatWithID;
+
+	private void Awake()
+	{
+		gameObject.AddComponent<DisableEasytouch>();
+		rectTrans = transform as RectTransform;
+		TransformUtil.findChild<Button>(transform, "CloseBG").onClick.AddListener((UnityEngine.Events.UnityAction)delegate
+		{
+			hideChatPanel();
+			// Kills any running slide-in first so the two tweens do not fight over the position.
+			rectTrans.DOKill();
+			// Slides out to the same x = -500 that OnEnable starts from, and only deactivates
+			// after the tween ends so OnDisable runs after the slide.
+			rectTrans.DOLocalMoveX(-500f, moveTime).OnComplete(delegate
+			{
+				gameObject.SetActive(false);
+			});
+		});
+		Transform titleTrans = base.transform.FindChild("bg_player_name_title");
+		scoreImage = TransformUtil.findChild<Image>(titleTrans, "bg_player_score");
+		nameText = TransformUtil.findChild<Text>(titleTrans, "bg_name/txt_player_name");
+		TransformUtil.findChild<Button>(base.transform, "bt_add_friend").onClick.AddListener((UnityEngine.Events.UnityAction)delegate
+		{
+			AddFriendCtrl panelInTip = UIManager.instance.getPanelInTip<AddFriendCtrl>();
+			if (panelInTip != null)
+			{
+				panelInTip.gameObject.SetActive(true);
+			}
+			else
+			{
+				ResourceManager.instance.loadResource("Prefabs/UI/AddFriendPanel.prefab", typeof(GameObject), delegate(object go)
+				{
+					Transform transform = (go as GameObject).transform;
+					transform.SetParent(UIManager.instance.getTipUIRoot());
+					transform.localPosition = Vector3.zero;
+					transform.localScale = Vector3.one;
+				});
+			}
+		});
+		delFriendBtn = TransformUtil.findChild<Button>(base.transform, "bt_del_friend");
+		delFriendBtn.onClick.AddListener((UnityEngine.Events.UnityAction)delegate
+		{
+			bDelFriend = !bDelFriend;
+			updateDeleteFriendState();
+		});
+		scrollRect = TransformUtil.findChild<ScrollRect>(base.transform, "ScrollView");
+		inviteParent = scrollRect.content.FindChild("Invite");
+		friendParent = scrollRect.content.FindChild("Friend");
+		// These handlers are looked up by name, so renaming onRefresFriendInfoList or
+		// onReciveMsgUpdate silently breaks the subscription.
+		Event.registerOut("friendInfoFlush", this, "onRefresFriendInfoList");
+		Event.registerOut("eventReciveMsg", this, "onReciveMsgUpdate");
+		Event.registerOut("friendStateChange", this, "onRefresFriendInfoList");
+		updateName();
+	}
+
+	private void OnEnable()
+	{
+		rectTrans.anchoredPosition = new Vector2(-500f, 0f);
+		rectTrans.DOLocalMoveX(0f, moveTime);
+		if (CameraController.instance != null)
+		{
+			// Remembers the camera drag mode so OnDisable can put it back; dragging is turned off
+			// while the panel is open.
+			gameDragMode = CameraController.instance.dragMode;
+			CameraController.instance.dragMode = false;
+		}
+		updateScore();
+		inviteFriendGame = false;
+		RoomInfoPanelCtrl panelInBase = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
+		if (panelInBase != null && panelInBase.enableInviteFriend())
+		{
+			inviteFriendGame = true;
+		}
+		// Jumping to the last unread chat is skipped while inviting into a room, because in that
+		// mode rows show invite buttons instead.
+		if (!inviteFriendGame)
+		{
+			ulong lastUnviewMsg = ChatFriendManager.instance.getLastUnviewMsg();
+			if (lastUnviewMsg > 0)
+			{
+				chatWithID = lastUnviewMsg;
+			}
+		}
+		onRefresFriendInfoList();
+	}
+
+	private void OnDisable()
+	{
+		if (CameraController.instance != null)
+		{
+			CameraController.instance.dragMode = gameDragMode;
+		}
+		// Leaves delete mode on close so the panel reopens in normal mode.
+		if (bDelFriend)
+		{
+			bDelFriend = false;
+			updateDeleteFriendState();
+		}
+		// Disabling stops the pending refresh coroutine, so the flag is cleared here or later
+		// refreshes would be ignored forever.
+		waitting = false;
+		if (GameStateManager.instance.currentState == GameState.Start)
+		{
+			if (!friendTipsCtrl)
+			{
+				friendTipsCtrl = UIManager.instance.getPanelInMain<FriendTipsCtrl>();
+			}
+		}
+		else if (GameStateManager.instance.currentState == GameState.Gaming && !friendTipsCtrl)
+		{
+			friendTipsCtrl = UIManager.instance.getPanelInBase<FriendTipsCtrl>();
+		}
+		// Hands the refresh to the tips panel of the current game state so its marks match what
+		// was just seen here.
+		if ((bool)friendTipsCtrl)
+		{
+			friendTipsCtrl.onRefresFriendInfoList();
+		}
+		hideChatPanel();
+	}
+
+	private void OnDestroy()
+	{
+		Event.deregisterOut(this);
+	}
+
+	private void updateName()
+	{
+		KBEngine.Entity entity = KBEngineApp.app.player();
+		if (entity != null)
+		{
+			// Entities of class "Player" keep their name in "name"; any other class uses "nameC".
+			string propertyName = ((!(entity.className == "Player")) ? "nameC" : "name");
+			string text = (string)entity.getDefinedPropterty(propertyName);
+			nameText.text = text;
+		}
+	}
+
+	private void updateScore()
+	{
+		if (KBEngineApp.app.player() != null)
+		{
+			int num = 0;
+			object definedPropterty = KBEngineApp.app.player().getDefinedPropterty("score");
+			// Falls back to "playerScore", which holds a uint and is unboxed as uint before the
+			// cast to int; "score" is unboxed directly as int.
+			if (definedPropterty == null)
+			{
+				definedPropterty = KBEngineApp.app.player().getDefinedPropterty("playerScore");
+				if (definedPropterty == null)
+				{
+					return;
+				}
+				num = (int)(uint)definedPropterty;
+			}
+			else
+			{
+				num = (int)definedPropterty;
+			}
+			// The icon is loaded only when the score changes, avoiding a reload each time the
+			// panel opens.
+			if (num != backupScore)
+			{
+				backupScore = num;
+				ResourceHelper.instance.getScoreIcon(num, delegate(Sprite sprite)
+				{
+					scoreImage.sprite = sprite;
+				});
+			}
+		}
+	}
+
+	private void updateChatPanel()
+	{
+		if ((bool)friendChatCtrl)
+		{
+			ulong chatPlayer = friendChatCtrl.friendID;
+			List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
+			// Closes the chat when its partner is no longer in the friend data, for example after
+			// being deleted.
+			bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == chatPlayer);
+			if (!flag)
+			{
+				friendChatCtrl.gameObject.SetActive(false);
+			}
+		}
+	}
+
+	private void onFriendClick(FriendInfoItem item)
+	{
+		if (!item)
+		{
+			if ((bool)friendChatCtrl)
+			{
+				friendChatCtrl.gameObject.SetActive(false);
+			}
+			setCurSelectedItem(null);
+		}
+		else if (!curSelectedItem || curSelectedItem.id != item.id)
+		{
+			chatWithFriend(item);
+		}
+	}
+
+	private void setCurSelectedItem(FriendInfoItem item)
+	{
+		if ((bool)curSelectedItem)
+		{
+			curSelectedItem.deselected();
+		}
+		if ((bool)item)
+		{
+			item.selected();
+		}
+		curSelectedItem = item;
+	}
+
+	private void updateFriendInvite()
+	{
+		// Every row goes back to the pool first; rows are then taken again in list order, so
+		// positions always follow the current sort.
+		curFriendInviteItemList.ForEach(delegate(FriendInviteItem a)
+		{
+			a.gameObject.SetActive(false);
+			cacheFriendInviteItemQueue.Enqueue(a);
+		});
+		curFriendInviteItemList.Clear();
+		List<friendDataInfo> list = (from a in ChatFriendManager.instance.getFriendInfo()
+			where a.isApply
+			orderby a.applyTime descending
+			select a).ToList();
+		int inviteCount = list.Count;
+		if (inviteCount > 0)
+		{
+			if ((bool)inviteTitleGO)
+			{
+				inviteTitleGO.SetActive(true);
+				updateInviteCount(inviteCount);
+			}
+			else
+			{
+				// The title is loaded asynchronously; the count is captured so the callback writes
+				// the value from this refresh.
+				ResourceLoader.loadUIResource("FirendGroupTitleItem", delegate(GameObject go)
+				{
+					inviteTitleGO = go;
+					inviteTitleGO.transform.SetParent(inviteParent);
+					inviteTitleGO.transform.localScale = Vector3.one;
+					inviteTitleGO.transform.SetAsFirstSibling();
+					updateInviteCount(inviteCount);
+				});
+			}
+			for (int i = 0; i < list.Count; i++)
+			{
+				friendDataInfo info = list[i];
+				// Pooled rows are set up at once, new ones only when their load finishes, so rows
+				// loaded late may end up after pooled ones.
+				if (cacheFriendInviteItemQueue.Count > 0)
+				{
+					FriendInviteItem friendInviteItem = cacheFriendInviteItemQueue.Dequeue();
+					friendInviteItem.gameObject.SetActive(true);
+					updateFriendInviteItem(friendInviteItem, info);
+					curFriendInviteItemList.Add(friendInviteItem);
+					friendInviteItem.transform.SetAsLastSibling();
+				}
+				else
+				{
+					ResourceLoader.loadUIResource("friend_inviteitem", delegate(GameObject go)
+					{
+						FriendInviteItem friendInviteItem2 = go.AddComponent<FriendInviteItem>();
+						friendInviteItem2.transform.SetParent(inviteParent);
+						friendInviteItem2.transform.SetAsLastSibling();
+						friendInviteItem2.transform.localScale = Vector3.one;
+						updateFriendInviteItem(friendInviteItem2, info);
+						// Handlers are attached only when a row is created; pooled rows keep them,
+						// so adding them on reuse would fire twice. 1 accepts and 0 refuses.
+						friendInviteItem2.agreeEvent += delegate(ulong id)
+						{
+							Event.fireIn("replyAddFriend", id, 1u);
+						};
+						friendInviteItem2.refuseEvent += delegate(ulong id)
+						{
+							Event.fireIn("replyAddFriend", id, 0u);
+						};
+						curFriendInviteItemList.Add(friendInviteItem2);
+					});
+				}
+			}
+		}
+		else if ((bool)inviteTitleGO)
+		{
+			inviteTitleGO.SetActive(false);
+		}
+	}
+
+	public void updateFriendList()
+	{
+		// Read before the selection is cleared, because getCurChatID depends on curSelectedItem.
+		ulong curChatID = getCurChatID();
+		setCurSelectedItem(null);
+		foreach (FriendInfoItem curFriendInfoItem in curFriendInfoItemList)
+		{
+			curFriendInfoItem.gameObject.SetActive(false);
+			cacheFriendInfoItemQueue.Enqueue(curFriendInfoItem);
+		}
+		curFriendInfoItemList.Clear();
+		// This list only feeds the title counts; the rows use the sorted list below.
+		List<friendDataInfo> infoList = (from a in ChatFriendManager.instance.getFriendInfo()
+			where !a.isApply
+			select a).ToList();
+		int onlineCount = infoList.Count((friendDataInfo a) => a.state != EnumFriendState.EnumFriendState_off);
+		if ((bool)friendTitleGO)
+		{
+			friendTitleGO.SetActive(true);
+			updateFriendCount(onlineCount, infoList.Count);
+		}
+		else
+		{
+			ResourceLoader.loadUIResource("FirendGroupTitleItem", delegate(GameObject go)
+			{
+				friendTitleGO = go;
+				friendTitleGO.transform.SetParent(friendParent);
+				friendTitleGO.transform.SetAsFirstSibling();
+				friendTitleGO.transform.localScale = Vector3.one;
+				updateFriendCount(onlineCount, infoList.Count);
+			});
+		}
+		List<chatDataInfo> unviewMsg = ChatFriendManager.instance.getUnviewMsg(EnumChatType.EnumChatType_p2p);
+		// Each later sort is stable and becomes the main key: online first, then players with p2p
+		// history, then those with unread messages.
+		List<friendDataInfo> list = ChatFriendManager.instance.getFriendInfo()
+			.Where((friendDataInfo a) => !a.isApply)
+			.OrderByDescending((friendDataInfo a) => unviewMsg.Any((chatDataInfo b) => b.sendDBID == a.friendID))
+			.OrderByDescending((friendDataInfo a) => ChatFriendManager.instance.getP2PMsgPlayers().Any((ulong c) => c == a.friendID))
+			.OrderBy((friendDataInfo a) => a.state == EnumFriendState.EnumFriendState_off)
+			.ToList();
+		for (int j = 0; j < list.Count; j++)
+		{
+			friendDataInfo info = list[j];
+			if (cacheFriendInfoItemQueue.Count > 0)
+			{
+				FriendInfoItem friendInfoItem = cacheFriendInfoItemQueue.Dequeue();
+				friendInfoItem.gameObject.SetActive(true);
+				updateFriendInfoItem(friendInfoItem, info);
+				curFriendInfoItemList.Add(friendInfoItem);
+				friendInfoItem.transform.SetAsLastSibling();
+			}
+			else
+			{
+				ResourceLoader.loadUIResource("friend_infoitem", delegate(GameObject go)
+				{
+					FriendInfoItem friendInfoItem2 = go.AddComponent<FriendInfoItem>();
+					friendInfoItem2.transform.SetParent(friendParent);
+					friendInfoItem2.transform.SetAsLastSibling();
+					friendInfoItem2.transform.localScale = Vector3.one;
+					updateFriendInfoItem(friendInfoItem2, info);
+					friendInfoItem2.chatEvent += delegate(FriendInfoItem selectedItem)
+					{
+						onFriendClick(selectedItem);
+					};
+					friendInfoItem2.deleteEvent += delegate(FriendInfoItem deleteItem)
+					{
+						onBtnDelFriend(deleteItem);
+					};
+					friendInfoItem2.inviteEvent += delegate(ulong friendID)
+					{
+						onBtnInviteFriendGame(friendID);
+					};
+					friendInfoItem2.viewEvent += delegate(ulong friendID)
+					{
+						onBtnViewFriend(friendID);
+					};
+					curFriendInfoItemList.Add(friendInfoItem2);
+				});
+			}
+		}
+		// Selects the chat partner again after the rebuild; rows that are still loading are not
+		// found here.
+		if (curChatID > 0)
+		{
+			setCurSelectedItem(curFriendInfoItemList.FirstOrDefault((FriendInfoItem a) => a.id == curChatID));
+		}
+	}
+
+	private void updateInviteCount(int count)
+	{
+		inviteTitleGO.GetComponentInChildren<Text>().text = LocalUtil.getText("Firend.FriendApply", count);
+	}
+
+	private void updateFriendCount(int online, int total)
+	{
+		friendTitleGO.GetComponentInChildren<Text>().text = LocalUtil.getText("Firend.OnlineCount", online, total);
+	}
+
+	private void updateFriendInviteItem(FriendInviteItem item, friendDataInfo info)
+	{
+		if (!(item == null))
+		{
+			item.updateInfo(info.friendID, info.name, info.applyTime);
+		}
+	}
+
+	private void updateFriendInfoItem(FriendInfoItem item, friendDataInfo info)
+	{
+		if (item == null)
+		{
+			return;
+		}
+		Debug.Log(info.state);
+		item.updateInfo(info.friendID, info.name, info.state);
+		// No unread mark for the friend whose chat is open, since those messages are being read.
+		item.setHasUnreadMsg(ChatFriendManager.instance.hasUnviewMsg(EnumChatType.EnumChatType_p2p, info.friendID) && info.friendID != getCurChatID());
+		if (bDelFriend)
+		{
+			item.showDeleteBtn();
+		}
+		else
+		{
+			item.hideDeleteBtn();
+		}
+		if (inviteFriendGame)
+		{
+			bool flag = info.state == EnumFriendState.EnumFriendState_hall && RoomInfoMgr.Instance.enableInvite(info.friendID);
+			if (flag)
+			{
+				item.showViewBtn();
+			}
+			else
+			{
+				item.hideViewBtn();
+			}
+		}
+		else
+		{
+			// Opens the waiting chat once its row shows up, then clears the id so later refreshes
+			// do not reopen it.
+			if (info.friendID == chatWithID)
+			{
+				chatWithID = 0uL;
+				chatWithFriend(item);
+			}
+			item.hideViewBtn();
+		}
+	}
+
+	private List<ulong> getFriendSort()
+	{
+		List<chatDataInfo> unviewMsg = ChatFriendManager.instance.getUnviewMsg(EnumChatType.EnumChatType_p2p);
+		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
+		List<ulong> list = new List<ulong>();
+		List<ulong> list2 = new List<ulong>();
+		// Walks from the end so the newest unread message decides a sender's place, and each
+		// sender is added only once.
+		for (int num = unviewMsg.Count - 1; num >= 0; num--)
+		{
+			bool flag = list.Exists((ulong id) => id == unviewMsg[num].sendDBID);
+			if (flag)
+			{
+				continue;
+			}
+			bool flag2 = friendInfo.Exists((friendDataInfo id) => id.friendID == unviewMsg[num].sendDBID && id.state != EnumFriendState.EnumFriendState_off);
+			if (flag2)
+			{
+				list.Add(unviewMsg[num].sendDBID);
+			}
+			else
+			{
+				list2.Add(unviewMsg[num].sendDBID);
+			}
+		}
+		list.AddRange(list2);
+		list2.Clear();
+		List<ulong> p2PMsgPlayers = ChatFriendManager.instance.getP2PMsgPlayers();
+		foreach (ulong info in p2PMsgPlayers)
+		{
+			bool flag3 = list.Exists((ulong id) => id == info);
+			if (flag3)
+			{
+				continue;
+			}
+			bool flag4 = friendInfo.Exists((friendDataInfo id) => id.friendID == info && !id.isApply && id.state != EnumFriendState.EnumFriendState_off);
+			if (flag4)
+			{
+				list.Add(info);
+			}
+			else
+			{
+				list2.Add(info);
+			}
+		}
+		list.AddRange(list2);
+		list2.Clear();
+		foreach (friendDataInfo info2 in friendInfo)
+		{
+			if (!info2.isApply)
+			{
+				bool flag5 = list.Exists((ulong id) => id == info2.friendID);
+				if (!flag5)
+				{
+					if (info2.state == EnumFriendState.EnumFriendState_off)
+					{
+						list2.Add(info2.friendID);
+					}
+					else
+					{
+						list.Add(info2.friendID);
+					}
+				}
+			}
+		}
+		list.AddRange(list2);
+		list2.Clear();
+		return list;
+	}
+
+	private IEnumerator onRefresFriendInfoListDelay()
+	{
+		yield return new WaitForSeconds(waitTime);
+		waitting = false;
+		onRefresFriendInfoListInternal();
+	}
+
+	private void onRefresFriendInfoListInternal()
+	{
+		// Any other delayed refresh is stopped so one rebuild does not get followed right away by
+		// a second one.
+		StopAllCoroutines();
+		updateFriendInvite();
+		updateFriendList();
+		updateChatPanel();
+	}
+
+	private ulong getCurChatID()
+	{
+		// 0 unless the chat panel is showing and a row is selected.
+		return (!friendChatCtrl || !friendChatCtrl.gameObject.activeInHierarchy || !(curSelectedItem != null)) ? 0 : curSelectedItem.id;
+	}
+
+	private void updateDeleteFriendState()
+	{
+		delFriendBtn.GetComponentInChildren<Text>().text = LocalUtil.getText((!bDelFriend) ? "Firend.DeleteFriend" : "Firend.CancelDelete");
+		curFriendInfoItemList.ForEach(delegate(FriendInfoItem a)
+		{
+			if (bDelFriend)
+			{
+				a.showDeleteBtn();
+			}
+			else
+			{
+				a.hideDeleteBtn();
+			}
+		});
+	}
+
+	private void hideChatPanel()
+	{
+		if ((bool)friendChatCtrl)
+		{
+			friendChatCtrl.gameObject.SetActive(false);
+		}
+	}
+
+	public void chatWithFriend(FriendInfoItem item)
+	{
+		setCurSelectedItem(item);
+		if (!item)
+		{
+			return;
+		}
+		if (friendChatCtrl == null)
+		{
+			ResourceLoader.loadUIResource("FriendChatPanel", delegate(GameObject go)
+			{
+				// Placed under the panel's parent with a left offset of 494, so it sits beside the
+				// list, not inside it.
+				go.transform.SetParent(base.transform.parent);
+				go.transform.SetAsLastSibling();
+				go.transform.localScale = Vector3.one;
+				RectTransform rectTransform = go.transform as RectTransform;
+				rectTransform.offsetMax = new Vector2(0f, 0f);
+				rectTransform.offsetMin = new Vector2(494f, 0f);
+				friendChatCtrl = go.GetComponent<FriendChatCtrl>();
+				// Closing the chat clears the row highlight, which also makes getCurChatID return
+				// 0.
+				friendChatCtrl.closeEvent += delegate
+				{
+					setCurSelectedItem(null);
+				};
+				// item is captured, so the chat opens for the row clicked before loading began.
+				friendChatCtrl.onChatWith(item.id);
+			});
+		}
+		else
+		{
+			friendChatCtrl.gameObject.SetActive(true);
+			friendChatCtrl.transform.SetAsLastSibling();
+			friendChatCtrl.onChatWith(item.id);
+		}
+	}
+
+	public void chatWithFriend(ulong playerID)
+	{
+		FriendInfoItem friendInfoItem = curFriendInfoItemList.FirstOrDefault((FriendInfoItem a) => a.id == playerID);
+		// When the row does not exist yet the request is stored and taken up when the row is
+		// filled.
+		if (friendInfoItem == null)
+		{
+			chatWithID = playerID;
+		}
+		else
+		{
+			chatWithID = 0uL;
+			chatWithFriend(friendInfoItem);
+		}
+	}
+
+	public void onRefresFriendInfoList()
+	{
+		// Unity's overloaded == makes this true for a destroyed component, so events arriving
+		// after destroy are ignored.
+		if (this == null || base.gameObject == null || !base.gameObject.activeInHierarchy)
+		{
+			return;
+		}
+		// Bursts of events within waitTime (0.2 s) are merged into a single rebuild.
+		if (waitting)
+		{
+			return;
+		}
+		waitting = true;
+		StartCoroutine(onRefresFriendInfoListDelay());
+	}
+
+	public void onBtnDelFriend(FriendInfoItem item)
+	{
+		ulong playerID = item.id;
+		// friendDataInfo is a struct, so the nullable cast lets FirstOrDefault return null when no
+		// friend matches.
+		friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().FirstOrDefault((friendDataInfo a) => a.friendID == playerID);
+		if (!friendInfo.HasValue)
+		{
+			return;
+		}
+		MsgboxManager.instance.setMsgboxInfo(LocalUtil.getText("Common.Sure"), LocalUtil.getText("Common.Alert"), LocalUtil.getText("Firend.ConfirmDeleteFriend", friendInfo.Value.name), delegate
+		{
+			ChatFriendManager.instance.deleteFriend(playerID);
+			// The row goes back to the pool at once, without waiting for a refresh from the
+			// server.
+			item.gameObject.SetActive(false);
+			curFriendInfoItemList.Remove(item);
+			cacheFriendInfoItemQueue.Enqueue(item);
+			Event.fireIn("delFriend", playerID);
+		});
+	}
+
+	public void onBtnViewFriend(ulong playerID)
+	{
+		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
+		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && id.state == EnumFriendState.EnumFriendState_Game);
+		if (flag)
+		{
+		}
+	}
+
+	public void onBtnInviteFriendGame(ulong playerID)
+	{
+		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
+		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && (id.state == EnumFriendState.EnumFriendState_hall || id.state != EnumFriendState.EnumFriendState_Room));
+		if (flag)
+		{
+			Event.fireIn("inviteFriendJoin", playerID);
+		}
+	}
+
+	public void onReciveMsgUpdate(EnumChatType chatType, uint sendID, ulong sendDBID, string sender, string content, string audioStr)
+	{
+		FriendInfoItem friendInfoItem = curFriendInfoItemList.FirstOrDefault((FriendInfoItem a) => a.id == sendDBID);
+		// No mark on the selected row, because that chat is already open.
+		if ((bool)friendInfoItem && curSelectedItem != friendInfoItem)
+		{
+			friendInfoItem.setHasUnreadMsg(true);
+		}
+	}
+}

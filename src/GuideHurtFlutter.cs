@@ -1,0 +1,66 @@
+using UnityEngine;
+using UnityEngine.UI;
+using KBEngine;
+
+/// <summary>
+/// Damage popup that shows the number on the left or right tip, depending on which side the
+/// attacker stands.
+/// </summary>
+public class GuideHurtFlutter : MonoBehaviour {
+
+    private Transform leftTrans0, leftTrans1, midTrans, rightTrans0, rightTrans1;
+
+	// Use this for initialization
+    void Awake()
+    {
+        leftTrans0 = transform.FindChild("Panel/hit_tip_left_0");
+        leftTrans1 = transform.FindChild("Panel/hit_tip_left_1");
+        midTrans = transform.FindChild("Panel/hit_tip_mid_0");
+        rightTrans0 = transform.FindChild("Panel/hit_tip_right_0");
+        rightTrans1 = transform.FindChild("Panel/hit_tip_right_1");
+    }
+
+	void Start () {
+        
+	}
+
+    public void showFlutter(int hp, Transform t1, Transform t2)
+    {
+        // The mid tip and both secondary tips stay hidden; only one primary tip shows the number.
+        midTrans.gameObject.SetActive(false);
+        leftTrans1.gameObject.SetActive(false);
+        rightTrans1.gameObject.SetActive(false);
+        if (!isLeft(t1, t2))
+        {
+            leftTrans0.gameObject.SetActive(true);
+            rightTrans0.gameObject.SetActive(false);
+            Text nameText = leftTrans0.FindChild("bg_hit_tip_left_0/Text").GetComponent<Text>();
+            nameText.text = hp.ToString();
+        }
+        else
+        {
+            leftTrans0.gameObject.SetActive(false);
+            rightTrans0.gameObject.SetActive(true);
+            Text nameText = rightTrans0.FindChild("bg_hit_tip_right_0/Text").GetComponent<Text>();
+            nameText.text = hp.ToString();
+        }
+    }
+
+    /// <summary>
+    /// Returns true only when t1 is strictly left of t2; equal x counts as not left.
+    /// </summary>
+    bool isLeft(Transform t1, Transform t2)
+    {
+        Vector3 p1 = t1.transform.position;
+        Vector3 p2 = t2.transform.position;
+
+        if (p1.x >= p2.x)
+            return false;
+        return true;
+    }
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

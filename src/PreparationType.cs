@@ -1,0 +1,8 @@
+public enum PreparationType
+{
+    /// <summary>
+    /// Load is 0, so a default value means load, not unload.
+    /// </summary>
+    Preparation_Load,
+    Preparation_Unload
+}

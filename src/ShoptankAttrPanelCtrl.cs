@@ -1,0 +1,224 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using DG.Tweening;
+using System;
+
+public class ShoptankAttrPanelCtrl : MonoBehaviour
+{
+    private GameObject tankObj;
+	void Awake()
+	{
+		gameObject.AddComponent<DisableEasytouch>();
+	}
+	private ShopPanelCtrl shopPanelCtrl;
+	// Use this for initialization
+	void Start ()
+    {
+        tankObj = gameObject.transform.FindChild("img_bg").gameObject;
+        tankObj.transform.Find("bt_ok").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnBuy);
+        tankObj.transform.Find("bt_close").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
+        // The root button covers the backdrop, so a click outside the panel closes it.
+        gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
+        initShopPanel();
+        // showTankAttr only stores the id, so it must run before Start to draw anything; later
+        // calls do not redraw.
+        if (curTankID > 0)
+        {
+        	updateTankAttr(curTankID);
+        }
+    }
+
+    private int curTankID = 0;
+    public void showTankAttr(int tankID)
+    {
+    
+        // Zero is ignored and the previous id stays.
+        if (tankID == 0)
+        {
+            return;
+        }
+        curTankID = tankID;
+      
+    }
+
+    private void updateTankAttr(int tankID)
+    {
+    	Dictionary<int, object> tankAttrTable = TableDataManager.instance.getTableData("TankDataInfoTable");
+    	Dictionary<int, object> tankAttrMaxTable = TableDataManager.instance.getTableData("TankDataMaxInfoTable");
+    	TankDataInfo tempAttr = new TankDataInfo();
+    	TankDataMaxInfo tempMaxAttr = new TankDataMaxInfo();
+    	if (tankAttrTable.ContainsKey(tankID))
+    	{
+    		object tempinfo;
+    		if (tankAttrTable.TryGetValue(tankID, out tempinfo))
+    		{
+    			tempAttr = (TankDataInfo)tempinfo;
+    		}
+    	}
+    	else
+    	{
+    		return;
+    	}
+    	if (tankAttrMaxTable.Count > 0)
+    	{
+    		// Only row key 1 holds the maximums; with an empty table the fresh instance is kept
+    		// and the zero fallbacks below apply.
+    		tempMaxAttr = (TankDataMaxInfo)tankAttrMaxTable[1];
+    	}
+    	// A zero maximum falls back to a fixed value so the ratios below never divide by zero,
+    	// e.g. hp 600 over the 1200 fallback fills half the bar.
+    	tempMaxAttr.hpMax = tempMaxAttr.hpMax == 0 ? 1200f : tempMaxAttr.hpMax;
+		tempMaxAttr.moveDistMax = tempMaxAttr.moveDistMax == 0 ? 2.5f : tempMaxAttr.moveDistMax;
+		tempMaxAttr.maxPowerMax = tempMaxAttr.maxPowerMax == 0 ? 25f : tempMaxAttr.maxPowerMax;
+		tempMaxAttr.gunAngleMax = tempMaxAttr.gunAngleMax == 0 ? 90f : tempMaxAttr.gunAngleMax;
+		tempMaxAttr.mainGunHurtMax = tempMaxAttr.mainGunHurtMax == 0 ? 450f : tempMaxAttr.mainGunHurtMax;
+		tempMaxAttr.vicGunHurtMax = tempMaxAttr.vicGunHurtMax == 0 ? 450f : tempMaxAttr.vicGunHurtMax;
+    	Slider lifeSlider = tankObj.transform.Find("slider0").GetComponent<Slider>();
+    	lifeSlider.interactable = false;
+    	lifeSlider.value = tempAttr.hp / tempMaxAttr.hpMax;
+    	
+    	lifeSlider = tankObj.transform.Find("slider1").GetComponent<Slider>();
+    	lifeSlider.interactable = false;
+    	lifeSlider.value = tempAttr.moveDist / tempMaxAttr.moveDistMax;
+    	
+    	lifeSlider = tankObj.transform.Find("slider2").GetComponent<Slider>();
+    	lifeSlider.interactable = false;
+    	// The bar shows the width of the gun angle range, e.g. 10 to 55 degrees over a 90 maximum
+    	// gives 0.5.
+    	lifeSlider.value = (tempAttr.maxGunAngle - tempAttr.minGunAngle) / tempMaxAttr.gunAngleMax;
+    	
+    	lifeSlider = tankObj.transform.Find("slider3").GetComponent<Slider>();
+    	lifeSlider.interactable = false;
+    	lifeSlider.value = tempAttr.mainGunHurt / tempMaxAttr.mainGunHurtMax;
+
+		lifeSlider = tankObj.transform.Find("slider4").GetComponent<Slider>();
+		lifeSlider.interactable = false;
+		lifeSlider.value = tempAttr.vicGunHurt / tempMaxAttr.vicGunHurtMax;
+    	
+    	lifeSlider = tankObj.transform.Find("slider5").GetComponent<Slider>();
+    	lifeSlider.interactable = false;
+    	lifeSlider.value = tempAttr.maxPower / tempMaxAttr.maxPowerMax;
+		
+		updateBtnInfo();
+		updateTankAnimotion(tankID);
+    }
+    private void updateTankAnimotion(int tankid)
+    {
+		GameObject tankrender = tankObj.transform.Find("img_tankselect").gameObject;
+		tankrender.GetComponent<Image>().enabled = false;
+		string strPrefab = getTankAnimotion(tankid);
+		// The loaded preview is named after its prefab, so a matching child means this tank is
+		// already shown and nothing is reloaded.
+		GameObject tmp = tankrender.transform.FindChild(strPrefab)==null?null:tankrender.transform.FindChild(strPrefab).gameObject;
+		if (tmp != null)
+		{
+			return;
+		}
+		while (tankrender.transform.childCount > 0)
+		{
+			// DestroyImmediate empties the child list at once, so childCount drops on each pass; a
+			// deferred Destroy would leave children in place and the loop would never end.
+			GameObject.DestroyImmediate(tankrender.transform.GetChild(0).gameObject);
+		}
+		ResourceHelper.instance.getTankAnim(strPrefab, (goTank) => 
+		                                    {
+			goTank.transform.SetParent(tankrender.transform);
+			goTank.transform.name = strPrefab;
+			goTank.transform.localPosition = new Vector3(0, -50, -0.01f);
+			goTank.transform.localScale = new Vector3(95, 95, 1);
+			goTank.layer = LayerMask.NameToLayer("UI");
+			Renderer[] ren = goTank.GetComponents<Renderer>();
+			foreach(Renderer rt in ren)
+			{
+				rt.sortingLayerName = "Tip";
+			}
+		});
+
+    }
+    private string getTankAnimotion(int tank)
+    {
+    	Dictionary<int, object> tankAttrTable = TableDataManager.instance.getTableData("TankDataInfoTable");
+    	
+    	if (!tankAttrTable.ContainsKey(tank))
+    	{
+    		Debug.LogError("错误的坦克编号");
+    		return string.Empty;
+    	}
+    	object info;
+    	if (tankAttrTable.TryGetValue(tank, out info))
+    	{
+    		return ((TankDataInfo)info).tankAnimotion;
+    	}
+    	return string.Empty;
+    }
+    private void initShopPanel()
+    {
+    	if (shopPanelCtrl == null)
+    	{
+			shopPanelCtrl = UIManager.instance.getPanelInBase<ShopPanelCtrl>();
+    	}
+    }
+    private void updateBtnInfo()
+    {
+    	if (shopPanelCtrl == null)
+    	{
+    		return;
+    	}
+    	bool owner = shopPanelCtrl.isOwnerTank(curTankID);
+		Dictionary<int, object> tankBuyTable = TableDataManager.instance.getTableData("TankDataBuyTable");
+		tankDataBuyInfo buyinfo = new tankDataBuyInfo();
+			// With no buy row, the default instance supplies the price and name image.
+			if (tankBuyTable.ContainsKey(curTankID))
+			{
+				buyinfo = (tankDataBuyInfo)tankBuyTable[curTankID];
+			}
+		GameObject Textbt = tankObj.transform.FindChild("bt_ok/tx_ok").gameObject;
+		GameObject PriceText = tankObj.transform.FindChild("txt_price").gameObject;
+		GameObject ifHavetext = tankObj.transform.FindChild("txt_have").gameObject;
+    	if(owner)
+    	{
+	    	Textbt.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Common.Sure");
+			ifHavetext.SetActive(true);
+			PriceText.SetActive(false);
+		
+    	}
+    	else
+    	{
+    		Textbt.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Shop.strBuy");
+    		ifHavetext.SetActive(false);
+    		PriceText.SetActive(true);
+    		
+    		PriceText.GetComponent<UnityEngine.UI.Text>().text = shopPanelCtrl.getPriceText(buyinfo.price, PriceType.PriceType_diamond);
+    	}
+		Action<Sprite> AtCallBack = (sp) => {
+			tankObj.transform.Find("img_name").GetComponent<Image>().sprite = sp;
+		};
+		ResourceHelper.instance.getTankNameImg(buyinfo.imgName, AtCallBack);
+
+    }
+    
+    public void onBtnBuy()
+    {
+    	// Destroy is deferred to the end of the frame, so the purchase check below still runs
+    	// after closing.
+    	onBtnClose();
+        if (shopPanelCtrl == null)
+        {
+            return;
+        }
+        bool owner = shopPanelCtrl.isOwnerTank(curTankID);
+        // An owned tank only closes the popup.
+        if(!owner)
+        {
+        	shopPanelCtrl.onUpdateBuyEnsure(ShopTabType.ShopTabType_tank, curTankID);
+        }
+    }
+    
+    public void onBtnClose()
+    {
+        // Hiding first removes the popup at once, because Destroy only takes effect later.
+        gameObject.SetActive(false);
+        GameObject.Destroy(gameObject);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Spine
+{
+    public interface IFfdAttachment
+    {
+        bool ApplyFFD(Attachment sourceAttachment);
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Image))]
+public class localImage : MonoBehaviour
+{
+    public string imgEN;
+    public string imgCN;
+
+    void Awake()
+    {
+        setLocalImg();
+    }
+
+    void Start()
+    {
+        
+    }
+
+    void setLocalImg()
+    {
+        Image img = this.transform.GetComponent<Image>();
+        if (img == null)
+            return;
+
+        string path = "Art/UI/";
+        string str = string.Empty;
+        if (GlobalConfig.instance.Language == Language.zh_CN)
+        {
+            path = path + imgCN + ".png";
+            str = imgCN;
+        }
+        else
+        {
+            path = path + imgEN + ".png";
+            str = imgEN;
+        }
+
+        // The reuse check only applies when the name contains '/'. It compares the last segment
+        // with the current sprite name. Otherwise the sprite is always reloaded.
+        string[] names = str.Split(new char[] { '/' });
+        
+        //检测图片使用
+        if (names.Length > 1 && names[names.Length - 1].Length > 0 && img.sprite != null && img.sprite.name == names[names.Length - 1])
+            return;
+        
+        // The sprite is assigned in the load callback, not at the point of this call.
+        ResourceLoader.loadResource(path, typeof(Sprite), (System.Action<System.Object>)(go =>
+        {
+            img.sprite = go as Sprite;
+        }));
+    }
+
+    void Update()
+    {
+    }
+}
