@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataConfig;
 using LitJson;
 
 public class AiTankController : TankController {

@@ -393,14 +393,14 @@ public class BulletAction : MonoBehaviour
         {
             if (cast.player.IsMainRole())
             {
-                KBEngine.Event.fireIn("generatWeather", (uint)WeatherType.enWeatherFirePillar, pos);
+                KBEngine.Event.fireIn("generatWeather", (uint)WeatherType.enFirePillar, pos);
             }
         }
         else if (cast.getSkillReleaseType((uint)skillData.triggerSkill) == SkillReleaseType.enWindPillarRelease)
         {
             if (cast.player.IsMainRole())
             {
-                KBEngine.Event.fireIn("generatWeather", (uint)WeatherType.enWeatherWindPillar, pos);
+                KBEngine.Event.fireIn("generatWeather", (uint)WeatherType.enWindPillar, pos);
             }
         }
         else if (cast.player.IsMainRole())
@@ -526,7 +526,7 @@ public class BulletAction : MonoBehaviour
 
         // Only transport-type skills move the shooter, and only on the main role's client, to the
         // impact point.
-        if (cast.player.IsMainRole() && skillData.releaseType == (int)SkillReleaseType.enTransportRelease)
+        if (cast.player.IsMainRole() && skillData.releaseType == (int)SkillReleaseType.enTeleportExplodePos)
         {
             cast.player.transform.position = pos;
             Movable movable = cast.player.GetComponent<Movable>();

@@ -666,7 +666,7 @@ public class CastSkill : MonoBehaviour
         SkillData skillData = TableDataManager.instance.getSkillData(skillID);
         // Skills released at the birth position trigger a state on the main role's controller and
         // spawn no bullet.
-        if(skillData.releaseType == (int)SkillReleaseType.ENBORNPOS)
+        if(skillData.releaseType == (int)SkillReleaseType.enOnlyAddStateRelease)
         {
             if(player.IsMainRole())
             {

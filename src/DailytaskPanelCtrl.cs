@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using LitJson;
 using System;
-using cs.convert;
 using Random = UnityEngine.Random;
 using Event = KBEngine.Event;
 

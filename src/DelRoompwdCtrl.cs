@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using cs.convert;
 using Event = KBEngine.Event;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using UIFactory;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -94,7 +94,7 @@ public class FriendChatCtrl : ChatCtrlBase
         {
             // An offline friend gets a local "friend offline" notice in place of the message, but
             // the message is still sent to the server below.
-            if (friendInfo.Value.state == EnumFriendState.EnumFriendState_offline)
+            if (friendInfo.Value.state == EnumFriendState.EnumFriendState_off)
             {
                 ChatFriendManager.instance.addP2PMsg(friendID, curChatType, selfId, sendDBID, string.Empty, LocalUtil.getText("Firend.FriendOffline", friendInfo.Value.name), string.Empty, true);
             }
@@ -119,7 +119,7 @@ public class FriendChatCtrl : ChatCtrlBase
         friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().First(a => { return a.friendID == friendID; });
         if (friendInfo != null)
         {
-            if (friendInfo.Value.state == EnumFriendState.EnumFriendState_offline)
+            if (friendInfo.Value.state == EnumFriendState.EnumFriendState_off)
             {
                 ChatFriendManager.instance.addP2PMsg(friendID, curChatType, selfId, sendDBID, string.Empty, LocalUtil.getText("Firend.FriendOffline", friendInfo.Value.name), string.Empty, true);
             }

@@ -69,7 +69,7 @@ public class FriendInfoItem : MonoBehaviour
 
     private void updateName(string name)
     {
-        if (state == EnumFriendState.EnumFriendState_offline)
+        if (state == EnumFriendState.EnumFriendState_off)
         {
             // Offline friends are drawn in grey and all other states in green.
             nameText.text = "<color=#9D9D9DFF>" + name + "</color>";

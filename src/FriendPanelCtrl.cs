@@ -6,7 +6,6 @@ using DG.Tweening;
 using KBEngine;
 using UnityEngine;
 using UnityEngine.UI;
-using XPlugin.Util;
 using Event = KBEngine.Event;
 
 /// <summary>

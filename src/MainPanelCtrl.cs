@@ -804,7 +804,7 @@ public class MainPanelCtrl : MonoBehaviour
 
 	private void showPlayerLevelInfo()
 	{
-		Player player = (Player)KBEngine.KBEngineApp.app.player();
+		KBEngine.Player player = (KBEngine.Player)KBEngine.KBEngineApp.app.player();
 		if (null == player)
 			return;
 		UInt32 level = (UInt32)player.getDefinedPropterty("level");

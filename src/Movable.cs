@@ -672,9 +672,3 @@ public class Movable : MonoBehaviour {
         }
     }
 }
-
-public enum MoveState {
-    Still,
-    Moving,
-    Droping
-};

@@ -43,7 +43,7 @@ public class ResourceHelper : MonoBehaviour {
         List<int> keylist = new List<int>();
         foreach (object info in scoreData.Values)
         {
-            ScoreDataInfo sinfo = info as ScoreDataInfo;
+            ScoreDataInfo sinfo = (ScoreDataInfo)info;
             // Tier rows are sorted by their score field, and the table is looked up again by that
             // score, so this only finds rows whose table key equals their score; any other row is
             // silently dropped.
@@ -55,7 +55,7 @@ public class ResourceHelper : MonoBehaviour {
             // Example: scores 0, 500, 1000 give keys sorted ascending, and each is fetched back as
             // a row key.
             if(scoreData.ContainsKey(keylist[i]))
-                scoreSortData.Add(scoreData[keylist[i]] as ScoreDataInfo);
+                scoreSortData.Add((ScoreDataInfo)scoreData[keylist[i]]);
         }
     }
 
@@ -166,7 +166,7 @@ public class ResourceHelper : MonoBehaviour {
         // synchronously.
         foreach (object info in dataInfo.Values)
         {
-            TankDataInfo tankinfo = info as TankDataInfo;
+            TankDataInfo tankinfo = (TankDataInfo)info;
             getTankIcon(tankinfo.tankSelectIcon, null);
             getTankAnim(tankinfo.tankAnimotion, null);
         }
@@ -174,7 +174,7 @@ public class ResourceHelper : MonoBehaviour {
         Dictionary<int, object> buyInfo = TableDataManager.instance.getTableData("TankDataBuyTable");
         foreach (object info in buyInfo.Values)
         {
-            tankDataBuyInfo tankinfo = info as tankDataBuyInfo;
+            tankDataBuyInfo tankinfo = (tankDataBuyInfo)info;
             getTankNameImg(tankinfo.imgName, null);
             getTankBG(tankinfo.activeBG, null);
         }
@@ -182,7 +182,7 @@ public class ResourceHelper : MonoBehaviour {
         Dictionary<int, object> itemDataInfo = TableDataManager.instance.getTableData("ItemDataTable");
         foreach (object info in itemDataInfo.Values)
         {
-            ItemDataInfo itemInfo = info as ItemDataInfo;
+            ItemDataInfo itemInfo = (ItemDataInfo)info;
             getItemIcon(itemInfo.strIcon, null);
         }
 
@@ -276,7 +276,7 @@ public class ResourceHelper : MonoBehaviour {
         object obj;
         if (dicTankData.TryGetValue(tank, out obj))
         {
-            TankDataInfo tankInfo = obj as TankDataInfo;
+            TankDataInfo tankInfo = (TankDataInfo)obj;
             return tankInfo;
         }
         return info;
@@ -377,7 +377,7 @@ public class ResourceHelper : MonoBehaviour {
         object obj;
         if (dataInfo.TryGetValue(camp, out obj))
         {
-            CampDataInfo campInfo = obj as CampDataInfo;
+            CampDataInfo campInfo = (CampDataInfo)obj;
             // Small and large icons are cached under their own names in the same dictionary.
             string icon = bSmall ? campInfo.iconSmall : campInfo.iconLarge;
 
@@ -405,7 +405,7 @@ public class ResourceHelper : MonoBehaviour {
             object obj = dataInfo[itemID];
             if (obj != null)
             {
-                ItemDataInfo itemInfo = obj as ItemDataInfo;
+                ItemDataInfo itemInfo = (ItemDataInfo)obj;
                 getItemIcon(itemInfo.strIcon, action);
             }
         }
@@ -439,7 +439,7 @@ public class ResourceHelper : MonoBehaviour {
         // Scenes are matched by their sceneID field rather than by table key.
         foreach (KeyValuePair<int, object> pair in dataInfo)
         {
-            SceneDataInfo sceneInfo = pair.Value as SceneDataInfo;
+            SceneDataInfo sceneInfo = (SceneDataInfo)pair.Value;
             if (sceneInfo.sceneID == sceneID)
                 return sceneInfo.name;   
         }
@@ -456,7 +456,7 @@ public class ResourceHelper : MonoBehaviour {
         Dictionary<int, object> dataInfo = TableDataManager.instance.getTableData("ScenesTable");
         foreach (KeyValuePair<int, object> pair in dataInfo)
         {
-            SceneDataInfo sceneInfo = pair.Value as SceneDataInfo;
+            SceneDataInfo sceneInfo = (SceneDataInfo)pair.Value;
             if (sceneInfo.sceneID == sceneID)
             {
                 getSceneIcon(sceneInfo.icon, action);

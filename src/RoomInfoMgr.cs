@@ -73,7 +73,7 @@ public class RoomInfoMgr : MonoBehaviour
         tableInfo.Add("sceneid", 1);
         tableInfo.Add("itemOnOff", 0);
         string roomName = "Practice Room";
-        if(GlobalConfig.instance != null && GlobalConfig.instance.Language == GlobalConfig.LANGUAGE.CHINA)
+        if(GlobalConfig.instance != null && GlobalConfig.instance.Language == LanguageType.zh_CN)
         {
             roomName = "练习房间";
         }
@@ -93,7 +93,7 @@ public class RoomInfoMgr : MonoBehaviour
         iaid.Add("id", 1);
         iaid.Add("dbid", (UInt64)0);
         string name = "Enemy";
-        if (GlobalConfig.instance != null && GlobalConfig.instance.Language == GlobalConfig.LANGUAGE.CHINA)
+        if (GlobalConfig.instance != null && GlobalConfig.instance.Language == LanguageType.zh_CN)
         {
             name = "敌人";
         }

@@ -629,7 +629,7 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
         // The owned tanks are read from the local Player entity, keyed by tank database id. If the
         // entity is not present yet, the dictionary stays empty and every tank shows as not owned.
         if (KBEngineApp.app.entities.ContainsKey(KBEngineApp.app.entity_id)) {
-            Player player = (Player)KBEngineApp.app.entities[KBEngineApp.app.entity_id];
+            KBEngine.Player player = (KBEngine.Player)KBEngineApp.app.entities[KBEngineApp.app.entity_id];
             foreach (var tank in player.tanks.Values) {
                 int tankID = (int)((UInt32)tank["tankID"]);
                 ulong tankDBID = (ulong)tank["tankDBID"];

@@ -263,7 +263,7 @@ public class ShopPanelCtrl : MonoBehaviour
         ownerTankList.Clear();
         if (KBEngineApp.app.entities.ContainsKey(KBEngineApp.app.entity_id))
         {
-            Player player = (Player)KBEngineApp.app.entities[KBEngineApp.app.entity_id];
+            KBEngine.Player player = (KBEngine.Player)KBEngineApp.app.entities[KBEngineApp.app.entity_id];
             foreach (Dictionary<string, System.Object> tankInfo in player.tanks.Values)
             {
                 // The server stores tankID as a boxed uint, so it must be unboxed as UInt32 before

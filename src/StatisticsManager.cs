@@ -218,7 +218,7 @@ public class StatisticsManager : MonoBehaviour
     /// </summary>
     private double getItemInfo(ShopTabType itemType, int itemID)
     {
-        if (itemType == ShopTabType.ShopTabType_skin)
+        if (itemType == ShopTabType.ShopTabType_tank)
         {
             Dictionary<int, object> shopDataInfoDic = TableDataManager.instance.getTableData("TankDataBuyTable");
             if (shopDataInfoDic.ContainsKey(itemID))

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using GameDataConfig;
 using System.Collections.Generic;
 
 public class WindNodeGenerator : NodeGenerator {

@@ -1,16 +1,6 @@
 using UnityEngine;
 using System;
 
-public enum EnumChatType
-{
-    Normal,
-    Private,
-    Unit,
-    Inform,
-    JoinQuit,
-    AudioChat,
-}
-
 /// <summary>
 /// One chat message with its type, sender and content.
 /// </summary>

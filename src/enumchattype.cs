@@ -8,4 +8,5 @@ public enum EnumChatType
 	EnumChatType_Room,
 	EnumChatType_Game,
 	EnumChatType_Team,
+	EnumChatType_World = EnumChatType_Game,
 }

@@ -26,7 +26,7 @@ public class localImage : MonoBehaviour
 
         string path = "Art/UI/";
         string str = string.Empty;
-        if (GlobalConfig.instance.Language == Language.zh_CN)
+        if (GlobalConfig.instance.Language == LanguageType.zh_CN)
         {
             path = path + imgCN + ".png";
             str = imgCN;

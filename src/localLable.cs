@@ -16,7 +16,7 @@ public class localLable : MonoBehaviour
     void setLocalText()
     {
         // Any language other than zh_CN uses the English text.
-        string setString = (GlobalConfig.instance.Language == Language.zh_CN) ? lableCN : lableEN;
+        string setString = (GlobalConfig.instance.Language == LanguageType.zh_CN) ? lableCN : lableEN;
         Text label = this.transform.GetComponent<Text>();
         if (label != null)
         {            

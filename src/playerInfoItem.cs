@@ -39,7 +39,7 @@ public class playerInfoItem : MonoBehaviour {
 	private bool bInitControl = false;
 	private int curPlayerID;
 	private int curSeatID;
-	private roomPlayerData curData = null;
+	private roomPlayerData curData;
 	// Use this for initialization
 	void Start () {
 		initControl();

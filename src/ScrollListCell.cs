@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace LuaFramework
+{
+    /// <summary>
+    /// One row of a ScrollListMgr: the GameObject that shows it.
+    /// </summary>
+    [System.Serializable]
+    public class ScrollListCell
+    {
+        public GameObject node;
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the AnySDK starter (InitAnySDK, the class the SDK ships to start its framework and plugins):
+// there is nothing to start; the first call makes the framework's instances and logs it.
+using UnityEngine;
+
+public class InitAnySDK
+{
+	private static InitAnySDK instance;
+
+	public static InitAnySDK getInstance()
+	{
+		if (instance == null)
+		{
+			instance = new InitAnySDK();
+			anysdk.AnySDK.getInstance();
+			anysdk.AnySDKIAP.getInstance();
+			Debug.Log("AnySDK started, channel " + anysdk.AnySDK.getInstance().getChannelId());
+		}
+		return instance;
+	}
+}

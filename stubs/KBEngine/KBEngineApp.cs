@@ -1,0 +1,290 @@
+// Stand-in for the KBEngine client plugin: the client application (KBEngineApp). It holds the entities the
+// server created for this client, handles the in-events login and reLoginBaseapp, fires the plugin's
+// out-events, and talks to the in-process game server stand-in (ServerStandIn) instead of a network.
+namespace KBEngine
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Reflection;
+	using UnityEngine;
+
+	public class KBEngineApp
+	{
+		public static KBEngineApp app = null;
+
+		public int entity_id = 0;
+		public Dictionary<Int32, Entity> entities = new Dictionary<Int32, Entity>();
+		public string playerName = "";
+
+		public string username = "";
+		public string password = "";
+		public string ip = "127.0.0.1";
+		public int port = 20013;
+		public string clientVersion = "1.0.0";
+		public string clientScriptVersion = "1.0.0";
+
+		internal ServerStandIn server;
+		internal bool connected = false;
+		byte[] serverdatas_ = new byte[0];
+
+		// error codes the server stand-in answers with, and their names
+		public const UInt16 ERR_SUCCESS = 0;
+		public const UInt16 ERR_SRV_NO_READY = 1;
+		public const UInt16 ERR_NAME_PASSWORD = 4;
+		public const UInt16 ERR_NAME = 5;
+		public const UInt16 ERR_ACCOUNT_OFFLINE = 9;
+		static Dictionary<UInt16, string> serverErrs = new Dictionary<UInt16, string>()
+		{
+			{ERR_SUCCESS, "SUCCESS"},
+			{ERR_SRV_NO_READY, "SRV_NO_READY"},
+			{ERR_NAME_PASSWORD, "NAME_PASSWORD"},
+			{ERR_NAME, "NAME"},
+			{ERR_ACCOUNT_OFFLINE, "ACCOUNT_OFFLINE"},
+		};
+
+		public KBEngineApp(string ip, int port)
+		{
+			if (app != null)
+				app.destroy();
+			app = this;
+			this.ip = ip;
+			this.port = port;
+			server = new ServerStandIn(this);
+			Event.registerIn("login", this, "login");
+			Event.registerIn("reLoginBaseapp", this, "reLoginBaseapp");
+		}
+
+		public void destroy()
+		{
+			Event.deregisterIn(this);
+			clearEntities();
+			connected = false;
+			if (app == this)
+				app = null;
+		}
+
+		public Entity player()
+		{
+			Entity e;
+			if (entities.TryGetValue(entity_id, out e))
+				return e;
+			return null;
+		}
+
+		public Entity findEntity(Int32 entityID)
+		{
+			Entity e;
+			if (entities.TryGetValue(entityID, out e))
+				return e;
+			return null;
+		}
+
+		public string serverErr(UInt16 id)
+		{
+			string s;
+			if (serverErrs.TryGetValue(id, out s))
+				return s;
+			return "";
+		}
+
+		public byte[] serverdatas()
+		{
+			return serverdatas_;
+		}
+
+		// in-event
+		public void login(string username, string password, byte[] datas)
+		{
+			this.username = username;
+			this.password = password;
+			clearEntities();
+			connected = true;
+			Event.fireOut("onConnectStatus", new object[] { true });
+			server.login(username, password, playerName, clientVersion, clientScriptVersion);
+		}
+
+		// in-event
+		public void reLoginBaseapp()
+		{
+			if (!server.canRelogin(username))
+			{
+				connected = false;
+				Event.fireOut("onConnectStatus", new object[] { false });
+				return;
+			}
+			connected = true;
+			Event.fireOut("onConnectStatus", new object[] { true });
+			server.relogin(username);
+		}
+
+		/// <summary>Stand-in only: cuts the connection as a network drop would.</summary>
+		public void dropConnection()
+		{
+			if (!connected)
+				return;
+			connected = false;
+			server.clientDropped();
+			Event.fireOut("onDisableConnect", new object[] { });
+		}
+
+		/// <summary>Runs the server stand-in for this frame (the driver calls it between the event pumps).</summary>
+		public void process()
+		{
+			server.process();
+		}
+
+		internal void sendCall(Entity entity, bool cell, string methodname, object[] args)
+		{
+			if (!connected)
+			{
+				Debug.LogWarning("KBEngineApp: not connected, " + (cell ? "cellCall " : "baseCall ") + methodname + " dropped");
+				return;
+			}
+			server.receive(entity.id, cell, methodname, args);
+		}
+
+		// ---- what the server stand-in's messages do on the client ----
+
+		internal void serverdatasSet(byte[] datas)
+		{
+			serverdatas_ = datas ?? new byte[0];
+		}
+
+		/// <summary>The server created an entity for this client: properties first, then __init__.</summary>
+		internal Entity createEntity(string className, int id, Dictionary<string, object> props, bool isPlayer)
+		{
+			Entity old;
+			if (entities.TryGetValue(id, out old))
+			{
+				foreach (KeyValuePair<string, object> kv in props)
+					old.setDefinedProperty(kv.Key, kv.Value);
+				if (isPlayer)
+					entity_id = id;
+				return old;
+			}
+
+			Type t = typeof(Entity).Assembly.GetType("KBEngine." + className);
+			if (t == null)
+			{
+				Debug.LogError("KBEngineApp::createEntity: no entity class KBEngine." + className);
+				return null;
+			}
+			Entity e = (Entity)Activator.CreateInstance(t);
+			e.id = id;
+			e.className = className;
+			foreach (KeyValuePair<string, object> kv in props)
+				e.defpropertys[kv.Key] = kv.Value;
+			entities[id] = e;
+			if (isPlayer)
+				entity_id = id;
+			try
+			{
+				e.__init__();
+			}
+			catch (Exception ex)
+			{
+				Debug.LogException(ex);
+			}
+			e.inited = true;
+			return e;
+		}
+
+		internal void enterWorld(int id, Vector3 position, Vector3 direction)
+		{
+			Entity e = findEntity(id);
+			if (e == null)
+				return;
+			e.position = position;
+			e.direction = direction;
+			e.inWorld = true;
+			e.onEnterWorld();
+			Event.fireOut("onEnterWorld", new object[] { e });
+		}
+
+		internal void leaveWorld(int id)
+		{
+			Entity e = findEntity(id);
+			if (e == null || !e.inWorld)
+				return;
+			e.onLeaveWorld();
+			e.inWorld = false;
+			Event.fireOut("onLeaveWorld", new object[] { e });
+		}
+
+		internal void destroyEntity(int id)
+		{
+			Entity e = findEntity(id);
+			if (e == null)
+				return;
+			leaveWorld(id);
+			try
+			{
+				e.onDestroy();
+			}
+			catch (Exception ex)
+			{
+				Debug.LogException(ex);
+			}
+			entities.Remove(id);
+			if (entity_id == id)
+				entity_id = 0;
+		}
+
+		internal void clearEntities()
+		{
+			foreach (int id in new List<int>(entities.Keys))
+				destroyEntity(id);
+			entity_id = 0;
+		}
+
+		internal void callEntity(int id, string methodname, params object[] args)
+		{
+			Entity e = findEntity(id);
+			if (e == null)
+				return;
+			MethodInfo m = e.GetType().GetMethod(methodname);
+			if (m == null)
+			{
+				Debug.LogError("KBEngineApp: " + e.className + " has no method " + methodname);
+				return;
+			}
+			Event.invoke(e, m, args, "remote call");
+		}
+
+		internal void setProperty(int id, string name, object value)
+		{
+			Entity e = findEntity(id);
+			if (e != null)
+				e.setDefinedProperty(name, value);
+		}
+
+		internal void setPosition(int id, Vector3 position, Vector3 direction, bool volatileUpdate)
+		{
+			Entity e = findEntity(id);
+			if (e == null)
+				return;
+			e.position = position;
+			e.direction = direction;
+			if (volatileUpdate)
+			{
+				Event.fireOut("updatePosition", new object[] { e });
+			}
+			else
+			{
+				Event.fireOut("set_position", new object[] { e });
+				Event.fireOut("set_direction", new object[] { e });
+			}
+		}
+
+		internal void kicked(UInt16 code)
+		{
+			connected = false;
+			Event.fireOut("onKicked", new object[] { code });
+		}
+
+		internal void fireOut(string name, params object[] args)
+		{
+			Event.fireOut(name, args);
+		}
+	}
+}

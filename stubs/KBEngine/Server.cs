@@ -1,0 +1,534 @@
+// Stand-in for the game server (not rebuilt): a plain in-process server that answers the client's requests
+// with the calls the client expects back. This file: the core (accounts kept in a JSON file in
+// Application.persistentDataPath as a server keeps them in its database, login, relogin, the client's
+// entities, request dispatch, timers, the data tables). Each area adds its answers in its own file
+// (ServerRooms, ServerShop, ServerSocial, ServerTasks, ServerBattle) and the bots live in Bots.cs.
+namespace KBEngine
+{
+	using System;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Reflection;
+	using LitJson;
+	using UnityEngine;
+
+	public partial class ServerStandIn
+	{
+		// ---- where a new player starts ----
+		public const UInt64 START_MONEY = 1000;          // gold
+		public const UInt64 START_CASH = 50;             // diamonds
+		public const UInt32 START_LEVEL = 1;
+		public const Int32 START_SCORE = 1000;
+		public const int START_TANK_COUNT = 1;           // the first rows of TankDataInfoTable (by tankID): tank 1
+		public static readonly int[] DAILY_TASKS = { 1, 2, 4 };   // the DailyTaskTable rows a day's tasks are
+
+		// ---- stand-in settings (the host or a test may change them) ----
+		public static string serverVersion = null;        // null: the client's version (no update needed)
+		public static string serverScriptVersion = null;  // null: the client's script version
+		public static bool acceptRelogin = true;          // false: reLoginBaseapp fails as if the server were gone
+
+		public const string ACCOUNTS_FILE = "server_accounts.json";
+
+		// onMsgTips ids (the client's MsgDict maps them to text keys)
+		public const UInt32 MSG_FAILED = 1;
+		public const UInt32 MSG_GOLD_LACK = 2;
+		public const UInt32 MSG_DIAMOND_LACK = 3;
+		public const UInt32 MSG_BAG_FULL = 4;
+		public const UInt32 MSG_TANK_OWNED = 5;
+		public const UInt32 MSG_PLAYER_NOT_FOUND = 11;
+		public const UInt32 MSG_TASK_NOT_DONE = 13;
+		public const UInt32 MSG_EXP_LACK = 14;
+
+		public class TankRec
+		{
+			public UInt64 tankDBID;
+			public UInt32 tankID;
+		}
+
+		public class FriendRec
+		{
+			public UInt64 dbid;
+			public UInt32 isApply;       // 1: a request from that player waiting for this account's answer
+			public UInt32 applyTime;
+		}
+
+		public class Account
+		{
+			public string account = "";
+			public string password = "";
+			public bool isBot;
+			public UInt64 dbid;
+			public UInt64 showid;
+			public string name = "";
+			public UInt32 level = START_LEVEL;
+			public UInt32 exp;
+			public UInt64 money = START_MONEY;
+			public UInt64 cash = START_CASH;
+			public Int32 score = START_SCORE;
+			public Int32 lastRankOrder;
+			public byte hasFinishGuide;
+			public Int32 curGuideSection;
+			public string questconfig = "{\"continuewintimes\":0,\"continuewinrewards\":0,\"changedailyquesttime\":\"\"}";
+			public string userconfig = "{\"autobuy\":0}";
+			public string roomconfig = "{\"roomname\":\"\",\"minpoint\":0,\"maxpoint\":0}";
+			public string package = "{}";
+			public string dailyTasks = ";";
+			public string taskDay = "";
+			public List<TankRec> tanks = new List<TankRec>();
+			public List<FriendRec> friends = new List<FriendRec>();
+			public List<string> payOrders = new List<string>();
+		}
+
+		public class Store
+		{
+			public UInt64 nextDBID = 1;
+			public List<Account> accounts = new List<Account>();
+		}
+
+		/// <summary>The server side of a connected player: its account and the id of its current proxy entity.</summary>
+		class Session
+		{
+			public Account acc;
+			public int entityId;
+			public string className = "Player";
+		}
+
+		class Timer
+		{
+			public float time;
+			public Action action;
+		}
+
+		KBEngineApp client;
+		Store store;
+		Session cur;                      // the local client's session (null before login)
+		int nextEntityId = 1;
+		bool dirty;
+		List<KeyValuePair<string, object[]>> requests = new List<KeyValuePair<string, object[]>>();
+		List<Action> pending = new List<Action>();
+		List<Timer> timers = new List<Timer>();
+		Dictionary<string, JsonData> tables = new Dictionary<string, JsonData>();
+
+		public ServerStandIn(KBEngineApp client)
+		{
+			this.client = client;
+			load();
+			initBots();
+		}
+
+		// ---------------- frame ----------------
+
+		internal void process()
+		{
+			List<Action> acts = pending;
+			pending = new List<Action>();
+			foreach (Action a in acts)
+				run(a);
+
+			List<KeyValuePair<string, object[]>> reqs = requests;
+			requests = new List<KeyValuePair<string, object[]>>();
+			foreach (KeyValuePair<string, object[]> r in reqs)
+				dispatch(r.Key, r.Value);
+
+			float now = Time.time;
+			List<Timer> due = timers.FindAll(t => t.time <= now);
+			timers.RemoveAll(t => t.time <= now);
+			foreach (Timer t in due)
+				run(t.action);
+
+			botsUpdate();
+			syncPlayerPosition();
+
+			if (dirty)
+				save();
+		}
+
+		void run(Action a)
+		{
+			try
+			{
+				a();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		/// <summary>Runs the action after the given seconds of game time.</summary>
+		void after(float seconds, Action a)
+		{
+			Timer t = new Timer();
+			t.time = Time.time + seconds;
+			t.action = a;
+			timers.Add(t);
+		}
+
+		/// <summary>A remote call from the client: base methods are answered by base_NAME, cell methods by cell_NAME.</summary>
+		internal void receive(int entityId, bool cell, string method, object[] args)
+		{
+			if (cur == null)
+				return;
+			object[] full = new object[args.Length + 1];
+			full[0] = entityId;
+			Array.Copy(args, 0, full, 1, args.Length);
+			requests.Add(new KeyValuePair<string, object[]>((cell ? "cell_" : "base_") + method, full));
+		}
+
+		void dispatch(string name, object[] args)
+		{
+			MethodInfo m = GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (m == null)
+			{
+				Debug.LogWarning("server stand-in: no answer for " + name);
+				return;
+			}
+			Event.invoke(this, m, args, "server " + name);
+		}
+
+		int newEntityId()
+		{
+			return nextEntityId++;
+		}
+
+		static UInt32 now()
+		{
+			return (UInt32)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		}
+
+		// ---------------- to the client ----------------
+
+		/// <summary>Calls a method of the client's player entity.</summary>
+		void toClient(string method, params object[] args)
+		{
+			if (cur == null || !client.connected)
+				return;
+			client.callEntity(cur.entityId, method, args);
+		}
+
+		/// <summary>Calls a method of one of the client's entities.</summary>
+		void toEntity(int id, string method, params object[] args)
+		{
+			if (cur == null || !client.connected)
+				return;
+			client.callEntity(id, method, args);
+		}
+
+		/// <summary>Sets a property of the client's entity (its set_ hook runs on the client).</summary>
+		void setProp(int id, string name, object value)
+		{
+			if (cur == null || !client.connected)
+				return;
+			client.setProperty(id, name, value);
+		}
+
+		bool isClient(Account a)
+		{
+			return cur != null && a == cur.acc && client.connected;
+		}
+
+		// ---------------- login ----------------
+
+		internal void login(string account, string password, string playerName, string clientVersion, string clientScriptVersion)
+		{
+			pending.Add(() => doLogin(account, password, playerName, clientVersion, clientScriptVersion));
+		}
+
+		void doLogin(string account, string password, string playerName, string clientVersion, string clientScriptVersion)
+		{
+			if (serverVersion != null && serverVersion != clientVersion)
+			{
+				client.fireOut("onVersionNotMatch", clientVersion, serverVersion);
+				return;
+			}
+			if (serverScriptVersion != null && serverScriptVersion != clientScriptVersion)
+			{
+				client.fireOut("onScriptVersionNotMatch", clientScriptVersion, serverScriptVersion);
+				return;
+			}
+			if (string.IsNullOrEmpty(account))
+			{
+				client.fireOut("onLoginFailed", KBEngineApp.ERR_NAME);
+				return;
+			}
+
+			Account acc = findAccount(account);
+			if (acc != null && acc.password != password)
+			{
+				client.fireOut("onLoginFailed", KBEngineApp.ERR_NAME_PASSWORD);
+				return;
+			}
+			if (acc == null)
+				acc = newAccount(account, password, playerName ?? "", false);
+
+			if (cur != null)
+				sessionEnd();
+
+			client.fireOut("onLoginBaseapp");
+			cur = new Session();
+			cur.acc = acc;
+			cur.entityId = newEntityId();
+			createPlayer();
+			rebindMember();
+			sessionStart();
+		}
+
+		/// <summary>Gives the client a Player entity (the hall proxy) with the account's properties, then the login pushes.</summary>
+		void createPlayer()
+		{
+			Account a = cur.acc;
+			cur.className = "Player";
+			Dictionary<string, object> props = new Dictionary<string, object>();
+			props["name"] = a.name;
+			props["level"] = a.level;
+			props["exp"] = a.exp;
+			props["money"] = a.money;
+			props["cash"] = a.cash;
+			props["score"] = a.score;
+			props["questconfig"] = a.questconfig;
+			props["userconfig"] = a.userconfig;
+			props["roomconfig"] = a.roomconfig;
+			props["package"] = a.package;
+			props["curGuideSection"] = a.curGuideSection;
+			props["hasFinishGuide"] = a.hasFinishGuide;
+			props["showid"] = a.showid;
+			client.createEntity("Player", cur.entityId, props, true);
+
+			toClient("onSelfDBID", a.dbid);
+			toClient("onSyncTime", now());
+			pushTankList();
+			pushFriends();
+			pushDailyTasks();
+			toClient("onNotifyCash");
+		}
+
+		internal bool canRelogin(string account)
+		{
+			return acceptRelogin && cur != null && cur.acc.account == account;
+		}
+
+		/// <summary>The client is back after a drop with the same entities; the hall (reloginHall) or the battle
+		/// (reloginBattle: the tanks enter again) is pushed when the client asks.</summary>
+		internal void relogin(string account)
+		{
+		}
+
+		internal void clientDropped()
+		{
+		}
+
+		/// <summary>A player is online (after login): friends hear of it.</summary>
+		void sessionStart()
+		{
+			notifyFriendsState(cur.acc, 1);
+			botsPlayerLogin(cur.acc);
+		}
+
+		/// <summary>The player's session ends (another login replaces it): it leaves its room and battle.</summary>
+		void sessionEnd()
+		{
+			leaveAll(cur.acc);
+			notifyFriendsState(cur.acc, 0);
+			cur = null;
+		}
+
+		// the hall re-push after a reconnect
+		void base_reloginHall(int eid)
+		{
+			pushFriends();
+			toClient("onSyncTime", now());
+			tableReinfo();
+		}
+
+		// ---------------- accounts ----------------
+
+		Account findAccount(string account)
+		{
+			return store.accounts.Find(a => a.account == account);
+		}
+
+		Account findAccountByDBID(UInt64 dbid)
+		{
+			return store.accounts.Find(a => a.dbid == dbid);
+		}
+
+		Account newAccount(string account, string password, string name, bool isBot)
+		{
+			Account a = new Account();
+			a.account = account;
+			a.password = password;
+			a.isBot = isBot;
+			a.name = name;
+			a.dbid = store.nextDBID++;
+			a.showid = 100000000 + a.dbid;
+			foreach (UInt32 tankID in startTanks())
+				addTank(a, tankID);
+			a.dailyTasks = newDailyTasks(a);
+			store.accounts.Add(a);
+			dirty = true;
+			return a;
+		}
+
+		void addTank(Account a, UInt32 tankID)
+		{
+			TankRec t = new TankRec();
+			t.tankDBID = a.dbid * 1000 + (UInt64)a.tanks.Count + 1;
+			while (a.tanks.Exists(x => x.tankDBID == t.tankDBID))
+				t.tankDBID++;
+			t.tankID = tankID;
+			a.tanks.Add(t);
+			dirty = true;
+		}
+
+		List<UInt32> startTanks()
+		{
+			List<int> ids = new List<int>();
+			foreach (JsonData row in rows("d_tankDataInfo", "TankDataInfoTable"))
+				ids.Add(I(row, "tankID"));
+			ids.Sort();
+			List<UInt32> r = new List<UInt32>();
+			for (int i = 0; i < ids.Count && i < START_TANK_COUNT; i++)
+				r.Add((UInt32)ids[i]);
+			if (r.Count == 0)
+				r.Add(1);
+			return r;
+		}
+
+		void pushTankList()
+		{
+			List<object> values = new List<object>();
+			foreach (TankRec t in cur.acc.tanks)
+			{
+				Dictionary<string, object> d = new Dictionary<string, object>();
+				d["tankDBID"] = t.tankDBID;
+				d["tankID"] = t.tankID;
+				values.Add(d);
+			}
+			Dictionary<string, object> infos = new Dictionary<string, object>();
+			infos["values"] = values;
+			toClient("onTankInfoList", infos);
+		}
+
+		string accountsPath()
+		{
+			return Path.Combine(Application.persistentDataPath, ACCOUNTS_FILE);
+		}
+
+		void load()
+		{
+			store = new Store();
+			string path = accountsPath();
+			try
+			{
+				if (File.Exists(path))
+					store = System.Text.Json.JsonSerializer.Deserialize<Store>(File.ReadAllText(path), jsonOptions()) ?? new Store();
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("server stand-in: cannot read " + path + ": " + e.Message);
+				store = new Store();
+			}
+		}
+
+		void save()
+		{
+			dirty = false;
+			string path = accountsPath();
+			try
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(store, jsonOptions()));
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("server stand-in: cannot write " + path + ": " + e.Message);
+			}
+		}
+
+		static System.Text.Json.JsonSerializerOptions jsonOptions()
+		{
+			System.Text.Json.JsonSerializerOptions o = new System.Text.Json.JsonSerializerOptions();
+			o.IncludeFields = true;
+			o.WriteIndented = true;
+			return o;
+		}
+
+		// ---------------- data tables (the same files the client reads) ----------------
+
+		JsonData table(string file)
+		{
+			JsonData d;
+			if (tables.TryGetValue(file, out d))
+				return d;
+			d = null;
+			string dir = Application.streamingAssetsPath + "/art/datas/";
+			string path = dir + file + ".json";
+			if (!File.Exists(path))
+				path = dir + file.ToLower() + ".json";
+			try
+			{
+				if (File.Exists(path))
+					d = JsonMapper.ToObject(File.ReadAllText(path));
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("server stand-in: cannot read " + path + ": " + e.Message);
+			}
+			tables[file] = d;
+			return d;
+		}
+
+		/// <summary>The rows of a table in a data file ({"TableName": {"key": row, ...}}).</summary>
+		List<JsonData> rows(string file, string tableName)
+		{
+			List<JsonData> r = new List<JsonData>();
+			JsonData d = table(file);
+			if (d == null || !d.IsObject || !d.ContainsKey(tableName))
+				return r;
+			JsonData t = d[tableName];
+			if (t.IsObject)
+			{
+				foreach (string key in t.Keys)
+					r.Add(t[key]);
+			}
+			else if (t.IsArray)
+			{
+				for (int i = 0; i < t.Count; i++)
+					r.Add(t[i]);
+			}
+			return r;
+		}
+
+		static bool has(JsonData row, string key)
+		{
+			return row != null && row.IsObject && row.ContainsKey(key);
+		}
+
+		static double D(JsonData row, string key, double def = 0)
+		{
+			if (!has(row, key))
+				return def;
+			JsonData v = row[key];
+			if (v.IsInt) return (int)v;
+			if (v.IsLong) return (long)v;
+			if (v.IsDouble) return (double)v;
+			double r;
+			if (v.IsString && double.TryParse((string)v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out r))
+				return r;
+			return def;
+		}
+
+		static int I(JsonData row, string key, int def = 0)
+		{
+			return (int)D(row, key, def);
+		}
+
+		static string S(JsonData row, string key)
+		{
+			if (!has(row, key))
+				return "";
+			JsonData v = row[key];
+			return v.IsString ? (string)v : v.ToJson();
+		}
+	}
+}

@@ -1,0 +1,286 @@
+// Stand-in for the Unity engine: coroutines, the yield instructions and Invoke timers, run by the frame loop.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float m_Seconds;
+		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public virtual void Reset() { }
+	}
+
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		float m_Until;
+		public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
+	}
+
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		readonly Func<bool> m_Predicate;
+		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
+		public override bool keepWaiting { get { return !m_Predicate(); } }
+	}
+
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		readonly Func<bool> m_Predicate;
+		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
+		public override bool keepWaiting { get { return m_Predicate(); } }
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		internal bool m_Done;
+		public bool isDone { get { return m_Done; } }
+		public float progress { get { return m_Done ? 1f : 0f; } }
+		public int priority { get; set; }
+		public bool allowSceneActivation { get; set; } = true;
+		public event Action<AsyncOperation> completed;
+		internal void Complete()
+		{
+			if (m_Done) return;
+			m_Done = true;
+			completed?.Invoke(this);
+		}
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour m_Owner;
+		internal IEnumerator m_Routine;
+		internal string m_MethodName;
+		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+		internal Coroutines.Wait m_Wait;
+		internal object m_WaitObject;
+		internal float m_WaitUntil;
+		internal int m_LastStepFrame = -1;
+		internal bool m_Done;
+		internal Coroutine() { }
+	}
+
+	internal static class Coroutines
+	{
+		internal enum Wait { NextFrame, Seconds, EndOfFrame, Fixed, Custom, Coroutine, Async }
+
+		static readonly List<Coroutine> s_Running = new List<Coroutine>();
+
+		class InvokeEntry
+		{
+			public MonoBehaviour owner;
+			public string method;
+			public float time;
+			public float repeat;
+			public bool cancelled;
+		}
+		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
+
+		internal static bool CanStart(MonoBehaviour mb)
+		{
+			if (mb.m_Destroyed || mb.m_GameObject == null || !mb.m_GameObject.IsLive)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				return false;
+			}
+			return true;
+		}
+
+		// the first part runs now, as in Unity
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			if (!CanStart(owner)) return null;
+			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			co.m_Stack.Push(routine);
+			s_Running.Add(co);
+			Step(co);
+			return co;
+		}
+
+		static void Step(Coroutine co)
+		{
+			co.m_LastStepFrame = Time.frameCount;
+			for (int guard = 0; guard < 100000; guard++)
+			{
+				if (co.m_Done) return;
+				if (co.m_Owner.m_Destroyed) { Finish(co); return; }
+				IEnumerator top = co.m_Stack.Peek();
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e)
+				{
+					Debug.LogException(e, co.m_Owner);
+					Finish(co);
+					return;
+				}
+				if (co.m_Done) return;
+				if (!more)
+				{
+					co.m_Stack.Pop();
+					if (co.m_Stack.Count == 0) { Finish(co); return; }
+					continue;
+				}
+				object y = top.Current;
+				co.m_WaitObject = y;
+				if (y == null) { co.m_Wait = Wait.NextFrame; return; }
+				if (y is WaitForSeconds ws) { co.m_Wait = Wait.Seconds; co.m_WaitUntil = Time.time + ws.m_Seconds; return; }
+				if (y is WaitForEndOfFrame) { co.m_Wait = Wait.EndOfFrame; return; }
+				if (y is WaitForFixedUpdate) { co.m_Wait = Wait.Fixed; return; }
+				if (y is Coroutine c)
+				{
+					if (c.m_Done) continue;
+					co.m_Wait = Wait.Coroutine;
+					return;
+				}
+				if (y is AsyncOperation) { co.m_Wait = Wait.Async; return; }
+				if (y is CustomYieldInstruction) { co.m_Wait = Wait.Custom; return; }
+				if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
+				co.m_Wait = Wait.NextFrame;
+				return;
+			}
+			Debug.LogError("Coroutine of " + co.m_Owner.name + " does not yield");
+			Finish(co);
+		}
+
+		static void Finish(Coroutine co)
+		{
+			if (co.m_Done) return;
+			co.m_Done = true;
+			s_Running.Remove(co);
+			// coroutines waiting for this one go on at once
+			foreach (Coroutine w in s_Running.ToArray())
+				if (!w.m_Done && w.m_Wait == Wait.Coroutine && w.m_WaitObject == co && !w.m_Owner.m_Destroyed) Step(w);
+		}
+
+		static bool Ready(Coroutine co)
+		{
+			switch (co.m_Wait)
+			{
+				case Wait.NextFrame: return true;
+				case Wait.Seconds: return Time.time >= co.m_WaitUntil - 1e-5f;
+				case Wait.Coroutine: return ((Coroutine)co.m_WaitObject).m_Done;
+				case Wait.Async: return ((AsyncOperation)co.m_WaitObject).isDone;
+				case Wait.Custom:
+					try { return !((CustomYieldInstruction)co.m_WaitObject).keepWaiting; }
+					catch (Exception e) { Debug.LogException(e, co.m_Owner); Finish(co); return false; }
+				default: return false;
+			}
+		}
+
+		static void RunWhere(Func<Coroutine, bool> phase)
+		{
+			int frame = Time.frameCount;
+			foreach (Coroutine co in s_Running.ToArray())
+			{
+				if (co.m_Done) continue;
+				if (co.m_Owner.m_Destroyed) { Finish(co); continue; }
+				if (!phase(co)) continue;
+				Step(co);
+			}
+		}
+
+		internal static void RunFrame()
+		{
+			int frame = Time.frameCount;
+			RunWhere(co => co.m_LastStepFrame != frame && co.m_Wait != Wait.EndOfFrame && co.m_Wait != Wait.Fixed && Ready(co));
+		}
+
+		internal static void RunFixed()
+		{
+			RunWhere(co => co.m_Wait == Wait.Fixed);
+		}
+
+		internal static void RunEndOfFrame()
+		{
+			RunWhere(co => co.m_Wait == Wait.EndOfFrame);
+		}
+
+		internal static void Stop(MonoBehaviour owner, Coroutine routine)
+		{
+			if (routine == null || routine.m_Owner != owner) return;
+			Finish(routine);
+		}
+
+		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
+		{
+			if (routine == null) return;
+			foreach (Coroutine co in s_Running.ToArray())
+				if (co.m_Owner == owner && co.m_Routine == routine) Finish(co);
+		}
+
+		internal static void Stop(MonoBehaviour owner, string methodName)
+		{
+			foreach (Coroutine co in s_Running.ToArray())
+				if (co.m_Owner == owner && co.m_MethodName == methodName) Finish(co);
+		}
+
+		internal static void StopAll(MonoBehaviour owner)
+		{
+			foreach (Coroutine co in s_Running.ToArray())
+				if (co.m_Owner == owner) Finish(co);
+		}
+
+		// the owner is destroyed: its coroutines and invokes end
+		internal static void Forget(MonoBehaviour owner)
+		{
+			StopAll(owner);
+			foreach (InvokeEntry e in s_Invokes) if (e.owner == owner) e.cancelled = true;
+		}
+
+		// ---- invoke ----
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		{
+			if (owner.m_Destroyed) return;
+			s_Invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + Math.Max(0f, time), repeat = repeat });
+		}
+
+		internal static void CancelInvoke(MonoBehaviour owner, string method)
+		{
+			foreach (InvokeEntry e in s_Invokes)
+				if (e.owner == owner && (method == null || e.method == method)) e.cancelled = true;
+		}
+
+		internal static bool IsInvoking(MonoBehaviour owner, string method)
+		{
+			foreach (InvokeEntry e in s_Invokes)
+				if (!e.cancelled && e.owner == owner && (method == null || e.method == method)) return true;
+			return false;
+		}
+
+		internal static void RunInvokes()
+		{
+			InvokeEntry[] all = s_Invokes.ToArray();
+			foreach (InvokeEntry e in all)
+			{
+				if (e.cancelled || e.owner.m_Destroyed) { e.cancelled = true; continue; }
+				if (e.time > Time.time + 1e-5f) continue;
+				if (e.repeat > 0f) e.time += e.repeat; else e.cancelled = true;
+				MethodInfo m = Messages.FindByName(e.owner.GetType(), e.method, 0);
+				if (m == null)
+				{
+					Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
+					e.cancelled = true;
+					continue;
+				}
+				Engine.Invoke(e.owner, m, null);
+			}
+			s_Invokes.RemoveAll(x => x.cancelled);
+		}
+	}
+}

@@ -1,0 +1,342 @@
+// Stand-in for the Unity engine: the event system (UnityEngine.EventSystems). It takes the host's
+// pointer and typing commands (PointerDown, PointerUp, Click, Type, Deselect are stand-in only) and
+// delivers them to the handlers as Unity's input module does.
+using System;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+	public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+	public class BaseEventData
+	{
+		private readonly EventSystem m_EventSystem;
+		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+		public bool used { get; private set; }
+		public void Use() { used = true; }
+		public void Reset() { used = false; }
+		public GameObject selectedObject
+		{
+			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
+		}
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public int pointerId;
+		public Vector2 position;
+		public Vector2 pressPosition;
+		public Vector2 delta;
+		public GameObject pointerEnter;
+		public GameObject pointerPress;
+		public GameObject rawPointerPress;
+		public GameObject lastPress;
+		public bool eligibleForClick;
+		public int clickCount;
+		public float clickTime;
+		public InputButton button = InputButton.Left;
+	}
+
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
+	}
+
+	public abstract class BaseInputModule : UIBehaviour { }
+
+	/// <summary>Holds its values; the host's commands go through EventSystem directly.</summary>
+	public class StandaloneInputModule : BaseInputModule
+	{
+		public string horizontalAxis = "Horizontal";
+		public string verticalAxis = "Vertical";
+		public string submitButton = "Submit";
+		public string cancelButton = "Cancel";
+	}
+
+	public static class ExecuteEvents
+	{
+		/// <summary>The components of go that take T: enabled ones on an object active in the hierarchy.</summary>
+		internal static List<T> Handlers<T>(GameObject go) where T : class, IEventSystemHandler
+		{
+			var list = new List<T>();
+			if (go == null || !go.activeInHierarchy) return list;
+			foreach (var c in go.GetComponents<Component>())
+			{
+				var h = c as T;
+				if (h == null) continue;
+				var b = c as Behaviour;
+				if (b != null && !b.enabled) continue;
+				list.Add(h);
+			}
+			return list;
+		}
+
+		/// <summary>Calls f on every handler of T on go; an exception is logged, as Unity does.</summary>
+		public static bool Execute<T>(GameObject go, Action<T> f) where T : class, IEventSystemHandler
+		{
+			var list = Handlers<T>(go);
+			foreach (var h in list)
+			{
+				try { f(h); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+			return list.Count > 0;
+		}
+
+		/// <summary>The nearest object, from go up the hierarchy, with a handler of T.</summary>
+		public static GameObject GetEventHandler<T>(GameObject go) where T : class, IEventSystemHandler
+		{
+			Transform t = go != null ? go.transform : null;
+			while (t != null)
+			{
+				if (Handlers<T>(t.gameObject).Count > 0) return t.gameObject;
+				t = t.parent;
+			}
+			return null;
+		}
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		public static EventSystem current { get; set; }
+
+		[NonSerialized] private GameObject m_CurrentSelected;
+		[NonSerialized] private PointerEventData m_Press;
+		[NonSerialized] private GameObject m_PressTarget;
+
+		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+		public GameObject firstSelectedGameObject;
+		public bool sendNavigationEvents = true;
+		public int pixelDragThreshold = 5;
+
+		protected virtual void Awake()
+		{
+			if (current == null) current = this;
+		}
+
+		protected virtual void OnEnable()
+		{
+			current = this;
+		}
+
+		protected virtual void OnDisable()
+		{
+			if (current == this) current = null;
+		}
+
+		public bool IsPointerOverGameObject() { return m_Press != null; }
+		public bool IsPointerOverGameObject(int pointerId) { return m_Press != null; }
+
+		public void SetSelectedGameObject(GameObject selected)
+		{
+			SetSelectedGameObject(selected, new BaseEventData(this));
+		}
+
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+		{
+			if (selected == m_CurrentSelected) return;
+			var old = m_CurrentSelected;
+			m_CurrentSelected = selected;
+			if (old != null)
+				ExecuteEvents.Execute<IDeselectHandler>(old, h => h.OnDeselect(pointer));
+			if (selected != null)
+				ExecuteEvents.Execute<ISelectHandler>(selected, h => h.OnSelect(pointer));
+		}
+
+		// ---- stand-in input: the host's commands ----
+
+		/// <summary>False when go is missing, inactive in the hierarchy, under a CanvasGroup that blocks it, or
+		/// its control is a non-interactable Selectable.</summary>
+		public static bool IsReachable(GameObject go)
+		{
+			if (go == null || !go.activeInHierarchy) return false;
+			bool groupsDone = false;
+			bool raycasterSeen = false;
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				if (!groupsDone)
+				{
+					foreach (var g in t.GetComponents<CanvasGroup>())
+					{
+						if (!g.enabled) continue;
+						if (!g.blocksRaycasts || !g.interactable) return false;
+						if (g.ignoreParentGroups) groupsDone = true;
+					}
+				}
+				if (!raycasterSeen)
+				{
+					var r = t.GetComponent<GraphicRaycaster>();
+					if (r != null)
+					{
+						if (!r.enabled) return false;
+						raycasterSeen = true;
+					}
+				}
+			}
+			return true;
+		}
+
+		private static bool ControlBlocked(GameObject handler)
+		{
+			if (handler == null) return false;
+			foreach (var s in handler.GetComponents<Selectable>())
+				if (s.enabled && !s.IsInteractable()) return true;
+			return false;
+		}
+
+		private static GameObject PressHandler(GameObject go)
+		{
+			return ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+		}
+
+		/// <summary>Screen position of an object: a UI object through its canvas camera (or as is on an
+		/// overlay canvas), a world object through the main camera.</summary>
+		public static Vector2 ScreenPositionOf(GameObject go)
+		{
+			if (go == null) return Vector2.zero;
+			Vector3 pos = go.transform.position;
+			Canvas canvas = go.GetComponentInParent<Canvas>();
+			if (canvas != null)
+			{
+				Canvas root = canvas.rootCanvas;
+				if (root.renderMode == RenderMode.ScreenSpaceOverlay || root.worldCamera == null) return pos;
+				return root.worldCamera.WorldToScreenPoint(pos);
+			}
+			Camera cam = Camera.main;
+			return cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : (Vector2)pos;
+		}
+
+		/// <summary>Stand-in only: a finger goes down on go.</summary>
+		public bool PointerDown(GameObject go)
+		{
+			if (!IsReachable(go)) return false;
+			GameObject handler = PressHandler(go);
+			if (ControlBlocked(handler)) return false;
+			Vector2 pos = ScreenPositionOf(go);
+			Input.SetMouse(true, pos);
+
+			var data = new PointerEventData(this);
+			data.position = pos;
+			data.pressPosition = pos;
+			data.eligibleForClick = true;
+			data.clickTime = Time.time;
+			data.rawPointerPress = go;
+			data.pointerEnter = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(go) ?? go;
+			ExecuteEvents.Execute<IPointerEnterHandler>(data.pointerEnter, h => h.OnPointerEnter(data));
+
+			// The selection moves: the old selection is deselected when another object takes the press.
+			GameObject selectTarget = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
+			if (selectTarget != m_CurrentSelected) SetSelectedGameObject(selectTarget, data);
+
+			data.pointerPress = handler;
+			if (handler != null) ExecuteEvents.Execute<IPointerDownHandler>(handler, h => h.OnPointerDown(data));
+			m_Press = data;
+			m_PressTarget = go;
+			return true;
+		}
+
+		/// <summary>Stand-in only: the finger is lifted from go (the press goes to the object pressed).</summary>
+		public bool PointerUp(GameObject go)
+		{
+			return Release(go, false);
+		}
+
+		/// <summary>Stand-in only: down, up and click on go.</summary>
+		public bool Click(GameObject go)
+		{
+			if (!PointerDown(go)) return false;
+			return Release(go, true);
+		}
+
+		private bool Release(GameObject go, bool click)
+		{
+			PointerEventData data = m_Press;
+			bool sameTarget = data != null && m_PressTarget == go;
+			m_Press = null;
+			m_PressTarget = null;
+			Input.SetMouse(false, go != null && go ? (Vector3)ScreenPositionOf(go) : Input.mousePosition);
+			if (!IsReachable(go))
+			{
+				if (data != null && data.pointerEnter != null)
+					ExecuteEvents.Execute<IPointerExitHandler>(data.pointerEnter, h => h.OnPointerExit(data));
+				return false;
+			}
+			if (!sameTarget)
+			{
+				data = new PointerEventData(this);
+				data.position = ScreenPositionOf(go);
+				data.pointerPress = PressHandler(go);
+				data.pointerEnter = go;
+			}
+			GameObject press = data.pointerPress;
+			if (press != null) ExecuteEvents.Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data));
+			if (click)
+			{
+				GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+				if (clickHandler != null && clickHandler == press && !ControlBlocked(clickHandler))
+				{
+					data.clickCount = 1;
+					ExecuteEvents.Execute<IPointerClickHandler>(clickHandler, h => h.OnPointerClick(data));
+				}
+			}
+			if (data.pointerEnter != null) ExecuteEvents.Execute<IPointerExitHandler>(data.pointerEnter, h => h.OnPointerExit(data));
+			data.lastPress = press;
+			data.pointerPress = null;
+			return true;
+		}
+
+		/// <summary>Stand-in only: taps the InputField at go, types text (the first character replaces the old text,
+		/// as a field that selects all on focus does), then ends the edit (onEndEdit).</summary>
+		public bool Type(GameObject go, string text)
+		{
+			if (!IsReachable(go)) return false;
+			InputField field = go.GetComponent<InputField>() ?? go.GetComponentInParent<InputField>();
+			if (field == null || !field.IsActive() || !field.IsInteractable()) return false;
+			if (!Click(go)) return false;
+			if (m_CurrentSelected != field.gameObject) SetSelectedGameObject(field.gameObject);
+			field.ActivateInputField();
+			field.TypeText(text ?? "");
+			field.EndEdit();
+			return true;
+		}
+
+		/// <summary>Stand-in only: nothing is selected any more (the old selection gets OnDeselect).</summary>
+		public void Deselect()
+		{
+			SetSelectedGameObject(null);
+		}
+	}
+
+	/// <summary>Receives every pointer and selection event; subclasses override the ones they need.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
+		IPointerClickHandler, ISelectHandler, IDeselectHandler, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
+		public virtual void OnPointerDown(PointerEventData eventData) { }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
+		public virtual void OnPointerClick(PointerEventData eventData) { }
+		public virtual void OnSelect(BaseEventData eventData) { }
+		public virtual void OnDeselect(BaseEventData eventData) { }
+		public virtual void OnUpdateSelected(BaseEventData eventData) { }
+		public virtual void OnBeginDrag(PointerEventData eventData) { }
+		public virtual void OnDrag(PointerEventData eventData) { }
+		public virtual void OnEndDrag(PointerEventData eventData) { }
+	}
+}

@@ -1,0 +1,78 @@
+// Stand-in for the Unity engine: UnityEvent and UnityAction (UnityEngine.Events).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+	/// <summary>Listeners are runtime only: a copied object gets a fresh event (see Instantiate).</summary>
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[NonSerialized] internal List<Delegate> listeners;
+
+		protected void Add(Delegate d)
+		{
+			if (d == null) return;
+			if (listeners == null) listeners = new List<Delegate>();
+			listeners.Add(d);
+		}
+
+		protected void Remove(Delegate d)
+		{
+			if (listeners == null || d == null) return;
+			int i = listeners.FindIndex(x => x.Equals(d));
+			if (i >= 0) listeners.RemoveAt(i);
+		}
+
+		/// <summary>A copy, so listeners added or removed while invoking take effect on the next Invoke.</summary>
+		protected Delegate[] Snapshot()
+		{
+			return listeners == null ? new Delegate[0] : listeners.ToArray();
+		}
+
+		public void RemoveAllListeners()
+		{
+			if (listeners != null) listeners.Clear();
+		}
+
+		public int GetPersistentEventCount() { return 0; }
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { Add(call); }
+		public void RemoveListener(UnityAction call) { Remove(call); }
+		public void Invoke()
+		{
+			foreach (var d in Snapshot()) ((UnityAction)d)();
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
+		public void Invoke(T0 arg0)
+		{
+			foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
+		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
+		public void Invoke(T0 arg0, T1 arg1)
+		{
+			foreach (var d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);
+		}
+	}
+}

@@ -1,0 +1,343 @@
+// Stand-in for the Unity engine: GameObject (components, active state, tags and layers, Find), LayerMask and SortingLayer.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+	public sealed class GameObject : Object
+	{
+		[NonSerialized] internal Transform m_Transform;
+		[NonSerialized] internal readonly List<Component> m_Components = new List<Component>();
+		[NonSerialized] internal bool m_ActiveSelf = true;
+		[NonSerialized] internal bool m_InScene;
+		[NonSerialized] internal bool m_DontDestroyOnLoad;
+		[NonSerialized] string m_Tag = "Untagged";
+		[NonSerialized] int m_Layer;
+		[NonSerialized] string m_GoName;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, Engine.s_TemplateDepth == 0, false) { }
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		// inScene false: a template (prefab asset) outside the scene: no life cycle, not found.
+		internal GameObject(string name, bool inScene, bool rect)
+		{
+			m_GoName = name;
+			m_InScene = inScene;
+			m_Transform = rect ? new RectTransform() : new Transform();
+			m_Transform.m_GameObject = this;
+			m_Components.Add(m_Transform);
+			if (inScene) Engine.AddRoot(this);
+		}
+
+		internal override string GetName() { return m_GoName; }
+		internal override void SetName(string value) { m_GoName = value; }
+
+		public Transform transform { get { return m_Transform; } }
+		public GameObject gameObject { get { return this; } }
+
+		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed || !m_ActiveSelf) return false;
+				Transform p = m_Transform.m_Parent;
+				return p == null || p.gameObject.activeInHierarchy;
+			}
+		}
+		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		// in the scene, active in the hierarchy and not destroyed: takes part in the life cycle
+		internal bool IsLive { get { return m_InScene && !m_Destroyed && activeInHierarchy; } }
+
+		public void SetActive(bool value)
+		{
+			if (m_Destroyed || value == m_ActiveSelf) return;
+			bool was = IsLive;
+			m_ActiveSelf = value;
+			bool now = IsLive;
+			if (was && !now) Engine.Deactivated(this);
+			else if (!was && now) Engine.Activated(this);
+		}
+		[Obsolete] public void SetActiveRecursively(bool state) { SetActive(state); }
+
+		public string tag
+		{
+			get { return m_Tag; }
+			set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+		}
+		public bool CompareTag(string tag) { return m_Tag == tag; }
+
+		public int layer
+		{
+			get { return m_Layer; }
+			set { m_Layer = value; }
+		}
+
+		public bool isStatic { get; set; }
+
+		// ---- components ----
+		public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType, true); }
+		public T AddComponent<T>() where T : Component { return (T)Engine.AddComponent(this, typeof(T), true); }
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public T GetComponent<T>()
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && c is T t) return t;
+			return default(T);
+		}
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
+			return null;
+		}
+		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+
+		public Component[] GetComponents(Type type)
+		{
+			List<Component> r = new List<Component>();
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c)) r.Add(c);
+			return r.ToArray();
+		}
+		public T[] GetComponents<T>()
+		{
+			List<T> r = new List<T>();
+			GetComponents(r);
+			return r.ToArray();
+		}
+		public void GetComponents<T>(List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && c is T t) results.Add(t);
+		}
+
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) return null;
+			Component c = GetComponent(type);
+			if (c != null) return c;
+			foreach (Transform child in m_Transform.m_Children)
+			{
+				if (child.m_Destroyed) continue;
+				c = child.gameObject.GetComponentInChildren(type, includeInactive);
+				if (c != null) return c;
+			}
+			return null;
+		}
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) return default(T);
+			T c = GetComponent<T>();
+			if (c != null) return c;
+			foreach (Transform child in m_Transform.m_Children)
+			{
+				if (child.m_Destroyed) continue;
+				c = child.gameObject.GetComponentInChildren<T>(includeInactive);
+				if (c != null) return c;
+			}
+			return default(T);
+		}
+
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> r = new List<Component>();
+			CollectInChildren(r, includeInactive, c => type.IsInstanceOfType(c));
+			return r.ToArray();
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			List<T> r = new List<T>();
+			GetComponentsInChildren(includeInactive, r);
+			return r.ToArray();
+		}
+		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			List<Component> r = new List<Component>();
+			CollectInChildren(r, includeInactive, c => c is T);
+			foreach (Component c in r) results.Add((T)(object)c);
+		}
+
+		void CollectInChildren(List<Component> r, bool includeInactive, Predicate<Component> match)
+		{
+			if (m_Destroyed || (!includeInactive && !m_ActiveSelf)) return;
+			if (!includeInactive && !activeInHierarchy) return;
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && match(c)) r.Add(c);
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+				child.gameObject.CollectInChildren(r, includeInactive, match);
+		}
+
+		public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+		public Component GetComponentInParent(Type type, bool includeInactive)
+		{
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			{
+				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+				Component c = t.gameObject.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
+		public T GetComponentInParent<T>(bool includeInactive)
+		{
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			{
+				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+				T c = t.gameObject.GetComponent<T>();
+				if (c != null) return c;
+			}
+			return default(T);
+		}
+		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			List<T> r = new List<T>();
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			{
+				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+				foreach (Component c in t.gameObject.m_Components)
+					if (!c.m_Destroyed && c is T x) r.Add(x);
+			}
+			return r.ToArray();
+		}
+
+		// ---- messages ----
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (Component c in m_Components.ToArray())
+				if (!c.m_Destroyed && Engine.SendMessageTo(c, methodName, value)) received = true;
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			for (Transform t = m_Transform; t != null; t = t.m_Parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			if (!activeInHierarchy) return;
+			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+				if (!child.m_Destroyed) child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// ---- find ----
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			if (name.IndexOf('/') < 0)
+			{
+				foreach (GameObject go in Engine.ActiveSceneObjects())
+					if (go.name == name) return go;
+				return null;
+			}
+			bool rootOnly = name.StartsWith("/");
+			string[] parts = name.Trim('/').Split('/');
+			foreach (GameObject go in rootOnly ? Engine.ActiveRoots() : Engine.ActiveSceneObjects())
+			{
+				if (go.name != parts[0]) continue;
+				Transform t = go.m_Transform;
+				for (int i = 1; i < parts.Length && t != null; i++) t = t.FindDirectChild(parts[i]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in Engine.ActiveSceneObjects())
+				if (go.m_Tag == tag) return go;
+			return null;
+		}
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> r = new List<GameObject>();
+			foreach (GameObject go in Engine.ActiveSceneObjects())
+				if (go.m_Tag == tag) r.Add(go);
+			return r.ToArray();
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+	}
+
+	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+
+	[Serializable]
+	public struct LayerMask
+	{
+		static readonly string[] s_Names = new string[32];
+		static LayerMask()
+		{
+			s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI";
+			s_Names[8] = "Terrian";
+		}
+
+		int m_Mask;
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
+
+		public static int NameToLayer(string layerName)
+		{
+			for (int i = 0; i < 32; i++) if (s_Names[i] == layerName) return i;
+			return -1;
+		}
+		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : ""; }
+		public static int GetMask(params string[] layerNames)
+		{
+			int m = 0;
+			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
+			return m;
+		}
+	}
+
+	public struct SortingLayer
+	{
+		static readonly List<string> s_Layers = new List<string> { "Default" };
+
+		int m_Id;
+		public int id { get { return m_Id; } }
+		public string name { get { return IDToName(m_Id); } }
+		public int value { get { return m_Id; } }
+
+		// sorting layers are added on first use of a name: ids are stable for the run
+		public static int NameToID(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return 0;
+			int i = s_Layers.IndexOf(name);
+			if (i < 0) { s_Layers.Add(name); i = s_Layers.Count - 1; }
+			return i;
+		}
+		public static string IDToName(int id) { return id >= 0 && id < s_Layers.Count ? s_Layers[id] : "<unknown layer>"; }
+		public static int GetLayerValueFromID(int id) { return id; }
+		public static int GetLayerValueFromName(string name) { return NameToID(name); }
+	}
+}

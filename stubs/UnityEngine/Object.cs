@@ -1,0 +1,169 @@
+// Stand-in for the Unity engine: UnityEngine.Object (null checks of destroyed objects, Destroy, Instantiate, Find) and the attributes scripts carry.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	[Flags]
+	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+
+	public class Object
+	{
+		static int s_NextInstanceId;
+
+		[NonSerialized] internal bool m_Destroyed;
+		[NonSerialized] internal bool m_Dying;
+		[NonSerialized] string m_Name;
+		[NonSerialized] readonly int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
+		[NonSerialized] HideFlags m_HideFlags;
+
+		public string name { get { return GetName(); } set { SetName(value); } }
+		internal virtual string GetName() { return m_Name; }
+		internal virtual void SetName(string value) { m_Name = value; }
+
+		public HideFlags hideFlags { get { return m_HideFlags; } set { m_HideFlags = value; } }
+
+		public int GetInstanceID() { return m_InstanceId; }
+
+		static bool IsDead(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
+
+		public static implicit operator bool(Object exists) { return !IsDead(exists); }
+
+		public static bool operator ==(Object x, Object y)
+		{
+			bool xd = IsDead(x), yd = IsDead(y);
+			if (xd && yd) return true;
+			if (xd || yd) return false;
+			return ReferenceEquals(x, y);
+		}
+		public static bool operator !=(Object x, Object y) { return !(x == y); }
+
+		public override bool Equals(object other)
+		{
+			if (other == null) return IsDead(this);
+			return ReferenceEquals(this, other);
+		}
+		public override int GetHashCode() { return m_InstanceId; }
+		public override string ToString() { return (name ?? "") + " (" + GetType().FullName + ")"; }
+
+		// a copy for Instantiate of an asset that is not a GameObject or Component
+		internal virtual Object CloneAsset()
+		{
+			Object o = (Object)MemberwiseClone();
+			System.Reflection.FieldInfo f = typeof(Object).GetField("m_InstanceId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			f.SetValue(o, System.Threading.Interlocked.Increment(ref s_NextInstanceId));
+			return o;
+		}
+
+		// ---- destroy ----
+		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj, float t)
+		{
+			if (IsDead(obj)) return;
+			Engine.ScheduleDestroy(obj, t);
+		}
+		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			if (IsDead(obj)) return;
+			Engine.DestroyNow(obj);
+		}
+		public static void DestroyObject(Object obj) { Destroy(obj); }
+		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			if (IsDead(target)) return;
+			GameObject go = target as GameObject;
+			if (go == null && target is Component c) go = c.gameObject;
+			if (go == null) return;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			root.gameObject.m_DontDestroyOnLoad = true;
+		}
+
+		// ---- instantiate ----
+		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }
+		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null, null); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, false, position, rotation); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, parent, false, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, null, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, null, null); }
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, false, position, rotation); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, position, rotation); }
+
+		// ---- find ----
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> result = new List<Object>();
+			foreach (GameObject go in Engine.ActiveSceneObjects())
+			{
+				if (type.IsAssignableFrom(typeof(GameObject))) { if (type.IsInstanceOfType(go)) result.Add(go); continue; }
+				foreach (Component c in go.m_Components)
+					if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
+			}
+			return result.ToArray();
+		}
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			Object[] all = FindObjectsOfType(typeof(T));
+			T[] r = new T[all.Length];
+			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
+			return r;
+		}
+		public static Object FindObjectOfType(Type type)
+		{
+			Object[] all = FindObjectsOfType(type);
+			return all.Length > 0 ? all[0] : null;
+		}
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+	}
+
+	// ---- attributes ----
+	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
+	public sealed class SerializeField : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true)]
+	public sealed class HideInInspector : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+	}
+
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class ContextMenu : Attribute
+	{
+		public readonly string menuItem;
+		public ContextMenu(string itemName) { menuItem = itemName; }
+		public ContextMenu(string itemName, bool isValidateFunction) { menuItem = itemName; }
+	}
+
+	public sealed class ExecuteInEditMode : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DisallowMultipleComponent : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+		public AddComponentMenu(string menuName, int order) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public class PropertyAttribute : Attribute { }
+
+	public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
+	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+}

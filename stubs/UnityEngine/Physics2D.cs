@@ -1,0 +1,507 @@
+// Stand-in for the Unity engine: 2D physics for the shapes the game uses (box, circle, polygon, edge).
+// World-space shapes follow the Transform (position, rotation, scale). Physics2D.Step() runs once per
+// frame from the engine loop: it moves bodies by their velocity and raises OnTriggerEnter2D/Exit2D
+// between colliders where one is a trigger and one has a Rigidbody2D, as Unity does.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public enum ForceMode2D { Force = 0, Impulse = 1 }
+
+	public struct RaycastHit2D
+	{
+		public Collider2D collider;
+		public Vector2 point;
+		public Vector2 normal;
+		public float distance;
+		public float fraction;
+
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+
+		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
+	}
+
+	/// <summary>A 3D collider: it only holds enabled.</summary>
+	public class Collider : Component
+	{
+		private bool m_Enabled = true;
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool isTrigger;
+	}
+
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity;
+		public float angularVelocity;
+		public float gravityScale = 1f;
+		public float mass = 1f;
+		public float drag;
+		public bool isKinematic;
+		public bool simulated = true;
+		public bool freezeRotation;
+		[NonSerialized] internal Vector2 m_Force;
+
+		public Vector2 position
+		{
+			get { return transform.position; }
+			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
+		}
+
+		public void MovePosition(Vector2 p) { position = p; }
+
+		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
+
+		public void AddForce(Vector2 force, ForceMode2D mode)
+		{
+			if (isKinematic) return;
+			float m = mass > 0 ? mass : 1f;
+			if (mode == ForceMode2D.Impulse) velocity += force / m;
+			else m_Force += force;
+		}
+
+		/// <summary>One step: gravity and forces change the velocity of a dynamic body; the velocity moves it.</summary>
+		internal void Integrate(float dt)
+		{
+			if (!simulated) return;
+			if (!isKinematic)
+			{
+				float m = mass > 0 ? mass : 1f;
+				velocity += (Physics2D.gravity * gravityScale + m_Force / m) * dt;
+				if (drag > 0) velocity *= 1f / (1f + drag * dt);
+				m_Force = Vector2.zero;
+			}
+			if (velocity != Vector2.zero) position = position + velocity * dt;
+		}
+	}
+
+	public abstract class Collider2D : Behaviour
+	{
+		public bool isTrigger;
+		public Vector2 offset;
+
+		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+
+		/// <summary>Axis-aligned box around the world shape.</summary>
+		public Bounds bounds
+		{
+			get
+			{
+				var s = GetShape();
+				Vector2 min, max;
+				s.Box(out min, out max);
+				return new Bounds((Vector3)((min + max) * 0.5f), (Vector3)(max - min));
+			}
+		}
+
+		public bool OverlapPoint(Vector2 point) { return GetShape().Contains(point); }
+
+		internal abstract Shape2D GetShape();
+
+		/// <summary>Local point to world, with the Transform's position, rotation and scale.</summary>
+		internal Vector2 World(Vector2 local) { return transform.TransformPoint(local + offset); }
+
+		internal float WorldScale()
+		{
+			float sx = 1f, sy = 1f;
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				sx *= t.localScale.x;
+				sy *= t.localScale.y;
+			}
+			return Mathf.Max(Mathf.Abs(sx), Mathf.Abs(sy));
+		}
+
+		/// <summary>The size of the object's sprite in local units, or zero.</summary>
+		internal bool SpriteBox(out Vector2 center, out Vector2 size)
+		{
+			center = Vector2.zero;
+			size = Vector2.zero;
+			var sr = GetComponent<SpriteRenderer>();
+			if (sr == null || sr.sprite == null) return false;
+			Bounds b = sr.sprite.bounds;
+			center = b.center;
+			size = b.size;
+			return true;
+		}
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		[SerializeField] private Vector2 m_Size;
+
+		/// <summary>Unset, it takes the sprite's size (as adding the component in Unity does), or 1 x 1.</summary>
+		public Vector2 size
+		{
+			get
+			{
+				if (m_Size != Vector2.zero) return m_Size;
+				Vector2 c, s;
+				return SpriteBox(out c, out s) ? s : Vector2.one;
+			}
+			set { m_Size = value; }
+		}
+
+		internal override Shape2D GetShape()
+		{
+			Vector2 c = Vector2.zero, s;
+			if (m_Size != Vector2.zero) s = m_Size;
+			else if (!SpriteBox(out c, out s)) s = Vector2.one;
+			Vector2 h = s * 0.5f;
+			return Shape2D.Polygon(new[] { World(c + new Vector2(-h.x, -h.y)), World(c + new Vector2(h.x, -h.y)), World(c + new Vector2(h.x, h.y)), World(c + new Vector2(-h.x, h.y)) }, true);
+		}
+	}
+
+	public class CircleCollider2D : Collider2D
+	{
+		public float radius = 0.5f;
+
+		internal override Shape2D GetShape()
+		{
+			return Shape2D.Circle(World(Vector2.zero), radius * WorldScale());
+		}
+	}
+
+	public class PolygonCollider2D : Collider2D
+	{
+		[SerializeField] private Vector2[] m_Points;
+
+		/// <summary>Unset, the outline is the sprite's rectangle (an opaque sprite's outline), or a unit square.</summary>
+		public Vector2[] points
+		{
+			get { return m_Points ?? DefaultPoints(); }
+			set { m_Points = value; }
+		}
+
+		public int pathCount { get { return 1; } }
+
+		private Vector2[] DefaultPoints()
+		{
+			Vector2 c, s;
+			if (!SpriteBox(out c, out s)) s = Vector2.one;
+			Vector2 h = s * 0.5f;
+			return new[] { c + new Vector2(-h.x, -h.y), c + new Vector2(h.x, -h.y), c + new Vector2(h.x, h.y), c + new Vector2(-h.x, h.y) };
+		}
+
+		internal override Shape2D GetShape()
+		{
+			Vector2[] p = points;
+			var w = new Vector2[p.Length];
+			for (int i = 0; i < p.Length; i++) w[i] = World(p[i]);
+			return Shape2D.Polygon(w, true);
+		}
+	}
+
+	public class EdgeCollider2D : Collider2D
+	{
+		public Vector2[] points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+
+		internal override Shape2D GetShape()
+		{
+			var w = new Vector2[points.Length];
+			for (int i = 0; i < points.Length; i++) w[i] = World(points[i]);
+			return Shape2D.Polygon(w, false);
+		}
+	}
+
+	/// <summary>A world-space circle, closed polygon or open polyline.</summary>
+	internal class Shape2D
+	{
+		public bool circle;
+		public Vector2 center;
+		public float radius;
+		public Vector2[] pts;
+		public bool closed;
+
+		public static Shape2D Circle(Vector2 c, float r) { return new Shape2D { circle = true, center = c, radius = r }; }
+		public static Shape2D Polygon(Vector2[] p, bool closed) { return new Shape2D { pts = p, closed = closed }; }
+
+		private int EdgeCount { get { return pts.Length < 2 ? 0 : (closed ? pts.Length : pts.Length - 1); } }
+		private void Edge(int i, out Vector2 a, out Vector2 b) { a = pts[i]; b = pts[(i + 1) % pts.Length]; }
+
+		public void Box(out Vector2 min, out Vector2 max)
+		{
+			if (circle)
+			{
+				min = center - new Vector2(radius, radius);
+				max = center + new Vector2(radius, radius);
+				return;
+			}
+			min = max = pts.Length > 0 ? pts[0] : Vector2.zero;
+			foreach (var p in pts)
+			{
+				min = new Vector2(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y));
+				max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y));
+			}
+		}
+
+		public bool Contains(Vector2 p)
+		{
+			if (circle) return (p - center).sqrMagnitude <= radius * radius;
+			if (!closed || pts.Length < 3) return false;
+			bool inside = false;
+			for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
+			{
+				if ((pts[i].y > p.y) != (pts[j].y > p.y) &&
+					p.x < (pts[j].x - pts[i].x) * (p.y - pts[i].y) / (pts[j].y - pts[i].y) + pts[i].x)
+					inside = !inside;
+			}
+			return inside;
+		}
+
+		private static float SegmentDistance(Vector2 p, Vector2 a, Vector2 b)
+		{
+			Vector2 ab = b - a;
+			float len = ab.sqrMagnitude;
+			float t = len > 0 ? Mathf.Clamp01(Vector2.Dot(p - a, ab) / len) : 0f;
+			return (p - (a + ab * t)).magnitude;
+		}
+
+		private static bool SegmentsCross(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
+		{
+			float d1 = Cross(d - c, a - c), d2 = Cross(d - c, b - c), d3 = Cross(b - a, c - a), d4 = Cross(b - a, d - a);
+			if (((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0))) return true;
+			return (d1 == 0 && OnSegment(c, d, a)) || (d2 == 0 && OnSegment(c, d, b)) || (d3 == 0 && OnSegment(a, b, c)) || (d4 == 0 && OnSegment(a, b, d));
+		}
+
+		private static bool OnSegment(Vector2 a, Vector2 b, Vector2 p)
+		{
+			return Mathf.Min(a.x, b.x) <= p.x && p.x <= Mathf.Max(a.x, b.x) && Mathf.Min(a.y, b.y) <= p.y && p.y <= Mathf.Max(a.y, b.y);
+		}
+
+		private static float Cross(Vector2 a, Vector2 b) { return a.x * b.y - a.y * b.x; }
+
+		public bool OverlapsCircle(Vector2 c, float r)
+		{
+			if (circle) return (c - center).sqrMagnitude <= (r + radius) * (r + radius);
+			if (Contains(c)) return true;
+			Vector2 a, b;
+			for (int i = 0; i < EdgeCount; i++)
+			{
+				Edge(i, out a, out b);
+				if (SegmentDistance(c, a, b) <= r) return true;
+			}
+			return pts.Length == 1 && (pts[0] - c).magnitude <= r;
+		}
+
+		public bool Overlaps(Shape2D o)
+		{
+			if (circle) return o.OverlapsCircle(center, radius);
+			if (o.circle) return OverlapsCircle(o.center, o.radius);
+			foreach (var p in pts) if (o.Contains(p)) return true;
+			foreach (var p in o.pts) if (Contains(p)) return true;
+			Vector2 a, b, c, d;
+			for (int i = 0; i < EdgeCount; i++)
+			{
+				Edge(i, out a, out b);
+				for (int j = 0; j < o.EdgeCount; j++)
+				{
+					o.Edge(j, out c, out d);
+					if (SegmentsCross(a, b, c, d)) return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>Distance along dir (normalized) to the first point of the shape, or -1. A ray starting
+		/// inside hits at its start.</summary>
+		public float Raycast(Vector2 o, Vector2 dir, float maxDist, out Vector2 normal)
+		{
+			normal = -dir;
+			if (Contains(o)) return 0f;
+			float best = -1f;
+			if (circle)
+			{
+				Vector2 m = o - center;
+				float b = Vector2.Dot(m, dir), c = m.sqrMagnitude - radius * radius;
+				float disc = b * b - c;
+				if (disc < 0) return -1f;
+				float t = -b - Mathf.Sqrt(disc);
+				if (t < 0 || t > maxDist) return -1f;
+				normal = (o + dir * t - center).normalized;
+				return t;
+			}
+			Vector2 a, e;
+			for (int i = 0; i < EdgeCount; i++)
+			{
+				Edge(i, out a, out e);
+				Vector2 s = e - a;
+				float den = Cross(dir, s);
+				if (Mathf.Abs(den) < 1e-9f) continue;
+				float t = Cross(a - o, s) / den;
+				float u = Cross(a - o, dir) / den;
+				if (t < 0 || t > maxDist || u < 0 || u > 1) continue;
+				if (best < 0 || t < best)
+				{
+					best = t;
+					Vector2 n = new Vector2(-s.y, s.x).normalized;
+					normal = Vector2.Dot(n, dir) > 0 ? -n : n;
+				}
+			}
+			return best;
+		}
+	}
+
+	public static class Physics2D
+	{
+		public const int IgnoreRaycastLayer = 1 << 2;
+		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+		public const int AllLayers = ~0;
+
+		public static Vector2 gravity = new Vector2(0f, -9.81f);
+		public static bool queriesHitTriggers = true;
+
+		/// <summary>Enabled colliders on active objects of the scene (templates are not in it).</summary>
+		private static List<Collider2D> SceneColliders(int layerMask)
+		{
+			var list = new List<Collider2D>();
+			foreach (GameObject go in Engine.ActiveSceneObjects())
+			{
+				foreach (var c in go.GetComponents<Collider2D>())
+				{
+					if (c == null || !c.enabled) continue;
+					if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+					if (!queriesHitTriggers && c.isTrigger) continue;
+					list.Add(c);
+				}
+			}
+			return list;
+		}
+
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			var all = RaycastAll(origin, direction, distance, layerMask);
+			return all.Length > 0 ? all[0] : new RaycastHit2D();
+		}
+
+		/// <summary>Every collider on the ray, nearest first.</summary>
+		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			var hits = new List<RaycastHit2D>();
+			Vector2 dir = direction.normalized;
+			if (dir == Vector2.zero) return hits.ToArray();
+			foreach (var c in SceneColliders(layerMask))
+			{
+				Vector2 n;
+				float t = c.GetShape().Raycast(origin, dir, distance, out n);
+				if (t < 0) continue;
+				hits.Add(new RaycastHit2D
+				{
+					collider = c,
+					point = origin + dir * t,
+					normal = n,
+					distance = t,
+					fraction = float.IsInfinity(distance) || distance <= 0 ? 0f : t / distance
+				});
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits.ToArray();
+		}
+
+		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+		{
+			return SceneColliders(layerMask).FindAll(c => c.GetShape().OverlapsCircle(point, radius)).ToArray();
+		}
+
+		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+		{
+			var all = OverlapCircleAll(point, radius, layerMask);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
+		{
+			return SceneColliders(layerMask).FindAll(c => c.GetShape().Contains(point)).ToArray();
+		}
+
+		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
+		{
+			var all = OverlapPointAll(point, layerMask);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		// ---- the step (stand-in only: called once per frame by the engine loop) ----
+
+		private static readonly Dictionary<(Collider2D, Collider2D), bool> s_Touching = new Dictionary<(Collider2D, Collider2D), bool>();
+
+		/// <summary>Stand-in only: moves the bodies, then raises OnTriggerEnter2D for pairs that began to overlap
+		/// and OnTriggerExit2D for pairs that stopped (or whose collider went away).</summary>
+		public static void Step()
+		{
+			float dt = Time.fixedDeltaTime;
+			foreach (GameObject go in Engine.ActiveSceneObjects())
+				foreach (var rb in go.GetComponents<Rigidbody2D>())
+					if (rb != null) rb.Integrate(dt);
+
+			var cols = SceneColliders(AllLayers);
+			var shapes = new Shape2D[cols.Count];
+			var bodies = new Rigidbody2D[cols.Count];
+			for (int i = 0; i < cols.Count; i++)
+			{
+				shapes[i] = cols[i].GetShape();
+				var rb = cols[i].attachedRigidbody;
+				bodies[i] = rb != null && rb.simulated ? rb : null;
+			}
+			var now = new HashSet<(Collider2D, Collider2D)>();
+			for (int i = 0; i < cols.Count; i++)
+			{
+				for (int j = i + 1; j < cols.Count; j++)
+				{
+					if (!cols[i].isTrigger && !cols[j].isTrigger) continue;
+					if (bodies[i] == null && bodies[j] == null) continue;
+					if (bodies[i] != null && bodies[i] == bodies[j]) continue;
+					if (!shapes[i].Overlaps(shapes[j])) continue;
+					var key = s_Touching.ContainsKey((cols[j], cols[i])) ? (cols[j], cols[i]) : (cols[i], cols[j]);
+					now.Add(key);
+				}
+			}
+			var entered = new List<(Collider2D, Collider2D)>();
+			foreach (var k in now) if (!s_Touching.ContainsKey(k)) entered.Add(k);
+			var exited = new List<(Collider2D, Collider2D)>();
+			foreach (var k in s_Touching.Keys) if (!now.Contains(k)) exited.Add(k);
+			foreach (var k in exited) s_Touching.Remove(k);
+			foreach (var k in entered) s_Touching[k] = true;
+
+			foreach (var k in exited)
+			{
+				// A collider destroyed or deactivated meanwhile gets no exit, nor sends one (Unity 5).
+				if (!Alive(k.Item1) || !Alive(k.Item2)) continue;
+				Send(k.Item1, k.Item2, "OnTriggerExit2D");
+				Send(k.Item2, k.Item1, "OnTriggerExit2D");
+			}
+			foreach (var k in entered)
+			{
+				// An earlier callback of this step may have removed one of the two.
+				if (!Alive(k.Item1) || !Alive(k.Item2)) continue;
+				Send(k.Item1, k.Item2, "OnTriggerEnter2D");
+				Send(k.Item2, k.Item1, "OnTriggerEnter2D");
+			}
+		}
+
+		private static bool Alive(Collider2D c) { return c != null && c.gameObject.activeInHierarchy; }
+
+		/// <summary>Calls the message on the scripts of the collider's object and of its body's object
+		/// (also on disabled scripts, as Unity does for physics messages).</summary>
+		private static void Send(Collider2D self, Collider2D other, string message)
+		{
+			if (!Alive(self)) return;
+			var targets = new List<GameObject> { self.gameObject };
+			var rb = self.attachedRigidbody;
+			if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
+			foreach (var go in targets)
+			{
+				foreach (var mb in go.GetComponents<MonoBehaviour>())
+				{
+					if (mb == null) continue;
+					MethodInfo m = Messages.FindByName(mb.GetType(), message, -1);
+					if (m == null) continue;
+					var ps = m.GetParameters();
+					if (ps.Length == 1 && !ps[0].ParameterType.IsAssignableFrom(typeof(Collider2D))) continue;
+					Engine.Invoke(mb, m, ps.Length == 1 ? new object[] { other } : null);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,319 @@
+// Stand-in for the Unity engine: Time, Debug, Application, SystemInfo, Screen and PlayerPrefs (kept in a file), values set by the host.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static double s_Time, s_Unscaled, s_FixedTime;
+		static float s_TimeScale = 1f;
+		static int s_FrameCount;
+		static bool s_InFixed;
+
+		public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
+		public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : Engine.FrameTime * s_TimeScale; } }
+		public static float unscaledTime { get { return (float)s_Unscaled; } }
+		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedTime { get { return (float)s_FixedTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static float timeSinceLevelLoad { get { return (float)s_Time; } }
+		// game time, not wall time: the host runs 30 frames for each game second
+		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
+		public static int frameCount { get { return s_FrameCount; } }
+		public static int renderedFrameCount { get { return s_FrameCount; } }
+		public static float timeScale
+		{
+			get { return s_TimeScale; }
+			set { s_TimeScale = value < 0f ? 0f : value; }
+		}
+		public static bool inFixedTimeStep { get { return s_InFixed; } }
+
+		internal static void BeginFrame()
+		{
+			s_FrameCount++;
+			s_Unscaled = s_FrameCount / 30.0;
+			s_Time += s_TimeScale / 30.0;
+		}
+
+		internal static bool NextFixedStep()
+		{
+			if (fixedDeltaTime <= 0f || s_FixedTime + fixedDeltaTime > s_Time + 1e-5f) return false;
+			s_FixedTime += fixedDeltaTime;
+			s_InFixed = true;
+			return true;
+		}
+
+		internal static void EndFixedStep() { s_InFixed = false; }
+	}
+
+	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+	public interface ILogger { }
+
+	public static class Debug
+	{
+		static readonly object s_Lock = new object();
+
+		public static bool isDebugBuild { get { return true; } }
+		public static bool developerConsoleVisible { get; set; }
+
+		static void Write(LogType type, string message, string stack)
+		{
+			string mark = type == LogType.Log ? "[Log] " : type == LogType.Warning ? "[Warning] " : "[Error] ";
+			lock (s_Lock)
+			{
+				Console.Out.WriteLine(mark + message);
+				if (!string.IsNullOrEmpty(stack)) Console.Out.WriteLine(stack.TrimEnd());
+				Console.Out.Flush();
+			}
+			Application.RaiseLog(message, stack ?? "", type);
+		}
+
+		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
+
+		public static void Log(object message) { Write(LogType.Log, Text(message), null); }
+		public static void Log(object message, Object context) { Write(LogType.Log, Text(message), null); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message), null); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+		public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), null); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+		public static void LogException(Exception exception) { LogException(exception, null); }
+		public static void LogException(Exception exception, Object context)
+		{
+			if (exception == null) return;
+			Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
+		}
+		public static void LogAssertion(object message) { Write(LogType.Assert, Text(message), null); }
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Text(message), null); }
+		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+		public static void ClearDeveloperConsole() { }
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+	}
+
+	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+	public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+		public static event LogCallback logMessageReceivedThreaded;
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			LogCallback a = logMessageReceived, b = logMessageReceivedThreaded;
+			if (a == null && b == null) return;
+			if (s_InLogCallback) return;
+			s_InLogCallback = true;
+			try
+			{
+				if (a != null) a(condition, stackTrace, type);
+				if (b != null) b(condition, stackTrace, type);
+			}
+			catch (Exception e) { Console.Out.WriteLine("[Error] " + e); }
+			finally { s_InLogCallback = false; }
+		}
+		[ThreadStatic] static bool s_InLogCallback;
+
+		static string s_ContentRoot, s_StreamingAssets, s_DataPath, s_Persistent;
+
+		// the folder that holds Assets/
+		public static string contentRoot
+		{
+			get { return s_ContentRoot ?? Directory.GetCurrentDirectory(); }
+			set { s_ContentRoot = value == null ? null : Path.GetFullPath(value); }
+		}
+		public static string dataPath
+		{
+			get { return s_DataPath ?? Path.Combine(contentRoot, "Assets"); }
+			set { s_DataPath = value; }
+		}
+		public static string streamingAssetsPath
+		{
+			get { return s_StreamingAssets ?? Path.Combine(contentRoot, "Assets", "StreamingAssets"); }
+			set { s_StreamingAssets = value; }
+		}
+		internal static string resourcesPath { get { return Path.Combine(dataPath, "Resources"); } }
+		public static string persistentDataPath
+		{
+			get
+			{
+				if (s_Persistent == null) s_Persistent = Path.Combine(Path.GetTempPath(), "game-persistent");
+				return s_Persistent;
+			}
+			set { s_Persistent = value; PlayerPrefs.Reload(); }
+		}
+		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
+
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isFocused { get { return true; } }
+		public static bool runInBackground { get; set; }
+		public static int targetFrameRate { get; set; } = -1;
+		public static string version { get; set; } = "1.0";
+		public static string unityVersion { get { return "5.6.0f3"; } }
+		public static string productName { get; set; } = "Game";
+		public static string companyName { get; set; } = "";
+		public static string identifier { get; set; } = "com.game";
+		public static string bundleIdentifier { get { return identifier; } }
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		// Quit stops the host's loop
+		public static bool quitRequested { get; set; }
+
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			quitRequested = true;
+		}
+
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceUniqueIdentifier { get; set; } = "device-0001";
+		public static string deviceModel { get; set; } = "Phone";
+		public static string deviceName { get; set; } = "Phone";
+		public static string operatingSystem { get; set; } = "Android OS 7.0 / API-24";
+		public static int systemMemorySize { get; set; } = 2048;
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static float dpi { get; set; } = 320f;
+		public static int sleepTimeout { get; set; }
+		public static bool fullScreen { get; set; } = true;
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	// kept as lines "key<TAB>type<TAB>value" in a file in Application.persistentDataPath, written on each Set
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> s_Values;
+
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
+
+		internal static void Reload() { s_Values = null; }
+
+		static Dictionary<string, object> Values
+		{
+			get
+			{
+				if (s_Values != null) return s_Values;
+				s_Values = new Dictionary<string, object>();
+				string path = FilePath;
+				if (!File.Exists(path)) return s_Values;
+				foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
+				{
+					string[] p = line.Split(new[] { '\t' }, 3);
+					if (p.Length < 3) continue;
+					string key = Unescape(p[0]), v = Unescape(p[2]);
+					if (p[1] == "i" && int.TryParse(v, out int i)) s_Values[key] = i;
+					else if (p[1] == "f" && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f)) s_Values[key] = f;
+					else s_Values[key] = v;
+				}
+				return s_Values;
+			}
+		}
+
+		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
+		static string Unescape(string s)
+		{
+			StringBuilder b = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] == '\\' && i + 1 < s.Length)
+				{
+					char c = s[++i];
+					b.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+				}
+				else b.Append(s[i]);
+			}
+			return b.ToString();
+		}
+
+		public static void Save()
+		{
+			Directory.CreateDirectory(Application.persistentDataPath);
+			StringBuilder b = new StringBuilder();
+			foreach (KeyValuePair<string, object> kv in Values)
+			{
+				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+				string v = kv.Value is float fv ? fv.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
+				b.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(v)).Append('\n');
+			}
+			File.WriteAllText(FilePath, b.ToString(), new UTF8Encoding(false));
+		}
+
+		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
+		public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
+		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+		public static void DeleteAll() { Values.Clear(); Save(); }
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		public string name { get; internal set; }
+		public bool isLoaded { get { return true; } }
+		public int buildIndex { get { return 0; } }
+		public bool IsValid() { return true; }
+		public int rootCount { get { return GetRootGameObjects().Length; } }
+
+		// the scene's roots in order; objects marked DontDestroyOnLoad live in another scene, as in Unity
+		public GameObject[] GetRootGameObjects()
+		{
+			System.Collections.Generic.List<GameObject> r = new System.Collections.Generic.List<GameObject>();
+			foreach (GameObject go in Engine.RootObjects) if (!go.m_DontDestroyOnLoad) r.Add(go);
+			return r.ToArray();
+		}
+	}
+
+	public static class SceneManager
+	{
+		public static Scene GetActiveScene() { return new Scene { name = "Main" }; }
+	}
+}

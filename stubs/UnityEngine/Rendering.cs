@@ -1,0 +1,229 @@
+// Stand-in for the Unity engine: textures (with real pixels: the battle terrain is carved pixel by pixel),
+// sprites, renderers, materials, shaders, meshes, line renderers, particle systems and GL. Nothing is drawn:
+// the rest only holds its values.
+using System;
+
+namespace UnityEngine
+{
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+
+	public class Texture : Object
+	{
+		protected int m_Width, m_Height;
+		public virtual int width { get { return m_Width; } set { m_Width = value; } }
+		public virtual int height { get { return m_Height; } set { m_Height = value; } }
+		public FilterMode filterMode = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
+	}
+
+	public class Texture2D : Texture
+	{
+		private Color[] m_Pixels;
+		public TextureFormat format { get; private set; }
+
+		/// <summary>A new texture is opaque white.</summary>
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			m_Width = Math.Max(1, width);
+			m_Height = Math.Max(1, height);
+			this.format = format;
+			m_Pixels = new Color[m_Width * m_Height];
+			for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Color.white;
+		}
+
+		private int Index(int x, int y)
+		{
+			if (wrapMode == TextureWrapMode.Clamp)
+			{
+				x = Mathf.Clamp(x, 0, m_Width - 1);
+				y = Mathf.Clamp(y, 0, m_Height - 1);
+			}
+			else
+			{
+				x = ((x % m_Width) + m_Width) % m_Width;
+				y = ((y % m_Height) + m_Height) % m_Height;
+			}
+			return y * m_Width + x;
+		}
+
+		public Color GetPixel(int x, int y) { return m_Pixels[Index(x, y)]; }
+		public void SetPixel(int x, int y, Color color) { m_Pixels[Index(x, y)] = color; }
+
+		/// <summary>Row by row from the bottom left, as Unity gives them.</summary>
+		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
+
+		public void SetPixels(Color[] colors)
+		{
+			if (colors == null || colors.Length != m_Pixels.Length)
+				throw new ArgumentException("Array size must be at least width*height");
+			Array.Copy(colors, m_Pixels, m_Pixels.Length);
+		}
+
+		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+	}
+
+	public class RenderTexture : Texture
+	{
+		public int depth;
+		public RenderTexture(int width, int height, int depth)
+		{
+			m_Width = width;
+			m_Height = height;
+			this.depth = depth;
+		}
+	}
+
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		/// <summary>In pixels from the rect's bottom left.</summary>
+		public Vector2 pivot { get; private set; }
+		public float pixelsPerUnit { get; private set; }
+		public Rect textureRect { get { return rect; } }
+
+		/// <summary>Local bounds: the rect in units, around the pivot.</summary>
+		public Bounds bounds
+		{
+			get
+			{
+				Vector2 size = rect.size / pixelsPerUnit;
+				Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
+				return new Bounds(center, size);
+			}
+		}
+
+		/// <summary>pivot is relative to the rect (0..1).</summary>
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+		{
+			var s = new Sprite();
+			s.texture = texture;
+			s.rect = rect;
+			s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+			s.pixelsPerUnit = pixelsPerUnit > 0 ? pixelsPerUnit : 100f;
+			s.name = "";
+			return s;
+		}
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name)
+		{
+			var s = new Shader();
+			s.name = name;
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public Color color = Color.white;
+		public Texture mainTexture;
+
+		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Material source)
+		{
+			if (source == null) return;
+			shader = source.shader;
+			color = source.color;
+			mainTexture = source.mainTexture;
+			name = source.name;
+		}
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public int[] triangles = new int[0];
+		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
+	}
+
+	public class Renderer : Component
+	{
+		private bool m_Enabled = true;
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public Material sharedMaterial;
+		public int sortingLayerID;
+		public int sortingOrder;
+		private string m_SortingLayerName = "Default";
+
+		public string sortingLayerName
+		{
+			get { return m_SortingLayerName; }
+			set { m_SortingLayerName = value; sortingLayerID = SortingLayer.NameToID(value); }
+		}
+
+		/// <summary>The renderer's own copy of its material, made on first use as in Unity.</summary>
+		public Material material
+		{
+			get
+			{
+				if (sharedMaterial != null && !m_OwnMaterial)
+				{
+					sharedMaterial = new Material(sharedMaterial);
+					m_OwnMaterial = true;
+				}
+				return sharedMaterial;
+			}
+			set { sharedMaterial = value; m_OwnMaterial = true; }
+		}
+		[NonSerialized] private bool m_OwnMaterial;
+
+		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+		public bool flipX;
+		public bool flipY;
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class LineRenderer : Renderer
+	{
+		private Vector3[] m_Positions = new Vector3[2];
+		public bool useWorldSpace = true;
+		public float startWidth = 1f;
+		public float endWidth = 1f;
+
+		public int positionCount
+		{
+			get { return m_Positions.Length; }
+			set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
+		}
+
+		public void SetVertexCount(int count) { positionCount = count; }
+		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
+		public Vector3 GetPosition(int index) { return m_Positions[index]; }
+	}
+
+	/// <summary>Holds whether it plays; nothing is emitted.</summary>
+	public class ParticleSystem : Component
+	{
+		public bool playOnAwake = true;
+		private bool m_Playing;
+		public bool isPlaying { get { return m_Playing; } }
+		public void Play() { m_Playing = true; }
+		public void Play(bool withChildren) { m_Playing = true; }
+		public void Stop() { m_Playing = false; }
+		public void Stop(bool withChildren) { m_Playing = false; }
+	}
+
+	public static class GL
+	{
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
+	}
+}

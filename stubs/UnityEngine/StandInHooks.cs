@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine: ties the physics step and the animators to the engine's frame loop when
+// the engine assembly loads.
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+	internal static class StandInHooks
+	{
+		[ModuleInitializer]
+		internal static void Init()
+		{
+			Engine.onFixedStep += Physics2D.Step;
+			Engine.onLateUpdate += Animator.UpdateAll;
+		}
+	}
+}

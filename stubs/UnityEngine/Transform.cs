@@ -1,0 +1,343 @@
+// Stand-in for the Unity engine: Transform (hierarchy, local and world placement) and RectTransform (its values).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum Space { World = 0, Self = 1 }
+
+	public class Transform : Component, IEnumerable
+	{
+		[NonSerialized] internal Vector3 m_LocalPosition;
+		[NonSerialized] internal Quaternion m_LocalRotation = Quaternion.identity;
+		[NonSerialized] internal Vector3 m_LocalScale = Vector3.one;
+		[NonSerialized] internal Transform m_Parent;
+		[NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
+
+		public bool hasChanged { get; set; }
+
+		// ---- hierarchy ----
+		public Transform parent
+		{
+			get { return m_Parent; }
+			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; }
+		}
+
+		public int childCount { get { return m_Children.Count; } }
+
+		public Transform GetChild(int index)
+		{
+			if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
+			return m_Children[index];
+		}
+
+		public void SetParent(Transform p) { SetParent(p, true); }
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (p == m_Parent && !ReferenceEquals(p, null)) return;
+			if (ReferenceEquals(p, null) && ReferenceEquals(m_Parent, null)) return;
+			for (Transform t = p; t != null; t = t.m_Parent)
+				if (t == this) { Debug.LogError("Can't set the parent of a transform to itself or to one of its children"); return; }
+			Vector3 wp = position, ws = lossyScale;
+			Quaternion wr = rotation;
+			GameObject go = m_GameObject;
+			bool wasLive = go.IsLive;
+
+			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			else Engine.RemoveRoot(go);
+			m_Parent = p;
+			if (p != null)
+			{
+				p.m_Children.Add(this);
+				if (go.m_InScene != p.gameObject.m_InScene) Engine.SetInScene(go, p.gameObject.m_InScene);
+			}
+			else if (go.m_InScene) Engine.AddRoot(go);
+
+			if (worldPositionStays)
+			{
+				position = wp;
+				rotation = wr;
+				Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+				m_LocalScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+			}
+
+			bool nowLive = go.IsLive;
+			if (wasLive && !nowLive) Engine.Deactivated(go);
+			else if (!wasLive && nowLive) Engine.Activated(go);
+		}
+
+		static float Div(float a, float b) { return b == 0f ? a : a / b; }
+
+		public void DetachChildren()
+		{
+			foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
+		}
+
+		internal List<Transform> Siblings()
+		{
+			return m_Parent != null ? m_Parent.m_Children : null;
+		}
+
+		public int GetSiblingIndex()
+		{
+			if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
+			return Engine.RootIndex(m_GameObject);
+		}
+		public void SetSiblingIndex(int index)
+		{
+			if (m_Parent == null) { Engine.SetRootIndex(m_GameObject, index); return; }
+			List<Transform> s = m_Parent.m_Children;
+			s.Remove(this);
+			if (index < 0) index = 0;
+			if (index > s.Count) index = s.Count;
+			s.Insert(index, this);
+		}
+		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true;
+			return false;
+		}
+
+		internal Transform FindDirectChild(string n)
+		{
+			foreach (Transform c in m_Children)
+				if (!c.m_Destroyed && c.m_GameObject.name == n) return c;
+			return null;
+		}
+
+		// a path of child names below this transform; inactive children too
+		public Transform Find(string n)
+		{
+			if (n == null) throw new ArgumentNullException("name");
+			Transform t = this;
+			foreach (string part in n.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				if (part == "..") { t = t.m_Parent; if (t == null) return null; continue; }
+				t = t.FindDirectChild(part);
+				if (t == null) return null;
+			}
+			return t;
+		}
+		[Obsolete] public Transform FindChild(string n) { return Find(n); }
+
+		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
+
+		// ---- placement ----
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = Quaternion.Normalize(value); hasChanged = true; } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
+		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+		public Vector3 position
+		{
+			get { return m_Parent != null ? m_Parent.TransformPoint(m_LocalPosition) : m_LocalPosition; }
+			set { localPosition = m_Parent != null ? m_Parent.InverseTransformPoint(value) : value; }
+		}
+		public Quaternion rotation
+		{
+			get { return m_Parent != null ? m_Parent.rotation * m_LocalRotation : m_LocalRotation; }
+			set { localRotation = m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * value : value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale
+		{
+			get { return m_Parent != null ? Vector3.Scale(m_Parent.lossyScale, m_LocalScale) : m_LocalScale; }
+		}
+
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + m_LocalPosition;
+			return m_Parent != null ? m_Parent.TransformPoint(v) : v;
+		}
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 v = m_Parent != null ? m_Parent.InverseTransformPoint(p) : p;
+			v = Quaternion.Inverse(m_LocalRotation) * (v - m_LocalPosition);
+			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
+		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
+		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
+
+		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+		public void Translate(Vector3 translation, Space relativeTo)
+		{
+			if (relativeTo == Space.World) position += translation;
+			else position += TransformDirection(translation);
+		}
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
+		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
+		public void Translate(Vector3 translation, Transform relativeTo)
+		{
+			position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
+		}
+
+		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+		public void Rotate(Vector3 eulers, Space relativeTo)
+		{
+			Quaternion q = Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
+			else rotation = q * rotation;
+		}
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
+		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+		}
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+		}
+		public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
+
+		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+
+		internal virtual void CopyFrom(Transform src)
+		{
+			m_LocalPosition = src.m_LocalPosition;
+			m_LocalRotation = src.m_LocalRotation;
+			m_LocalScale = src.m_LocalScale;
+		}
+	}
+
+	public class RectTransform : Transform
+	{
+		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
+		public enum Axis { Horizontal = 0, Vertical = 1 }
+
+		[NonSerialized] internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+		[NonSerialized] internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+		[NonSerialized] internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+		[NonSerialized] internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+		public Vector2 anchorMin { get { return m_AnchorMin; } set { Vector2 a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
+		public Vector2 anchorMax { get { return m_AnchorMax; } set { Vector2 a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
+		public Vector2 pivot { get { return m_Pivot; } set { Vector2 a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
+		public Vector2 sizeDelta { get { return m_SizeDelta; } set { Vector2 a = anchoredPosition; m_SizeDelta = value; anchoredPosition = a; } }
+
+		Vector2 ParentSize()
+		{
+			RectTransform p = m_Parent as RectTransform;
+			return p != null ? p.rect.size : Vector2.zero;
+		}
+
+		// the rectangle in the local space of this transform (relative to the pivot)
+		public Rect rect
+		{
+			get
+			{
+				Vector2 ps = ParentSize();
+				Vector2 size = m_SizeDelta + Vector2.Scale(ps, m_AnchorMax - m_AnchorMin);
+				return new Rect(-Vector2.Scale(m_Pivot, size), size);
+			}
+		}
+
+		// where the anchors put the pivot, in the parent's local space
+		Vector2 AnchorReference()
+		{
+			RectTransform p = m_Parent as RectTransform;
+			if (p == null) return Vector2.zero;
+			Rect pr = p.rect;
+			Vector2 a = m_AnchorMin + Vector2.Scale(m_AnchorMax - m_AnchorMin, m_Pivot);
+			return pr.min + Vector2.Scale(pr.size, a);
+		}
+
+		public Vector2 anchoredPosition
+		{
+			get { return (Vector2)m_LocalPosition - AnchorReference(); }
+			set { Vector2 r = AnchorReference(); m_LocalPosition = new Vector3(value.x + r.x, value.y + r.y, m_LocalPosition.z); hasChanged = true; }
+		}
+		public Vector3 anchoredPosition3D
+		{
+			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, m_LocalPosition.z); }
+			set { anchoredPosition = value; m_LocalPosition.z = value.z; }
+		}
+
+		public Vector2 offsetMin
+		{
+			get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
+			set
+			{
+				Vector2 offset = value - offsetMin;
+				Vector2 a = anchoredPosition;
+				m_SizeDelta -= offset;
+				anchoredPosition = a + Vector2.Scale(offset, Vector2.one - m_Pivot);
+			}
+		}
+		public Vector2 offsetMax
+		{
+			get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
+			set
+			{
+				Vector2 offset = value - offsetMax;
+				Vector2 a = anchoredPosition;
+				m_SizeDelta += offset;
+				anchoredPosition = a + Vector2.Scale(offset, m_Pivot);
+			}
+		}
+
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			Vector2 ps = ParentSize();
+			Vector2 sd = m_SizeDelta;
+			int i = (int)axis;
+			sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+			sizeDelta = sd;
+		}
+
+		public void GetLocalCorners(Vector3[] fourCornersArray)
+		{
+			Rect r = rect;
+			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
+			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
+			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
+			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
+		}
+		public void GetWorldCorners(Vector3[] fourCornersArray)
+		{
+			GetLocalCorners(fourCornersArray);
+			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+		}
+
+		public void ForceUpdateRectTransforms() { }
+
+		internal override void CopyFrom(Transform src)
+		{
+			base.CopyFrom(src);
+			RectTransform r = src as RectTransform;
+			if (r == null) return;
+			m_AnchorMin = r.m_AnchorMin;
+			m_AnchorMax = r.m_AnchorMax;
+			m_Pivot = r.m_Pivot;
+			m_SizeDelta = r.m_SizeDelta;
+		}
+	}
+}

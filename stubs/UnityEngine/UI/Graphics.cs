@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: UI graphics (Graphic, Text, Image, RawImage) that hold their values;
+// nothing is drawn. Text sizes are plain estimates (see TextGenerator).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	[RequireComponent(typeof(RectTransform))]
+	public abstract class Graphic : UIBehaviour
+	{
+		public Color color = Color.white;
+		public bool raycastTarget = true;
+		public Material material;
+
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+	}
+
+	public abstract class MaskableGraphic : Graphic
+	{
+		public bool maskable = true;
+	}
+
+	public class Text : MaskableGraphic
+	{
+		[SerializeField] private string m_Text = "";
+		public int fontSize = 14;
+		public float lineSpacing = 1f;
+		public bool supportRichText = true;
+
+		private TextGenerator m_Generator;
+
+		public virtual string text
+		{
+			get { return m_Text; }
+			set { m_Text = value ?? ""; }
+		}
+
+		/// <summary>Laid out for the current text and rect each time it is read.</summary>
+		public TextGenerator cachedTextGenerator
+		{
+			get
+			{
+				if (m_Generator == null) m_Generator = new TextGenerator();
+				RectTransform rt = rectTransform;
+				Vector2 size = rt != null ? rt.rect.size : Vector2.zero;
+				m_Generator.Populate(m_Text, GetGenerationSettings(size));
+				return m_Generator;
+			}
+		}
+
+		public TextGenerationSettings GetGenerationSettings(Vector2 extents)
+		{
+			var s = new TextGenerationSettings();
+			s.generationExtents = extents;
+			s.fontSize = fontSize;
+			s.lineSpacing = lineSpacing;
+			s.richText = supportRichText;
+			s.scaleFactor = 1f;
+			s.generateOutOfBounds = true;
+			return s;
+		}
+
+		/// <summary>Width of the text on one line (plain estimate).</summary>
+		public float preferredWidth
+		{
+			get { return new TextGenerator().GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)); }
+		}
+
+		/// <summary>Height of the text wrapped in the rect's width (plain estimate).</summary>
+		public float preferredHeight
+		{
+			get
+			{
+				RectTransform rt = rectTransform;
+				Vector2 size = rt != null ? new Vector2(rt.rect.width, 0) : Vector2.zero;
+				return new TextGenerator().GetPreferredHeight(m_Text, GetGenerationSettings(size));
+			}
+		}
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+		public Sprite sprite;
+		public Sprite overrideSprite;
+		public Type type = Type.Simple;
+		public FillMethod fillMethod = FillMethod.Radial360;
+		public bool preserveAspect;
+
+		[SerializeField] private float m_FillAmount = 1f;
+		public float fillAmount
+		{
+			get { return m_FillAmount; }
+			set { m_FillAmount = Mathf.Clamp01(value); }
+		}
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		public Texture texture;
+		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
+	}
+}
