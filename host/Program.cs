@@ -29,7 +29,10 @@ public static class Program
 		SystemInfo.deviceUniqueIdentifier = device;
 
 		BuildFirstScene(lang);
-		Engine.Run(3f);
+		// The start runs until the login screen is up, as long as loading takes (at most 10 s).
+		for (int i = 0; i < 300 && !(GameStateManager.instance != null && GameStateManager.instance.currentState == GameState.Login); i++)
+			Engine.Frame();
+		Engine.Run(1f);
 		TextReader input = script == null ? Console.In : new StringReader(File.ReadAllText(script));
 		string line;
 		while (!Application.quitRequested && (line = input.ReadLine()) != null)

@@ -56,6 +56,8 @@ public abstract class GameStateBase
             Object.Destroy(initObject);
             initObject = null;
         }
+        // The tips are destroyed with the tip layer, so UIManager forgets them.
+        UIManager.instance.clearTip();
         foreach (Transform layer in getStageLayers())
         {
             // Detached first, so a panel lookup made before the end of the frame finds only the

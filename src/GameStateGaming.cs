@@ -17,6 +17,13 @@ public class GameStateGaming : GameStateBase
         // The battle panels go under base and tips under tip, so the layers are shown again
         // behind the loading cover.
         showUIRoots();
+        // The skill prefab cache lives across battles; RoomManager and CastSkill use it.
+        if (SkillCache.instance == null)
+        {
+            GameObject skillCacheObj = new GameObject("SkillCache");
+            Object.DontDestroyOnLoad(skillCacheObj);
+            skillCacheObj.AddComponent<SkillCache>();
+        }
         enterScene<GameInit>();
     }
 

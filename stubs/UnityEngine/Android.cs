@@ -28,6 +28,7 @@ namespace UnityEngine
 		public AndroidJavaException(string message) : base(message) { }
 	}
 
+#pragma warning disable CS8981 // the bridge's own lower-case name
 	public struct jvalue
 	{
 		public bool z;
@@ -40,6 +41,7 @@ namespace UnityEngine
 		public double d;
 		public IntPtr l;
 	}
+#pragma warning restore CS8981
 
 	public class AndroidJavaObject : IDisposable
 	{

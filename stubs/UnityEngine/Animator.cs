@@ -71,7 +71,7 @@ namespace UnityEngine
 		[NonSerialized] private Dictionary<string, object> m_Params;
 		[NonSerialized] private List<string> m_Triggers;
 		[NonSerialized] private string m_State;
-		[NonSerialized] private bool m_Started;
+		[NonSerialized] private bool m_Initialized;
 		[NonSerialized] private float m_StateTime;
 		[NonSerialized] private string m_PendingPlay;
 		[NonSerialized] private List<KeyValuePair<float, string>> m_PendingEvents;
@@ -94,8 +94,8 @@ namespace UnityEngine
 
 		private void EnsureStarted()
 		{
-			if (m_Started) return;
-			m_Started = true;
+			if (m_Initialized) return;
+			m_Initialized = true;
 			string start = !string.IsNullOrEmpty(defaultState) ? defaultState : (runtimeAnimatorController != null ? runtimeAnimatorController.defaultState : "");
 			if (!string.IsNullOrEmpty(start)) ChangeState(start);
 		}

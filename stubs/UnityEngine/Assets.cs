@@ -86,13 +86,18 @@ namespace UnityEngine
 			}
 			else if (Has(ImageExt, ext))
 			{
+				// a blank picture: the size its PNG header gives, 4 x 4 for an empty placeholder
+				byte[] head = new byte[24];
+				using (FileStream f = File.OpenRead(file)) if (f.Read(head, 0, 24) < 24) head[12] = 0;
+				int w = head[12] == (byte)'I' ? (head[16] << 24) | (head[17] << 16) | (head[18] << 8) | head[19] : 4;
+				int h = head[12] == (byte)'I' ? (head[20] << 24) | (head[21] << 16) | (head[22] << 8) | head[23] : 4;
 				if (type == typeof(Sprite))
 				{
-					Texture2D tex = new Texture2D(4, 4);
+					Texture2D tex = new Texture2D(w, h);
 					tex.name = name;
-					o = Sprite.Create(tex, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f), 100f);
+					o = Sprite.Create(tex, new Rect(0f, 0f, w, h), new Vector2(0.5f, 0.5f), 100f);
 				}
-				else if (type.IsAssignableFrom(typeof(Texture2D))) o = new Texture2D(4, 4);
+				else if (type.IsAssignableFrom(typeof(Texture2D))) o = new Texture2D(w, h);
 			}
 			else if (Has(AudioExt, ext)) o = Make(type, "UnityEngine.AudioClip");
 			else if (ext == ".mat") o = Make(type, "UnityEngine.Material");

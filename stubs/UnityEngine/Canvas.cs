@@ -22,6 +22,26 @@ namespace UnityEngine
 			set { m_SortingLayerName = value; sortingLayerID = SortingLayer.NameToID(value); }
 		}
 
+		// A root canvas covers the screen: its size is the screen's, divided by the CanvasScaler's scale; an
+		// overlay canvas also sits on the screen (world position = screen pixels).
+		protected virtual void OnEnable() { FitScreen(); }
+		protected virtual void Update() { FitScreen(); }
+
+		private void FitScreen()
+		{
+			RectTransform rt = transform as RectTransform;
+			if (rt == null || !isRootCanvas) return;
+			UnityEngine.UI.CanvasScaler scaler = GetComponent<UnityEngine.UI.CanvasScaler>();
+			float scale = scaler != null ? scaler.ScaleFor(Screen.width, Screen.height) : 1f;
+			scaleFactor = scale;
+			rt.sizeDelta = new Vector2(Screen.width / scale, Screen.height / scale);
+			if (renderMode == RenderMode.ScreenSpaceOverlay || worldCamera == null)
+			{
+				rt.localScale = new Vector3(scale, scale, 1f);
+				rt.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+			}
+		}
+
 		public bool isRootCanvas
 		{
 			get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }

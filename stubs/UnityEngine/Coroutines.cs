@@ -73,6 +73,7 @@ namespace UnityEngine
 		internal float m_WaitUntil;
 		internal int m_LastStepFrame = -1;
 		internal bool m_Done;
+		internal bool m_Failed;
 		internal Coroutine() { }
 	}
 
@@ -126,6 +127,7 @@ namespace UnityEngine
 				catch (Exception e)
 				{
 					Debug.LogException(e, co.m_Owner);
+					co.m_Failed = true;
 					Finish(co);
 					return;
 				}
@@ -144,6 +146,8 @@ namespace UnityEngine
 				if (y is WaitForFixedUpdate) { co.m_Wait = Wait.Fixed; return; }
 				if (y is Coroutine c)
 				{
+					// a coroutine that died of an exception never resumes the ones waiting for it
+					if (c.m_Failed) { co.m_Failed = true; Finish(co); return; }
 					if (c.m_Done) continue;
 					co.m_Wait = Wait.Coroutine;
 					return;
@@ -165,7 +169,11 @@ namespace UnityEngine
 			s_Running.Remove(co);
 			// coroutines waiting for this one go on at once
 			foreach (Coroutine w in s_Running.ToArray())
-				if (!w.m_Done && w.m_Wait == Wait.Coroutine && w.m_WaitObject == co && !w.m_Owner.m_Destroyed) Step(w);
+				if (!w.m_Done && w.m_Wait == Wait.Coroutine && w.m_WaitObject == co && !w.m_Owner.m_Destroyed)
+				{
+					if (co.m_Failed) { w.m_Failed = true; Finish(w); }
+					else Step(w);
+				}
 		}
 
 		static bool Ready(Coroutine co)
@@ -185,7 +193,6 @@ namespace UnityEngine
 
 		static void RunWhere(Func<Coroutine, bool> phase)
 		{
-			int frame = Time.frameCount;
 			foreach (Coroutine co in s_Running.ToArray())
 			{
 				if (co.m_Done) continue;

@@ -1,20 +1,10 @@
-// Stand-in for the Unity engine: Input, KeyCode, Touch and TouchPhase. The host's commands set the state
+// Stand-in for the Unity engine: Input, KeyCode and TouchPhase. The host's commands set the state
 // (through EventSystem and Input.PressKey); a "down" or "up" answers true during the frame that follows.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position;
-		public Vector2 deltaPosition;
-		public float deltaTime;
-		public int tapCount;
-		public TouchPhase phase;
-	}
 
 	public enum KeyCode
 	{
@@ -35,8 +25,6 @@ namespace UnityEngine
 		private static readonly Dictionary<KeyCode, int> s_KeyFrame = new Dictionary<KeyCode, int>();
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { return new Touch(); }
 
 		public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_MouseDownFrame; }
@@ -77,6 +65,5 @@ namespace UnityEngine
 			int f;
 			return s_KeyFrame.TryGetValue(key, out f) && f == Time.frameCount;
 		}
-
 	}
 }

@@ -27,8 +27,8 @@ namespace UnityEngine
 	/// <summary>A 3D collider: it only holds enabled.</summary>
 	public class Collider : Component
 	{
-		private bool m_Enabled = true;
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		private bool m_IsEnabled = true;
+		public bool enabled { get { return m_IsEnabled; } set { m_IsEnabled = value; } }
 		public bool isTrigger;
 	}
 

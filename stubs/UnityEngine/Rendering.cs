@@ -139,17 +139,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Mesh : Object
-	{
-		public Vector3[] vertices = new Vector3[0];
-		public int[] triangles = new int[0];
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
-	}
+	public class Mesh : Object { }
 
 	public class Renderer : Component
 	{
-		private bool m_Enabled = true;
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		private bool m_IsEnabled = true;
+		public bool enabled { get { return m_IsEnabled; } set { m_IsEnabled = value; } }
 		public Material sharedMaterial;
 		public int sortingLayerID;
 		public int sortingOrder;
@@ -176,8 +171,6 @@ namespace UnityEngine
 			set { sharedMaterial = value; m_OwnMaterial = true; }
 		}
 		[NonSerialized] private bool m_OwnMaterial;
-
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -194,8 +187,6 @@ namespace UnityEngine
 	{
 		private Vector3[] m_Positions = new Vector3[2];
 		public bool useWorldSpace = true;
-		public float startWidth = 1f;
-		public float endWidth = 1f;
 
 		public int positionCount
 		{
@@ -203,10 +194,7 @@ namespace UnityEngine
 			set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
 		}
 
-		public void SetVertexCount(int count) { positionCount = count; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
 	}
 
 	/// <summary>Holds whether it plays; nothing is emitted.</summary>

@@ -6,7 +6,9 @@ namespace UnityEngine
 {
 	internal static class StandInHooks
 	{
+#pragma warning disable CA2255 // the engine assembly hooks itself in when it loads
 		[ModuleInitializer]
+#pragma warning restore CA2255
 		internal static void Init()
 		{
 			Engine.onFixedStep += Physics2D.Step;

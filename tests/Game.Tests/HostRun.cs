@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Text.Json.Nodes;
 
 namespace Game.Tests;
 
@@ -8,6 +9,12 @@ public sealed class HostRun
 	public string Data { get; } = Directory.CreateTempSubdirectory("tankgame-test-").FullName;
 	public string Device { get; set; } = "test-device-" + Guid.NewGuid().ToString("N")[..8];
 	public string Lang { get; set; } = "zh_CN";
+	/// <summary>The folder that holds Assets/ (null: the project's own).</summary>
+	public string ContentRoot { get; set; }
+
+	/// <summary>The project's folder, found from where this file was compiled.</summary>
+	public static string ProjectRoot([System.Runtime.CompilerServices.CallerFilePath] string file = "") =>
+		Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
 
 	/// <summary>Runs the commands (one a line) in a new host process on this data folder; returns what it printed.</summary>
 	public string Run(string commands)
@@ -18,17 +25,44 @@ public sealed class HostRun
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,
 			RedirectStandardError = true,
-			WorkingDirectory = Path.GetDirectoryName(host),
+			WorkingDirectory = ContentRoot ?? ProjectRoot(),
 		};
 		foreach (var a in new[] { host, "--data", Data, "--device", Device, "--lang", Lang })
 			start.ArgumentList.Add(a);
 		using var process = Process.Start(start);
 		var err = process.StandardError.ReadToEndAsync();
-		process.StandardInput.Write(commands.Replace("\t", ""));
+		foreach (var line in commands.Split('\n'))
+			process.StandardInput.WriteLine(line.Trim());
 		process.StandardInput.Close();
 		var output = process.StandardOutput.ReadToEnd();
 		if (!process.WaitForExit(120_000))
 			process.Kill(true);
 		return output + err.Result;
+	}
+
+	/// <summary>The server stand-in's record of this device's account.</summary>
+	public JsonObject Account()
+	{
+		var file = JsonNode.Parse(File.ReadAllText(Path.Combine(Data, "server_accounts.json")));
+		return file["accounts"].AsArray().Select(a => a.AsObject()).First(a => (string)a["account"] == Device);
+	}
+
+	/// <summary>Changes this device's account in the server stand-in's file, as its database would hold it.</summary>
+	public void SetAccount(Action<JsonObject> change)
+	{
+		var path = Path.Combine(Data, "server_accounts.json");
+		var file = JsonNode.Parse(File.ReadAllText(path));
+		change(file["accounts"].AsArray().Select(a => a.AsObject()).First(a => (string)a["account"] == Device));
+		File.WriteAllText(path, file.ToJsonString());
+	}
+
+	public const string TouristLogin = "click gui_root/base/LoginPanel/bt_touristLogin\nwait 6";
+
+	/// <summary>A tourist account that has finished the tutorial, logged in and standing in the lobby after the given commands.</summary>
+	public string InLobby(string commands)
+	{
+		Run(TouristLogin);
+		SetAccount(a => a["hasFinishGuide"] = 1);
+		return Run(TouristLogin + "\n" + commands);
 	}
 }

@@ -8,17 +8,11 @@ using UnityEngine.UI;
 namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler { }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-	public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
 	public class BaseEventData
 	{
@@ -43,7 +37,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 position;
 		public Vector2 pressPosition;
 		public Vector2 delta;
-		public GameObject pointerEnter;
 		public GameObject pointerPress;
 		public GameObject rawPointerPress;
 		public GameObject lastPress;
@@ -63,10 +56,6 @@ namespace UnityEngine.EventSystems
 	/// <summary>Holds its values; the host's commands go through EventSystem directly.</summary>
 	public class StandaloneInputModule : BaseInputModule
 	{
-		public string horizontalAxis = "Horizontal";
-		public string verticalAxis = "Vertical";
-		public string submitButton = "Submit";
-		public string cancelButton = "Cancel";
 	}
 
 	public static class ExecuteEvents
@@ -121,9 +110,6 @@ namespace UnityEngine.EventSystems
 		[NonSerialized] private GameObject m_PressTarget;
 
 		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-		public GameObject firstSelectedGameObject;
-		public bool sendNavigationEvents = true;
-		public int pixelDragThreshold = 5;
 
 		protected virtual void Awake()
 		{
@@ -139,9 +125,6 @@ namespace UnityEngine.EventSystems
 		{
 			if (current == this) current = null;
 		}
-
-		public bool IsPointerOverGameObject() { return m_Press != null; }
-		public bool IsPointerOverGameObject(int pointerId) { return m_Press != null; }
 
 		public void SetSelectedGameObject(GameObject selected)
 		{
@@ -237,9 +220,6 @@ namespace UnityEngine.EventSystems
 			data.eligibleForClick = true;
 			data.clickTime = Time.time;
 			data.rawPointerPress = go;
-			data.pointerEnter = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(go) ?? go;
-			ExecuteEvents.Execute<IPointerEnterHandler>(data.pointerEnter, h => h.OnPointerEnter(data));
-
 			// The selection moves: the old selection is deselected when another object takes the press.
 			GameObject selectTarget = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
 			if (selectTarget != m_CurrentSelected) SetSelectedGameObject(selectTarget, data);
@@ -264,29 +244,26 @@ namespace UnityEngine.EventSystems
 			return Release(go, true);
 		}
 
+		// The pressed object gets OnPointerUp even if it has become non-interactable meanwhile (as in Unity);
+		// a click needs the release on a reachable object.
 		private bool Release(GameObject go, bool click)
 		{
 			PointerEventData data = m_Press;
 			bool sameTarget = data != null && m_PressTarget == go;
 			m_Press = null;
 			m_PressTarget = null;
-			Input.SetMouse(false, go != null && go ? (Vector3)ScreenPositionOf(go) : Input.mousePosition);
-			if (!IsReachable(go))
-			{
-				if (data != null && data.pointerEnter != null)
-					ExecuteEvents.Execute<IPointerExitHandler>(data.pointerEnter, h => h.OnPointerExit(data));
-				return false;
-			}
+			Input.SetMouse(false, go != null ? (Vector3)ScreenPositionOf(go) : Input.mousePosition);
+			bool reachable = IsReachable(go);
 			if (!sameTarget)
 			{
+				if (!reachable) return false;
 				data = new PointerEventData(this);
 				data.position = ScreenPositionOf(go);
 				data.pointerPress = PressHandler(go);
-				data.pointerEnter = go;
 			}
 			GameObject press = data.pointerPress;
 			if (press != null) ExecuteEvents.Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data));
-			if (click)
+			if (click && reachable)
 			{
 				GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
 				if (clickHandler != null && clickHandler == press && !ControlBlocked(clickHandler))
@@ -295,10 +272,9 @@ namespace UnityEngine.EventSystems
 					ExecuteEvents.Execute<IPointerClickHandler>(clickHandler, h => h.OnPointerClick(data));
 				}
 			}
-			if (data.pointerEnter != null) ExecuteEvents.Execute<IPointerExitHandler>(data.pointerEnter, h => h.OnPointerExit(data));
 			data.lastPress = press;
 			data.pointerPress = null;
-			return true;
+			return reachable;
 		}
 
 		/// <summary>Stand-in only: taps the InputField at go, types text (the first character replaces the old text,
@@ -321,22 +297,5 @@ namespace UnityEngine.EventSystems
 		{
 			SetSelectedGameObject(null);
 		}
-	}
-
-	/// <summary>Receives every pointer and selection event; subclasses override the ones they need.</summary>
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-		IPointerClickHandler, ISelectHandler, IDeselectHandler, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
-	{
-		public virtual void OnPointerEnter(PointerEventData eventData) { }
-		public virtual void OnPointerExit(PointerEventData eventData) { }
-		public virtual void OnPointerDown(PointerEventData eventData) { }
-		public virtual void OnPointerUp(PointerEventData eventData) { }
-		public virtual void OnPointerClick(PointerEventData eventData) { }
-		public virtual void OnSelect(BaseEventData eventData) { }
-		public virtual void OnDeselect(BaseEventData eventData) { }
-		public virtual void OnUpdateSelected(BaseEventData eventData) { }
-		public virtual void OnBeginDrag(PointerEventData eventData) { }
-		public virtual void OnDrag(PointerEventData eventData) { }
-		public virtual void OnEndDrag(PointerEventData eventData) { }
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 		public Material material;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 	}
 
 	public abstract class MaskableGraphic : Graphic

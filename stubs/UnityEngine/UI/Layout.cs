@@ -15,6 +15,13 @@ namespace UnityEngine.UI
 		public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
 		public float matchWidthOrHeight;
 		public float scaleFactor = 1f;
+
+		internal float ScaleFor(int width, int height)
+		{
+			if (uiScaleMode != ScaleMode.ScaleWithScreenSize || referenceResolution.x <= 0 || referenceResolution.y <= 0) return scaleFactor > 0 ? scaleFactor : 1f;
+			float w = Mathf.Log(width / referenceResolution.x, 2), h = Mathf.Log(height / referenceResolution.y, 2);
+			return Mathf.Pow(2, Mathf.Lerp(w, h, matchWidthOrHeight));
+		}
 	}
 
 	/// <summary>When disabled, nothing under its canvas takes input (EventSystem checks it).</summary>

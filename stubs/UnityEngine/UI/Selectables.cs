@@ -60,11 +60,6 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		public virtual void Select()
-		{
-			if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-		}
-
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
 			if (IsInteractable() && EventSystem.current != null)
@@ -252,16 +247,12 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour
 	{
-		public enum MovementType { Unrestricted, Elastic, Clamped }
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
 		public RectTransform content;
 		public RectTransform viewport;
 		public bool horizontal = true;
 		public bool vertical = true;
-		public MovementType movementType = MovementType.Elastic;
-		public bool inertia = true;
-		public Vector2 velocity;
 		[SerializeField] private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
@@ -287,7 +278,5 @@ namespace UnityEngine.UI
 			get { return m_NormalizedPosition.x; }
 			set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
 		}
-
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 }
