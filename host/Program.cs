@@ -105,7 +105,8 @@ public static class Program
 	/// <summary>Runs one command; false ends the program.</summary>
 	static bool Run(string line)
 	{
-		var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		// the path is the rest of the line (object names may hold spaces); `type` ends it at the first space
+		var parts = line.Split(' ', line.StartsWith("type ") ? 3 : 2, StringSplitOptions.RemoveEmptyEntries);
 		string verb = parts[0], arg = parts.Length > 1 ? parts[1] : null;
 		switch (verb)
 		{
