@@ -87,7 +87,9 @@ public static class Program
 		var global = new GameObject("Global");
 		var config = global.AddComponent<GlobalConfig>();
 		config.Language = lang;
+		// the servers the code names are the stand-ins on this machine
 		config.debugServerIP = "127.0.0.1";
+		JalneMex.VoiceMessageParam.setServerAddress("127.0.0.1", JalneMex.VoiceMessageParam.SERVER_PORT);
 		global.AddComponent<Global>();
 	}
 

@@ -405,7 +405,6 @@ public class Movable : MonoBehaviour {
         } else {
             leftPower = Vector2.Distance(touchPos, pos) * player.getTankAttribute(KBEngine.EnumTankAttribute.EnMoveCost);
         }
-        leftPower = 0;
 
         if (leftPower > leftMoveDist){
             leftMoveDist = 0;

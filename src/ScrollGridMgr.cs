@@ -154,6 +154,11 @@ public class ScrollGridMgr : MonoBehaviour
         {
             cell = freedCells[freedCells.Count - 1];
             freedCells.RemoveAt(freedCells.Count - 1);
+            // 回收的格子先显示，填充时其子节点的组件才能找到
+            if (cell.node != null)
+            {
+                cell.node.SetActive(true);
+            }
         }
         cell = onDataSourceAdapterHandler(cell, idx);
         if (cell == null || cell.node == null)
@@ -161,6 +166,11 @@ public class ScrollGridMgr : MonoBehaviour
             return null;
         }
         cell.node.transform.SetParent(content, false);
+        // 以模板名加序号命名，每个格子可按路径找到
+        if (cellTemplate.node != null)
+        {
+            cell.node.name = cellTemplate.node.name + "_" + idx;
+        }
         cell.node.SetActive(true);
         return cell;
     }

@@ -201,6 +201,7 @@ public class VoicePanelCtrl : MonoBehaviour {
     public void onVoiceRecordEnd(string audioID, string text)
     {
         voiceRecordPanel.SetActive(false);
+        KBEngine.Event.fireIn("voiceRecordSuccess", audioID, text);
     }
 
     ///<summary>

@@ -13,7 +13,8 @@
 //  6. Bot-Dee asks every player who is not her friend to be friends, two seconds after the player logs in.
 //  7. Bot-Ann invites each of her friends who is in the hall (in no room) to her room, once per login,
 //     three seconds after the login.
-//  8. A bot answers a private message by sending the same text back one second later.
+//  8. A bot answers a message by sending the same text back one second later on the same channel: a private
+//     message to it, a room message in its room, and (Bot-Dee, who stays in the hall) a hall message.
 //  9. In battle each bot plays as an AiTank (ServerBattle.cs): on its turn it moves towards the nearest
 //     enemy, then fires at it.
 namespace KBEngine
@@ -171,13 +172,14 @@ namespace KBEngine
 			});
 		}
 
-		/// <summary>Rule 8: a private message comes back.</summary>
-		void botChat(Account bot, Account from, string content)
+		/// <summary>Rule 8: a message comes back on its channel while the player is still there.</summary>
+		void botChat(Account bot, Account from, string content, UInt32 chatType)
 		{
+			Room r = roomOf(from);
 			after(1f, () =>
 			{
-				if (cur != null && cur.acc == from)
-					chatToClient(bot, CHAT_P2P, content);
+				if (cur != null && cur.acc == from && (chatType == CHAT_P2P || roomOf(from) == r))
+					chatToClient(bot, chatType, content);
 			});
 		}
 

@@ -22,22 +22,17 @@ namespace KBEngine
 		public const int START_TANK_COUNT = 1;           // the first rows of TankDataInfoTable (by tankID): tank 1
 		public static readonly int[] DAILY_TASKS = { 1, 2, 4 };   // the DailyTaskTable rows a day's tasks are
 
-		// ---- stand-in settings (the host or a test may change them) ----
-		public static string serverVersion = null;        // null: the client's version (no update needed)
-		public static string serverScriptVersion = null;  // null: the client's script version
-		public static bool acceptRelogin = true;          // false: reLoginBaseapp fails as if the server were gone
-
 		public const string ACCOUNTS_FILE = "server_accounts.json";
 
 		// onMsgTips ids (the client's MsgDict maps them to text keys)
-		public const UInt32 MSG_FAILED = 1;
+		public const UInt32 MSG_FAILED = 16;
 		public const UInt32 MSG_GOLD_LACK = 2;
 		public const UInt32 MSG_DIAMOND_LACK = 3;
 		public const UInt32 MSG_BAG_FULL = 4;
-		public const UInt32 MSG_TANK_OWNED = 5;
-		public const UInt32 MSG_PLAYER_NOT_FOUND = 11;
-		public const UInt32 MSG_TASK_NOT_DONE = 13;
-		public const UInt32 MSG_EXP_LACK = 14;
+		public const UInt32 MSG_TANK_OWNED = 13;
+		public const UInt32 MSG_PLAYER_NOT_FOUND = 1;
+		public const UInt32 MSG_TASK_NOT_DONE = 6;
+		public const UInt32 MSG_EXP_LACK = 5;
 
 		public class TankRec
 		{
@@ -76,13 +71,19 @@ namespace KBEngine
 			public string taskDay = "";
 			public List<TankRec> tanks = new List<TankRec>();
 			public List<FriendRec> friends = new List<FriendRec>();
+			public List<ChatRec> offlineChats = new List<ChatRec>();   // private messages that came while the player was away
 			public List<string> payOrders = new List<string>();
 		}
 
 		public class Store
 		{
-			public UInt64 nextDBID = 1;
+			// stand-in settings, kept in the accounts file as a server keeps its configuration (a try may change them there)
+			public string serverVersion = null;        // null: the client's version (no update needed)
+			public string serverScriptVersion = null;  // null: the client's script version
+			public bool acceptRelogin = true;          // false: reLoginBaseapp fails as if the server were gone
+			public UInt64 nextDBID = 100000001;   // 9 digits: a DBID is also the friend code a player shows and types (showid)
 			public List<Account> accounts = new List<Account>();
+			public List<string> feedback = new List<string>();   // sendFeedback: "account <email>: content"
 		}
 
 		/// <summary>The server side of a connected player: its account and the id of its current proxy entity.</summary>
@@ -236,14 +237,14 @@ namespace KBEngine
 
 		void doLogin(string account, string password, string playerName, string clientVersion, string clientScriptVersion)
 		{
-			if (serverVersion != null && serverVersion != clientVersion)
+			if (store.serverVersion != null && store.serverVersion != clientVersion)
 			{
-				client.fireOut("onVersionNotMatch", clientVersion, serverVersion);
+				client.fireOut("onVersionNotMatch", clientVersion, store.serverVersion);
 				return;
 			}
-			if (serverScriptVersion != null && serverScriptVersion != clientScriptVersion)
+			if (store.serverScriptVersion != null && store.serverScriptVersion != clientScriptVersion)
 			{
-				client.fireOut("onScriptVersionNotMatch", clientScriptVersion, serverScriptVersion);
+				client.fireOut("onScriptVersionNotMatch", clientScriptVersion, store.serverScriptVersion);
 				return;
 			}
 			if (string.IsNullOrEmpty(account))
@@ -304,7 +305,7 @@ namespace KBEngine
 
 		internal bool canRelogin(string account)
 		{
-			return acceptRelogin && cur != null && cur.acc.account == account;
+			return store.acceptRelogin && cur != null && cur.acc.account == account;
 		}
 
 		/// <summary>The client is back after a drop with the same entities; the hall (reloginHall) or the battle
@@ -360,7 +361,7 @@ namespace KBEngine
 			a.isBot = isBot;
 			a.name = name;
 			a.dbid = store.nextDBID++;
-			a.showid = 100000000 + a.dbid;
+			a.showid = a.dbid;
 			foreach (UInt32 tankID in startTanks())
 				addTank(a, tankID);
 			a.dailyTasks = newDailyTasks(a);

@@ -384,6 +384,8 @@ namespace KBEngine
 
 		void cell_boardVoice(int eid, string audioID, string text)
 		{
+			Fighter f = fighter(myBattle(), eid);
+			toClient("onBoardVoice", (UInt32)eid, f != null ? f.acc.name : "", audioID, text);
 		}
 
 		void base_useItem(int eid, string slotText)

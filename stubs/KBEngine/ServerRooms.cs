@@ -301,7 +301,8 @@ namespace KBEngine
 
 		void base_refreshTableInfo(int eid)
 		{
-			tableReinfo();
+			// answered on the next frame, as over a network: the hall asks from its Start, before it is placed in the lobby
+			pending.Add(tableReinfo);
 		}
 
 		/// <summary>The room's state again, only while the player is in a room.</summary>
@@ -372,13 +373,17 @@ namespace KBEngine
 
 		void base_searchTable(int eid, Int32 tableID)
 		{
-			Room r = findRoom(tableID);
-			int rst = joinCheck(r, cur.acc, "");
-			if (rst == 4)
-				rst = 2;
-			toClient("onSearchTableRst", (UInt32)tableID, (UInt32)rst);
-			if (rst == 0)
-				join(r, cur.acc);
+			// answered a frame later, as over a network: the search box that sent it is gone by then
+			pending.Add(() =>
+			{
+				Room r = findRoom(tableID);
+				int rst = joinCheck(r, cur.acc, "");
+				if (rst == 4)
+					rst = 2;
+				toClient("onSearchTableRst", (UInt32)tableID, (UInt32)rst);
+				if (rst == 0)
+					join(r, cur.acc);
+			});
 		}
 
 		void base_quitTable(int eid)

@@ -55,14 +55,14 @@ namespace KBEngine
 
 		void setBag(Account a, SortedDictionary<int, int> bag)
 		{
+			// every slot is listed, an empty one with item 0 (the client's auto-buy list counts the slots)
 			System.Text.StringBuilder sb = new System.Text.StringBuilder("{");
-			foreach (KeyValuePair<int, int> kv in bag)
+			for (int slot = 1; slot <= BAG_SLOTS; slot++)
 			{
-				if (kv.Value <= 0)
-					continue;
-				if (sb.Length > 1)
+				int item;
+				if (slot > 1)
 					sb.Append(",");
-				sb.Append("\"" + kv.Key + "\":{\"item\":" + kv.Value + "}");
+				sb.Append("\"" + slot + "\":{\"item\":" + (bag.TryGetValue(slot, out item) ? Math.Max(item, 0) : 0) + "}");
 			}
 			sb.Append("}");
 			a.package = sb.ToString();

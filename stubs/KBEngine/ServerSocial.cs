@@ -1,5 +1,5 @@
 // Stand-in for the game server: friends (requests by DBID or by the 9-digit show id, answers, removal,
-// online states) and chat (private, hall, room). Part of ServerStandIn (see Server.cs).
+// online states) and chat (private, kept for an away player until the login; hall; room). Part of ServerStandIn (see Server.cs).
 namespace KBEngine
 {
 	using System;
@@ -12,6 +12,13 @@ namespace KBEngine
 		const UInt32 CHAT_P2P = 0;
 		const UInt32 CHAT_HALL = 1;
 		const UInt32 CHAT_ROOM = 2;
+
+		public class ChatRec
+		{
+			public UInt64 dbid;
+			public string name;
+			public string content;
+		}
 
 		// friend states (EnumFriendState): 0 off, 1 hall, 2 room, 3 game
 		int friendState(Account a)
@@ -53,6 +60,12 @@ namespace KBEngine
 			infos["values"] = values;
 			toClient("onFriendInfoList", infos);
 			toClient("onFriendOnlineState", sb.ToString());
+			// private messages sent while the player was away arrive with the list
+			foreach (ChatRec c in cur.acc.offlineChats)
+				toClient("onReciveChat", CHAT_P2P, (UInt32)0, c.dbid, c.name, c.content, "");
+			if (cur.acc.offlineChats.Count > 0)
+				dirty = true;
+			cur.acc.offlineChats.Clear();
 		}
 
 		/// <summary>Tells the client player that a friend's state changed (0 off, 1 hall, 2 room, 3 game).</summary>
@@ -163,12 +176,26 @@ namespace KBEngine
 				if (to == null)
 					return;
 				if (to.isBot)
-					botChat(to, me, content);
+					botChat(to, me, content, CHAT_P2P);
+				else if (!isClient(to))
+				{
+					ChatRec c = new ChatRec();
+					c.dbid = me.dbid;
+					c.name = sender;
+					c.content = content;
+					to.offlineChats.Add(c);
+					dirty = true;
+				}
 				return;
 			}
 			// hall and room chat: every player of the channel gets it, the sender too
 			UInt32 sendID = (UInt32)(senderId != 0 ? senderId : eid);
 			toClient("onReciveChat", chatType, sendID, me.dbid, sender, content, audioStr);
+			// bots' rule 8: the bots of the sender's room answer room chat, Bot-Dee in the hall answers hall chat
+			Room r = roomOf(me);
+			foreach (Bot b in bots)
+				if (chatType == CHAT_ROOM ? r != null && roomOf(b.acc) == r : chatType == CHAT_HALL && r == null && b.asksFriends && roomOf(b.acc) == null)
+					botChat(b.acc, me, content, chatType);
 		}
 
 		/// <summary>A message from an account (a bot) to the client player.</summary>

@@ -292,6 +292,20 @@ namespace KBEngine
 			setProp(cur.entityId, "level", a.level);
 			setMoney(a, a.money + (UInt64)I(row, "gold"));
 			setCash(a, a.cash + (UInt64)I(row, "diamond"));
+			// the task reward: one more daily task while the list has room (a full list loses it)
+			List<Task> tasks = tasksOf(a);
+			JsonData extra = taskRows().Find(r => !tasks.Exists(x => x.taskID == I(r, "taskID")));
+			if (S(row, "task") == "true" && tasks.Count < DAILY_TASKS.Length && extra != null)
+			{
+				Task t = new Task();
+				t.key = now();
+				while (tasks.Exists(x => x.key == t.key))
+					t.key++;
+				t.taskID = I(extra, "taskID");
+				tasks.Add(t);
+				setTasks(a, tasks);
+				toClient("onDailyTasks", a.dailyTasks);
+			}
 		}
 
 		// ---------------- leaderboard ----------------
@@ -334,7 +348,8 @@ namespace KBEngine
 
 		void base_sendFeedback(int eid, string email, string content)
 		{
-			Debug.Log("server stand-in: feedback from " + cur.acc.account + " <" + email + ">: " + content);
+			store.feedback.Add(cur.acc.account + " <" + email + ">: " + content);
+			dirty = true;
 			toClient("onFeedbackSuccess");
 		}
 	}

@@ -241,8 +241,8 @@ namespace UnityEngine
 		public WWW(string url, WWWForm form) : this(url) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version) { WWW w = new WWW(url); Caching.Keep(w, version); return w; }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
 
 		public string url { get { return m_Url; } }
 		public bool isDone { get { return Time.frameCount > m_Frame; } }
@@ -290,7 +290,20 @@ namespace UnityEngine
 	{
 		public static bool ready { get { return true; } }
 		public static bool enabled { get; set; } = true;
-		public static bool CleanCache() { return true; }
+		// the cache: a copy of each bundle loaded through LoadFromCacheOrDownload, in a folder of the data folder
+		internal static string Folder { get { return Path.Combine(Application.persistentDataPath, "UnityCache"); } }
+		internal static void Keep(WWW w, int version)
+		{
+			if (!enabled || w.error != null) return;
+			string dir = Path.Combine(Folder, version.ToString());
+			Directory.CreateDirectory(dir);
+			File.WriteAllBytes(Path.Combine(dir, Path.GetFileName(AssetFiles.PathOfUrl(w.url))), w.bytes);
+		}
+		public static bool CleanCache()
+		{
+			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+			return true;
+		}
 		public static bool IsVersionCached(string url, int version) { return false; }
 	}
 }

@@ -1,0 +1,136 @@
+namespace Game.Tests;
+
+/// <summary>
+/// The battle, played from the lobby as a player plays it: join Bot-Ann's room, get ready, and the bot's owner
+/// rule starts the game. Bot-Ann has the first turn (she moves, fires at the player: 300 x (1 - 0.5 / 3) = 250),
+/// the player's turn begins about 15 s after the ready click.
+/// </summary>
+public class BattleTests
+{
+	const string Start = "click HallPanel/bg_room/room_list/room_item\nwait 2\nclick RoomInfoPanel/bg_room_pew/bt_ready\nwait 10\n";
+
+	/// <summary>A lobby account (changed first by <paramref name="account"/>) that starts the battle, runs <paramref name="botTurn"/>
+	/// (one second) in the bot's first turn and <paramref name="commands"/> in its own first turn.</summary>
+	static string Battle(HostRun run, string commands, Action<System.Text.Json.Nodes.JsonObject> account = null, string botTurn = "wait 1")
+	{
+		run.Run(HostRun.TouristLogin);
+		run.SetAccount(a =>
+		{
+			a["hasFinishGuide"] = 1;
+			account?.Invoke(a);
+		});
+		return run.Run(HostRun.TouristLogin + "\n" + Start + botTurn + "\nwait 5\n" + commands);
+	}
+
+	/// <summary>The output after the last line that starts with <paramref name="marker"/>.</summary>
+	static string After(string output, string marker) => output[output.LastIndexOf(marker)..];
+
+	[Fact]
+	public void EnteringTheBattleShowsItsPanelsAndTheBotPlaysItsTurn()
+	{
+		var output = Battle(new HostRun(), "show\nshow tank_1\nshow hit_tip(Clone)");
+		Assert.Contains("结束加载场景 Prefabs/Scenes/Stage_1.prefab", output);
+		Assert.Contains("ControlPanel", output);
+		Assert.Contains("GameChatPanel", output);
+		Assert.Contains("Text \"2/2\"", output);                       // the minimap counts both tanks
+		Assert.Contains("    bt_power\n", output);                      // the player's turn: the power button is on
+		Assert.Matches("txt_countdown \"1[0-5]\"", output);
+		Assert.Contains("txt_name \"<color=#F85151>Bot-Ann</color>\"", output);   // the bot's head bar
+		Assert.Contains("Text \"250\"", output);                        // the bot's shot hit the player
+		Assert.Contains("sl_hp slider=0.75", output);
+		Assert.DoesNotContain("[Error]", output);
+	}
+
+	[Fact]
+	public void MoveAimSwitchTheShellAndFire()
+	{
+		var output = Battle(new HostRun(),
+			"press ControlPanel/bg_remote/bt_left\nwait 1\nrelease ControlPanel/bg_remote/bt_left\n" +
+			"press ControlPanel/bg_remote/bt_up\nwait 1\nrelease ControlPanel/bg_remote/bt_up\n" +
+			"press ControlPanel/bg_remote/bt_down\nrelease ControlPanel/bg_remote/bt_down\n" +
+			"press ControlPanel/bt_maingun\nrelease ControlPanel/bt_maingun\nwait 0.5\nshow ControlPanel\n" +
+			"press ControlPanel/bg_power/bt_power\nwait 1\nrelease ControlPanel/bg_power/bt_power\nwait 0.5\nshow ControlPanel\nwait 4\nshow RoundPanel");
+		var aimed = After(output, "> show ControlPanel\n");
+		var before = output[output.IndexOf("> show ControlPanel\n")..output.LastIndexOf("> show ControlPanel\n")];
+		Assert.Matches("sl_mp slider=0\\.[6-8]", before);              // moving used some of the move budget
+		Assert.Contains("txt_angle \"79°\"", before);                   // held up to the tank's 80°, one step down
+		Assert.Contains("bullet_icon [icon_gun_1002]", before.Split("bt_vicegun")[0]);   // the vice gun is on
+		Assert.Matches("sl_lastsp slider=0\\.5", aimed);                // one second of power
+		Assert.Contains("bt_power (disabled)", aimed);
+		Assert.Contains("turn_begin\n    enemy", After(output, "> show RoundPanel"));   // the shot ended the turn
+		Assert.DoesNotContain("[Error]", output);
+	}
+
+	[Fact]
+	public void TheTurnPassesOnTimeOutAndByTheButtonAndTheBotWinsInTheEnd()
+	{
+		var run = new HostRun();
+		var output = Battle(run, "wait 1\nshow RoundPanel\nwait 16\nshow ControlPanel/bg_power\nwait 14\nshow ControlPanel/bg_power\n" +
+			"click ControlPanel/bg_power/bg_next_turn/bt_next_turn\nwait 2\nshow ControlPanel/bg_power\nwait 120\nshow gui_root/tip");
+		Assert.Matches("txt_countdown \"1[0-4]\"", output.Split("> show RoundPanel")[1]);
+		var shows = output.Split("> show ControlPanel/bg_power");
+		Assert.Contains("bt_power (disabled)", shows[1]);                // 15 s later the countdown gave the turn away
+		Assert.DoesNotContain("(disabled)", shows[2]);                   // the player's next turn
+		Assert.Contains("bt_next_turn (disabled)", shows[3]);            // the next-turn button ended it
+		Assert.Contains("Music_Defeat", output);                         // four hits of 250 took the 1000 hp
+		Assert.Contains("img_status [balance_lost]", output);
+		Assert.Equal(990, (int)run.Account()["score"]);
+	}
+
+	[Fact]
+	public void AnItemIsFiredInTheTurnOnlyAndLeavesTheBag()
+	{
+		var run = new HostRun();
+		Battle(run, "click ControlPanel/bt_useitem1\nwait 4", a => a["package"] = "{\"1\":{\"item\":101},\"2\":{\"item\":102}}",
+			"click ControlPanel/bt_useitem0\nwait 1");          // the bot's turn: nothing happens
+		var package = (string)run.Account()["package"];
+		Assert.Contains("\"1\":{\"item\":101}", package);
+		Assert.Contains("\"2\":{\"item\":0}", package);
+	}
+
+	[Fact]
+	public void ChatInTheBattleReachesEveryoneButNotTwiceInThreeSeconds()
+	{
+		var output = Battle(new HostRun(), "type GameChatPanel/input_chat hello all\nwait 1\ntype GameChatPanel/input_chat again\nwait 1\nshow GameChatPanel");
+		Assert.Contains("<color=#8CD8FF>hello all</color>", output);
+		Assert.DoesNotContain("again</color>", output);
+	}
+
+	[Fact]
+	public void GivingUpLosesAndTheResultsLeadBackToTheRoom()
+	{
+		var run = new HostRun();
+		var output = Battle(run, "press ControlPanel/bt_quit\nrelease ControlPanel/bt_quit\nwait 4\nshow gui_root/tip\n" +
+			"click BalancePanel/bg_panel/info_list/balance_info(Clone)/btn_add_friend\nwait 2\nclick BalancePanel/bt_close\nwait 5\nshow",
+			null, "press ControlPanel/bt_quit\nwait 1");              // the bot's turn: the button takes no input
+		Assert.Contains("! ControlPanel/bt_quit takes no input", output);
+		var results = After(output, "> show gui_root/tip");
+		Assert.Contains("Music_Defeat", output);
+		var rows = results.Split("balance_info(Clone)");
+		Assert.Contains("txt_name \"Bot-Ann\"", rows[1]);
+		Assert.Contains("img_status [balance_win]", rows[1]);
+		Assert.Contains("txt_delta_exp \"+50\"", rows[1]);
+		Assert.Contains("btn_add_friend", rows[1]);
+		Assert.Contains("img_status [balance_lost]", rows[2]);
+		Assert.Contains("txt_delta_coins \"+30\"", rows[2]);
+		Assert.DoesNotContain("btn_add_friend", rows[2]);               // no friend button on the player's own row
+		Assert.Contains("txt_roomname \"Bot-Ann's room\"", After(output, "> show\n"));   // back in the room
+		var account = run.Account();
+		Assert.Equal(990, (int)account["score"]);
+		Assert.Equal(20, (int)account["exp"]);
+		Assert.Equal(1030, (int)account["money"]);
+		var accounts = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(run.Data, "server_accounts.json")))["accounts"].AsArray();
+		var ann = (long)accounts.First(a => (string)a["account"] == "bot:ann")["dbid"];
+		Assert.Contains(account["friends"].AsArray(), f => (long)f["dbid"] == ann);   // the add-friend button
+	}
+
+	[Fact]
+	public void ADropInTheBattleReconnectsAndTheBattleGoesOn()
+	{
+		var output = Battle(new HostRun(), "drop\nwait 6\nshow\nwait 20\nshow hit_tip(Clone)\nshow ControlPanel/sl_hp");
+		Assert.Contains("连接状态： True", output);
+		Assert.Contains("ControlPanel", After(output, "> show\n"));
+		Assert.Contains("sl_hp slider=0.5", output);                     // the bot's second hit after the reconnect
+		Assert.DoesNotContain("[Error]", output);
+	}
+}

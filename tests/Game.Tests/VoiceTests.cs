@@ -1,0 +1,30 @@
+namespace Game.Tests;
+
+public class VoiceTests
+{
+	const string IntoBattle = "click HallPanel/bg_room/room_list/room_item\nwait 3\nclick bg_room_pew/bt_ready\nwait 8";
+	const string Panel = "gui_root/base/ControlPanel/VoicePanel";
+
+	/// <summary>Output after the given command line (its "> ..." echo) up to the next command.</summary>
+	static string After(string output, string command)
+	{
+		int at = output.IndexOf("> " + command + "\n");
+		Assert.True(at >= 0, "no command " + command);
+		int next = output.IndexOf("\n> ", at + 2);
+		return next < 0 ? output[at..] : output[at..next];
+	}
+
+	[Fact]
+	public void InBattleTheVoiceButtonRecordsBoardsTheClipToThePanelAndPlayPlaysIt()
+	{
+		var output = new HostRun().InLobby(IntoBattle + "\npress ControlPanel/VoicePanel/bt_voice\nwait 2.5\nshow " + Panel
+			+ "\nwait 3\nshow VoicePanel/VoiceShowPanel0\nclick VoicePanel/VoiceShowPanel0/bt_play\nwait 4\nwait 2");
+		Assert.Contains("bt_voice (disabled)\n  VoiceRecordPanel\n    tip \"还能说3秒\"", After(output, "show " + Panel));
+		Assert.Contains("VoiceShowPanel0\n  content \"你说：(5.0s)\"\n  bt_play", After(output, "show VoicePanel/VoiceShowPanel0"));
+		var playing = After(output, "click VoicePanel/VoiceShowPanel0/bt_play");
+		Assert.Contains("VoiceSDK playing clip 1 (5.0 s)", playing);
+		Assert.Contains("Wwise Suspend", playing);
+		Assert.DoesNotContain("Wwise WakeupFromSuspend", After(output, "wait 4"));
+		Assert.Contains("Wwise WakeupFromSuspend", After(output, "wait 2"));
+	}
+}
