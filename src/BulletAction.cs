@@ -542,7 +542,6 @@ public class BulletAction : MonoBehaviour
         List<Collider2D> list = getOverlapAreaCollider(skillID, pos, dir);
 
         TankController tank = tankCastSkill.GetComponent<TankController>();
-        Debug.Log("J7DBG CheckHurt " + skillID + " " + pos + " cand " + colliderList.Count + " " + string.Join(",", colliderList.ConvertAll(c => c.name + c.transform.position)) + " hit " + string.Join(",", list.ConvertAll(c => c.name)) + " gh " + (GetComponent<GuideHurt>() != null) + " " + name);
         if (RoomManager.instance.isGuideMode())
         {
             bool isMainRole = tank.isMainRole();

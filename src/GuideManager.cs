@@ -57,7 +57,6 @@ public class GuideManager : MonoBehaviour
             return;
         }
         currentIndex = index;
-        Debug.Log("J7DBG nextGuide " + name + " " + index);
         GuideBase currGuide = getGuide(index);
         // A step flagged nextSection hands over to the following section instead of running its
         // own onEnter.

@@ -48,7 +48,6 @@ public class GuideReleasePowerEffect : GuideBase
 
         effectObj = Instantiate(effectPerfab);
         effectObj.transform.SetParent(uiPowerObj.transform, false);
-        Debug.Log("J7DBG power " + getReleasePower() + " / " + maxPower + " h " + caster.GetComponent<Movable>().horizonalAngle + " g " + caster.GetComponent<CastSkill>().gunAngle);
     }
 
     void refreshEffectPos()
@@ -63,7 +62,6 @@ public class GuideReleasePowerEffect : GuideBase
         }
 
         float power = getReleasePower();
-        if (Time.frameCount % 30 == 0) Debug.Log("J7DBG mark " + power + " h " + caster.GetComponent<Movable>().horizonalAngle + " g " + caster.GetComponent<CastSkill>().gunAngle + " x " + caster.transform.position);
         float scale = power / maxPower;
         float uiWidth = uiPowerObj.GetComponent<RectTransform>().sizeDelta.x;
         // Maps power 0 to maxPower onto the slider, centred at 0; with a width of 200 and power

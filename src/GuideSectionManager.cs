@@ -113,7 +113,6 @@ public class GuideSectionManager : MonoBehaviour
         // react.
         KBEngine.Event.fireOut("guide_next_event", eventName);
         KBEngine.Event.fireOut("guide_quit_event", eventName);
-        Debug.Log("J7DBG event " + eventName + " " + (GameObject.Find("tank_1") != null ? GameObject.Find("tank_1").transform.position.ToString() : "") + " " + (GameObject.Find("tank_2") != null ? GameObject.Find("tank_2").transform.position.ToString() : ""));
     }
 
     // Update is called once per frame

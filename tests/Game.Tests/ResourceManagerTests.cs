@@ -2,7 +2,8 @@ using UnityEngine;
 
 namespace Game.Tests;
 
-/// <summary>The resource cache, run in this process on the engine stand-in (the one test class that does so).</summary>
+/// <summary>The resource cache, run in this process on the engine stand-in.</summary>
+[Collection("host in this process")]
 public class ResourceManagerTests
 {
 	[Fact]

@@ -77,7 +77,8 @@ public class ShopTests
 	{
 		var run = new HostRun();
 		var output = InLobby(run, a => a["cash"] = 500, OpenShop + "\nclick " + Tanks + "shop_tank_item_1\nwait 1\nshow shop_tank_attr\n"
-			+ "click shop_tank_attr/img_bg/bt_ok\nwait 1\nshow " + Resources + "bar_diamond\nshow " + Tanks + "shop_tank_item_1");
+			+ "click shop_tank_attr/img_bg/bt_ok\nwait 1\nshow " + Resources + "bar_diamond\nshow " + Tanks + "shop_tank_item_1\n"
+			+ "click " + Main + "bt_hall\nwait 1\nclick HallPanel/bg_room/room_list/room_item\nwait 2\nclick RoomInfoPanel/bg_room_pew/player_list/player_item1/img_bg\nwait 1\nshow RoomInfoPanel/select_tank");
 		var detail = Shown(output, "shop_tank_attr");
 		Assert.Contains("img_name [name_tank_2_cn]", detail);
 		Assert.Contains("slider0 slider=1 (disabled)", detail);
@@ -87,6 +88,7 @@ public class ShopTests
 		var cell = Shown(output, Tanks + "shop_tank_item_1");
 		Assert.Contains("ui_tank_2", cell);
 		Assert.DoesNotContain("txt_price", cell);
+		Assert.Contains("tank_item2 [icon_tank_2_select]", Shown(output, "RoomInfoPanel/select_tank"));
 		Assert.DoesNotContain("[Error]", output);
 		Assert.Equal(400, (int)run.Account()["cash"]);
 		Assert.Contains(run.Account()["tanks"].AsArray(), t => (int)t["tankID"] == 2);
