@@ -169,10 +169,10 @@ public static class Program
 		var go = t.gameObject;
 		var line = new System.Text.StringBuilder(new string(' ', depth * 2)).Append(go.name);
 		var text = go.GetComponent<Text>();
-		if (text != null && !string.IsNullOrEmpty(text.text))
+		if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
 			line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 		var image = go.GetComponent<Image>();
-		if (image != null && image.sprite != null)
+		if (image != null && image.enabled && image.sprite != null)
 			line.Append(" [").Append(image.sprite.name).Append(']');
 		var input = go.GetComponent<InputField>();
 		if (input != null)

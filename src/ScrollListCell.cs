@@ -1,13 +1,10 @@
-using UnityEngine;
-
 namespace LuaFramework
 {
     /// <summary>
     /// One row of a ScrollListMgr: the GameObject that shows it.
     /// </summary>
     [System.Serializable]
-    public class ScrollListCell
+    public class ScrollListCell : ScrollGridCell
     {
-        public GameObject node;
     }
 }

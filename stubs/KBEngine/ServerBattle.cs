@@ -5,6 +5,9 @@
 // (onBalanceResult) and, on exitGame, a new Player entity back in the room.
 // Numbers: hp, guns and angles from d_tankDataInfo; damage = the gun's hurt (mainGunHurt / slaveGunHurt of
 // the shooter's tank, ITEM_HURT for item skills) x DAMAGE_FALLOFF by the distance the client measured.
+// Wind: the battle's n-th turn (from 0) blows WINDS[n % WINDS.Length], so a battle plays the same way again.
+// Weather: a battle takes the weather of its map (the ScenesTable row the room plays): snow (snow 1, enableSnow 1)
+// on SNOW_SCENES, fog (enableFog 1) on FOG_SCENES, clear on the others; set when the first turn begins.
 // Part of ServerStandIn (see Server.cs).
 namespace KBEngine
 {
@@ -17,7 +20,9 @@ namespace KBEngine
 	{
 		public const int TURN_TIME_SLOW = 20;             // roundSpeed 0
 		public const int TURN_TIME_FAST = 12;             // roundSpeed 1
-		public const float WIND_MAX = 3f;                 // the wind changes each turn within -WIND_MAX..WIND_MAX
+		public static readonly float[] WINDS = { 1f, -1.5f, 0.5f, 2f, -2.5f, 0f };
+		public static readonly int[] SNOW_SCENES = { 1 };
+		public static readonly int[] FOG_SCENES = { 2 };
 		public const float DAMAGE_RANGE = 3f;             // hurt falls off linearly to DAMAGE_MIN at this distance
 		public const float DAMAGE_MIN = 0.2f;
 		public static readonly Dictionary<int, float> ITEM_HURT = new Dictionary<int, float>() { { 4001, 200f }, { 4002, 300f }, { 4003, 400f } };
@@ -54,6 +59,8 @@ namespace KBEngine
 			public bool started;
 			public bool over;
 			public float wind;
+			public int winds;
+			public int sceneID;
 			public UInt32 shotSerial;
 			public List<Account> exited = new List<Account>();
 		}
@@ -80,20 +87,22 @@ namespace KBEngine
 			return rows("d_tankDataInfo", "TankDataInfoTable").Find(r => I(r, "tankID") == (int)tankID);
 		}
 
-		string sceneName(Room r)
+		JsonData sceneRow(Room r)
 		{
 			List<JsonData> scenes = rows("d_scenesTable", "ScenesTable");
 			JsonData row = scenes.Find(s => I(s, "sceneID") == r.sceneid);
 			if (row == null && scenes.Count > 0)
 				row = scenes[r.id % scenes.Count];
-			return row == null ? "Stage_1" : S(row, "resourceName");
+			return row;
 		}
 
 		void battleStart(Room r)
 		{
 			Battle b = new Battle();
 			b.room = r;
-			b.scene = sceneName(r);
+			JsonData scene = sceneRow(r);
+			b.scene = scene == null ? "Stage_1" : S(scene, "resourceName");
+			b.sceneID = scene == null ? 0 : I(scene, "sceneID");
 			b.turnTime = r.roundSpeed == 1 ? TURN_TIME_FAST : TURN_TIME_SLOW;
 			Dictionary<int, int> perCamp = new Dictionary<int, int>();
 			foreach (Member m in r.players)
@@ -135,9 +144,9 @@ namespace KBEngine
 			{
 				p["playerDBID"] = (Int64)f.acc.dbid;
 				p["wind"] = b.wind;
-				p["snow"] = 0f;
-				p["enableSnow"] = (byte)0;
-				p["enableFog"] = (byte)0;
+				p["snow"] = isSnow(b) ? 1f : 0f;
+				p["enableSnow"] = (byte)(isSnow(b) ? 1 : 0);
+				p["enableFog"] = (byte)(isFog(b) ? 1 : 0);
 			}
 			return p;
 		}
@@ -205,13 +214,26 @@ namespace KBEngine
 			if (b == null || b.started || b.over)
 				return;
 			b.started = true;
+			setProp(cur.entityId, "snow", isSnow(b) ? 1f : 0f);
+			setProp(cur.entityId, "enableSnow", (byte)(isSnow(b) ? 1 : 0));
+			setProp(cur.entityId, "enableFog", (byte)(isFog(b) ? 1 : 0));
 			setWind(b);
 			nextTurn(b);
 		}
 
+		bool isSnow(Battle b)
+		{
+			return Array.IndexOf(SNOW_SCENES, b.sceneID) >= 0;
+		}
+
+		bool isFog(Battle b)
+		{
+			return Array.IndexOf(FOG_SCENES, b.sceneID) >= 0;
+		}
+
 		void setWind(Battle b)
 		{
-			b.wind = (float)Math.Round(UnityEngine.Random.Range(-WIND_MAX, WIND_MAX), 1);
+			b.wind = WINDS[b.winds++ % WINDS.Length];
 			setProp(cur.entityId, "wind", b.wind);
 		}
 

@@ -210,7 +210,7 @@ public class FriendChatTests
 
 		// inside the 3 s cooldown the message stays in the field
 		Assert.Equal("chat|scrollView_chat|Viewport|Content|ChatContentItem(Clone)|Name \"<color=#8BD6FE>[你]：</color>\"|Content \"<color=#00000000>[你]：:</color><color=#5A5959>hi 😀 all</color>\""
-			+ "|input_chat input=\"again\"|Placeholder \"说点什么\"|Text \"again\"|bt_input_change", After(output, "show " + Hall));
+			+ "|input_chat input=\"again\"|Placeholder|Text \"again\"|bt_input_change", After(output, "show " + Hall));
 		// Bot-Dee in the hall sends it back (rule 8); the empty text sent nothing
 		Assert.Equal("scrollView_chat|Viewport|Content"
 			+ "|ChatContentItem(Clone)|Name \"<color=#FFFFFF>[Bot-Dee]：</color>\"|Content \"<color=#00000000>[Bot-Dee]：:</color><color=#5A5959>hi 😀 all</color>\""

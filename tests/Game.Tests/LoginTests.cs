@@ -38,7 +38,8 @@ public class LoginTests
 	public void ATouristWhoFinishedTheTutorialLogsInToTheLobby()
 	{
 		var host = new HostRun();
-		var output = host.InLobby("show gui_root/main/MainPanel/main_resource");
+		var output = host.InLobby("show gui_root/main/MainPanel/main_resource\nshow gui_root/cover");
+		Assert.DoesNotContain("loading", After(output, "show gui_root/cover"));
 		Assert.Contains("bar_gold\n    Text \"1000\"", output);
 		Assert.Contains("bar_diamond\n    Text \"50\"", output);
 		Assert.Equal(1, (int)host.Account()["hasFinishGuide"]);

@@ -23,7 +23,7 @@ public class RankTaskTests
 			"click " + ShopTests.Main + "bt_leaderboard\nwait 1\nshow RankPanel\nclick RankPanel/bg_rank/bt_page2\nwait 1\nshow RankPanel");
 		var everyone = ShopTests.Shown(output, "RankPanel");
 		Assert.Contains("bt_page1 [tab_select]", everyone);
-		var rows = everyone.Split("rank_item(Clone)").Skip(1).ToList();
+		var rows = System.Text.RegularExpressions.Regex.Split(everyone, @"rank_item_\d+").Skip(1).ToList();
 		Assert.Equal(5, rows.Count);
 		var ann = rows.Single(r => r.Contains("txt_name \"Bot-Ann\""));
 		Assert.Contains("txt_order \"1\"", ann);
@@ -36,7 +36,7 @@ public class RankTaskTests
 
 		var friends = ShopTests.Shown(output, "RankPanel", 1);
 		Assert.Contains("bt_page2 [tab_select]", friends);
-		rows = friends.Split("rank_item(Clone)").Skip(1).ToList();
+		rows = System.Text.RegularExpressions.Regex.Split(friends, @"rank_item_\d+").Skip(1).ToList();
 		Assert.Single(rows);
 		Assert.Contains("[self_bg]", rows[0]);
 		Assert.Contains("txt_order \"1\"", rows[0]);
