@@ -28,7 +28,7 @@ public class BattleTests
 	[Fact]
 	public void EnteringTheBattleShowsItsPanelsAndTheBotPlaysItsTurn()
 	{
-		var output = Battle(new HostRun(), "show\nshow tank_1\nshow hit_tip(Clone)");
+		var output = Battle(new HostRun(), "show\nshow tank_1\nshow hit_tip(Clone)\nshow stage_fog(Clone)");
 		Assert.Contains("结束加载场景 Prefabs/Scenes/Stage_1.prefab", output);
 		Assert.Contains("ControlPanel", output);
 		Assert.Contains("GameChatPanel", output);
@@ -38,6 +38,7 @@ public class BattleTests
 		Assert.Contains("txt_name \"<color=#F85151>Bot-Ann</color>\"", output);   // the bot's head bar
 		Assert.Contains("Text \"250\"", output);                        // the bot's shot hit the player
 		Assert.Contains("sl_hp slider=0.75", output);
+		Assert.Contains("stage_fog(Clone)", After(output, "> show stage_fog(Clone)"));   // the desert's fog
 		Assert.DoesNotContain("[Error]", output);
 	}
 
@@ -122,6 +123,46 @@ public class BattleTests
 		var accounts = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(run.Data, "server_accounts.json")))["accounts"].AsArray();
 		var ann = (long)accounts.First(a => (string)a["account"] == "bot:ann")["dbid"];
 		Assert.Contains(account["friends"].AsArray(), f => (long)f["dbid"] == ann);   // the add-friend button
+	}
+
+	[Fact]
+	public void SnowFallsOnTheGrasslandOfBotBobsRoom()
+	{
+		var output = new HostRun().InLobby("click img_lock\nwait 1\ntype RoomInputPanel/img_bg/input_content 123\nclick RoomInputPanel/img_bg/bt_ok\nwait 1\n" +
+			"click RoomInfoPanel/bg_room_pew/bt_ready\nwait 16\nshow node_root\nshow ControlPanel/sl_wind\nshow hit_tip(Clone)\nshow stage_fog(Clone)");
+		Assert.Equal(30, After(output, "> show node_root").Split("stage_snow(Clone)").Length - 1);   // WindNodeGenerator.maxWindNodeNum
+		Assert.Contains("sl_wind_l slider=-0.4", output);                    // the second turn's wind, -1.5
+		Assert.Contains("Text \"250\"", output);                           // Bot-Bob's shot hit the player
+		Assert.Contains("! no active object stage_fog(Clone)", output);
+		Assert.DoesNotContain("[Error]", output);
+	}
+
+	[Fact]
+	public void FourGoodShotsWinTheBattleInTheOwnRoomAgainstBotCid()
+	{
+		// the player's own room: Bot-Cid sits down in camp 2 and gets ready, the owner starts and has the first turn;
+		// the winds of the player's turns are 1, 0.5, -2.5, 1 (ServerBattle.cs WINDS); from the second turn on the
+		// player sits in the crater of Bot-Cid's shots, nose down, and aims with the gun raised; 266 + 276 + 286 + 200 hp
+		// come off Bot-Cid's 1000 before his fourth shot would take the player's last 250
+		const string Up = "press ControlPanel/bg_remote/bt_up\nwait 1\nrelease ControlPanel/bg_remote/bt_up\n";
+		static string Fire(string hold) => "press ControlPanel/bg_power/bt_power\nwait " + hold + "\nrelease ControlPanel/bg_power/bt_power\n";
+		var down = string.Concat(Enumerable.Repeat("press ControlPanel/bg_remote/bt_down\nrelease ControlPanel/bg_remote/bt_down\n", 9));
+		var run = new HostRun();
+		var output = run.InLobby("click HallPanel/bg_room/bt_createroom\nclick CreateRoomPanel/bg_notice/bt_create\nwait 4\n" +
+			"click RoomInfoPanel/bg_room_pew/bt_ready\nwait 10\n" + Fire("1") + "wait 2\nshow hit_tip(Clone)\nwait 10\n" +
+			Up + Fire("1.05") + "wait 12\n" + Up + Fire("1.2") + "wait 12\n" + Up + down + Fire("1") + "wait 2\nshow RoundPanel\nwait 3\nshow gui_root/tip");
+		Assert.Contains("Text \"266\"", After(output, "> show hit_tip(Clone)"));   // a direct hit: 300 x (1 - 0.34 / 3)
+		Assert.Contains("turn_end_succeed", After(output, "> show RoundPanel"));
+		Assert.Contains("Music_Victory", output);
+		var rows = After(output, "> show gui_root/tip").Split("balance_info(Clone)");
+		Assert.Contains("img_status [balance_win]", rows[1]);
+		Assert.Contains("txt_delta_exp \"+50\"", rows[1]);
+		Assert.Contains("txt_name \"Bot-Cid\"", rows[2]);
+		Assert.Contains("img_status [balance_lost]", rows[2]);
+		var account = run.Account();
+		Assert.Equal(1020, (int)account["score"]);
+		Assert.Equal(1100, (int)account["money"]);
+		Assert.DoesNotContain("[Error]", output);
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using static Game.Tests.HostRun;
 using System.Text.Json.Nodes;
 
 namespace Game.Tests;
@@ -20,19 +21,6 @@ public class HallTests
 	const string CreateRoom = "click " + Hall + "bt_createroom\nclick CreateRoomPanel/bg_notice/bt_create\nwait 2";
 	// the player's own seat -> tank selection -> camp N (img_camp index N-1) -> ok
 	static string Camp(int seat, int camp) => "click " + Seat(seat) + "\nclick " + Tanks + "img_camp" + (camp - 1) + "\nclick " + Tanks + "bt_ok\nwait 1";
-
-	/// <summary>Output of the n-th (1-based) run of the given command line, up to the next command.</summary>
-	static string After(string output, string command, int n = 1)
-	{
-		int at = -1;
-		for (int i = 0; i < n; i++)
-		{
-			at = output.IndexOf("> " + command + "\n", at + 1);
-			Assert.True(at >= 0, "no command " + command);
-		}
-		int next = output.IndexOf("\n> ", at + 2);
-		return next < 0 ? output[at..] : output[at..next];
-	}
 
 	/// <summary>A tourist with the tutorial done (and the given account changes) in the lobby after the commands (en_US texts).</summary>
 	static string Lobby(HostRun host, string commands, Action<JsonObject> change = null, params string[] friendBots)

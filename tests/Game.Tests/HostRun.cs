@@ -58,11 +58,29 @@ public sealed class HostRun
 
 	public const string TouristLogin = "click gui_root/base/LoginPanel/bt_touristLogin\nwait 6";
 
-	/// <summary>A tourist account that has finished the tutorial, logged in and standing in the lobby after the given commands.</summary>
-	public string InLobby(string commands)
+	/// <summary>A tourist account that has finished the tutorial (its record changed as given, as the server's database would
+	/// hold it), logged in and standing in the lobby after the given commands.</summary>
+	public string InLobby(string commands, Action<JsonObject> change = null)
 	{
 		Run(TouristLogin);
-		SetAccount(a => a["hasFinishGuide"] = 1);
+		SetAccount(a =>
+		{
+			a["hasFinishGuide"] = 1;
+			change?.Invoke(a);
+		});
 		return Run(TouristLogin + "\n" + commands);
+	}
+
+	/// <summary>What the nth (1-based) run of a command line printed, from its "> ..." echo up to the next command.</summary>
+	public static string After(string output, string command, int nth = 1)
+	{
+		int at = -1;
+		for (int i = 0; i < nth; i++)
+		{
+			at = output.IndexOf("> " + command + "\n", at + 1, StringComparison.Ordinal);
+			Assert.True(at >= 0, "no command " + command + " in\n" + output);
+		}
+		int next = output.IndexOf("\n> ", at + 2, StringComparison.Ordinal);
+		return next < 0 ? output[at..] : output[at..next];
 	}
 }

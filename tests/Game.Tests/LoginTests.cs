@@ -1,3 +1,4 @@
+using static Game.Tests.HostRun;
 using System.Text.Json.Nodes;
 
 namespace Game.Tests;
@@ -13,15 +14,6 @@ public class LoginTests
 	internal static string Local(string key) =>
 		File.ReadLines(Path.Combine(HostRun.ProjectRoot(), "Assets", "Resources", "Local", "zh_CN.txt"))
 			.First(l => l.StartsWith(key + "=")).Substring(key.Length + 1);
-
-	/// <summary>Output after the given command line (its "> ..." echo) up to the next command.</summary>
-	internal static string After(string output, string command)
-	{
-		int at = output.IndexOf("> " + command + "\n");
-		Assert.True(at >= 0, "no command " + command);
-		int next = output.IndexOf("\n> ", at + 2);
-		return next < 0 ? output[at..] : output[at..next];
-	}
 
 	/// <summary>Sets one of the server stand-in's settings in its data file (made if missing).</summary>
 	internal static void SetServer(HostRun host, string key, JsonNode value)

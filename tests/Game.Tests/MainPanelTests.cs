@@ -1,4 +1,5 @@
 using System.Text.Json.Nodes;
+using static Game.Tests.HostRun;
 using static Game.Tests.LoginTests;
 
 namespace Game.Tests;
@@ -13,12 +14,7 @@ public class MainPanelTests
 	const string Dismiss = "click gui_root/tip/DailytaskTipsPanel\nwait 0.5\n";
 
 	/// <summary>A tourist who finished the tutorial, with the account changed as given, in the lobby after the commands.</summary>
-	static string Lobby(HostRun host, Action<JsonObject> change, string commands)
-	{
-		host.Run(HostRun.TouristLogin);
-		host.SetAccount(a => { a["hasFinishGuide"] = 1; change(a); });
-		return host.Run(HostRun.TouristLogin + "\n" + Dismiss + commands);
-	}
+	static string Lobby(HostRun host, Action<JsonObject> change, string commands) => host.InLobby(Dismiss + commands, change);
 
 	/// <summary>Output after the last time the given command line was run.</summary>
 	static string Last(string output, string command) => output[output.LastIndexOf("> " + command + "\n")..];

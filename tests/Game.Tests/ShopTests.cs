@@ -20,27 +20,10 @@ public class ShopTests
 		+ "wait 4\nclick BalancePanel/bt_close\nwait 6";
 
 	/// <summary>A tourist who finished the tutorial, with the account changed as the server's database would hold it, in the lobby after the commands.</summary>
-	public static string InLobby(HostRun run, Action<JsonObject> change, string commands)
-	{
-		run.Run(HostRun.TouristLogin);
-		run.SetAccount(a =>
-		{
-			a["hasFinishGuide"] = 1;
-			change(a);
-		});
-		return run.Run(HostRun.TouristLogin + "\n" + commands);
-	}
+	public static string InLobby(HostRun run, Action<JsonObject> change, string commands) => run.InLobby(commands, change);
 
 	/// <summary>What the nth `show PATH` printed.</summary>
-	public static string Shown(string output, string path, int n = 0)
-	{
-		var at = -1;
-		for (var i = 0; i <= n; i++)
-			at = output.IndexOf("> show " + path + "\n", at + 1, StringComparison.Ordinal);
-		Assert.True(at >= 0, "no show " + path + " in\n" + output);
-		var end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-		return end < 0 ? output[at..] : output[at..end];
-	}
+	public static string Shown(string output, string path, int n = 0) => HostRun.After(output, "show " + path, n + 1);
 
 	public static string Bag(string package) => string.Join(",", Enumerable.Range(1, 4).Select(s => (int?)JsonNode.Parse(package)[s.ToString()]?["item"] ?? 0));
 

@@ -1,18 +1,10 @@
+using static Game.Tests.HostRun;
 namespace Game.Tests;
 
 public class VoiceTests
 {
 	const string IntoBattle = "click HallPanel/bg_room/room_list/room_item\nwait 3\nclick bg_room_pew/bt_ready\nwait 8";
 	const string Panel = "gui_root/base/ControlPanel/VoicePanel";
-
-	/// <summary>Output after the given command line (its "> ..." echo) up to the next command.</summary>
-	static string After(string output, string command)
-	{
-		int at = output.IndexOf("> " + command + "\n");
-		Assert.True(at >= 0, "no command " + command);
-		int next = output.IndexOf("\n> ", at + 2);
-		return next < 0 ? output[at..] : output[at..next];
-	}
 
 	[Fact]
 	public void InBattleTheVoiceButtonRecordsBoardsTheClipToThePanelAndPlayPlaysIt()
