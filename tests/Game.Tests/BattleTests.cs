@@ -115,7 +115,10 @@ public class BattleTests
 		Assert.Contains("img_status [balance_lost]", rows[2]);
 		Assert.Contains("txt_delta_coins \"+30\"", rows[2]);
 		Assert.DoesNotContain("btn_add_friend", rows[2]);               // no friend button on the player's own row
-		Assert.Contains("txt_roomname \"Bot-Ann's room\"", After(output, "> show\n"));   // back in the room
+		var lobby = After(output, "> show\n");
+		Assert.Contains("txt_roomname \"Bot-Ann's room\"", lobby);   // back in the room
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(lobby, @"\n +MainPanel\n"));   // the lobby entered again, once
+		Assert.DoesNotContain("ControlPanel", lobby);
 		var account = run.Account();
 		Assert.Equal(990, (int)account["score"]);
 		Assert.Equal(20, (int)account["exp"]);
