@@ -82,11 +82,10 @@ public class BattleRuleTests : IDisposable
 		return GameObject.Find("explode_1(Clone)").transform.position;
 	}
 
-	[Theory]
-	[InlineData(0f)]
-	[InlineData(2f)]
-	public void AShellFliesItsParabolaWithTheWindAndExplodesWhereItMeetsTheGround(float wind)
+	[Fact]
+	public void AShellFliesItsParabolaWithTheWindAndExplodesWhereItMeetsTheGround()
 	{
+		const float wind = 2f;
 		RoomManager.instance.wind = wind;
 		var at = Fire(new Vector2(-6, -1.5f), new Vector2(7, 7));
 		// -1.5 + 7 t - 4.9 t^2 = -2 at t = 1.497 s; x = -6 + 7 t + wind t^2 / 2

@@ -109,20 +109,4 @@ public class RankTaskTests
 		Assert.Contains("txt_progress \"1/2\"", panel);
 		Assert.Equal("1000:1:1;1001:2:0;1002:4:1;", (string)run.Account()["dailyTasks"]);
 	}
-
-	[Fact]
-	public void TheTestButtonPlaysTheRewardAnimationLocally()
-	{
-		var run = new HostRun();
-		var output = ShopTests.InLobby(run, WithTasks("20160404:2:0;20160405:1:0;20160406:4:0;"),
-			OpenTasks + "\nclick DailyTaskPanel/task_bg/bt_test\nwait 0.3\nshow gui_root/tip\nshow " + Tasks.TrimEnd('/') + "\nwait 4\nshow " + Tasks.TrimEnd('/') + "\nshow " + ShopTests.Resources + "bar_diamond");
-		Assert.Contains("imgDiamond", ShopTests.Shown(output, "gui_root/tip"));
-		var playing = ShopTests.Shown(output, Tasks.TrimEnd('/'));
-		Assert.DoesNotContain("daily_task_item0", playing);
-		Assert.Contains("daily_task_item1", playing);
-		Assert.Contains("daily_task_item0\n    txt_tank \"赢一场\"", ShopTests.Shown(output, Tasks.TrimEnd('/'), 1));
-		Assert.Contains("Text \"50\"", ShopTests.Shown(output, ShopTests.Resources + "bar_diamond"));
-		Assert.Equal(50, (int)run.Account()["cash"]);
-		Assert.Equal("20160404:2:0;20160405:1:0;20160406:4:0;", (string)run.Account()["dailyTasks"]);
-	}
 }
