@@ -108,8 +108,6 @@ namespace UnityEngine
 			return m_Raw;
 		}
 
-		public IntPtr GetRawClass() { return AndroidJNI.FindClass(m_ClassName); }
-
 		public void Dispose()
 		{
 			if (m_Raw != IntPtr.Zero) AndroidJNI.DeleteLocalRef(m_Raw);
@@ -234,7 +232,6 @@ namespace UnityEngine
 		}
 
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 
 		public static IntPtr FindClass(string name)
 		{
@@ -252,7 +249,6 @@ namespace UnityEngine
 		}
 
 		public static IntPtr NewStringUTF(string bytes) { return NewRef(bytes); }
-		public static string GetStringUTFChars(IntPtr str) { return GetObject(str) as string; }
 
 		public static void DeleteLocalRef(IntPtr obj)
 		{

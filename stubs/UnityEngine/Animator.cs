@@ -62,7 +62,6 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
-		public bool applyRootMotion;
 		/// <summary>Stand-in only: overrides the controller's start state when set.</summary>
 		public string defaultState = "";
 		public AnimationEventInfo[] events = new AnimationEventInfo[0];
@@ -122,9 +121,7 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) { Set(name, value, !value); }
-		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetInteger(string name, int value) { Set(name, value, value == 0); }
-		public int GetInteger(string name) { return Get<int>(name); }
 		public void SetFloat(string name, float value) { Set(name, value, value == 0f); }
 		public float GetFloat(string name) { return Get<float>(name); }
 
@@ -148,8 +145,6 @@ namespace UnityEngine
 			EnsureStarted();
 			return Info();
 		}
-
-		public bool IsInTransition(int layerIndex) { return false; }
 
 		public T GetBehaviour<T>() where T : StateMachineBehaviour
 		{

@@ -173,14 +173,6 @@ namespace UnityEngine
 			return f == null ? null : AssetFiles.Load(f, systemTypeInstance);
 		}
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.Complete();
-			return op;
-		}
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	// a bundle is the resource file itself (one resource a bundle)
@@ -199,7 +191,6 @@ namespace UnityEngine
 		public Object mainAsset { get { return LoadAsset(Path.GetFileNameWithoutExtension(m_File)); } }
 
 		public bool Contains(string name) { return string.Equals(name, Path.GetFileNameWithoutExtension(m_File), StringComparison.OrdinalIgnoreCase) || string.Equals(name, Path.GetFileName(m_File), StringComparison.OrdinalIgnoreCase); }
-		public string[] GetAllAssetNames() { return new[] { Path.GetFileName(m_File).ToLowerInvariant() }; }
 
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
@@ -209,7 +200,6 @@ namespace UnityEngine
 			if (name != null && !Contains(name) && !string.Equals(Path.GetFileName(name), Path.GetFileName(m_File), StringComparison.OrdinalIgnoreCase)) return null;
 			return AssetFiles.Load(m_File, type);
 		}
-		public Object[] LoadAllAssets() { Object o = LoadAsset(null); return o != null ? new[] { o } : new Object[0]; }
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{
@@ -238,7 +228,6 @@ namespace UnityEngine
 			else m_Bytes = File.ReadAllBytes(m_File);
 		}
 		public WWW(string url, byte[] postData) : this(url) { }
-		public WWW(string url, WWWForm form) : this(url) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { WWW w = new WWW(url); Caching.Keep(w, version); return w; }
@@ -272,18 +261,7 @@ namespace UnityEngine
 		}
 		public Texture2D texture { get { return m_Bytes == null ? null : new Texture2D(4, 4); } }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
-
 		public void Dispose() { }
-	}
-
-	public class WWWForm
-	{
-		readonly Dictionary<string, string> m_Fields = new Dictionary<string, string>();
-		public void AddField(string fieldName, string value) { m_Fields[fieldName] = value; }
-		public void AddField(string fieldName, int i) { m_Fields[fieldName] = i.ToString(); }
-		public byte[] data { get { return new byte[0]; } }
 	}
 
 	public static class Caching
@@ -304,6 +282,5 @@ namespace UnityEngine
 			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
 			return true;
 		}
-		public static bool IsVersionCached(string url, int version) { return false; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: audio holders (AudioSource, AudioClip, AudioListener). Nothing is heard;
+// Stand-in for the Unity engine: audio holders (AudioSource, AudioClip). Nothing is heard;
 // a source answers isPlaying from Play until Stop or the end of its clip.
 namespace UnityEngine
 {
@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float volume = 1f;
 		public float pitch = 1f;
@@ -32,14 +31,7 @@ namespace UnityEngine
 		}
 
 		public void Stop() { m_Playing = false; }
-		public void Pause() { m_Playing = false; }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 }

@@ -2,18 +2,11 @@
 // work, every camera converts as an orthographic one) and RectTransformUtility.
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
-		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
@@ -44,8 +37,6 @@ namespace UnityEngine
 			get { return m_Aspect > 0 ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
 			set { m_Aspect = value; }
 		}
-
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		private float HalfHeight { get { return orthographicSize; } }
 		private float HalfWidth { get { return orthographicSize * aspect; } }

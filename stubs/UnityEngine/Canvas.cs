@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
 		public Camera worldCamera;
-		public float planeDistance = 100f;
 		public bool overrideSorting;
 		public int sortingLayerID;
 		public int sortingOrder;

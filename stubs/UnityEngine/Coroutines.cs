@@ -32,20 +32,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_Done;
@@ -53,13 +39,6 @@ namespace UnityEngine
 		public float progress { get { return m_Done ? 1f : 0f; } }
 		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
-		internal void Complete()
-		{
-			if (m_Done) return;
-			m_Done = true;
-			completed?.Invoke(this);
-		}
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -88,7 +67,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string method;
 			public float time;
-			public float repeat;
 			public bool cancelled;
 		}
 		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
@@ -251,10 +229,10 @@ namespace UnityEngine
 		}
 
 		// ---- invoke ----
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
 			if (owner.m_Destroyed) return;
-			s_Invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + Math.Max(0f, time), repeat = repeat });
+			s_Invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + Math.Max(0f, time) });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -277,7 +255,7 @@ namespace UnityEngine
 			{
 				if (e.cancelled || e.owner.m_Destroyed) { e.cancelled = true; continue; }
 				if (e.time > Time.time + 1e-5f) continue;
-				if (e.repeat > 0f) e.time += e.repeat; else e.cancelled = true;
+				e.cancelled = true;
 				MethodInfo m = Messages.FindByName(e.owner.GetType(), e.method, 0);
 				if (m == null)
 				{

@@ -65,9 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		// a scene root marked with DontDestroyOnLoad
-		public static bool IsDontDestroyOnLoad(GameObject go) { return go != null && go.transform.root.gameObject.m_DontDestroyOnLoad; }
-
 		static void Hook(Action a)
 		{
 			if (a == null) return;
@@ -81,7 +78,6 @@ namespace UnityEngine
 		// ---- scene registry ----
 		internal static void AddRoot(GameObject go) { if (!s_Roots.Contains(go)) s_Roots.Add(go); }
 		internal static void RemoveRoot(GameObject go) { s_Roots.Remove(go); }
-		internal static int RootIndex(GameObject go) { return s_Roots.IndexOf(go); }
 		internal static void SetRootIndex(GameObject go, int index)
 		{
 			if (!s_Roots.Remove(go)) return;

@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	/// <summary>Listeners are runtime only: a copied object gets a fresh event (see Instantiate).</summary>
 	[Serializable]
@@ -39,8 +38,6 @@ namespace UnityEngine.Events
 		{
 			if (listeners != null) listeners.Clear();
 		}
-
-		public int GetPersistentEventCount() { return 0; }
 	}
 
 	[Serializable]

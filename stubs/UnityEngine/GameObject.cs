@@ -65,7 +65,6 @@ namespace UnityEngine
 			if (was && !now) Engine.Deactivated(this);
 			else if (!was && now) Engine.Activated(this);
 		}
-		[Obsolete] public void SetActiveRecursively(bool state) { SetActive(state); }
 
 		public string tag
 		{
@@ -269,7 +268,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject go in Engine.ActiveSceneObjects())
@@ -283,11 +281,7 @@ namespace UnityEngine
 				if (go.m_Tag == tag) r.Add(go);
 			return r.ToArray();
 		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
 	}
-
-	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 
 	[Serializable]
 	public struct LayerMask
@@ -310,7 +304,6 @@ namespace UnityEngine
 			for (int i = 0; i < 32; i++) if (s_Names[i] == layerName) return i;
 			return -1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : ""; }
 		public static int GetMask(params string[] layerNames)
 		{
 			int m = 0;
@@ -337,7 +330,5 @@ namespace UnityEngine
 			return i;
 		}
 		public static string IDToName(int id) { return id >= 0 && id < s_Layers.Count ? s_Layers[id] : "<unknown layer>"; }
-		public static int GetLayerValueFromID(int id) { return id; }
-		public static int GetLayerValueFromName(string name) { return NameToID(name); }
 	}
 }

@@ -32,11 +32,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return KeyThisFrame(key); }
 		public static bool GetKey(KeyCode key) { return KeyThisFrame(key); }
-		public static bool GetKeyUp(KeyCode key)
-		{
-			int f;
-			return s_KeyFrame.TryGetValue(key, out f) && f + 1 == Time.frameCount;
-		}
 
 		/// <summary>Stand-in only: the key goes down during the next frame (GetKeyDown and GetKey true then).</summary>
 		public static void PressKey(KeyCode key)

@@ -35,13 +35,11 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
-		public float angularVelocity;
 		public float gravityScale = 1f;
 		public float mass = 1f;
 		public float drag;
 		public bool isKinematic;
 		public bool simulated = true;
-		public bool freezeRotation;
 		[NonSerialized] internal Vector2 m_Force;
 
 		public Vector2 position
@@ -49,8 +47,6 @@ namespace UnityEngine
 			get { return transform.position; }
 			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
 		}
-
-		public void MovePosition(Vector2 p) { position = p; }
 
 		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
 
@@ -403,12 +399,6 @@ namespace UnityEngine
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
 		{
 			return SceneColliders(layerMask).FindAll(c => c.GetShape().OverlapsCircle(point, radius)).ToArray();
-		}
-
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			var all = OverlapCircleAll(point, radius, layerMask);
-			return all.Length > 0 ? all[0] : null;
 		}
 
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)

@@ -54,8 +54,6 @@ namespace UnityEngine
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-	public interface ILogger { }
-
 	public static class Debug
 	{
 		static readonly object s_Lock = new object();
@@ -95,7 +93,6 @@ namespace UnityEngine
 			if (exception == null) return;
 			Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
 		}
-		public static void LogAssertion(object message) { Write(LogType.Assert, Text(message), null); }
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Text(message), null); }
 		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }
@@ -105,18 +102,7 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
-		public static void ClearDeveloperConsole() { }
 	}
-
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-	}
-
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-	public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
 
 	public static class Application
 	{
@@ -171,9 +157,6 @@ namespace UnityEngine
 		}
 		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isFocused { get { return true; } }
 		public static bool runInBackground { get; set; }
@@ -184,8 +167,6 @@ namespace UnityEngine
 		public static string companyName { get; set; } = "";
 		public static string identifier { get; set; } = "com.game";
 		public static string bundleIdentifier { get { return identifier; } }
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		// Quit stops the host's loop
 		public static bool quitRequested { get; set; }
@@ -216,8 +197,6 @@ namespace UnityEngine
 		public static int sleepTimeout { get; set; }
 		public static bool fullScreen { get; set; } = true;
 	}
-
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	// kept as lines "key<TAB>type<TAB>value" in a file in Application.persistentDataPath, written on each Set
 	public static class PlayerPrefs
@@ -287,9 +266,7 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 }
 
@@ -300,7 +277,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get; internal set; }
 		public bool isLoaded { get { return true; } }
 		public int buildIndex { get { return 0; } }
-		public bool IsValid() { return true; }
 		public int rootCount { get { return GetRootGameObjects().Length; } }
 
 		// the scene's roots in order; objects marked DontDestroyOnLoad live in another scene, as in Unity

@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine: textures (with real pixels: the battle terrain is carved pixel by pixel),
-// sprites, renderers, materials, shaders, meshes, line renderers, particle systems and GL. Nothing is drawn:
+// sprites, renderers, materials, shaders, meshes, line renderers and GL. Nothing is drawn:
 // the rest only holds its values.
 using System;
 
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
@@ -14,7 +13,6 @@ namespace UnityEngine
 		protected int m_Width, m_Height;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
@@ -177,8 +175,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -186,7 +182,6 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		private Vector3[] m_Positions = new Vector3[2];
-		public bool useWorldSpace = true;
 
 		public int positionCount
 		{
@@ -195,18 +190,6 @@ namespace UnityEngine
 		}
 
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-	}
-
-	/// <summary>Holds whether it plays; nothing is emitted.</summary>
-	public class ParticleSystem : Component
-	{
-		public bool playOnAwake = true;
-		private bool m_Playing;
-		public bool isPlaying { get { return m_Playing; } }
-		public void Play() { m_Playing = true; }
-		public void Play(bool withChildren) { m_Playing = true; }
-		public void Stop() { m_Playing = false; }
-		public void Stop(bool withChildren) { m_Playing = false; }
 	}
 
 	public static class GL

@@ -1,13 +1,12 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world placement) and RectTransform (its values).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum Space { World = 0, Self = 1 }
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[NonSerialized] internal Vector3 m_LocalPosition;
 		[NonSerialized] internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -22,11 +21,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
-		}
-
-		public Transform root
-		{
-			get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; }
 		}
 
 		public int childCount { get { return m_Children.Count; } }
@@ -74,21 +68,11 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-		}
-
 		internal List<Transform> Siblings()
 		{
 			return m_Parent != null ? m_Parent.m_Children : null;
 		}
 
-		public int GetSiblingIndex()
-		{
-			if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-			return Engine.RootIndex(m_GameObject);
-		}
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) { Engine.SetRootIndex(m_GameObject, index); return; }
@@ -100,12 +84,6 @@ namespace UnityEngine
 		}
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true;
-			return false;
-		}
 
 		internal Transform FindDirectChild(string n)
 		{
@@ -129,8 +107,6 @@ namespace UnityEngine
 			return t;
 		}
 		[Obsolete] public Transform FindChild(string n) { return Find(n); }
-
-		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
 		// ---- placement ----
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
@@ -172,9 +148,6 @@ namespace UnityEngine
 		}
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 		public void Translate(Vector3 translation, Space relativeTo)
@@ -204,12 +177,6 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
@@ -217,8 +184,6 @@ namespace UnityEngine
 			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
 		}
 		public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
-
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		internal virtual void CopyFrom(Transform src)
 		{
@@ -230,9 +195,6 @@ namespace UnityEngine
 
 	public class RectTransform : Transform
 	{
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-
 		[NonSerialized] internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		[NonSerialized] internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		[NonSerialized] internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
@@ -304,15 +266,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 ps = ParentSize();
-			Vector2 sd = m_SizeDelta;
-			int i = (int)axis;
-			sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-			sizeDelta = sd;
-		}
-
 		public void GetLocalCorners(Vector3[] fourCornersArray)
 		{
 			Rect r = rect;
@@ -326,8 +279,6 @@ namespace UnityEngine
 			GetLocalCorners(fourCornersArray);
 			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
 		}
-
-		public void ForceUpdateRectTransforms() { }
 
 		internal override void CopyFrom(Transform src)
 		{

@@ -30,10 +30,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-		public int pointerId;
 		public Vector2 position;
 		public Vector2 pressPosition;
 		public Vector2 delta;
@@ -43,7 +40,6 @@ namespace UnityEngine.EventSystems
 		public bool eligibleForClick;
 		public int clickCount;
 		public float clickTime;
-		public InputButton button = InputButton.Left;
 	}
 
 	public abstract class UIBehaviour : MonoBehaviour

@@ -8,16 +8,12 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public Material material;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-		public bool maskable = true;
-	}
+	public abstract class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic
 	{
@@ -80,13 +76,9 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 		public Sprite sprite;
-		public Sprite overrideSprite;
 		public Type type = Type.Simple;
-		public FillMethod fillMethod = FillMethod.Radial360;
-		public bool preserveAspect;
 
 		[SerializeField] private float m_FillAmount = 1f;
 		public float fillAmount
@@ -99,6 +91,5 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 	}
 }

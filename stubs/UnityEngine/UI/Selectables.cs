@@ -92,10 +92,8 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable, IPointerClickHandler
 	{
-		public enum ToggleTransition { None, Fade }
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
 		public Graphic graphic;
 		[SerializeField] private ToggleGroup m_Group;
 		[SerializeField] private bool m_IsOn;
@@ -189,29 +187,13 @@ namespace UnityEngine.UI
 		{
 			return Members().Exists(t => t.isOn);
 		}
-
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			return Members().FindAll(t => t.isOn);
-		}
-
-		public void SetAllTogglesOff()
-		{
-			bool old = allowSwitchOff;
-			allowSwitchOff = true;
-			foreach (var t in Members().ToArray()) t.isOn = false;
-			allowSwitchOff = old;
-		}
 	}
 
 	public class Slider : Selectable
 	{
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 
 		public RectTransform fillRect;
-		public RectTransform handleRect;
-		public Direction direction = Direction.LeftToRight;
 		[SerializeField] private float m_MinValue = 0f;
 		[SerializeField] private float m_MaxValue = 1f;
 		[SerializeField] private bool m_WholeNumbers;
