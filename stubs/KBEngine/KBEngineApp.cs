@@ -145,11 +145,6 @@ namespace KBEngine
 
 		// ---- what the server stand-in's messages do on the client ----
 
-		internal void serverdatasSet(byte[] datas)
-		{
-			serverdatas_ = datas ?? new byte[0];
-		}
-
 		/// <summary>The server created an entity for this client: properties first, then __init__.</summary>
 		internal Entity createEntity(string className, int id, Dictionary<string, object> props, bool isPlayer)
 		{
@@ -256,30 +251,6 @@ namespace KBEngine
 			Entity e = findEntity(id);
 			if (e != null)
 				e.setDefinedProperty(name, value);
-		}
-
-		internal void setPosition(int id, Vector3 position, Vector3 direction, bool volatileUpdate)
-		{
-			Entity e = findEntity(id);
-			if (e == null)
-				return;
-			e.position = position;
-			e.direction = direction;
-			if (volatileUpdate)
-			{
-				Event.fireOut("updatePosition", new object[] { e });
-			}
-			else
-			{
-				Event.fireOut("set_position", new object[] { e });
-				Event.fireOut("set_direction", new object[] { e });
-			}
-		}
-
-		internal void kicked(UInt16 code)
-		{
-			connected = false;
-			Event.fireOut("onKicked", new object[] { code });
 		}
 
 		internal void fireOut(string name, params object[] args)

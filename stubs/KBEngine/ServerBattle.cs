@@ -44,7 +44,6 @@ namespace KBEngine
 			public bool moving;
 			public int side;
 			public int order;
-			public int deltaScore;
 		}
 
 		class Battle

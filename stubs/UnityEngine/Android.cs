@@ -91,15 +91,11 @@ namespace UnityEngine
 			return o;
 		}
 
-		public string className { get { return m_ClassName; } }
-
 		protected virtual AndroidJavaObject Self { get { return this; } }
 
 		public void Call(string methodName, params object[] args) { m_Handler(Self, methodName, args ?? new object[0]); }
 		public T Call<T>(string methodName, params object[] args) { return Convert<T>(m_Handler(Self, methodName, args ?? new object[0])); }
-		public void CallStatic(string methodName, params object[] args) { m_Handler(null, methodName, args ?? new object[0]); }
 		public T CallStatic<T>(string methodName, params object[] args) { return Convert<T>(m_Handler(null, methodName, args ?? new object[0])); }
-		public T Get<T>(string fieldName) { return Convert<T>(m_Handler(Self, fieldName, new object[0])); }
 		public T GetStatic<T>(string fieldName) { return Convert<T>(m_Handler(null, fieldName, new object[0])); }
 
 		public IntPtr GetRawObject()
@@ -182,11 +178,9 @@ namespace UnityEngine
 	/// <summary>A C# object standing for a Java interface; Java calls reach its methods by name.</summary>
 	public class AndroidJavaProxy
 	{
-		public readonly AndroidJavaClass javaInterface;
 		public readonly string javaInterfaceName;
 
 		public AndroidJavaProxy(string javaInterface) { javaInterfaceName = javaInterface; }
-		public AndroidJavaProxy(AndroidJavaClass javaInterface) { this.javaInterface = javaInterface; javaInterfaceName = javaInterface != null ? javaInterface.className : null; }
 
 		/// <summary>Calls the C# method of that name taking these arguments (what a Java call on the proxy does).</summary>
 		public virtual AndroidJavaObject Invoke(string methodName, object[] args)

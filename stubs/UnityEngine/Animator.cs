@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine: Animator with a plain state model. Nothing is animated; the Animator holds
-// its parameters and a current state: Play(name), or a trigger named like a state, moves it to that state at
-// its next update (after the scripts' Update each frame). normalizedTime grows with game time. On a state
-// change the StateMachineBehaviours in `behaviours` get OnStateExit/OnStateEnter. Animation events are
-// stand-in data on the Animator (`events`): see Animator.AnimationEventInfo.
+// its parameters and a current state: a trigger named like a state moves it to that state at its next
+// update (after the scripts' Update each frame). On a state change the StateMachineBehaviours in
+// `behaviours` get OnStateExit/OnStateEnter. Animation events are stand-in data on the Animator (`events`):
+// see Animator.AnimationEventInfo.
 using System;
 using System.Collections.Generic;
 
@@ -14,16 +14,11 @@ namespace UnityEngine
 		public string[] states = new string[0];
 		/// <summary>Stand-in only: the state the animator starts in.</summary>
 		public string defaultState = "";
-		/// <summary>Stand-in only: the length in seconds of every state's clip.</summary>
-		public float clipLength = 1f;
 	}
 
 	public struct AnimatorStateInfo
 	{
 		internal string m_Name;
-		internal float m_NormalizedTime;
-		internal float m_Length;
-		internal float m_Speed;
 
 		/// <summary>True for the state's name, also given with its layer or sub-machine path ("subIdle.idle1").</summary>
 		public bool IsName(string name)
@@ -33,12 +28,6 @@ namespace UnityEngine
 			int dot = name.LastIndexOf('.');
 			return dot >= 0 && name.Substring(dot + 1) == m_Name;
 		}
-
-		public float normalizedTime { get { return m_NormalizedTime; } }
-		public float length { get { return m_Length; } }
-		public float speed { get { return m_Speed; } }
-		public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
-		public bool loop { get { return false; } }
 	}
 
 	public abstract class StateMachineBehaviour : Object
@@ -61,7 +50,6 @@ namespace UnityEngine
 		}
 
 		public RuntimeAnimatorController runtimeAnimatorController;
-		public float speed = 1f;
 		/// <summary>Stand-in only: overrides the controller's start state when set.</summary>
 		public string defaultState = "";
 		public AnimationEventInfo[] events = new AnimationEventInfo[0];
@@ -71,25 +59,11 @@ namespace UnityEngine
 		[NonSerialized] private List<string> m_Triggers;
 		[NonSerialized] private string m_State;
 		[NonSerialized] private bool m_Initialized;
-		[NonSerialized] private float m_StateTime;
-		[NonSerialized] private string m_PendingPlay;
 		[NonSerialized] private List<KeyValuePair<float, string>> m_PendingEvents;
 
 		private Dictionary<string, object> Params { get { return m_Params ?? (m_Params = new Dictionary<string, object>()); } }
 		private List<string> Triggers { get { return m_Triggers ?? (m_Triggers = new List<string>()); } }
 		private List<KeyValuePair<float, string>> PendingEvents { get { return m_PendingEvents ?? (m_PendingEvents = new List<KeyValuePair<float, string>>()); } }
-
-		public static int StringToHash(string name)
-		{
-			unchecked
-			{
-				int h = (int)2166136261;
-				foreach (char c in name) h = (h ^ c) * 16777619;
-				return h;
-			}
-		}
-
-		private float ClipLength { get { return runtimeAnimatorController != null && runtimeAnimatorController.clipLength > 0 ? runtimeAnimatorController.clipLength : 1f; } }
 
 		private void EnsureStarted()
 		{
@@ -106,12 +80,6 @@ namespace UnityEngine
 		}
 
 		// ---- parameters ----
-		private T Get<T>(string name)
-		{
-			object v;
-			return Params.TryGetValue(name, out v) && v is T ? (T)v : default(T);
-		}
-
 		private void Set(string name, object value, bool isDefault)
 		{
 			object old;
@@ -122,8 +90,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { Set(name, value, !value); }
 		public void SetInteger(string name, int value) { Set(name, value, value == 0); }
-		public void SetFloat(string name, float value) { Set(name, value, value == 0f); }
-		public float GetFloat(string name) { return Get<float>(name); }
 
 		public void SetTrigger(string name)
 		{
@@ -133,29 +99,15 @@ namespace UnityEngine
 
 		public void ResetTrigger(string name) { Triggers.Remove(name); }
 
-		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
-		public void Play(string stateName, int layer, float normalizedTime)
-		{
-			m_PendingPlay = stateName;
-		}
-
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			EnsureStarted();
 			return Info();
 		}
 
-		public T GetBehaviour<T>() where T : StateMachineBehaviour
-		{
-			foreach (var b in behaviours) if (b is T) return (T)b;
-			return null;
-		}
-
 		private AnimatorStateInfo Info()
 		{
-			float len = ClipLength;
-			return new AnimatorStateInfo { m_Name = m_State, m_Length = len, m_Speed = speed, m_NormalizedTime = m_StateTime / len };
+			return new AnimatorStateInfo { m_Name = m_State };
 		}
 
 		private void ChangeState(string state)
@@ -170,7 +122,6 @@ namespace UnityEngine
 				}
 			}
 			m_State = state;
-			m_StateTime = 0f;
 			var info = Info();
 			foreach (var b in behaviours.ToArray())
 			{
@@ -188,24 +139,17 @@ namespace UnityEngine
 					PendingEvents.Add(new KeyValuePair<float, string>(Time.time + e.time, e.function));
 		}
 
-		/// <summary>One animator update: pending Play or a trigger naming a state changes the state, time
-		/// advances, due animation events are sent.</summary>
-		internal void Tick(float dt)
+		/// <summary>One animator update: a trigger naming a state changes the state, due animation events
+		/// are sent.</summary>
+		internal void Tick()
 		{
 			EnsureStarted();
-			if (m_PendingPlay != null)
-			{
-				string s = m_PendingPlay;
-				m_PendingPlay = null;
-				ChangeState(s);
-			}
 			foreach (string t in Triggers.ToArray())
 			{
 				if (!IsState(t)) continue;
 				Triggers.Remove(t);
 				ChangeState(t);
 			}
-			m_StateTime += dt * speed;
 			if (m_PendingEvents == null || m_PendingEvents.Count == 0) return;
 			foreach (var e in m_PendingEvents.ToArray())
 			{
@@ -219,10 +163,9 @@ namespace UnityEngine
 		/// <summary>Stand-in only (engine loop, after LateUpdate): updates every enabled Animator of the scene.</summary>
 		public static void UpdateAll()
 		{
-			float dt = Time.deltaTime;
 			foreach (GameObject go in Engine.ActiveSceneObjects())
 				foreach (var a in go.GetComponents<Animator>())
-					if (a != null && a.isActiveAndEnabled) a.Tick(dt);
+					if (a != null && a.isActiveAndEnabled) a.Tick();
 		}
 	}
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
 				return m_Text;
 			}
 		}
-		public byte[] bytes { get { return m_Bytes ?? (m_Bytes = Encoding.UTF8.GetBytes(m_Text)); } }
 		public override string ToString() { return text; }
 	}
 
@@ -172,7 +171,6 @@ namespace UnityEngine
 			string f = Find(path, systemTypeInstance);
 			return f == null ? null : AssetFiles.Load(f, systemTypeInstance);
 		}
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 	}
 
 	// a bundle is the resource file itself (one resource a bundle)
@@ -188,12 +186,8 @@ namespace UnityEngine
 
 		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? new AssetBundle(path) : null; }
 
-		public Object mainAsset { get { return LoadAsset(Path.GetFileNameWithoutExtension(m_File)); } }
-
 		public bool Contains(string name) { return string.Equals(name, Path.GetFileNameWithoutExtension(m_File), StringComparison.OrdinalIgnoreCase) || string.Equals(name, Path.GetFileName(m_File), StringComparison.OrdinalIgnoreCase); }
 
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
 		{
 			if (m_Destroyed) return null;
@@ -227,20 +221,14 @@ namespace UnityEngine
 			else if (!File.Exists(m_File)) m_Error = "Couldn't open file " + m_File;
 			else m_Bytes = File.ReadAllBytes(m_File);
 		}
-		public WWW(string url, byte[] postData) : this(url) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { WWW w = new WWW(url); Caching.Keep(w, version); return w; }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
 
 		public string url { get { return m_Url; } }
 		public bool isDone { get { return Time.frameCount > m_Frame; } }
 		public override bool keepWaiting { get { return !isDone; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return m_Error; } }
 		public byte[] bytes { get { return m_Bytes ?? new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text
 		{
 			get
@@ -250,7 +238,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
 		}
-		public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
 		public AssetBundle assetBundle
 		{
 			get
@@ -259,7 +246,6 @@ namespace UnityEngine
 				return m_Bundle ?? (m_Bundle = new AssetBundle(m_File));
 			}
 		}
-		public Texture2D texture { get { return m_Bytes == null ? null : new Texture2D(4, 4); } }
 
 		public void Dispose() { }
 	}

@@ -14,13 +14,6 @@ namespace UnityEngine
 		public int sortingOrder;
 		public float scaleFactor = 1f;
 
-		private string m_SortingLayerName = "Default";
-		public string sortingLayerName
-		{
-			get { return m_SortingLayerName; }
-			set { m_SortingLayerName = value; sortingLayerID = SortingLayer.NameToID(value); }
-		}
-
 		// A root canvas covers the screen: its size is the screen's, divided by the CanvasScaler's scale; an
 		// overlay canvas also sits on the screen (world position = screen pixels).
 		protected virtual void OnEnable() { FitScreen(); }

@@ -36,16 +36,11 @@ namespace UnityEngine
 	{
 		internal bool m_Done;
 		public bool isDone { get { return m_Done; } }
-		public float progress { get { return m_Done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal Coroutines.Wait m_Wait;
 		internal object m_WaitObject;
@@ -82,10 +77,10 @@ namespace UnityEngine
 		}
 
 		// the first part runs now, as in Unity
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!CanStart(owner)) return null;
-			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			Coroutine co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			s_Running.Add(co);
 			Step(co);
@@ -200,19 +195,6 @@ namespace UnityEngine
 		{
 			if (routine == null || routine.m_Owner != owner) return;
 			Finish(routine);
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			if (routine == null) return;
-			foreach (Coroutine co in s_Running.ToArray())
-				if (co.m_Owner == owner && co.m_Routine == routine) Finish(co);
-		}
-
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (Coroutine co in s_Running.ToArray())
-				if (co.m_Owner == owner && co.m_MethodName == methodName) Finish(co);
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

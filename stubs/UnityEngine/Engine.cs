@@ -141,8 +141,7 @@ namespace UnityEngine
 				return null;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && !req.IsAbstract && go.GetComponent(req) == null) AddComponent(go, req, lifeCycle);
+				if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0, lifeCycle);
 			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null)
 			{
 				Debug.LogWarning("The component " + type.Name + " can't be added because " + go.name + " already contains the same component.");
@@ -294,7 +293,7 @@ namespace UnityEngine
 			try
 			{
 				object r = m.Invoke(c, args);
-				if (r is IEnumerator e && c is MonoBehaviour mb && !c.m_Destroyed) return Coroutines.Start(mb, e, m.Name);
+				if (r is IEnumerator e && c is MonoBehaviour mb && !c.m_Destroyed) return Coroutines.Start(mb, e);
 				return r;
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, c); }
@@ -448,6 +447,5 @@ namespace UnityEngine
 	{
 		public UnityException() { }
 		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
 }

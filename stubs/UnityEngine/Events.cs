@@ -21,13 +21,6 @@ namespace UnityEngine.Events
 			listeners.Add(d);
 		}
 
-		protected void Remove(Delegate d)
-		{
-			if (listeners == null || d == null) return;
-			int i = listeners.FindIndex(x => x.Equals(d));
-			if (i >= 0) listeners.RemoveAt(i);
-		}
-
 		/// <summary>A copy, so listeners added or removed while invoking take effect on the next Invoke.</summary>
 		protected Delegate[] Snapshot()
 		{
@@ -44,7 +37,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke()
 		{
 			foreach (var d in Snapshot()) ((UnityAction)d)();
@@ -55,7 +47,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0)
 		{
 			foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
@@ -66,7 +57,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
 		public void Invoke(T0 arg0, T1 arg1)
 		{
 			foreach (var d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);

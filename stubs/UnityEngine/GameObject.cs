@@ -19,10 +19,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, Engine.s_TemplateDepth == 0, false) { }
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		// inScene false: a template (prefab asset) outside the scene: no life cycle, not found.
 		internal GameObject(string name, bool inScene, bool rect)
@@ -51,7 +47,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		// in the scene, active in the hierarchy and not destroyed: takes part in the life cycle
 		internal bool IsLive { get { return m_InScene && !m_Destroyed && activeInHierarchy; } }
@@ -71,7 +66,6 @@ namespace UnityEngine
 			get { return m_Tag; }
 			set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
 		}
-		public bool CompareTag(string tag) { return m_Tag == tag; }
 
 		public int layer
 		{
@@ -82,7 +76,6 @@ namespace UnityEngine
 		public bool isStatic { get; set; }
 
 		// ---- components ----
-		public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType, true); }
 		public T AddComponent<T>() where T : Component { return (T)Engine.AddComponent(this, typeof(T), true); }
 
 		public Component GetComponent(Type type)
@@ -97,21 +90,7 @@ namespace UnityEngine
 				if (!c.m_Destroyed && c is T t) return t;
 			return default(T);
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> r = new List<Component>();
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && type.IsInstanceOfType(c)) r.Add(c);
-			return r.ToArray();
-		}
 		public T[] GetComponents<T>()
 		{
 			List<T> r = new List<T>();
@@ -125,20 +104,6 @@ namespace UnityEngine
 				if (!c.m_Destroyed && c is T t) results.Add(t);
 		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			if (!includeInactive && !activeInHierarchy) return null;
-			Component c = GetComponent(type);
-			if (c != null) return c;
-			foreach (Transform child in m_Transform.m_Children)
-			{
-				if (child.m_Destroyed) continue;
-				c = child.gameObject.GetComponentInChildren(type, includeInactive);
-				if (c != null) return c;
-			}
-			return null;
-		}
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
@@ -154,13 +119,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> r = new List<Component>();
-			CollectInChildren(r, includeInactive, c => type.IsInstanceOfType(c));
-			return r.ToArray();
-		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
@@ -168,7 +126,6 @@ namespace UnityEngine
 			GetComponentsInChildren(includeInactive, r);
 			return r.ToArray();
 		}
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			results.Clear();
@@ -187,17 +144,6 @@ namespace UnityEngine
 				child.gameObject.CollectInChildren(r, includeInactive, match);
 		}
 
-		public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-		public Component GetComponentInParent(Type type, bool includeInactive)
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
 		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
 		public T GetComponentInParent<T>(bool includeInactive)
 		{
@@ -209,22 +155,8 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> r = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				foreach (Component c in t.gameObject.m_Components)
-					if (!c.m_Destroyed && c is T x) r.Add(x);
-			}
-			return r.ToArray();
-		}
 
 		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -233,17 +165,6 @@ namespace UnityEngine
 				if (!c.m_Destroyed && Engine.SendMessageTo(c, methodName, value)) received = true;
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!activeInHierarchy) return;
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in m_Transform.m_Children.ToArray())
-				if (!child.m_Destroyed) child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// ---- find ----
@@ -294,9 +215,7 @@ namespace UnityEngine
 		}
 
 		int m_Mask;
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
 		public static int NameToLayer(string layerName)
@@ -316,11 +235,6 @@ namespace UnityEngine
 	{
 		static readonly List<string> s_Layers = new List<string> { "Default" };
 
-		int m_Id;
-		public int id { get { return m_Id; } }
-		public string name { get { return IDToName(m_Id); } }
-		public int value { get { return m_Id; } }
-
 		// sorting layers are added on first use of a name: ids are stable for the run
 		public static int NameToID(string name)
 		{
@@ -329,6 +243,5 @@ namespace UnityEngine
 			if (i < 0) { s_Layers.Add(name); i = s_Layers.Count - 1; }
 			return i;
 		}
-		public static string IDToName(int id) { return id >= 0 && id < s_Layers.Count ? s_Layers[id] : "<unknown layer>"; }
 	}
 }

@@ -31,9 +31,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_MouseUpFrame; }
 
 		public static bool GetKeyDown(KeyCode key) { return KeyThisFrame(key); }
-		public static bool GetKey(KeyCode key) { return KeyThisFrame(key); }
 
-		/// <summary>Stand-in only: the key goes down during the next frame (GetKeyDown and GetKey true then).</summary>
+		/// <summary>Stand-in only: the key goes down during the next frame (GetKeyDown true then).</summary>
 		public static void PressKey(KeyCode key)
 		{
 			s_KeyFrame[key] = Time.frameCount + 1;

@@ -17,11 +17,6 @@ namespace UnityEngine
 		public Vector2 normal;
 		public float distance;
 		public float fraction;
-
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	/// <summary>A 3D collider: it only holds enabled.</summary>
@@ -79,20 +74,6 @@ namespace UnityEngine
 		public Vector2 offset;
 
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
-
-		/// <summary>Axis-aligned box around the world shape.</summary>
-		public Bounds bounds
-		{
-			get
-			{
-				var s = GetShape();
-				Vector2 min, max;
-				s.Box(out min, out max);
-				return new Bounds((Vector3)((min + max) * 0.5f), (Vector3)(max - min));
-			}
-		}
-
-		public bool OverlapPoint(Vector2 point) { return GetShape().Contains(point); }
 
 		internal abstract Shape2D GetShape();
 
@@ -171,8 +152,6 @@ namespace UnityEngine
 			set { m_Points = value; }
 		}
 
-		public int pathCount { get { return 1; } }
-
 		private Vector2[] DefaultPoints()
 		{
 			Vector2 c, s;
@@ -216,22 +195,6 @@ namespace UnityEngine
 
 		private int EdgeCount { get { return pts.Length < 2 ? 0 : (closed ? pts.Length : pts.Length - 1); } }
 		private void Edge(int i, out Vector2 a, out Vector2 b) { a = pts[i]; b = pts[(i + 1) % pts.Length]; }
-
-		public void Box(out Vector2 min, out Vector2 max)
-		{
-			if (circle)
-			{
-				min = center - new Vector2(radius, radius);
-				max = center + new Vector2(radius, radius);
-				return;
-			}
-			min = max = pts.Length > 0 ? pts[0] : Vector2.zero;
-			foreach (var p in pts)
-			{
-				min = new Vector2(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y));
-				max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y));
-			}
-		}
 
 		public bool Contains(Vector2 p)
 		{
@@ -404,12 +367,6 @@ namespace UnityEngine
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
 		{
 			return SceneColliders(layerMask).FindAll(c => c.GetShape().Contains(point)).ToArray();
-		}
-
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			var all = OverlapPointAll(point, layerMask);
-			return all.Length > 0 ? all[0] : null;
 		}
 
 		// ---- the step (stand-in only: called once per frame by the engine loop) ----

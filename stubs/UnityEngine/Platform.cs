@@ -15,24 +15,10 @@ namespace UnityEngine
 
 		public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
 		public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : Engine.FrameTime * s_TimeScale; } }
-		public static float unscaledTime { get { return (float)s_Unscaled; } }
-		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		public static float timeSinceLevelLoad { get { return (float)s_Time; } }
 		// game time, not wall time: the host runs 30 frames for each game second
 		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static int renderedFrameCount { get { return s_FrameCount; } }
-		public static float timeScale
-		{
-			get { return s_TimeScale; }
-			set { s_TimeScale = value < 0f ? 0f : value; }
-		}
-		public static bool inFixedTimeStep { get { return s_InFixed; } }
 
 		internal static void BeginFrame()
 		{
@@ -58,9 +44,6 @@ namespace UnityEngine
 	{
 		static readonly object s_Lock = new object();
 
-		public static bool isDebugBuild { get { return true; } }
-		public static bool developerConsoleVisible { get; set; }
-
 		static void Write(LogType type, string message, string stack)
 		{
 			string mark = type == LogType.Log ? "[Log] " : type == LogType.Warning ? "[Warning] " : "[Error] ";
@@ -76,32 +59,14 @@ namespace UnityEngine
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 
 		public static void Log(object message) { Write(LogType.Log, Text(message), null); }
-		public static void Log(object message, Object context) { Write(LogType.Log, Text(message), null); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
-		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message), null); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
 		public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), null); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
 		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context)
 		{
 			if (exception == null) return;
 			Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
 		}
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Text(message), null); }
-		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 
 	public static class Application
@@ -155,18 +120,8 @@ namespace UnityEngine
 			}
 			set { s_Persistent = value; PlayerPrefs.Reload(); }
 		}
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 
-		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get { return true; } }
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
-		public static string version { get; set; } = "1.0";
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "";
-		public static string identifier { get; set; } = "com.game";
-		public static string bundleIdentifier { get { return identifier; } }
 
 		// Quit stops the host's loop
 		public static bool quitRequested { get; set; }
@@ -183,19 +138,12 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get; set; } = "device-0001";
-		public static string deviceModel { get; set; } = "Phone";
-		public static string deviceName { get; set; } = "Phone";
-		public static string operatingSystem { get; set; } = "Android OS 7.0 / API-24";
-		public static int systemMemorySize { get; set; } = 2048;
 	}
 
 	public static class Screen
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 320f;
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
 	}
 
 	// kept as lines "key<TAB>type<TAB>value" in a file in Application.persistentDataPath, written on each Set
@@ -258,12 +206,9 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
@@ -275,9 +220,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool isLoaded { get { return true; } }
-		public int buildIndex { get { return 0; } }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 
 		// the scene's roots in order; objects marked DontDestroyOnLoad live in another scene, as in Unity
 		public GameObject[] GetRootGameObjects()

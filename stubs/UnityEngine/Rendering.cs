@@ -62,20 +62,9 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 	}
 
-	public class RenderTexture : Texture
-	{
-		public int depth;
-		public RenderTexture(int width, int height, int depth)
-		{
-			m_Width = width;
-			m_Height = height;
-			this.depth = depth;
-		}
-	}
+	public class RenderTexture : Texture { }
 
 	public class Sprite : Object
 	{
@@ -84,7 +73,6 @@ namespace UnityEngine
 		/// <summary>In pixels from the rect's bottom left.</summary>
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
-		public Rect textureRect { get { return rect; } }
 
 		/// <summary>Local bounds: the rect in units, around the pivot.</summary>
 		public Bounds bounds
@@ -110,31 +98,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Shader : Object
-	{
-		public static Shader Find(string name)
-		{
-			var s = new Shader();
-			s.name = name;
-			return s;
-		}
-	}
+	public class Shader : Object { }
 
 	public class Material : Object
 	{
-		public Shader shader;
-		public Color color = Color.white;
-		public Texture mainTexture;
-
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source)
-		{
-			if (source == null) return;
-			shader = source.shader;
-			color = source.color;
-			mainTexture = source.mainTexture;
-			name = source.name;
-		}
+		// AssetFiles.Make creates a .mat file's material through this constructor
+		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 	}
 
 	public class Mesh : Object { }
@@ -153,28 +122,11 @@ namespace UnityEngine
 			get { return m_SortingLayerName; }
 			set { m_SortingLayerName = value; sortingLayerID = SortingLayer.NameToID(value); }
 		}
-
-		/// <summary>The renderer's own copy of its material, made on first use as in Unity.</summary>
-		public Material material
-		{
-			get
-			{
-				if (sharedMaterial != null && !m_OwnMaterial)
-				{
-					sharedMaterial = new Material(sharedMaterial);
-					m_OwnMaterial = true;
-				}
-				return sharedMaterial;
-			}
-			set { sharedMaterial = value; m_OwnMaterial = true; }
-		}
-		[NonSerialized] private bool m_OwnMaterial;
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -183,18 +135,11 @@ namespace UnityEngine
 	{
 		private Vector3[] m_Positions = new Vector3[2];
 
-		public int positionCount
-		{
-			get { return m_Positions.Length; }
-			set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-		}
-
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
 	}
 
 	public static class GL
 	{
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
 	}
 }

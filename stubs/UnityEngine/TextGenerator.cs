@@ -29,7 +29,6 @@ namespace UnityEngine
 		private float m_Height;
 
 		public IList<UICharInfo> characters { get { return m_Characters; } }
-		public int characterCount { get { return m_Characters.Count; } }
 		public int lineCount { get { return m_LineCount; } }
 
 		public static float CharWidth(char c, int fontSize)

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the event system (UnityEngine.EventSystems). It takes the host's
-// pointer and typing commands (PointerDown, PointerUp, Click, Type, Deselect are stand-in only) and
+// pointer and typing commands (PointerDown, PointerUp, Click, Type are stand-in only) and
 // delivers them to the handlers as Unity's input module does.
 using System;
 using System.Collections.Generic;
@@ -16,16 +16,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		private readonly EventSystem m_EventSystem;
-		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public void Reset() { used = false; }
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-		}
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -33,7 +24,6 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position;
 		public Vector2 pressPosition;
-		public Vector2 delta;
 		public GameObject pointerPress;
 		public GameObject rawPointerPress;
 		public GameObject lastPress;
@@ -104,8 +94,6 @@ namespace UnityEngine.EventSystems
 		[NonSerialized] private GameObject m_CurrentSelected;
 		[NonSerialized] private PointerEventData m_Press;
 		[NonSerialized] private GameObject m_PressTarget;
-
-		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 
 		protected virtual void Awake()
 		{
@@ -286,12 +274,6 @@ namespace UnityEngine.EventSystems
 			field.TypeText(text ?? "");
 			field.EndEdit();
 			return true;
-		}
-
-		/// <summary>Stand-in only: nothing is selected any more (the old selection gets OnDeselect).</summary>
-		public void Deselect()
-		{
-			SetSelectedGameObject(null);
 		}
 	}
 }

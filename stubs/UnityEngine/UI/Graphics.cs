@@ -8,7 +8,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public Material material;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
@@ -60,17 +59,6 @@ namespace UnityEngine.UI
 		{
 			get { return new TextGenerator().GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)); }
 		}
-
-		/// <summary>Height of the text wrapped in the rect's width (plain estimate).</summary>
-		public float preferredHeight
-		{
-			get
-			{
-				RectTransform rt = rectTransform;
-				Vector2 size = rt != null ? new Vector2(rt.rect.width, 0) : Vector2.zero;
-				return new TextGenerator().GetPreferredHeight(m_Text, GetGenerationSettings(size));
-			}
-		}
 	}
 
 	public class Image : MaskableGraphic
@@ -79,17 +67,9 @@ namespace UnityEngine.UI
 
 		public Sprite sprite;
 		public Type type = Type.Simple;
-
-		[SerializeField] private float m_FillAmount = 1f;
-		public float fillAmount
-		{
-			get { return m_FillAmount; }
-			set { m_FillAmount = Mathf.Clamp01(value); }
-		}
 	}
 
 	public class RawImage : MaskableGraphic
 	{
-		public Texture texture;
 	}
 }

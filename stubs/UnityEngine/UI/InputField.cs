@@ -31,9 +31,7 @@ namespace UnityEngine.UI
 		[NonSerialized] private bool m_SelectAllOnType;
 		[NonSerialized] private int m_CaretPosition;
 
-		public bool isFocused { get { return m_Focused; } }
 		public int selectionFocusPosition { get { return m_CaretPosition; } set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); } }
-		public int caretPosition { get { return m_CaretPosition; } set { selectionFocusPosition = value; } }
 
 		public int characterLimit
 		{

@@ -37,7 +37,6 @@ namespace UnityEngine.UI
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
-		public float spacing;
 	}
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -45,7 +44,6 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class LayoutElement : UIBehaviour
 	{
-		public float preferredWidth = -1;
 		public float preferredHeight = -1;
 	}
 }

@@ -94,7 +94,6 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-		public Graphic graphic;
 		[SerializeField] private ToggleGroup m_Group;
 		[SerializeField] private bool m_IsOn;
 		public ToggleEvent onValueChanged = new ToggleEvent();
@@ -201,19 +200,11 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged = new SliderEvent();
 
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
 
 		public float value
 		{
 			get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
 			set { Set(value, true); }
-		}
-
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
 		}
 
 		private void Set(float input, bool sendCallback)
@@ -233,8 +224,6 @@ namespace UnityEngine.UI
 
 		public RectTransform content;
 		public RectTransform viewport;
-		public bool horizontal = true;
-		public bool vertical = true;
 		[SerializeField] private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
@@ -253,12 +242,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_NormalizedPosition.y; }
 			set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-		}
-
-		public float horizontalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.x; }
-			set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
 		}
 	}
 }
