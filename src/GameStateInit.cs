@@ -12,9 +12,6 @@ public class GameStateInit : GameStateBase
 
     public override void onEnter()
     {
-        if (UIManager.instance != null)
-        {
-            UIManager.instance.showLoading();
-        }
+        UIManager.instance.showLoading();
     }
 }

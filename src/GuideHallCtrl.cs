@@ -139,10 +139,10 @@ public class GuideHallCtrl : MonoBehaviour
     }
     void onJoinGuideRoom()
     {
-        // The starter tank and the first camp for the practice match, passed to the simulated player data.
-        int tankID = 1;
-        int camp = 1;
-        RoomInfoMgr.Instance.simulateGuidePlayerData(tankID, camp);
+        // Fixed map and mode values for the practice match, passed to the simulated player data.
+        int map_uid = 1;
+        int mode_id = 1;
+        RoomInfoMgr.Instance.simulateGuidePlayerData(map_uid, mode_id);
 
     }
 }

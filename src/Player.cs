@@ -140,9 +140,7 @@ public class Player : MonoBehaviour
 
     public bool IsMainRole()
     {
-        if (KBEngine.KBEngineApp.app == null)
-            return false;
-        return playerID == KBEngine.KBEngineApp.app.entity_id;
+        return RoomManager.instance.isSelf(playerID);
     }
 
     public float getMoveSpeed()

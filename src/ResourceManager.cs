@@ -29,7 +29,7 @@ public class ResourceManager : MonoBehaviour
     // 读取资源包列表
     public IEnumerator init()
     {
-        WWW www = new WWW("file://" + Application.streamingAssetsPath + "/" + manifestName);
+        WWW www = new WWW(getResourceRealPath(manifestName));
         yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {

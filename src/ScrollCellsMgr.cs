@@ -15,25 +15,15 @@ public abstract class ScrollCellsMgr<TCell> : MonoBehaviour where TCell : Scroll
     public RectTransform content;           // null: the ScrollRect's content
     public TCell cellTemplate = new TCell();
     public Func<TCell, int, TCell> onDataSourceAdapterHandler;
+    public int cellsCount;
 
-    private int m_cellsCount;
     private ScrollRect scrollRect;
     private bool inited;
     private Dictionary<int, TCell> usedCells = new Dictionary<int, TCell>();
     private List<TCell> freedCells = new List<TCell>();
 
-    public int cellsCount
-    {
-        get { return m_cellsCount; }
-        set { m_cellsCount = Mathf.Max(0, value); }
-    }
-
     public void initData()
     {
-        if (cellTemplate == null)
-        {
-            cellTemplate = new TCell();
-        }
         if (inited)
         {
             return;
@@ -114,7 +104,7 @@ public abstract class ScrollCellsMgr<TCell> : MonoBehaviour where TCell : Scroll
         int cols = getColumns();
         if (content != null)
         {
-            content.sizeDelta = new Vector2(content.sizeDelta.x, (m_cellsCount + cols - 1) / cols * cellsSize.y);
+            content.sizeDelta = new Vector2(content.sizeDelta.x, (cellsCount + cols - 1) / cols * cellsSize.y);
         }
         int first, last;
         getVisibleRange(cols, out first, out last);
@@ -223,7 +213,7 @@ public abstract class ScrollCellsMgr<TCell> : MonoBehaviour where TCell : Scroll
     void getVisibleRange(int cols, out int first, out int last)
     {
         first = 0;
-        last = m_cellsCount - 1;
+        last = cellsCount - 1;
         RectTransform viewport = getViewport();
         if (viewport == null || content == null || viewport.rect.height <= 0 || cellsSize.y <= 0)
         {

@@ -30,14 +30,6 @@ public class SkillCache : MonoBehaviour
         instance = this;
     }
 
-    void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
-        }
-    }
-
     public SkillCacheInfo getSkillPrefabObj(uint skillID)
     {
         SkillCacheInfo info;

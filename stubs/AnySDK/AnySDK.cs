@@ -1,9 +1,7 @@
 // Stand-in for the AnySDK framework (anysdk): the channel query, and in-app purchase, which is not rebuilt:
 // every purchase answers unpaid (the listener gets IAP_RESULT_FAIL) unless a test let the next one succeed.
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 
@@ -103,34 +101,25 @@ namespace anysdk
 				result["msg"] = "{}";
 			}
 			Debug.Log("AnySDK payForProduct " + productId + ": " + (paid ? "paid (set by a test)" : "unpaid"));
-			if (listener != null)
-				listener.StartCoroutine(answer(listener, listenerMethod, result.ToJson()));
+			listener.StartCoroutine(answer(listener, listenerMethod, result.ToJson()));
 		}
 
 		private static IEnumerator answer(MonoBehaviour target, string method, string msg)
 		{
 			yield return null;
-			MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-				null, new Type[] { typeof(string) }, null);
-			if (m != null)
-				m.Invoke(target, new object[] { msg });
+			target.gameObject.SendMessage(method, msg, SendMessageOptions.RequireReceiver);
 		}
 	}
 
 	public static class AnySDKUtil
 	{
-		/// <summary>Reads a result text (a JSON object) into its members; object or array members stay JSON text.</summary>
+		/// <summary>Reads a result text (a JSON object of strings) into its members.</summary>
 		public static Dictionary<string, string> stringToDictionary(string text)
 		{
 			Dictionary<string, string> dict = new Dictionary<string, string>();
 			JsonData data = JsonMapper.ToObject(text);
-			if (!data.IsObject)
-				return dict;
 			foreach (string key in data.Keys)
-			{
-				JsonData value = data[key];
-				dict[key] = value == null ? null : value.IsString ? (string)value : value.ToJson();
-			}
+				dict[key] = (string)data[key];
 			return dict;
 		}
 	}

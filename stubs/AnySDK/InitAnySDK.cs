@@ -1,5 +1,5 @@
 // Stand-in for the AnySDK starter (InitAnySDK, the class the SDK ships to start its framework and plugins):
-// there is nothing to start; the first call makes the framework's instances and logs it.
+// there is nothing to start; the first call logs the channel.
 using UnityEngine;
 
 public class InitAnySDK
@@ -11,8 +11,6 @@ public class InitAnySDK
 		if (instance == null)
 		{
 			instance = new InitAnySDK();
-			anysdk.AnySDK.getInstance();
-			anysdk.AnySDKIAP.getInstance();
 			Debug.Log("AnySDK started, channel " + anysdk.AnySDK.getInstance().getChannelId());
 		}
 		return instance;

@@ -38,9 +38,9 @@ namespace DG.Tweening
 		}
 
 		/// <summary>Kills the tweens whose target is this component.</summary>
-		public static int DOKill(this Component target, bool complete = false)
+		public static int DOKill(this Component target)
 		{
-			return DOTween.Kill(target, complete);
+			return DOTween.Kill(target);
 		}
 	}
 

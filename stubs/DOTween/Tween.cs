@@ -11,7 +11,6 @@ namespace DG.Tweening
 	/// <summary>The easing curves the code uses; OutQuad is the default of every new tween.</summary>
 	public enum Ease
 	{
-		Linear,
 		OutQuad,
 		OutBounce
 	}
@@ -61,22 +60,22 @@ namespace DG.Tweening
 				delayLeft = value;
 		}
 
-		/// <summary>Advances by dt seconds; returns false when the tween is over.</summary>
-		internal bool Advance(float dt)
+		/// <summary>Advances by dt seconds.</summary>
+		internal void Advance(float dt)
 		{
 			if (!active)
-				return false;
+				return;
 			// A tween whose target was destroyed dies quietly.
 			if (target is UnityEngine.Object o && o == null)
 			{
 				active = false;
-				return false;
+				return;
 			}
 			if (delayLeft > 0f)
 			{
 				delayLeft -= dt;
 				if (delayLeft > 0f)
-					return true;
+					return;
 				dt = -delayLeft;
 				delayLeft = 0f;
 			}
@@ -89,11 +88,7 @@ namespace DG.Tweening
 			float f = duration <= 0f ? 1f : Mathf.Min(elapsed / duration, 1f);
 			Apply(Evaluate(ease, f));
 			if (f >= 1f)
-			{
 				Finish();
-				return false;
-			}
-			return true;
 		}
 
 		/// <summary>Stops the tween; with complete it first jumps to the end and calls OnComplete.</summary>
@@ -117,16 +112,8 @@ namespace DG.Tweening
 		private void Finish()
 		{
 			active = false;
-			if (onComplete == null)
-				return;
-			try
-			{
+			if (onComplete != null)
 				onComplete();
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-			}
 		}
 
 		/// <summary>Reads the start value (when the delay is over).</summary>
@@ -139,8 +126,6 @@ namespace DG.Tweening
 		{
 			switch (ease)
 			{
-			case Ease.Linear:
-				return t;
 			case Ease.OutBounce:
 				if (t < 1f / 2.75f)
 					return 7.5625f * t * t;

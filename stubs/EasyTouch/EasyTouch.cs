@@ -12,7 +12,6 @@ namespace HedgehogTeam.EasyTouch
 public class BaseFinger
 {
 	public Vector2 startPosition;
-	public Vector2 position;
 	public Vector2 deltaPosition;
 }
 
@@ -31,7 +30,6 @@ public class EasyTouch : MonoBehaviour
 
 	public enum SwipeDirection
 	{
-		None,
 		Left,
 		Right
 	}
@@ -53,12 +51,6 @@ public class EasyTouch : MonoBehaviour
 	private void Awake()
 	{
 		instance = this;
-	}
-
-	private void OnDestroy()
-	{
-		if (instance == this)
-			instance = null;
 	}
 
 	public static void SetEnabled(bool enable)
@@ -97,12 +89,9 @@ public class EasyTouch : MonoBehaviour
 	{
 		if (instance == null || !instance.enable || !instance.enabled || !instance.gameObject.activeInHierarchy)
 			return;
-		Vector2 start = new Vector2(Screen.width / 2f, Screen.height / 2f);
-		Vector2 delta = dir == SwipeDirection.Left ? new Vector2(-300f, 0f) : dir == SwipeDirection.Right ? new Vector2(300f, 0f) : Vector2.zero;
 		Gesture gesture = new Gesture();
-		gesture.startPosition = start;
-		gesture.position = start + delta;
-		gesture.deltaPosition = delta;
+		gesture.startPosition = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		gesture.deltaPosition = new Vector2(dir == SwipeDirection.Left ? -300f : 300f, 0f);
 		gesture.swipe = dir;
 		if (On_SwipeStart != null)
 			On_SwipeStart(gesture);

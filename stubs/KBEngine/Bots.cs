@@ -183,10 +183,6 @@ namespace KBEngine
 			});
 		}
 
-		void botsRoomChanged(Room r)
-		{
-		}
-
 		/// <summary>Rules 6 and 7, when a player logs in.</summary>
 		void botsPlayerLogin(Account player)
 		{

@@ -21,10 +21,6 @@ namespace KBEngine
 		internal bool inited = false;
 		internal Dictionary<string, object> defpropertys = new Dictionary<string, object>();
 
-		public Entity()
-		{
-		}
-
 		public virtual void __init__()
 		{
 		}
@@ -56,12 +52,12 @@ namespace KBEngine
 
 		public void baseCall(string methodname, params object[] arguments)
 		{
-			KBEngineApp.app.sendCall(this, false, methodname, arguments ?? new object[0]);
+			KBEngineApp.app.sendCall(this, false, methodname, arguments);
 		}
 
 		public void cellCall(string methodname, params object[] arguments)
 		{
-			KBEngineApp.app.sendCall(this, true, methodname, arguments ?? new object[0]);
+			KBEngineApp.app.sendCall(this, true, methodname, arguments);
 		}
 
 		/// <summary>A property value from the server: stored, then set_name(old) is called once the entity is initialised.</summary>
@@ -73,7 +69,7 @@ namespace KBEngine
 				return;
 
 			MethodInfo m = GetType().GetMethod("set_" + name);
-			if (m != null && m.GetParameters().Length == 1)
+			if (m != null)
 				Event.invoke(this, m, new object[] { old }, "set_" + name);
 		}
 	}

@@ -138,7 +138,7 @@ namespace KBEngine
 				EventObj eobj = new EventObj();
 				eobj.info = p;
 				eobj.name = eventname;
-				eobj.args = args ?? new object[0];
+				eobj.args = args;
 				fired.AddLast(eobj);
 			}
 		}
@@ -146,8 +146,7 @@ namespace KBEngine
 		static void process(Dictionary<string, List<Pair>> events, LinkedList<EventObj> fired)
 		{
 			// Events fired by the handlers themselves are delivered in the same pump, after the ones before them.
-			int guard = 100000;
-			while (fired.Count > 0 && guard-- > 0)
+			while (fired.Count > 0)
 			{
 				EventObj eobj = fired.First.Value;
 				fired.RemoveFirst();
@@ -161,27 +160,19 @@ namespace KBEngine
 			}
 		}
 
-		/// <summary>Calls method on obj with args converted to its parameter types; errors are logged, not thrown.</summary>
-		internal static bool invoke(object obj, MethodInfo method, object[] args, string what)
+		/// <summary>Calls method on obj with args converted to its parameter types; what the method throws is logged.</summary>
+		internal static void invoke(object obj, MethodInfo method, object[] args, string what)
 		{
 			ParameterInfo[] ps = method.GetParameters();
 			if (ps.Length != args.Length)
 			{
 				Debug.LogError(what + ": " + method.DeclaringType.Name + "." + method.Name + " takes " + ps.Length + " arguments, got " + args.Length);
-				return false;
+				return;
 			}
 
 			object[] callArgs = new object[args.Length];
-			try
-			{
-				for (int i = 0; i < args.Length; i++)
-					callArgs[i] = convert(args[i], ps[i].ParameterType);
-			}
-			catch (Exception e)
-			{
-				Debug.LogError(what + ": " + method.DeclaringType.Name + "." + method.Name + " bad arguments: " + e.Message);
-				return false;
-			}
+			for (int i = 0; i < args.Length; i++)
+				callArgs[i] = convert(args[i], ps[i].ParameterType);
 
 			try
 			{
@@ -190,15 +181,8 @@ namespace KBEngine
 			catch (TargetInvocationException e)
 			{
 				Debug.LogError(what + ": " + method.DeclaringType.Name + "." + method.Name + " threw:");
-				Debug.LogException(e.InnerException ?? e);
-				return false;
+				Debug.LogException(e.InnerException);
 			}
-			catch (Exception e)
-			{
-				Debug.LogError(what + ": " + method.DeclaringType.Name + "." + method.Name + " failed: " + e.Message);
-				return false;
-			}
-			return true;
 		}
 
 		/// <summary>Numeric arguments whose type differs from the parameter's are converted as a cast would.</summary>

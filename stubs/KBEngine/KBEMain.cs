@@ -16,29 +16,14 @@ namespace KBEngine
 
 		void Start()
 		{
-			string ip = "127.0.0.1";
-			int port = 20013;
-			if (GlobalConfig.instance != null)
-			{
-				ip = GlobalConfig.instance.debugServerIP;
-				port = GlobalConfig.instance.debugServerPort;
-			}
-			gameapp = new KBEngineApp(ip, port);
+			gameapp = new KBEngineApp(GlobalConfig.instance.debugServerIP, GlobalConfig.instance.debugServerPort);
 		}
 
 		void Update()
 		{
 			Event.processInEvents();
-			if (gameapp != null)
-				gameapp.process();
+			gameapp.process();
 			Event.processOutEvents();
-		}
-
-		void OnDestroy()
-		{
-			if (gameapp != null)
-				gameapp.destroy();
-			gameapp = null;
 		}
 	}
 }

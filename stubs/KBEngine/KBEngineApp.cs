@@ -17,9 +17,6 @@ namespace KBEngine
 		public string playerName = "";
 
 		public string username = "";
-		public string password = "";
-		public string ip = "127.0.0.1";
-		public int port = 20013;
 		public string clientVersion = "1.0.0";
 		public string clientScriptVersion = "1.0.0";
 
@@ -47,8 +44,6 @@ namespace KBEngine
 			if (app != null)
 				app.destroy();
 			app = this;
-			this.ip = ip;
-			this.port = port;
 			server = new ServerStandIn(this);
 			Event.registerIn("login", this, "login");
 			Event.registerIn("reLoginBaseapp", this, "reLoginBaseapp");
@@ -96,7 +91,6 @@ namespace KBEngine
 		public void login(string username, string password, byte[] datas)
 		{
 			this.username = username;
-			this.password = password;
 			clearEntities();
 			connected = true;
 			Event.fireOut("onConnectStatus", new object[] { true });
@@ -114,7 +108,6 @@ namespace KBEngine
 			}
 			connected = true;
 			Event.fireOut("onConnectStatus", new object[] { true });
-			server.relogin(username);
 		}
 
 		/// <summary>Stand-in only: cuts the connection as a network drop would.</summary>
@@ -123,7 +116,6 @@ namespace KBEngine
 			if (!connected)
 				return;
 			connected = false;
-			server.clientDropped();
 			Event.fireOut("onDisableConnect", new object[] { });
 		}
 
@@ -146,25 +138,9 @@ namespace KBEngine
 		// ---- what the server stand-in's messages do on the client ----
 
 		/// <summary>The server created an entity for this client: properties first, then __init__.</summary>
-		internal Entity createEntity(string className, int id, Dictionary<string, object> props, bool isPlayer)
+		internal void createEntity(string className, int id, Dictionary<string, object> props, bool isPlayer)
 		{
-			Entity old;
-			if (entities.TryGetValue(id, out old))
-			{
-				foreach (KeyValuePair<string, object> kv in props)
-					old.setDefinedProperty(kv.Key, kv.Value);
-				if (isPlayer)
-					entity_id = id;
-				return old;
-			}
-
-			Type t = typeof(Entity).Assembly.GetType("KBEngine." + className);
-			if (t == null)
-			{
-				Debug.LogError("KBEngineApp::createEntity: no entity class KBEngine." + className);
-				return null;
-			}
-			Entity e = (Entity)Activator.CreateInstance(t);
+			Entity e = (Entity)Activator.CreateInstance(typeof(Entity).Assembly.GetType("KBEngine." + className));
 			e.id = id;
 			e.className = className;
 			foreach (KeyValuePair<string, object> kv in props)
@@ -172,16 +148,8 @@ namespace KBEngine
 			entities[id] = e;
 			if (isPlayer)
 				entity_id = id;
-			try
-			{
-				e.__init__();
-			}
-			catch (Exception ex)
-			{
-				Debug.LogException(ex);
-			}
+			e.__init__();
 			e.inited = true;
-			return e;
 		}
 
 		internal void enterWorld(int id, Vector3 position, Vector3 direction)
@@ -212,14 +180,7 @@ namespace KBEngine
 			if (e == null)
 				return;
 			leaveWorld(id);
-			try
-			{
-				e.onDestroy();
-			}
-			catch (Exception ex)
-			{
-				Debug.LogException(ex);
-			}
+			e.onDestroy();
 			entities.Remove(id);
 			if (entity_id == id)
 				entity_id = 0;
@@ -251,11 +212,6 @@ namespace KBEngine
 			Entity e = findEntity(id);
 			if (e != null)
 				e.setDefinedProperty(name, value);
-		}
-
-		internal void fireOut(string name, params object[] args)
-		{
-			Event.fireOut(name, args);
 		}
 	}
 }

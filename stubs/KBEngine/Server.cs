@@ -9,7 +9,6 @@ namespace KBEngine
 	using System.Collections.Generic;
 	using System.IO;
 	using System.Reflection;
-	using LitJson;
 	using UnityEngine;
 
 	public partial class ServerStandIn
@@ -108,13 +107,11 @@ namespace KBEngine
 		List<KeyValuePair<string, object[]>> requests = new List<KeyValuePair<string, object[]>>();
 		List<Action> pending = new List<Action>();
 		List<Timer> timers = new List<Timer>();
-		Dictionary<string, JsonData> tables = new Dictionary<string, JsonData>();
 
 		public ServerStandIn(KBEngineApp client)
 		{
 			this.client = client;
 			load();
-			initBots();
 		}
 
 		// ---------------- frame ----------------
@@ -168,8 +165,6 @@ namespace KBEngine
 		/// <summary>A remote call from the client: base methods are answered by base_NAME, cell methods by cell_NAME.</summary>
 		internal void receive(int entityId, bool cell, string method, object[] args)
 		{
-			if (cur == null)
-				return;
 			object[] full = new object[args.Length + 1];
 			full[0] = entityId;
 			Array.Copy(args, 0, full, 1, args.Length);
@@ -237,26 +232,29 @@ namespace KBEngine
 
 		void doLogin(string account, string password, string playerName, string clientVersion, string clientScriptVersion)
 		{
+			// the bots start with the first login, when the client has loaded the data tables their accounts need
+			if (bots.Count == 0)
+				initBots();
 			if (store.serverVersion != null && store.serverVersion != clientVersion)
 			{
-				client.fireOut("onVersionNotMatch", clientVersion, store.serverVersion);
+				Event.fireOut("onVersionNotMatch", clientVersion, store.serverVersion);
 				return;
 			}
 			if (store.serverScriptVersion != null && store.serverScriptVersion != clientScriptVersion)
 			{
-				client.fireOut("onScriptVersionNotMatch", clientScriptVersion, store.serverScriptVersion);
+				Event.fireOut("onScriptVersionNotMatch", clientScriptVersion, store.serverScriptVersion);
 				return;
 			}
 			if (string.IsNullOrEmpty(account))
 			{
-				client.fireOut("onLoginFailed", KBEngineApp.ERR_NAME);
+				Event.fireOut("onLoginFailed", KBEngineApp.ERR_NAME);
 				return;
 			}
 
 			Account acc = findAccount(account);
 			if (acc != null && acc.password != password)
 			{
-				client.fireOut("onLoginFailed", KBEngineApp.ERR_NAME_PASSWORD);
+				Event.fireOut("onLoginFailed", KBEngineApp.ERR_NAME_PASSWORD);
 				return;
 			}
 			if (acc == null)
@@ -265,7 +263,7 @@ namespace KBEngine
 			if (cur != null)
 				sessionEnd();
 
-			client.fireOut("onLoginBaseapp");
+			Event.fireOut("onLoginBaseapp");
 			cur = new Session();
 			cur.acc = acc;
 			cur.entityId = newEntityId();
@@ -306,16 +304,6 @@ namespace KBEngine
 		internal bool canRelogin(string account)
 		{
 			return store.acceptRelogin && cur != null && cur.acc.account == account;
-		}
-
-		/// <summary>The client is back after a drop with the same entities; the hall (reloginHall) or the battle
-		/// (reloginBattle: the tanks enter again) is pushed when the client asks.</summary>
-		internal void relogin(string account)
-		{
-		}
-
-		internal void clientDropped()
-		{
 		}
 
 		/// <summary>A player is online (after login): friends hear of it.</summary>
@@ -362,8 +350,10 @@ namespace KBEngine
 			a.name = name;
 			a.dbid = store.nextDBID++;
 			a.showid = a.dbid;
-			foreach (UInt32 tankID in startTanks())
-				addTank(a, tankID);
+			List<int> tankIDs = new List<int>(table("TankDataInfoTable").Keys);
+			tankIDs.Sort();
+			for (int i = 0; i < START_TANK_COUNT; i++)
+				addTank(a, (UInt32)tankIDs[i]);
 			a.dailyTasks = newDailyTasks(a);
 			store.accounts.Add(a);
 			dirty = true;
@@ -379,20 +369,6 @@ namespace KBEngine
 			t.tankID = tankID;
 			a.tanks.Add(t);
 			dirty = true;
-		}
-
-		List<UInt32> startTanks()
-		{
-			List<int> ids = new List<int>();
-			foreach (JsonData row in rows("d_tankDataInfo", "TankDataInfoTable"))
-				ids.Add(I(row, "tankID"));
-			ids.Sort();
-			List<UInt32> r = new List<UInt32>();
-			for (int i = 0; i < ids.Count && i < START_TANK_COUNT; i++)
-				r.Add((UInt32)ids[i]);
-			if (r.Count == 0)
-				r.Add(1);
-			return r;
 		}
 
 		void pushTankList()
@@ -417,33 +393,14 @@ namespace KBEngine
 
 		void load()
 		{
-			store = new Store();
 			string path = accountsPath();
-			try
-			{
-				if (File.Exists(path))
-					store = System.Text.Json.JsonSerializer.Deserialize<Store>(File.ReadAllText(path), jsonOptions()) ?? new Store();
-			}
-			catch (Exception e)
-			{
-				Debug.LogError("server stand-in: cannot read " + path + ": " + e.Message);
-				store = new Store();
-			}
+			store = File.Exists(path) ? System.Text.Json.JsonSerializer.Deserialize<Store>(File.ReadAllText(path), jsonOptions()) : new Store();
 		}
 
 		void save()
 		{
 			dirty = false;
-			string path = accountsPath();
-			try
-			{
-				Directory.CreateDirectory(Path.GetDirectoryName(path));
-				File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(store, jsonOptions()));
-			}
-			catch (Exception e)
-			{
-				Debug.LogError("server stand-in: cannot write " + path + ": " + e.Message);
-			}
+			File.WriteAllText(accountsPath(), System.Text.Json.JsonSerializer.Serialize(store, jsonOptions()));
 		}
 
 		static System.Text.Json.JsonSerializerOptions jsonOptions()
@@ -454,82 +411,11 @@ namespace KBEngine
 			return o;
 		}
 
-		// ---------------- data tables (the same files the client reads) ----------------
+		// ---------------- data tables (the client's, as TableDataManager loaded them) ----------------
 
-		JsonData table(string file)
+		static Dictionary<int, object> table(string tableName)
 		{
-			JsonData d;
-			if (tables.TryGetValue(file, out d))
-				return d;
-			d = null;
-			string dir = Application.streamingAssetsPath + "/art/datas/";
-			string path = dir + file + ".json";
-			if (!File.Exists(path))
-				path = dir + file.ToLower() + ".json";
-			try
-			{
-				if (File.Exists(path))
-					d = JsonMapper.ToObject(File.ReadAllText(path));
-			}
-			catch (Exception e)
-			{
-				Debug.LogError("server stand-in: cannot read " + path + ": " + e.Message);
-			}
-			tables[file] = d;
-			return d;
-		}
-
-		/// <summary>The rows of a table in a data file ({"TableName": {"key": row, ...}}).</summary>
-		List<JsonData> rows(string file, string tableName)
-		{
-			List<JsonData> r = new List<JsonData>();
-			JsonData d = table(file);
-			if (d == null || !d.IsObject || !d.ContainsKey(tableName))
-				return r;
-			JsonData t = d[tableName];
-			if (t.IsObject)
-			{
-				foreach (string key in t.Keys)
-					r.Add(t[key]);
-			}
-			else if (t.IsArray)
-			{
-				for (int i = 0; i < t.Count; i++)
-					r.Add(t[i]);
-			}
-			return r;
-		}
-
-		static bool has(JsonData row, string key)
-		{
-			return row != null && row.IsObject && row.ContainsKey(key);
-		}
-
-		static double D(JsonData row, string key, double def = 0)
-		{
-			if (!has(row, key))
-				return def;
-			JsonData v = row[key];
-			if (v.IsInt) return (int)v;
-			if (v.IsLong) return (long)v;
-			if (v.IsDouble) return (double)v;
-			double r;
-			if (v.IsString && double.TryParse((string)v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out r))
-				return r;
-			return def;
-		}
-
-		static int I(JsonData row, string key, int def = 0)
-		{
-			return (int)D(row, key, def);
-		}
-
-		static string S(JsonData row, string key)
-		{
-			if (!has(row, key))
-				return "";
-			JsonData v = row[key];
-			return v.IsString ? (string)v : v.ToJson();
+			return TableDataManager.instance.getTableData(tableName);
 		}
 	}
 }

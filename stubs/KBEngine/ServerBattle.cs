@@ -13,7 +13,6 @@ namespace KBEngine
 {
 	using System;
 	using System.Collections.Generic;
-	using LitJson;
 	using UnityEngine;
 
 	public partial class ServerStandIn
@@ -81,27 +80,28 @@ namespace KBEngine
 			return cur == null ? null : battleOf(cur.acc);
 		}
 
-		JsonData tankRow(UInt32 tankID)
+		TankDataInfo tankRow(UInt32 tankID)
 		{
-			return rows("d_tankDataInfo", "TankDataInfoTable").Find(r => I(r, "tankID") == (int)tankID);
+			return (TankDataInfo)table("TankDataInfoTable")[(int)tankID];
 		}
 
-		JsonData sceneRow(Room r)
+		/// <summary>The map the room chose, or (sceneid 0) one picked by the room's id.</summary>
+		SceneDataInfo sceneRow(Room r)
 		{
-			List<JsonData> scenes = rows("d_scenesTable", "ScenesTable");
-			JsonData row = scenes.Find(s => I(s, "sceneID") == r.sceneid);
-			if (row == null && scenes.Count > 0)
-				row = scenes[r.id % scenes.Count];
-			return row;
+			Dictionary<int, object> scenes = table("ScenesTable");
+			object row;
+			if (!scenes.TryGetValue(r.sceneid, out row))
+				row = new List<object>(scenes.Values)[r.id % scenes.Count];
+			return (SceneDataInfo)row;
 		}
 
 		void battleStart(Room r)
 		{
 			Battle b = new Battle();
 			b.room = r;
-			JsonData scene = sceneRow(r);
-			b.scene = scene == null ? "Stage_1" : S(scene, "resourceName");
-			b.sceneID = scene == null ? 0 : I(scene, "sceneID");
+			SceneDataInfo scene = sceneRow(r);
+			b.scene = scene.resourceAddr;
+			b.sceneID = scene.sceneID;
 			b.turnTime = r.roundSpeed == 1 ? TURN_TIME_FAST : TURN_TIME_SLOW;
 			Dictionary<int, int> perCamp = new Dictionary<int, int>();
 			foreach (Member m in r.players)
@@ -110,10 +110,9 @@ namespace KBEngine
 				f.acc = m.acc;
 				f.isBot = m.acc.isBot;
 				f.id = newEntityId();
-				f.tankID = m.tankID > 0 ? (UInt32)m.tankID : (m.acc.tanks.Count > 0 ? m.acc.tanks[0].tankID : 1);
+				f.tankID = m.tankID > 0 ? (UInt32)m.tankID : m.acc.tanks[0].tankID;
 				f.camp = (byte)m.camp;
-				JsonData row = tankRow(f.tankID);
-				f.maxHP = row == null ? 1000f : (float)D(row, "hp", 1000);
+				f.maxHP = tankRow(f.tankID).hp;
 				f.hp = f.maxHP;
 				f.side = Math.Max(0, m.camp - 1);
 				int n;
@@ -153,17 +152,17 @@ namespace KBEngine
 		/// <summary>[0, maxHP, moveDist, mainGunHurt, slaveGunHurt, rounderDelay, minGunAngle, maxGunAngle, maxObscaleAngle, moveCost] (EnumTankAttribute order).</summary>
 		List<object> tankAttrs(Fighter f)
 		{
-			JsonData row = tankRow(f.tankID);
+			TankDataInfo row = tankRow(f.tankID);
 			List<object> a = new List<object>();
 			a.Add(0f);
 			a.Add(f.maxHP);
-			a.Add((float)D(row, "moveDist", 2));
-			a.Add((float)D(row, "mainGunHurt", 300));
-			a.Add((float)D(row, "slaveGunHurt", 200));
+			a.Add(row.moveDist);
+			a.Add(row.mainGunHurt);
+			a.Add(row.vicGunHurt);
 			a.Add(0f);
-			a.Add((float)D(row, "minGunAngle", 10));
-			a.Add((float)D(row, "maxGunAngle", 80));
-			a.Add((float)D(row, "maxObscaleAngle", 45));
+			a.Add(row.minGunAngle);
+			a.Add(row.maxGunAngle);
+			a.Add(row.maxObscaleAngle);
 			a.Add(1f);
 			return a;
 		}
@@ -433,10 +432,8 @@ namespace KBEngine
 			float h;
 			if (ITEM_HURT.TryGetValue((int)skillID, out h))
 				return h;
-			JsonData row = tankRow(attacker.tankID);
-			if (row != null && I(row, "vicGun") == (int)skillID)
-				return (float)D(row, "slaveGunHurt", 200);
-			return row == null ? 300f : (float)D(row, "mainGunHurt", 300);
+			TankDataInfo row = tankRow(attacker.tankID);
+			return row.vicGun == (int)skillID ? row.vicGunHurt : row.mainGunHurt;
 		}
 
 		void cell_calHurt(int eid, Int32 attackerId, UInt32 skillID, List<object> dists, List<object> victims)
@@ -568,11 +565,6 @@ namespace KBEngine
 			createPlayer();
 			rebindMember();
 			battleDone(b);
-			upDailyAfterBattle();
-		}
-
-		void upDailyAfterBattle()
-		{
 			toClient("upDailyContinuWins");
 		}
 
@@ -658,14 +650,13 @@ namespace KBEngine
 			after(3.5f, () =>
 			{
 				if (b.turnSerial != serial) return;
-				JsonData row = tankRow(bot.tankID);
-				UInt32 skill = (UInt32)I(row, "mainGun", 1001);
+				UInt32 skill = (UInt32)tankRow(bot.tankID).mainGun;
 				Vector3 dir = new Vector3(t.pos.x < bot.pos.x ? -1f : 1f, 1f, 0f);
 				float power = 0.7f;
 				toEntity(bot.id, "onFire", skill, bot.pos, dir, power);
 				UInt64 ssid = ((UInt64)(UInt32)bot.id << 48) | ((UInt64)(++b.shotSerial) << 16);
 				// an AiTank has no onTankFire of its own: the shot goes out as the Tank's out-event with the bot's id
-				client.fireOut("onTankFire", bot.id, skill, bot.pos, dir, power, ssid);
+				Event.fireOut("onTankFire", bot.id, skill, bot.pos, dir, power, ssid);
 				Vector3 land = new Vector3(t.pos.x + (forward == 1 ? BOT_AIM_MISS : -BOT_AIM_MISS), t.pos.y, 0f);
 				after(2f, () =>
 				{

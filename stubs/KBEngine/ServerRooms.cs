@@ -5,7 +5,6 @@ namespace KBEngine
 {
 	using System;
 	using System.Collections.Generic;
-	using UnityEngine;
 
 	public partial class ServerStandIn
 	{
@@ -130,12 +129,11 @@ namespace KBEngine
 			return t;
 		}
 
-		/// <summary>Every player of the room hears of the change (the client by onRefreshTableInfo, bots by their rule).</summary>
+		/// <summary>The client hears of a change of its room by onRefreshTableInfo (the bots look each second).</summary>
 		void roomChanged(Room r)
 		{
 			if (cur != null && r.players.Exists(m => m.acc == cur.acc) && cur.className == "Player")
 				toClient("onRefreshTableInfo", tableInfo(r));
-			botsRoomChanged(r);
 		}
 
 		int freeSeat(Room r)
@@ -267,7 +265,7 @@ namespace KBEngine
 			roomChanged(r);
 		}
 
-		Member ownerOp(int roomID = 0)
+		Member ownerOp()
 		{
 			Room r = roomOf(cur.acc);
 			if (r == null || r.state == ROOM_GAMING || r.ownerID != cur.entityId)

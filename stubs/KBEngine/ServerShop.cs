@@ -1,6 +1,6 @@
 // Stand-in for the game server: the shop (tanks for diamonds, battle items for gold or the missing gold in
 // diamonds, gold for diamonds), selling bag items, auto-buy after a battle, the user config and paid
-// diamonds. Prices come from the data table d_shopTable (TankDataBuyTable, ItemDataTable, ResDataBuyTable).
+// diamonds. Prices come from the data tables TankDataBuyTable, ItemDataTable and ResDataBuyTable.
 // Part of ServerStandIn (see Server.cs).
 namespace KBEngine
 {
@@ -20,36 +20,17 @@ namespace KBEngine
 		const UInt32 SHOP_ITEM = 1;
 		const UInt32 SHOP_GOLD = 2;
 		// PackOperType and results
-		const UInt32 PACK_LOAD = 0;
 		const UInt32 PACK_CHANGE = 1;
 		const UInt32 PACK_OK = 0;
 		const UInt32 PACK_FAILED = 1;
-
-		JsonData shopRow(string tableName, string key, int id)
-		{
-			return rows("d_shopTable", tableName).Find(r => I(r, key, -1) == id);
-		}
 
 		/// <summary>The bag: 1-based slot -> item id (the package property's JSON).</summary>
 		SortedDictionary<int, int> bagOf(Account a)
 		{
 			SortedDictionary<int, int> bag = new SortedDictionary<int, int>();
-			try
-			{
-				JsonData d = JsonMapper.ToObject(string.IsNullOrEmpty(a.package) ? "{}" : a.package);
-				if (d.IsObject)
-				{
-					foreach (string k in d.Keys)
-					{
-						int slot;
-						if (int.TryParse(k, out slot))
-							bag[slot] = I(d[k], "item");
-					}
-				}
-			}
-			catch (Exception)
-			{
-			}
+			JsonData d = JsonMapper.ToObject(a.package);
+			foreach (string k in d.Keys)
+				bag[int.Parse(k)] = (int)d[k]["item"];
 			return bag;
 		}
 
@@ -113,8 +94,8 @@ namespace KBEngine
 			Account a = cur.acc;
 			if (buyType == SHOP_TANK)
 			{
-				JsonData row = shopRow("TankDataBuyTable", "tankID", (int)itemID);
-				if (row == null)
+				object row;
+				if (!table("TankDataBuyTable").TryGetValue((int)itemID, out row))
 				{
 					packResult(PACK_FAILED, MSG_FAILED);
 					return;
@@ -124,7 +105,7 @@ namespace KBEngine
 					packResult(PACK_FAILED, MSG_TANK_OWNED);
 					return;
 				}
-				UInt64 price = (UInt64)I(row, "price");
+				UInt64 price = ((tankDataBuyInfo)row).price;
 				if (a.cash < price)
 				{
 					packResult(PACK_FAILED, MSG_DIAMOND_LACK);
@@ -137,10 +118,10 @@ namespace KBEngine
 			}
 			else if (buyType == SHOP_ITEM)
 			{
-				JsonData row = shopRow("ItemDataTable", "item", (int)itemID);
+				object row;
 				SortedDictionary<int, int> bag = bagOf(a);
 				int slot = freeSlot(bag);
-				if (row == null)
+				if (!table("ItemDataTable").TryGetValue((int)itemID, out row))
 				{
 					packResult(PACK_FAILED, 0);
 					return;
@@ -150,7 +131,7 @@ namespace KBEngine
 					packResult(PACK_FAILED, MSG_BAG_FULL);
 					return;
 				}
-				if (!pay(a, (UInt64)I(row, "money"), useCash != 0))
+				if (!pay(a, ((ItemDataInfo)row).itemPrice, useCash != 0))
 					return;
 				bag[slot] = (int)itemID;
 				setBag(a, bag);
@@ -158,16 +139,16 @@ namespace KBEngine
 			}
 			else if (buyType == SHOP_GOLD)
 			{
-				JsonData row = shopRow("ResDataBuyTable", "resID", (int)itemID);
+				object found;
 				// real-money packs come only through payItem
-				if (row == null || I(row, "buyType") == 1)
+				if (!table("ResDataBuyTable").TryGetValue((int)itemID, out found) || ((resDataBuyInfo)found).buyType == 1)
 				{
 					packResult(PACK_FAILED, 0);
 					return;
 				}
-				// the price the client shows: price_en for English, price_cn otherwise
-				bool en = GlobalConfig.instance != null && GlobalConfig.instance.Language == LanguageType.en_US;
-				UInt64 price = (UInt64)(float)D(row, en ? "price_en" : "price_cn");
+				// the price the client shows (its table holds the one of its language)
+				resDataBuyInfo row = (resDataBuyInfo)found;
+				UInt64 price = (UInt64)row.price;
 				if (a.cash < price)
 				{
 					packResult(PACK_FAILED, MSG_DIAMOND_LACK);
@@ -204,10 +185,10 @@ namespace KBEngine
 		}
 
 		/// <summary>What a ResDataBuyTable row gives: getNum diamonds (getType 1) or gold.</summary>
-		void give(Account a, JsonData row)
+		void give(Account a, resDataBuyInfo row)
 		{
-			UInt64 n = (UInt64)I(row, "getNum");
-			if (I(row, "getType") == 1)
+			UInt64 n = row.getNum;
+			if (row.getType == 1)
 				setCash(a, a.cash + n);
 			else
 				setMoney(a, a.money + n);
@@ -223,11 +204,10 @@ namespace KBEngine
 				packResult(PACK_FAILED, 0);
 				return;
 			}
-			JsonData row = shopRow("ItemDataTable", "item", bag[slot]);
+			ItemDataInfo row = (ItemDataInfo)table("ItemDataTable")[bag[slot]];
 			bag.Remove(slot);
 			setBag(a, bag);
-			if (row != null)
-				setMoney(a, a.money + (UInt64)(I(row, "money") * SELL_RATE));
+			setMoney(a, a.money + (UInt64)(row.itemPrice * SELL_RATE));
 			packResult(PACK_OK, 0);
 		}
 
@@ -244,10 +224,10 @@ namespace KBEngine
 				int slot = i + 1;
 				if (!int.TryParse(ids[i], out id) || id <= 0 || (bag.ContainsKey(slot) && bag[slot] == id))
 					continue;
-				JsonData row = shopRow("ItemDataTable", "item", id);
-				if (row == null || a.money < (UInt64)I(row, "money"))
+				UInt64 price = ((ItemDataInfo)table("ItemDataTable")[id]).itemPrice;
+				if (a.money < price)
 					continue;
-				setMoney(a, a.money - (UInt64)I(row, "money"));
+				setMoney(a, a.money - price);
 				bag[slot] = id;
 				changed = true;
 			}
@@ -259,16 +239,7 @@ namespace KBEngine
 		void base_setUserConfig(int eid, string key, UInt32 val)
 		{
 			Account a = cur.acc;
-			JsonData d;
-			try
-			{
-				d = JsonMapper.ToObject(string.IsNullOrEmpty(a.userconfig) ? "{}" : a.userconfig);
-			}
-			catch (Exception)
-			{
-				d = new JsonData();
-				d.SetJsonType(JsonType.Object);
-			}
+			JsonData d = JsonMapper.ToObject(a.userconfig);
 			d[key] = (int)val;
 			a.userconfig = d.ToJson();
 			dirty = true;
@@ -281,11 +252,8 @@ namespace KBEngine
 			Account a = cur.acc;
 			if (a.payOrders.Contains(orderID))
 				return;
-			JsonData row = shopRow("ResDataBuyTable", "resID", (int)productID);
-			if (row == null)
-				return;
 			a.payOrders.Add(orderID);
-			give(a, row);
+			give(a, (resDataBuyInfo)table("ResDataBuyTable")[(int)productID]);
 		}
 	}
 }

@@ -4,7 +4,6 @@ namespace KBEngine
 {
 	using System;
 	using System.Collections.Generic;
-	using UnityEngine;
 
 	public partial class ServerStandIn
 	{
@@ -35,8 +34,6 @@ namespace KBEngine
 
 		void pushFriends()
 		{
-			if (cur == null)
-				return;
 			List<object> values = new List<object>();
 			Dictionary<string, object> states = new Dictionary<string, object>();
 			System.Text.StringBuilder sb = new System.Text.StringBuilder("{");
@@ -201,8 +198,6 @@ namespace KBEngine
 		/// <summary>A message from an account (a bot) to the client player.</summary>
 		void chatToClient(Account from, UInt32 chatType, string content)
 		{
-			if (cur == null)
-				return;
 			toClient("onReciveChat", chatType, (UInt32)botEntityId(from), from.dbid, from.name, content, "");
 		}
 	}

@@ -1,12 +1,11 @@
 // Stand-in for the game server: the player's progress: name, tutorial, level-up, daily tasks and the win
-// streak chest, the leaderboard, feedback. Numbers come from the data tables d_dailyTaskTable
-// (DailyTaskTable, StarRewardTable) and d_levelRewardTable. Part of ServerStandIn (see Server.cs).
+// streak chest, the leaderboard, feedback. Numbers come from the data tables DailyTaskTable, StarRewardTable
+// and LevelRewardTable. Part of ServerStandIn (see Server.cs).
 namespace KBEngine
 {
 	using System;
 	using System.Collections.Generic;
 	using LitJson;
-	using UnityEngine;
 
 	public partial class ServerStandIn
 	{
@@ -34,7 +33,7 @@ namespace KBEngine
 		List<Task> tasksOf(Account a)
 		{
 			List<Task> r = new List<Task>();
-			foreach (string s in (a.dailyTasks ?? "").Split(';'))
+			foreach (string s in a.dailyTasks.Split(';'))
 			{
 				string[] f = s.Split(':');
 				if (f.Length != 3)
@@ -58,16 +57,17 @@ namespace KBEngine
 			dirty = true;
 		}
 
-		List<JsonData> taskRows()
+		/// <summary>The first task of the table (by taskID) that is not in the list.</summary>
+		int otherTask(List<Task> tasks)
 		{
-			List<JsonData> r = rows("d_dailyTaskTable", "DailyTaskTable");
-			r.Sort((x, y) => I(x, "taskID").CompareTo(I(y, "taskID")));
-			return r;
+			List<int> ids = new List<int>(table("DailyTaskTable").Keys);
+			ids.Sort();
+			return ids.Find(id => !tasks.Exists(x => x.taskID == id));
 		}
 
-		JsonData taskRow(int taskID)
+		DailyTaskDataInfo taskRow(int taskID)
 		{
-			return rows("d_dailyTaskTable", "DailyTaskTable").Find(r => I(r, "taskID") == taskID);
+			return (DailyTaskDataInfo)table("DailyTaskTable")[taskID];
 		}
 
 		/// <summary>The day's tasks: the DAILY_TASKS rows of the table (keyed by the time they were given).</summary>
@@ -77,8 +77,6 @@ namespace KBEngine
 			UInt32 key = now();
 			foreach (int id in DAILY_TASKS)
 			{
-				if (taskRow(id) == null)
-					continue;
 				Task t = new Task();
 				t.key = key + (UInt32)tasks.Count;
 				t.taskID = id;
@@ -104,22 +102,7 @@ namespace KBEngine
 
 		JsonData questOf(Account a)
 		{
-			JsonData q;
-			try
-			{
-				q = JsonMapper.ToObject(string.IsNullOrEmpty(a.questconfig) ? "{}" : a.questconfig);
-			}
-			catch (Exception)
-			{
-				q = JsonMapper.ToObject("{}");
-			}
-			if (!q.ContainsKey("continuewintimes"))
-				q["continuewintimes"] = 0;
-			if (!q.ContainsKey("continuewinrewards"))
-				q["continuewinrewards"] = 0;
-			if (!q.ContainsKey("changedailyquesttime"))
-				q["changedailyquesttime"] = "";
-			return q;
+			return JsonMapper.ToObject(a.questconfig);
 		}
 
 		void setQuest(Account a, JsonData q)
@@ -144,10 +127,10 @@ namespace KBEngine
 			bool changed = false;
 			foreach (Task t in tasks)
 			{
-				JsonData row = taskRow(t.taskID);
-				if (row == null || I(row, "taskType") != kind || t.progress >= I(row, "count"))
+				DailyTaskDataInfo row = taskRow(t.taskID);
+				if (row.taskType != kind || t.progress >= row.triggerCount)
 					continue;
-				string need = kind == TASK_PLAY_TANK ? S(row, "usetank") : kind == TASK_USE_ITEM ? S(row, "useItem") : "";
+				string need = kind == TASK_PLAY_TANK ? row.useTank : kind == TASK_USE_ITEM ? row.useItem : "";
 				if (need.Length > 0 && need != "0" && need != id.ToString())
 					continue;
 				t.progress++;
@@ -165,15 +148,14 @@ namespace KBEngine
 			Account a = cur.acc;
 			List<Task> tasks = tasksOf(a);
 			Task t = tasks.Find(x => x.key.ToString() == taskKey);
-			JsonData row = t == null ? null : taskRow(t.taskID);
-			if (row == null || t.progress < I(row, "count"))
+			if (t == null || t.progress < taskRow(t.taskID).triggerCount)
 			{
 				toClient("onMsgTips", MSG_TASK_NOT_DONE);
 				return;
 			}
 			tasks.Remove(t);
 			setTasks(a, tasks);
-			setCash(a, a.cash + (UInt64)I(row, "rewardDiamond"));
+			setCash(a, a.cash + (UInt64)taskRow(t.taskID).diamond);
 			toClient("onGetDailyQuestReward", taskKey);
 			toClient("onDailyTasks", a.dailyTasks);
 		}
@@ -186,14 +168,12 @@ namespace KBEngine
 			Task t = tasks.Find(x => x.key.ToString() == taskKey);
 			if (t == null || q["changedailyquesttime"].ToString() == today())
 				return;
-			JsonData row = taskRow(t.taskID);
-			if (row != null && t.progress >= I(row, "count"))
+			if (t.progress >= taskRow(t.taskID).triggerCount)
 				return;
-			List<JsonData> all = taskRows();
-			JsonData next = all.Find(r => !tasks.Exists(x => x.taskID == I(r, "taskID")));
-			if (next == null)
+			int next = otherTask(tasks);
+			if (next == 0)
 				return;
-			t.taskID = I(next, "taskID");
+			t.taskID = next;
 			t.progress = 0;
 			setTasks(a, tasks);
 			q["changedailyquesttime"] = today();
@@ -217,13 +197,13 @@ namespace KBEngine
 			Account a = cur.acc;
 			JsonData q = questOf(a);
 			int taken = (int)q["continuewinrewards"];
-			JsonData row = rows("d_dailyTaskTable", "StarRewardTable").Find(r => I(r, "starRewardTimes") == taken + 1);
-			if ((int)q["continuewintimes"] < STARS_FOR_CHEST || row == null)
+			object row;
+			if ((int)q["continuewintimes"] < STARS_FOR_CHEST || !table("StarRewardTable").TryGetValue(taken + 1, out row))
 				return;
 			q["continuewintimes"] = 0;
 			q["continuewinrewards"] = taken + 1;
 			setQuest(a, q);
-			setCash(a, a.cash + (UInt64)I(row, "rewardNum"));
+			setCash(a, a.cash + (UInt64)((StarRewardDataInfo)row).rewardNum);
 			toClient("onGetDailyContinuWinReward");
 			toClient("upDailyContinuWins");
 		}
@@ -279,29 +259,30 @@ namespace KBEngine
 		void base_upgradeLevel(int eid)
 		{
 			Account a = cur.acc;
-			JsonData row = rows("d_levelRewardTable", "LevelRewardTable").Find(r => I(r, "level") == (int)a.level);
-			if (row == null || a.exp < (UInt32)I(row, "exp"))
+			object found;
+			if (!table("LevelRewardTable").TryGetValue((int)a.level, out found) || a.exp < ((LevelRewardDataInfo)found).exp)
 			{
 				toClient("onMsgTips", MSG_EXP_LACK);
 				return;
 			}
-			a.exp -= (UInt32)I(row, "exp");
+			LevelRewardDataInfo row = (LevelRewardDataInfo)found;
+			a.exp -= (UInt32)row.exp;
 			a.level++;
 			dirty = true;
 			setProp(cur.entityId, "exp", a.exp);
 			setProp(cur.entityId, "level", a.level);
-			setMoney(a, a.money + (UInt64)I(row, "gold"));
-			setCash(a, a.cash + (UInt64)I(row, "diamond"));
+			setMoney(a, a.money + (UInt64)row.gold);
+			setCash(a, a.cash + (UInt64)row.diamond);
 			// the task reward: one more daily task while the list has room (a full list loses it)
 			List<Task> tasks = tasksOf(a);
-			JsonData extra = taskRows().Find(r => !tasks.Exists(x => x.taskID == I(r, "taskID")));
-			if (S(row, "task") == "true" && tasks.Count < DAILY_TASKS.Length && extra != null)
+			int extra = otherTask(tasks);
+			if (row.task && tasks.Count < DAILY_TASKS.Length && extra != 0)
 			{
 				Task t = new Task();
 				t.key = now();
 				while (tasks.Exists(x => x.key == t.key))
 					t.key++;
-				t.taskID = I(extra, "taskID");
+				t.taskID = extra;
 				tasks.Add(t);
 				setTasks(a, tasks);
 				toClient("onDailyTasks", a.dailyTasks);

@@ -11,7 +11,7 @@ public static class JsonExtensions
 		/// <summary>The object's members in order, or null when the value is not an object.</summary>
 		public Dictionary<string, JsonData> ValueAsObject()
 		{
-			if (d == null || !d.IsObject)
+			if (!d.IsObject)
 				return null;
 			Dictionary<string, JsonData> members = new Dictionary<string, JsonData>();
 			foreach (string key in d.Keys)

@@ -8,12 +8,10 @@ namespace Spine
 	public class Animation
 	{
 		public string name;
-		public float Duration;
 
-		public Animation(string name, float duration)
+		public Animation(string name)
 		{
 			this.name = name;
-			Duration = duration;
 		}
 	}
 
@@ -46,7 +44,7 @@ namespace Spine
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
 			TrackEntry entry = new TrackEntry();
-			entry.Animation = new Animation(animationName, DefaultDuration);
+			entry.Animation = new Animation(animationName);
 			entry.Loop = loop;
 			entry.EndTime = DefaultDuration;
 			while (tracks.Count <= trackIndex)

@@ -60,8 +60,7 @@ namespace UnityEngine
 			return h;
 		}
 
-		internal string m_ClassName;
-		internal AndroidJavaHandler m_Handler;
+		private AndroidJavaHandler m_Handler;
 		private IntPtr m_Raw;
 
 		/// <summary>Stand-in only: the Java object's own data, for handlers (e.g. the text of a Uri).</summary>
@@ -72,14 +71,13 @@ namespace UnityEngine
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			Bind(className);
-			value = m_Handler(this, "<init>", args ?? new object[0]);
+			value = m_Handler(this, "<init>", args);
 		}
 
 		internal void Bind(string className)
 		{
-			m_ClassName = className.Replace('/', '.');
-			m_Handler = FindHandler(m_ClassName);
-			if (m_Handler == null) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + m_ClassName);
+			m_Handler = FindHandler(className);
+			if (m_Handler == null) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className.Replace('/', '.'));
 		}
 
 		/// <summary>Stand-in only: a Java object of a registered class, for handlers to return.</summary>
@@ -93,9 +91,9 @@ namespace UnityEngine
 
 		protected virtual AndroidJavaObject Self { get { return this; } }
 
-		public void Call(string methodName, params object[] args) { m_Handler(Self, methodName, args ?? new object[0]); }
-		public T Call<T>(string methodName, params object[] args) { return Convert<T>(m_Handler(Self, methodName, args ?? new object[0])); }
-		public T CallStatic<T>(string methodName, params object[] args) { return Convert<T>(m_Handler(null, methodName, args ?? new object[0])); }
+		public void Call(string methodName, params object[] args) { m_Handler(Self, methodName, args); }
+		public T Call<T>(string methodName, params object[] args) { return Convert<T>(m_Handler(Self, methodName, args)); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Convert<T>(m_Handler(null, methodName, args)); }
 		public T GetStatic<T>(string fieldName) { return Convert<T>(m_Handler(null, fieldName, new object[0])); }
 
 		public IntPtr GetRawObject()
@@ -185,14 +183,13 @@ namespace UnityEngine
 		/// <summary>Calls the C# method of that name taking these arguments (what a Java call on the proxy does).</summary>
 		public virtual AndroidJavaObject Invoke(string methodName, object[] args)
 		{
-			args = args ?? new object[0];
 			foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				if (m.Name != methodName || m.GetParameters().Length != args.Length) continue;
 				object r = m.Invoke(this, args);
 				return r as AndroidJavaObject;
 			}
-			throw AndroidJavaObject.NoMember(javaInterfaceName ?? GetType().Name, methodName);
+			throw AndroidJavaObject.NoMember(javaInterfaceName, methodName);
 		}
 	}
 
@@ -219,7 +216,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Stand-in only: the object behind a reference (a string, AndroidJavaObject, AndroidJavaProxy ...).</summary>
-		public static object GetObject(IntPtr r)
+		internal static object GetObject(IntPtr r)
 		{
 			object o;
 			return r != IntPtr.Zero && s_Refs.TryGetValue(r.ToInt64(), out o) ? o : null;

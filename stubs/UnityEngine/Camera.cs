@@ -6,8 +6,6 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-		public RenderTexture targetTexture;
 
 		private float m_Aspect = -1f;
 
@@ -25,46 +23,25 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
-		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
-		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); } }
-
-		/// <summary>Width over height of the view, unless set.</summary>
+		/// <summary>Width over height of the screen, unless set.</summary>
 		public float aspect
 		{
-			get { return m_Aspect > 0 ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
+			get { return m_Aspect > 0 ? m_Aspect : (float)Screen.width / Screen.height; }
 			set { m_Aspect = value; }
 		}
 
-		private float HalfHeight { get { return orthographicSize; } }
-		private float HalfWidth { get { return orthographicSize * aspect; } }
-
-		public Vector3 ViewportToWorldPoint(Vector3 v)
+		// The view is orthographicSize high on each side of the camera's position and covers the screen.
+		public Vector3 ScreenToWorldPoint(Vector3 s)
 		{
 			Vector3 c = transform.position;
-			return new Vector3(c.x + (v.x * 2f - 1f) * HalfWidth, c.y + (v.y * 2f - 1f) * HalfHeight, c.z + v.z);
+			return new Vector3(c.x + (s.x / Screen.width * 2f - 1f) * orthographicSize * aspect, c.y + (s.y / Screen.height * 2f - 1f) * orthographicSize, c.z + s.z);
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 w)
+		public Vector3 WorldToScreenPoint(Vector3 w)
 		{
 			Vector3 c = transform.position;
-			return new Vector3(((w.x - c.x) / HalfWidth + 1f) * 0.5f, ((w.y - c.y) / HalfHeight + 1f) * 0.5f, w.z - c.z);
+			return new Vector3(((w.x - c.x) / (orthographicSize * aspect) + 1f) * 0.5f * Screen.width, ((w.y - c.y) / orthographicSize + 1f) * 0.5f * Screen.height, w.z - c.z);
 		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 s)
-		{
-			Rect r = pixelRect;
-			return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z);
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 v)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-		public Vector3 WorldToScreenPoint(Vector3 w) { return ViewportToScreenPoint(WorldToViewportPoint(w)); }
 	}
 
 	public static class RectTransformUtility
@@ -75,22 +52,11 @@ namespace UnityEngine
 			return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
 		}
 
-		public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-		{
-			float z = rect.position.z;
-			if (cam == null) worldPoint = new Vector3(screenPoint.x, screenPoint.y, z);
-			else
-			{
-				Vector3 w = cam.ScreenToWorldPoint(screenPoint);
-				worldPoint = new Vector3(w.x, w.y, z);
-			}
-			return true;
-		}
-
+		/// <summary>The screen point on the rectangle's plane, in its local space.</summary>
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
 		{
-			Vector3 world;
-			ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world);
+			Vector3 world = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(screenPoint);
+			world.z = rect.position.z;
 			localPoint = rect.InverseTransformPoint(world);
 			return true;
 		}

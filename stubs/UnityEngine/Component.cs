@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
 		// enabled as the life cycle sees it: Behaviours answer their flag, other components are always on
 		internal virtual bool IsEnabledFlag { get { return true; } }
@@ -57,26 +56,16 @@ namespace UnityEngine
 		public static void print(object message) { Debug.Log(message); }
 
 		// ---- coroutines ----
-		public Coroutine StartCoroutine(IEnumerator routine)
+		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
+		public Coroutine StartCoroutine(string methodName)
 		{
-			if (routine == null) throw new NullReferenceException("routine is null");
-			return Coroutines.Start(this, routine);
-		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			System.Reflection.MethodInfo m = Messages.FindByName(GetType(), methodName, value == null ? -1 : 1);
+			System.Reflection.MethodInfo m = Messages.Find(GetType(), methodName);
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			if (!Coroutines.CanStart(this)) return null;
-			object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-			IEnumerator e;
-			try { e = (IEnumerator)m.Invoke(this, args); }
-			catch (System.Reflection.TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex, this); return null; }
-			return Coroutines.Start(this, e);
+			return Engine.Invoke(this, m, null) as Coroutine;
 		}
 
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }

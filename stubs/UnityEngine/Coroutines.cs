@@ -15,7 +15,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -30,12 +29,6 @@ namespace UnityEngine
 		float m_Until;
 		public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		internal bool m_Done;
-		public bool isDone { get { return m_Done; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -53,7 +46,7 @@ namespace UnityEngine
 
 	internal static class Coroutines
 	{
-		internal enum Wait { NextFrame, Seconds, EndOfFrame, Fixed, Custom, Coroutine, Async }
+		internal enum Wait { NextFrame, Seconds, EndOfFrame, Custom, Coroutine }
 
 		static readonly List<Coroutine> s_Running = new List<Coroutine>();
 
@@ -66,20 +59,14 @@ namespace UnityEngine
 		}
 		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 
-		internal static bool CanStart(MonoBehaviour mb)
-		{
-			if (mb.m_Destroyed || mb.m_GameObject == null || !mb.m_GameObject.IsLive)
-			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
-				return false;
-			}
-			return true;
-		}
-
 		// the first part runs now, as in Unity
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			if (!CanStart(owner)) return null;
+			if (owner.m_Destroyed || owner.m_GameObject == null || !owner.m_GameObject.IsLive)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
 			Coroutine co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			s_Running.Add(co);
@@ -99,7 +86,7 @@ namespace UnityEngine
 				try { more = top.MoveNext(); }
 				catch (Exception e)
 				{
-					Debug.LogException(e, co.m_Owner);
+					Debug.LogException(e);
 					co.m_Failed = true;
 					Finish(co);
 					return;
@@ -116,7 +103,6 @@ namespace UnityEngine
 				if (y == null) { co.m_Wait = Wait.NextFrame; return; }
 				if (y is WaitForSeconds ws) { co.m_Wait = Wait.Seconds; co.m_WaitUntil = Time.time + ws.m_Seconds; return; }
 				if (y is WaitForEndOfFrame) { co.m_Wait = Wait.EndOfFrame; return; }
-				if (y is WaitForFixedUpdate) { co.m_Wait = Wait.Fixed; return; }
 				if (y is Coroutine c)
 				{
 					// a coroutine that died of an exception never resumes the ones waiting for it
@@ -125,7 +111,6 @@ namespace UnityEngine
 					co.m_Wait = Wait.Coroutine;
 					return;
 				}
-				if (y is AsyncOperation) { co.m_Wait = Wait.Async; return; }
 				if (y is CustomYieldInstruction) { co.m_Wait = Wait.Custom; return; }
 				if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
 				co.m_Wait = Wait.NextFrame;
@@ -156,10 +141,9 @@ namespace UnityEngine
 				case Wait.NextFrame: return true;
 				case Wait.Seconds: return Time.time >= co.m_WaitUntil - 1e-5f;
 				case Wait.Coroutine: return ((Coroutine)co.m_WaitObject).m_Done;
-				case Wait.Async: return ((AsyncOperation)co.m_WaitObject).isDone;
 				case Wait.Custom:
 					try { return !((CustomYieldInstruction)co.m_WaitObject).keepWaiting; }
-					catch (Exception e) { Debug.LogException(e, co.m_Owner); Finish(co); return false; }
+					catch (Exception e) { Debug.LogException(e); Finish(co); return false; }
 				default: return false;
 			}
 		}
@@ -178,12 +162,7 @@ namespace UnityEngine
 		internal static void RunFrame()
 		{
 			int frame = Time.frameCount;
-			RunWhere(co => co.m_LastStepFrame != frame && co.m_Wait != Wait.EndOfFrame && co.m_Wait != Wait.Fixed && Ready(co));
-		}
-
-		internal static void RunFixed()
-		{
-			RunWhere(co => co.m_Wait == Wait.Fixed);
+			RunWhere(co => co.m_LastStepFrame != frame && co.m_Wait != Wait.EndOfFrame && Ready(co));
 		}
 
 		internal static void RunEndOfFrame()
@@ -213,20 +192,19 @@ namespace UnityEngine
 		// ---- invoke ----
 		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
-			if (owner.m_Destroyed) return;
 			s_Invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + Math.Max(0f, time) });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
 			foreach (InvokeEntry e in s_Invokes)
-				if (e.owner == owner && (method == null || e.method == method)) e.cancelled = true;
+				if (e.owner == owner && e.method == method) e.cancelled = true;
 		}
 
 		internal static bool IsInvoking(MonoBehaviour owner, string method)
 		{
 			foreach (InvokeEntry e in s_Invokes)
-				if (!e.cancelled && e.owner == owner && (method == null || e.method == method)) return true;
+				if (!e.cancelled && e.owner == owner && e.method == method) return true;
 			return false;
 		}
 
@@ -238,11 +216,10 @@ namespace UnityEngine
 				if (e.cancelled || e.owner.m_Destroyed) { e.cancelled = true; continue; }
 				if (e.time > Time.time + 1e-5f) continue;
 				e.cancelled = true;
-				MethodInfo m = Messages.FindByName(e.owner.GetType(), e.method, 0);
+				MethodInfo m = Messages.Find(e.owner.GetType(), e.method);
 				if (m == null)
 				{
 					Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
-					e.cancelled = true;
 					continue;
 				}
 				Engine.Invoke(e.owner, m, null);

@@ -10,11 +10,9 @@ namespace UnityEngine
 	{
 		public const float FrameTime = 1f / 30f;
 
-		// hooks for the other parts of the engine stand-in (input, physics, animation) and the host
-		public static event Action onFrameBegin;
+		// hooks for the other parts of the engine stand-in (physics, animation)
 		public static event Action onFixedStep;
 		public static event Action onLateUpdate;
-		public static event Action onFrameEnd;
 
 		static readonly List<GameObject> s_Roots = new List<GameObject>();
 		static readonly List<Component> s_Components = new List<Component>();
@@ -28,13 +26,11 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.BeginFrame();
-			Hook(onFrameBegin);
 			RunStarts();
 			while (Time.NextFixedStep())
 			{
 				CallAll("FixedUpdate");
 				Hook(onFixedStep);
-				Coroutines.RunFixed();
 				Time.EndFixedStep();
 			}
 			RunStarts();
@@ -45,7 +41,6 @@ namespace UnityEngine
 			Hook(onLateUpdate);
 			Coroutines.RunEndOfFrame();
 			RunDestroys();
-			Hook(onFrameEnd);
 			s_Components.RemoveAll(c => c.m_Destroyed);
 		}
 
@@ -121,32 +116,16 @@ namespace UnityEngine
 		}
 
 		// ---- components ----
-		internal static Component AddComponent(GameObject go, Type type, bool lifeCycle)
+		internal static Component AddComponent(GameObject go, Type type)
 		{
-			if (go.m_Destroyed) { Debug.LogError("AddComponent on a destroyed GameObject"); return null; }
-			if (type == null || !typeof(Component).IsAssignableFrom(type))
-			{
-				Debug.LogError("AddComponent asking for invalid type " + type);
-				return null;
-			}
 			if (typeof(Transform).IsAssignableFrom(type))
 			{
 				if (type == typeof(RectTransform) && !(go.m_Transform is RectTransform)) MakeRectTransform(go);
 				return type.IsInstanceOfType(go.m_Transform) ? go.m_Transform : null;
 			}
 			if (IsUiType(type) && !(go.m_Transform is RectTransform)) MakeRectTransform(go);
-			if (type.IsAbstract || type.IsInterface)
-			{
-				Debug.LogError("Cannot add component of abstract type " + type.Name);
-				return null;
-			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0, lifeCycle);
-			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null)
-			{
-				Debug.LogWarning("The component " + type.Name + " can't be added because " + go.name + " already contains the same component.");
-				return null;
-			}
+				if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
@@ -156,7 +135,7 @@ namespace UnityEngine
 			if (go.m_InScene)
 			{
 				Register(c);
-				if (lifeCycle && go.IsLive) AwakeAndEnable(c);
+				if (go.IsLive) AwakeAndEnable(c);
 			}
 			return c;
 		}
@@ -168,7 +147,7 @@ namespace UnityEngine
 			{
 				if (b == typeof(RectTransform)) return true;
 				if (b.Namespace == "UnityEngine.UI") return true;
-				if (b.FullName == "UnityEngine.Canvas" || b.FullName == "UnityEngine.CanvasGroup") return true;
+				if (b == typeof(Canvas) || b == typeof(CanvasGroup)) return true;
 			}
 			return false;
 		}
@@ -275,7 +254,6 @@ namespace UnityEngine
 			foreach (Component c in s_Components.ToArray())
 			{
 				if (c.m_Destroyed || !c.m_Started || !c.m_EnableCalled) continue;
-				if (Messages.Find(c.GetType(), message) == null) continue;
 				Call(c, message);
 			}
 		}
@@ -296,8 +274,8 @@ namespace UnityEngine
 				if (r is IEnumerator e && c is MonoBehaviour mb && !c.m_Destroyed) return Coroutines.Start(mb, e);
 				return r;
 			}
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, c); }
-			catch (Exception e) { Debug.LogException(e, c); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			catch (Exception e) { Debug.LogException(e); }
 			return null;
 		}
 
@@ -414,14 +392,11 @@ namespace UnityEngine
 
 		public static MethodInfo Find(Type type, string name)
 		{
-			lock (s_Cache)
-			{
-				if (!s_Cache.TryGetValue(type, out Dictionary<string, MethodInfo> d)) s_Cache[type] = d = new Dictionary<string, MethodInfo>();
-				if (d.TryGetValue(name, out MethodInfo m)) return m;
-				m = FindByName(type, name, 0);
-				d[name] = m;
-				return m;
-			}
+			if (!s_Cache.TryGetValue(type, out Dictionary<string, MethodInfo> d)) s_Cache[type] = d = new Dictionary<string, MethodInfo>();
+			if (d.TryGetValue(name, out MethodInfo m)) return m;
+			m = FindByName(type, name, 0);
+			d[name] = m;
+			return m;
 		}
 
 		// paramCount -1: no parameter preferred, else one
@@ -441,11 +416,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-	}
-
-	public class UnityException : Exception
-	{
-		public UnityException() { }
-		public UnityException(string message) : base(message) { }
 	}
 }

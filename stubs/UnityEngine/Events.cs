@@ -12,24 +12,22 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		[NonSerialized] internal List<Delegate> listeners;
+		[NonSerialized] private List<Delegate> listeners = new List<Delegate>();
 
 		protected void Add(Delegate d)
 		{
-			if (d == null) return;
-			if (listeners == null) listeners = new List<Delegate>();
-			listeners.Add(d);
+			if (d != null) listeners.Add(d);
 		}
 
 		/// <summary>A copy, so listeners added or removed while invoking take effect on the next Invoke.</summary>
 		protected Delegate[] Snapshot()
 		{
-			return listeners == null ? new Delegate[0] : listeners.ToArray();
+			return listeners.ToArray();
 		}
 
 		public void RemoveAllListeners()
 		{
-			if (listeners != null) listeners.Clear();
+			listeners.Clear();
 		}
 	}
 

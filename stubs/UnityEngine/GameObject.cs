@@ -73,10 +73,8 @@ namespace UnityEngine
 			set { m_Layer = value; }
 		}
 
-		public bool isStatic { get; set; }
-
 		// ---- components ----
-		public T AddComponent<T>() where T : Component { return (T)Engine.AddComponent(this, typeof(T), true); }
+		public T AddComponent<T>() where T : Component { return (T)Engine.AddComponent(this, typeof(T)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -94,14 +92,9 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> r = new List<T>();
-			GetComponents(r);
-			return r.ToArray();
-		}
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
 			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && c is T t) results.Add(t);
+				if (!c.m_Destroyed && c is T t) r.Add(t);
+			return r.ToArray();
 		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
@@ -123,33 +116,24 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> r = new List<T>();
-			GetComponentsInChildren(includeInactive, r);
+			CollectInChildren(r, includeInactive);
 			return r.ToArray();
 		}
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			List<Component> r = new List<Component>();
-			CollectInChildren(r, includeInactive, c => c is T);
-			foreach (Component c in r) results.Add((T)(object)c);
-		}
 
-		void CollectInChildren(List<Component> r, bool includeInactive, Predicate<Component> match)
+		void CollectInChildren<T>(List<T> r, bool includeInactive)
 		{
-			if (m_Destroyed || (!includeInactive && !m_ActiveSelf)) return;
-			if (!includeInactive && !activeInHierarchy) return;
+			if (m_Destroyed || (!includeInactive && !activeInHierarchy)) return;
 			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && match(c)) r.Add(c);
-			foreach (Transform child in m_Transform.m_Children.ToArray())
-				child.gameObject.CollectInChildren(r, includeInactive, match);
+				if (!c.m_Destroyed && c is T t) r.Add(t);
+			foreach (Transform child in m_Transform.m_Children)
+				child.gameObject.CollectInChildren(r, includeInactive);
 		}
 
-		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive)
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
 			{
-				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+				if (!t.gameObject.activeInHierarchy) continue;
 				T c = t.gameObject.GetComponent<T>();
 				if (c != null) return c;
 			}
@@ -204,30 +188,18 @@ namespace UnityEngine
 		}
 	}
 
-	[Serializable]
 	public struct LayerMask
 	{
-		static readonly string[] s_Names = new string[32];
-		static LayerMask()
-		{
-			s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI";
-			s_Names[8] = "Terrian";
-		}
-
-		int m_Mask;
-
-		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
-
+		// the project's layers
 		public static int NameToLayer(string layerName)
 		{
-			for (int i = 0; i < 32; i++) if (s_Names[i] == layerName) return i;
+			switch (layerName)
+			{
+				case "Default": return 0;
+				case "UI": return 5;
+				case "Terrian": return 8;
+			}
 			return -1;
-		}
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
 		}
 	}
 
@@ -238,7 +210,6 @@ namespace UnityEngine
 		// sorting layers are added on first use of a name: ids are stable for the run
 		public static int NameToID(string name)
 		{
-			if (string.IsNullOrEmpty(name)) return 0;
 			int i = s_Layers.IndexOf(name);
 			if (i < 0) { s_Layers.Add(name); i = s_Layers.Count - 1; }
 			return i;

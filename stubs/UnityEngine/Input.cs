@@ -30,7 +30,11 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_MouseDownFrame; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_MouseUpFrame; }
 
-		public static bool GetKeyDown(KeyCode key) { return KeyThisFrame(key); }
+		public static bool GetKeyDown(KeyCode key)
+		{
+			int f;
+			return s_KeyFrame.TryGetValue(key, out f) && f == Time.frameCount;
+		}
 
 		/// <summary>Stand-in only: the key goes down during the next frame (GetKeyDown true then).</summary>
 		public static void PressKey(KeyCode key)
@@ -39,7 +43,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Stand-in only (EventSystem): the pointer goes down or up at a screen position.</summary>
-		public static void SetMouse(bool down, Vector3 position)
+		internal static void SetMouse(bool down, Vector3 position)
 		{
 			s_MousePosition = position;
 			if (down)
@@ -52,12 +56,6 @@ namespace UnityEngine
 				s_MouseHeld = false;
 				s_MouseUpFrame = Time.frameCount + 1;
 			}
-		}
-
-		private static bool KeyThisFrame(KeyCode key)
-		{
-			int f;
-			return s_KeyFrame.TryGetValue(key, out f) && f == Time.frameCount;
 		}
 	}
 }

@@ -19,34 +19,31 @@ namespace UnityEngine
 		// the fields Unity would serialize: public or [SerializeField] (every field of the engine's own types), not static/readonly/[NonSerialized]
 		internal static FieldInfo[] SerializedFields(Type type)
 		{
-			lock (s_Fields)
+			if (s_Fields.TryGetValue(type, out FieldInfo[] r)) return r;
+			List<FieldInfo> list = new List<FieldInfo>();
+			for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform) && t != typeof(RectTransform); t = t.BaseType)
 			{
-				if (s_Fields.TryGetValue(type, out FieldInfo[] r)) return r;
-				List<FieldInfo> list = new List<FieldInfo>();
-				for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform) && t != typeof(RectTransform); t = t.BaseType)
+				bool engine = IsEngineType(t);
+				foreach (FieldInfo f in t.GetFields(Flags))
 				{
-					bool engine = IsEngineType(t);
-					foreach (FieldInfo f in t.GetFields(Flags))
-					{
-						if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-						if (!(f.IsPublic || engine || f.IsDefined(typeof(SerializeField), false))) continue;
-						if (!IsSerializable(f.FieldType)) continue;
-						list.Add(f);
-					}
+					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					if (!(f.IsPublic || engine || f.IsDefined(typeof(SerializeField), false))) continue;
+					if (!IsSerializable(f.FieldType)) continue;
+					list.Add(f);
 				}
-				r = list.ToArray();
-				s_Fields[type] = r;
-				return r;
 			}
+			r = list.ToArray();
+			s_Fields[type] = r;
+			return r;
 		}
 
 		internal static bool IsSerializable(Type t)
 		{
-			if (t.IsPrimitive || t == typeof(string) || t.IsEnum || t == typeof(decimal)) return true;
+			if (IsPlain(t)) return true;
 			if (typeof(Object).IsAssignableFrom(t)) return true;
 			if (typeof(Delegate).IsAssignableFrom(t) || t.IsPointer || t.IsInterface || t == typeof(object)) return false;
 			if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0]);
+			if (IsList(t)) return IsSerializable(t.GetGenericArguments()[0]);
 			if (t.Assembly == typeof(object).Assembly) return false;
 			if (t.IsGenericTypeDefinition) return false;
 			if (IsEngineType(t) && t.IsValueType) return true;
@@ -69,7 +66,7 @@ namespace UnityEngine
 				for (int i = 0; i < a.Length; i++) c.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
 				return c;
 			}
-			if (v is IList list && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+			if (v is IList list && IsList(t))
 			{
 				IList c = (IList)Activator.CreateInstance(t);
 				foreach (object x in list) c.Add(CopyValue(x, map, depth + 1));
@@ -124,12 +121,9 @@ namespace UnityEngine
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject srcGo = original as GameObject;
-			if (srcGo == null && original is Component comp) srcGo = comp.gameObject;
-			if (srcGo == null) return original.CloneAsset();
+			GameObject srcGo = original as GameObject ?? ((Component)original).gameObject;
 
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
@@ -147,20 +141,14 @@ namespace UnityEngine
 			}
 			root.name = srcGo.name + "(Clone)";
 			Transform rt = root.m_Transform, st = srcGo.m_Transform;
-			if (parent != null)
-			{
-				rt.m_Parent = parent;
-				parent.m_Children.Add(rt);
-				if (worldStays) { rt.position = st.position; rt.rotation = st.rotation; }
-			}
-			else if (st.m_Parent != null)
+			if (st.m_Parent != null)
 			{
 				rt.m_LocalPosition = st.position;
 				rt.m_LocalRotation = st.rotation;
 			}
 			if (position.HasValue) rt.position = position.Value;
 			if (rotation.HasValue) rt.rotation = rotation.Value;
-			if (parent == null || parent.gameObject.m_InScene) Engine.EnterScene(root);
+			Engine.EnterScene(root);
 			return map[original];
 		}
 
@@ -170,7 +158,6 @@ namespace UnityEngine
 			go.m_ActiveSelf = src.m_ActiveSelf;
 			go.tag = src.tag;
 			go.layer = src.layer;
-			go.isStatic = src.isStatic;
 			map[src] = go;
 			Transform t = go.m_Transform;
 			t.CopyFrom(src.m_Transform);

@@ -11,7 +11,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_Destroyed;
 		[NonSerialized] internal bool m_Dying;
 		[NonSerialized] string m_Name;
-		[NonSerialized] readonly int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
+		[NonSerialized] readonly int m_InstanceId = ++s_NextInstanceId;
 
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return m_Name; }
@@ -38,15 +38,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return m_InstanceId; }
 		public override string ToString() { return (name ?? "") + " (" + GetType().FullName + ")"; }
 
-		// a copy for Instantiate of an asset that is not a GameObject or Component
-		internal virtual Object CloneAsset()
-		{
-			Object o = (Object)MemberwiseClone();
-			System.Reflection.FieldInfo f = typeof(Object).GetField("m_InstanceId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-			f.SetValue(o, System.Threading.Interlocked.Increment(ref s_NextInstanceId));
-			return o;
-		}
-
 		// ---- destroy ----
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
@@ -54,8 +45,7 @@ namespace UnityEngine
 			if (IsDead(obj)) return;
 			Engine.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		public static void DestroyImmediate(Object obj)
 		{
 			if (IsDead(obj)) return;
 			Engine.DestroyNow(obj);
@@ -63,19 +53,16 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			if (IsDead(target)) return;
-			GameObject go = target as GameObject;
-			if (go == null && target is Component c) go = c.gameObject;
-			if (go == null) return;
+			GameObject go = target as GameObject ?? ((Component)target).gameObject;
 			Transform root = go.transform;
 			while (root.parent != null) root = root.parent;
 			root.gameObject.m_DontDestroyOnLoad = true;
 		}
 
 		// ---- instantiate ----
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, false, position, rotation); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, position, rotation); }
 
 		// ---- find ----
 		public static Object[] FindObjectsOfType(Type type)
@@ -108,12 +95,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 	public sealed class ContextMenu : Attribute
 	{
-		public readonly string menuItem;
-		public ContextMenu(string itemName) { menuItem = itemName; }
+		public ContextMenu(string itemName) { }
 	}
 
 	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute { }
 }

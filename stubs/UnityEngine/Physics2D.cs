@@ -1,22 +1,17 @@
-// Stand-in for the Unity engine: 2D physics for the shapes the game uses (box, circle, polygon, edge).
+// Stand-in for the Unity engine: 2D physics for the shapes the game uses (box, circle, polygon).
 // World-space shapes follow the Transform (position, rotation, scale). Physics2D.Step() runs once per
 // frame from the engine loop: it moves bodies by their velocity and raises OnTriggerEnter2D/Exit2D
 // between colliders where one is a trigger and one has a Rigidbody2D, as Unity does.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force = 0, Impulse = 1 }
-
 	public struct RaycastHit2D
 	{
 		public Collider2D collider;
 		public Vector2 point;
-		public Vector2 normal;
 		public float distance;
-		public float fraction;
 	}
 
 	/// <summary>A 3D collider: it only holds enabled.</summary>
@@ -24,7 +19,6 @@ namespace UnityEngine
 	{
 		private bool m_IsEnabled = true;
 		public bool enabled { get { return m_IsEnabled; } set { m_IsEnabled = value; } }
-		public bool isTrigger;
 	}
 
 	public class Rigidbody2D : Component
@@ -32,39 +26,23 @@ namespace UnityEngine
 		public Vector2 velocity;
 		public float gravityScale = 1f;
 		public float mass = 1f;
-		public float drag;
 		public bool isKinematic;
-		public bool simulated = true;
-		[NonSerialized] internal Vector2 m_Force;
+		[NonSerialized] private Vector2 m_Force;
 
-		public Vector2 position
+		public void AddForce(Vector2 force)
 		{
-			get { return transform.position; }
-			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-		}
-
-		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
-
-		public void AddForce(Vector2 force, ForceMode2D mode)
-		{
-			if (isKinematic) return;
-			float m = mass > 0 ? mass : 1f;
-			if (mode == ForceMode2D.Impulse) velocity += force / m;
-			else m_Force += force;
+			if (!isKinematic) m_Force += force;
 		}
 
 		/// <summary>One step: gravity and forces change the velocity of a dynamic body; the velocity moves it.</summary>
 		internal void Integrate(float dt)
 		{
-			if (!simulated) return;
 			if (!isKinematic)
 			{
-				float m = mass > 0 ? mass : 1f;
-				velocity += (Physics2D.gravity * gravityScale + m_Force / m) * dt;
-				if (drag > 0) velocity *= 1f / (1f + drag * dt);
+				velocity += (Physics2D.gravity * gravityScale + m_Force / mass) * dt;
 				m_Force = Vector2.zero;
 			}
-			if (velocity != Vector2.zero) position = position + velocity * dt;
+			if (velocity != Vector2.zero) transform.position += (Vector3)(velocity * dt);
 		}
 	}
 
@@ -91,43 +69,39 @@ namespace UnityEngine
 			return Mathf.Max(Mathf.Abs(sx), Mathf.Abs(sy));
 		}
 
-		/// <summary>The size of the object's sprite in local units, or zero.</summary>
-		internal bool SpriteBox(out Vector2 center, out Vector2 size)
+		/// <summary>The corners of a local box.</summary>
+		internal static Vector2[] Box(Vector2 center, Vector2 size)
 		{
-			center = Vector2.zero;
-			size = Vector2.zero;
+			Vector2 h = size * 0.5f;
+			return new[] { center + new Vector2(-h.x, -h.y), center + new Vector2(h.x, -h.y), center + new Vector2(h.x, h.y), center + new Vector2(-h.x, h.y) };
+		}
+
+		/// <summary>The object's sprite rectangle in local units (as adding the collider in Unity outlines an
+		/// opaque sprite), or a unit square.</summary>
+		internal Vector2[] SpriteBox()
+		{
 			var sr = GetComponent<SpriteRenderer>();
-			if (sr == null || sr.sprite == null) return false;
+			if (sr == null || sr.sprite == null) return Box(Vector2.zero, Vector2.one);
 			Bounds b = sr.sprite.bounds;
-			center = b.center;
-			size = b.size;
-			return true;
+			return Box(b.center, b.size);
+		}
+
+		internal Shape2D WorldPolygon(Vector2[] local)
+		{
+			var w = new Vector2[local.Length];
+			for (int i = 0; i < local.Length; i++) w[i] = World(local[i]);
+			return Shape2D.Polygon(w);
 		}
 	}
 
 	public class BoxCollider2D : Collider2D
 	{
-		[SerializeField] private Vector2 m_Size;
-
-		/// <summary>Unset, it takes the sprite's size (as adding the component in Unity does), or 1 x 1.</summary>
-		public Vector2 size
-		{
-			get
-			{
-				if (m_Size != Vector2.zero) return m_Size;
-				Vector2 c, s;
-				return SpriteBox(out c, out s) ? s : Vector2.one;
-			}
-			set { m_Size = value; }
-		}
+		/// <summary>Unset, the sprite's rectangle.</summary>
+		public Vector2 size;
 
 		internal override Shape2D GetShape()
 		{
-			Vector2 c = Vector2.zero, s;
-			if (m_Size != Vector2.zero) s = m_Size;
-			else if (!SpriteBox(out c, out s)) s = Vector2.one;
-			Vector2 h = s * 0.5f;
-			return Shape2D.Polygon(new[] { World(c + new Vector2(-h.x, -h.y)), World(c + new Vector2(h.x, -h.y)), World(c + new Vector2(h.x, h.y)), World(c + new Vector2(-h.x, h.y)) }, true);
+			return WorldPolygon(size != Vector2.zero ? Box(Vector2.zero, size) : SpriteBox());
 		}
 	}
 
@@ -143,63 +117,31 @@ namespace UnityEngine
 
 	public class PolygonCollider2D : Collider2D
 	{
-		[SerializeField] private Vector2[] m_Points;
-
-		/// <summary>Unset, the outline is the sprite's rectangle (an opaque sprite's outline), or a unit square.</summary>
-		public Vector2[] points
-		{
-			get { return m_Points ?? DefaultPoints(); }
-			set { m_Points = value; }
-		}
-
-		private Vector2[] DefaultPoints()
-		{
-			Vector2 c, s;
-			if (!SpriteBox(out c, out s)) s = Vector2.one;
-			Vector2 h = s * 0.5f;
-			return new[] { c + new Vector2(-h.x, -h.y), c + new Vector2(h.x, -h.y), c + new Vector2(h.x, h.y), c + new Vector2(-h.x, h.y) };
-		}
+		/// <summary>Unset, the sprite's rectangle.</summary>
+		public Vector2[] points;
 
 		internal override Shape2D GetShape()
 		{
-			Vector2[] p = points;
-			var w = new Vector2[p.Length];
-			for (int i = 0; i < p.Length; i++) w[i] = World(p[i]);
-			return Shape2D.Polygon(w, true);
+			return WorldPolygon(points ?? SpriteBox());
 		}
 	}
 
-	public class EdgeCollider2D : Collider2D
-	{
-		public Vector2[] points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-		internal override Shape2D GetShape()
-		{
-			var w = new Vector2[points.Length];
-			for (int i = 0; i < points.Length; i++) w[i] = World(points[i]);
-			return Shape2D.Polygon(w, false);
-		}
-	}
-
-	/// <summary>A world-space circle, closed polygon or open polyline.</summary>
+	/// <summary>A world-space circle or polygon.</summary>
 	internal class Shape2D
 	{
 		public bool circle;
 		public Vector2 center;
 		public float radius;
 		public Vector2[] pts;
-		public bool closed;
 
 		public static Shape2D Circle(Vector2 c, float r) { return new Shape2D { circle = true, center = c, radius = r }; }
-		public static Shape2D Polygon(Vector2[] p, bool closed) { return new Shape2D { pts = p, closed = closed }; }
+		public static Shape2D Polygon(Vector2[] p) { return new Shape2D { pts = p }; }
 
-		private int EdgeCount { get { return pts.Length < 2 ? 0 : (closed ? pts.Length : pts.Length - 1); } }
 		private void Edge(int i, out Vector2 a, out Vector2 b) { a = pts[i]; b = pts[(i + 1) % pts.Length]; }
 
 		public bool Contains(Vector2 p)
 		{
 			if (circle) return (p - center).sqrMagnitude <= radius * radius;
-			if (!closed || pts.Length < 3) return false;
 			bool inside = false;
 			for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
 			{
@@ -237,12 +179,12 @@ namespace UnityEngine
 			if (circle) return (c - center).sqrMagnitude <= (r + radius) * (r + radius);
 			if (Contains(c)) return true;
 			Vector2 a, b;
-			for (int i = 0; i < EdgeCount; i++)
+			for (int i = 0; i < pts.Length; i++)
 			{
 				Edge(i, out a, out b);
 				if (SegmentDistance(c, a, b) <= r) return true;
 			}
-			return pts.Length == 1 && (pts[0] - c).magnitude <= r;
+			return false;
 		}
 
 		public bool Overlaps(Shape2D o)
@@ -252,10 +194,10 @@ namespace UnityEngine
 			foreach (var p in pts) if (o.Contains(p)) return true;
 			foreach (var p in o.pts) if (Contains(p)) return true;
 			Vector2 a, b, c, d;
-			for (int i = 0; i < EdgeCount; i++)
+			for (int i = 0; i < pts.Length; i++)
 			{
 				Edge(i, out a, out b);
-				for (int j = 0; j < o.EdgeCount; j++)
+				for (int j = 0; j < o.pts.Length; j++)
 				{
 					o.Edge(j, out c, out d);
 					if (SegmentsCross(a, b, c, d)) return true;
@@ -266,9 +208,8 @@ namespace UnityEngine
 
 		/// <summary>Distance along dir (normalized) to the first point of the shape, or -1. A ray starting
 		/// inside hits at its start.</summary>
-		public float Raycast(Vector2 o, Vector2 dir, float maxDist, out Vector2 normal)
+		public float Raycast(Vector2 o, Vector2 dir, float maxDist)
 		{
-			normal = -dir;
 			if (Contains(o)) return 0f;
 			float best = -1f;
 			if (circle)
@@ -279,11 +220,10 @@ namespace UnityEngine
 				if (disc < 0) return -1f;
 				float t = -b - Mathf.Sqrt(disc);
 				if (t < 0 || t > maxDist) return -1f;
-				normal = (o + dir * t - center).normalized;
 				return t;
 			}
 			Vector2 a, e;
-			for (int i = 0; i < EdgeCount; i++)
+			for (int i = 0; i < pts.Length; i++)
 			{
 				Edge(i, out a, out e);
 				Vector2 s = e - a;
@@ -292,12 +232,7 @@ namespace UnityEngine
 				float t = Cross(a - o, s) / den;
 				float u = Cross(a - o, dir) / den;
 				if (t < 0 || t > maxDist || u < 0 || u > 1) continue;
-				if (best < 0 || t < best)
-				{
-					best = t;
-					Vector2 n = new Vector2(-s.y, s.x).normalized;
-					normal = Vector2.Dot(n, dir) > 0 ? -n : n;
-				}
+				if (best < 0 || t < best) best = t;
 			}
 			return best;
 		}
@@ -310,22 +245,14 @@ namespace UnityEngine
 		public const int AllLayers = ~0;
 
 		public static Vector2 gravity = new Vector2(0f, -9.81f);
-		public static bool queriesHitTriggers = true;
 
 		/// <summary>Enabled colliders on active objects of the scene (templates are not in it).</summary>
 		private static List<Collider2D> SceneColliders(int layerMask)
 		{
 			var list = new List<Collider2D>();
 			foreach (GameObject go in Engine.ActiveSceneObjects())
-			{
 				foreach (var c in go.GetComponents<Collider2D>())
-				{
-					if (c == null || !c.enabled) continue;
-					if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-					if (!queriesHitTriggers && c.isTrigger) continue;
-					list.Add(c);
-				}
-			}
+					if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0) list.Add(c);
 			return list;
 		}
 
@@ -343,17 +270,9 @@ namespace UnityEngine
 			if (dir == Vector2.zero) return hits.ToArray();
 			foreach (var c in SceneColliders(layerMask))
 			{
-				Vector2 n;
-				float t = c.GetShape().Raycast(origin, dir, distance, out n);
+				float t = c.GetShape().Raycast(origin, dir, distance);
 				if (t < 0) continue;
-				hits.Add(new RaycastHit2D
-				{
-					collider = c,
-					point = origin + dir * t,
-					normal = n,
-					distance = t,
-					fraction = float.IsInfinity(distance) || distance <= 0 ? 0f : t / distance
-				});
+				hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, distance = t });
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
@@ -371,7 +290,7 @@ namespace UnityEngine
 
 		// ---- the step (stand-in only: called once per frame by the engine loop) ----
 
-		private static readonly Dictionary<(Collider2D, Collider2D), bool> s_Touching = new Dictionary<(Collider2D, Collider2D), bool>();
+		private static readonly HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
 
 		/// <summary>Stand-in only: moves the bodies, then raises OnTriggerEnter2D for pairs that began to overlap
 		/// and OnTriggerExit2D for pairs that stopped (or whose collider went away).</summary>
@@ -380,7 +299,7 @@ namespace UnityEngine
 			float dt = Time.fixedDeltaTime;
 			foreach (GameObject go in Engine.ActiveSceneObjects())
 				foreach (var rb in go.GetComponents<Rigidbody2D>())
-					if (rb != null) rb.Integrate(dt);
+					rb.Integrate(dt);
 
 			var cols = SceneColliders(AllLayers);
 			var shapes = new Shape2D[cols.Count];
@@ -388,8 +307,7 @@ namespace UnityEngine
 			for (int i = 0; i < cols.Count; i++)
 			{
 				shapes[i] = cols[i].GetShape();
-				var rb = cols[i].attachedRigidbody;
-				bodies[i] = rb != null && rb.simulated ? rb : null;
+				bodies[i] = cols[i].attachedRigidbody;
 			}
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < cols.Count; i++)
@@ -400,16 +318,16 @@ namespace UnityEngine
 					if (bodies[i] == null && bodies[j] == null) continue;
 					if (bodies[i] != null && bodies[i] == bodies[j]) continue;
 					if (!shapes[i].Overlaps(shapes[j])) continue;
-					var key = s_Touching.ContainsKey((cols[j], cols[i])) ? (cols[j], cols[i]) : (cols[i], cols[j]);
+					var key = s_Touching.Contains((cols[j], cols[i])) ? (cols[j], cols[i]) : (cols[i], cols[j]);
 					now.Add(key);
 				}
 			}
 			var entered = new List<(Collider2D, Collider2D)>();
-			foreach (var k in now) if (!s_Touching.ContainsKey(k)) entered.Add(k);
+			foreach (var k in now) if (!s_Touching.Contains(k)) entered.Add(k);
 			var exited = new List<(Collider2D, Collider2D)>();
-			foreach (var k in s_Touching.Keys) if (!now.Contains(k)) exited.Add(k);
+			foreach (var k in s_Touching) if (!now.Contains(k)) exited.Add(k);
 			foreach (var k in exited) s_Touching.Remove(k);
-			foreach (var k in entered) s_Touching[k] = true;
+			foreach (var k in entered) s_Touching.Add(k);
 
 			foreach (var k in exited)
 			{
@@ -440,14 +358,7 @@ namespace UnityEngine
 			foreach (var go in targets)
 			{
 				foreach (var mb in go.GetComponents<MonoBehaviour>())
-				{
-					if (mb == null) continue;
-					MethodInfo m = Messages.FindByName(mb.GetType(), message, -1);
-					if (m == null) continue;
-					var ps = m.GetParameters();
-					if (ps.Length == 1 && !ps[0].ParameterType.IsAssignableFrom(typeof(Collider2D))) continue;
-					Engine.Invoke(mb, m, ps.Length == 1 ? new object[] { other } : null);
-				}
+					Engine.SendMessageTo(mb, message, other);
 			}
 		}
 	}

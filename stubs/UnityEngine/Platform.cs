@@ -8,28 +8,26 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static double s_Time, s_Unscaled, s_FixedTime;
-		static float s_TimeScale = 1f;
+		static double s_Time, s_FixedTime;
 		static int s_FrameCount;
 		static bool s_InFixed;
 
 		public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
-		public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : Engine.FrameTime * s_TimeScale; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : Engine.FrameTime; } }
+		public static float fixedDeltaTime { get { return 0.02f; } }
 		// game time, not wall time: the host runs 30 frames for each game second
-		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
+		public static float realtimeSinceStartup { get { return (float)s_Time; } }
 		public static int frameCount { get { return s_FrameCount; } }
 
 		internal static void BeginFrame()
 		{
 			s_FrameCount++;
-			s_Unscaled = s_FrameCount / 30.0;
-			s_Time += s_TimeScale / 30.0;
+			s_Time = s_FrameCount / 30.0;
 		}
 
 		internal static bool NextFixedStep()
 		{
-			if (fixedDeltaTime <= 0f || s_FixedTime + fixedDeltaTime > s_Time + 1e-5f) return false;
+			if (s_FixedTime + fixedDeltaTime > s_Time + 1e-5f) return false;
 			s_FixedTime += fixedDeltaTime;
 			s_InFixed = true;
 			return true;
@@ -42,17 +40,12 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		static readonly object s_Lock = new object();
-
 		static void Write(LogType type, string message, string stack)
 		{
 			string mark = type == LogType.Log ? "[Log] " : type == LogType.Warning ? "[Warning] " : "[Error] ";
-			lock (s_Lock)
-			{
-				Console.Out.WriteLine(mark + message);
-				if (!string.IsNullOrEmpty(stack)) Console.Out.WriteLine(stack.TrimEnd());
-				Console.Out.Flush();
-			}
+			Console.Out.WriteLine(mark + message);
+			if (!string.IsNullOrEmpty(stack)) Console.Out.WriteLine(stack.TrimEnd());
+			Console.Out.Flush();
 			Application.RaiseLog(message, stack ?? "", type);
 		}
 
@@ -61,10 +54,8 @@ namespace UnityEngine
 		public static void Log(object message) { Write(LogType.Log, Text(message), null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
 		public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
-		public static void LogException(Exception exception) { LogException(exception, null); }
-		public static void LogException(Exception exception, Object context)
+		public static void LogException(Exception exception)
 		{
-			if (exception == null) return;
 			Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
 		}
 	}
@@ -74,25 +65,19 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
 		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
-			LogCallback a = logMessageReceived, b = logMessageReceivedThreaded;
-			if (a == null && b == null) return;
-			if (s_InLogCallback) return;
+			LogCallback a = logMessageReceived;
+			if (a == null || s_InLogCallback) return;
 			s_InLogCallback = true;
-			try
-			{
-				if (a != null) a(condition, stackTrace, type);
-				if (b != null) b(condition, stackTrace, type);
-			}
+			try { a(condition, stackTrace, type); }
 			catch (Exception e) { Console.Out.WriteLine("[Error] " + e); }
 			finally { s_InLogCallback = false; }
 		}
-		[ThreadStatic] static bool s_InLogCallback;
+		static bool s_InLogCallback;
 
-		static string s_ContentRoot, s_StreamingAssets, s_DataPath, s_Persistent;
+		static string s_ContentRoot, s_Persistent;
 
 		// the folder that holds Assets/
 		public static string contentRoot
@@ -100,17 +85,8 @@ namespace UnityEngine
 			get { return s_ContentRoot ?? Directory.GetCurrentDirectory(); }
 			set { s_ContentRoot = value == null ? null : Path.GetFullPath(value); }
 		}
-		public static string dataPath
-		{
-			get { return s_DataPath ?? Path.Combine(contentRoot, "Assets"); }
-			set { s_DataPath = value; }
-		}
-		public static string streamingAssetsPath
-		{
-			get { return s_StreamingAssets ?? Path.Combine(contentRoot, "Assets", "StreamingAssets"); }
-			set { s_StreamingAssets = value; }
-		}
-		internal static string resourcesPath { get { return Path.Combine(dataPath, "Resources"); } }
+		public static string streamingAssetsPath { get { return Path.Combine(contentRoot, "Assets", "StreamingAssets"); } }
+		internal static string resourcesPath { get { return Path.Combine(contentRoot, "Assets", "Resources"); } }
 		public static string persistentDataPath
 		{
 			get
@@ -142,8 +118,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
 	}
 
 	// kept as lines "key<TAB>type<TAB>value" in a file in Application.persistentDataPath, written on each Set
@@ -169,7 +145,6 @@ namespace UnityEngine
 					if (p.Length < 3) continue;
 					string key = Unescape(p[0]), v = Unescape(p[2]);
 					if (p[1] == "i" && int.TryParse(v, out int i)) s_Values[key] = i;
-					else if (p[1] == "f" && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f)) s_Values[key] = f;
 					else s_Values[key] = v;
 				}
 				return s_Values;
@@ -198,9 +173,8 @@ namespace UnityEngine
 			StringBuilder b = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float fv ? fv.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
-				b.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(v)).Append('\n');
+				string type = kv.Value is int ? "i" : "s";
+				b.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(kv.Value.ToString())).Append('\n');
 			}
 			File.WriteAllText(FilePath, b.ToString(), new UTF8Encoding(false));
 		}
@@ -209,8 +183,7 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+		public static string GetString(string key) { return Values.TryGetValue(key, out object v) && v is string s ? s : ""; }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 	}
 }
@@ -219,8 +192,6 @@ namespace UnityEngine.SceneManagement
 {
 	public struct Scene
 	{
-		public string name { get; internal set; }
-
 		// the scene's roots in order; objects marked DontDestroyOnLoad live in another scene, as in Unity
 		public GameObject[] GetRootGameObjects()
 		{
@@ -232,6 +203,6 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		public static Scene GetActiveScene() { return new Scene { name = "Main" }; }
+		public static Scene GetActiveScene() { return new Scene(); }
 	}
 }

@@ -28,13 +28,6 @@ namespace UnityEngine
 			public int line;
 		}
 
-		class Ctx
-		{
-			public string file;
-			public int line;
-			public GameObject root;
-		}
-
 		// ---- types by simple name ----
 		static Dictionary<string, List<Type>> s_Types;
 		static int s_AssemblyCount;
@@ -42,23 +35,20 @@ namespace UnityEngine
 		internal static Type ResolveComponent(string name)
 		{
 			Assembly[] asms = AppDomain.CurrentDomain.GetAssemblies();
-			if (s_Types == null || asms.Length != s_AssemblyCount || !s_Types.ContainsKey(name))
+			if (s_Types == null || asms.Length != s_AssemblyCount)
 			{
-				if (s_Types == null || asms.Length != s_AssemblyCount)
+				s_AssemblyCount = asms.Length;
+				s_Types = new Dictionary<string, List<Type>>();
+				foreach (Assembly a in asms)
 				{
-					s_AssemblyCount = asms.Length;
-					s_Types = new Dictionary<string, List<Type>>();
-					foreach (Assembly a in asms)
+					Type[] types;
+					try { types = a.GetTypes(); }
+					catch (ReflectionTypeLoadException e) { types = e.Types; }
+					foreach (Type t in types)
 					{
-						Type[] types;
-						try { types = a.GetTypes(); }
-						catch (ReflectionTypeLoadException e) { types = e.Types; }
-						foreach (Type t in types)
-						{
-							if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) continue;
-							if (!s_Types.TryGetValue(t.Name, out List<Type> l)) s_Types[t.Name] = l = new List<Type>();
-							l.Add(t);
-						}
+						if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) continue;
+						if (!s_Types.TryGetValue(t.Name, out List<Type> l)) s_Types[t.Name] = l = new List<Type>();
+						l.Add(t);
 					}
 				}
 			}
@@ -69,7 +59,7 @@ namespace UnityEngine
 		}
 
 		// ---- the file ----
-		internal static GameObject Load(string file, Action<GameObject> registerEarly)
+		internal static GameObject Load(string file)
 		{
 			string[] lines;
 			try { lines = File.ReadAllLines(file, Encoding.UTF8); }
@@ -128,11 +118,7 @@ namespace UnityEngine
 						go.m_Transform.m_Parent = parent.m_Transform;
 						parent.m_Transform.m_Children.Add(go.m_Transform);
 					}
-					else
-					{
-						root = go;
-						registerEarly?.Invoke(root);
-					}
+					else root = go;
 					stack.Add(new KeyValuePair<int, GameObject>(indent, go));
 					if (colon < 0) continue;
 					HashSet<Component> implicitOnes = new HashSet<Component>();
@@ -144,17 +130,15 @@ namespace UnityEngine
 						Component have = go.GetComponent(t);
 						if (have != null && have.GetType() == t && implicitOnes.Remove(have)) continue;
 						List<Component> before = new List<Component>(go.m_Components);
-						Component c = Engine.AddComponent(go, t, false);
+						Component c = Engine.AddComponent(go, t);
 						foreach (Component x in go.m_Components)
 							if (x != c && !before.Contains(x)) implicitOnes.Add(x);
 					}
 				}
 				if (root == null) { Debug.LogError("Prefab " + file + " has no object"); return null; }
-				Ctx ctx = new Ctx { file = file, root = root };
 				foreach (Assign a in assigns)
 				{
-					ctx.line = a.line;
-					try { Apply(a, ctx); }
+					try { Apply(a, root); }
 					catch (Exception e) { Debug.LogError(Where(file, a.line) + a.member + ": " + (e.InnerException ?? e).Message); }
 				}
 			}
@@ -173,7 +157,7 @@ namespace UnityEngine
 		static string Where(string file, int line) { return "Prefab " + Path.GetFileName(file) + ":" + (line + 1) + ": "; }
 
 		// ---- fields ----
-		static void Apply(Assign a, Ctx ctx)
+		static void Apply(Assign a, GameObject root)
 		{
 			string[] parts = a.member.Split('.');
 			if (parts.Length < 2) throw new Exception("expected Component.field");
@@ -181,7 +165,7 @@ namespace UnityEngine
 			if (target == null) throw new Exception("no component " + parts[0] + " on " + a.go.name);
 			int pos = 0;
 			Node value = Parse(a.value, ref pos);
-			SetPath(target, parts, 1, value, ctx);
+			SetPath(target, parts, 1, value, root);
 		}
 
 		static object FindTarget(GameObject go, string typeName)
@@ -218,20 +202,20 @@ namespace UnityEngine
 			p.SetValue(target, v);
 		}
 
-		static object SetPath(object target, string[] parts, int i, Node value, Ctx ctx)
+		static object SetPath(object target, string[] parts, int i, Node value, GameObject root)
 		{
 			MemberInfo m = FindMember(target.GetType(), parts[i]);
 			if (m == null) throw new Exception("no field or property " + parts[i] + " in " + target.GetType().Name);
 			Type mt = MemberType(m);
 			if (i == parts.Length - 1)
 			{
-				SetMember(m, target, Convert(value, mt, ctx));
+				SetMember(m, target, Convert(value, mt, root));
 				return target;
 			}
 			object cur = GetMember(m, target);
 			bool wasNull = cur == null;
 			if (wasNull) cur = NewInstance(mt);
-			cur = SetPath(cur, parts, i + 1, value, ctx);
+			cur = SetPath(cur, parts, i + 1, value, root);
 			if (wasNull || mt.IsValueType) SetMember(m, target, cur);
 			return target;
 		}
@@ -264,7 +248,6 @@ namespace UnityEngine
 						if (e == 'n') b.Append('\n');
 						else if (e == 't') b.Append('\t');
 						else if (e == 'r') b.Append('\r');
-						else if (e == 'u' && i + 4 < s.Length) { b.Append((char)int.Parse(s.Substring(i + 1, 4), NumberStyles.HexNumber)); i += 4; }
 						else b.Append(e);
 					}
 					else b.Append(s[i]);
@@ -338,7 +321,7 @@ namespace UnityEngine
 			return new Color(B(0), B(2), B(4), hex.Length >= 8 ? B(6) : 1f);
 		}
 
-		static object Convert(Node n, Type t, Ctx ctx)
+		static object Convert(Node n, Type t, GameObject root)
 		{
 			if (n.kind == 'i' && (n.text == "null" || n.text == "none")) return null;
 			if (t == typeof(object)) return n.text;
@@ -364,7 +347,6 @@ namespace UnityEngine
 			}
 			if (t == typeof(Vector2)) { float[] f = Floats(n); return new Vector2(At(f, 0, 0), At(f, 1, 0)); }
 			if (t == typeof(Vector3)) { float[] f = Floats(n); return new Vector3(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0)); }
-			if (t == typeof(Vector4)) { float[] f = Floats(n); return new Vector4(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0), At(f, 3, 0)); }
 			if (t == typeof(Quaternion)) { float[] f = Floats(n); return f.Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0)); }
 			if (t == typeof(Rect)) { float[] f = Floats(n); return new Rect(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0), At(f, 3, 0)); }
 			if (t == typeof(Color) || t == typeof(Color32))
@@ -374,13 +356,6 @@ namespace UnityEngine
 				else { float[] f = Floats(n); col = new Color(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0), At(f, 3, 1)); }
 				return t == typeof(Color) ? (object)col : (Color32)col;
 			}
-			if (t == typeof(LayerMask))
-			{
-				if (n.kind == 'n') return (LayerMask)int.Parse(n.text, CultureInfo.InvariantCulture);
-				List<string> names = new List<string>();
-				if (n.items != null) foreach (Node x in n.items) names.Add(x.text); else names.AddRange(n.text.Split('|'));
-				return (LayerMask)LayerMask.GetMask(names.ToArray());
-			}
 			if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
 			{
 				Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
@@ -388,21 +363,19 @@ namespace UnityEngine
 				if (t.IsArray)
 				{
 					Array arr = Array.CreateInstance(et, items.Count);
-					for (int i = 0; i < items.Count; i++) arr.SetValue(Convert(items[i], et, ctx), i);
+					for (int i = 0; i < items.Count; i++) arr.SetValue(Convert(items[i], et, root), i);
 					return arr;
 				}
 				IList list = (IList)Activator.CreateInstance(t);
-				foreach (Node x in items) list.Add(Convert(x, et, ctx));
+				foreach (Node x in items) list.Add(Convert(x, et, root));
 				return list;
 			}
-			if (n.kind == 'r') return Reference(n, t, ctx);
+			if (n.kind == 'r') return Reference(n, t, root);
 			if (n.kind == 'a')
 			{
 				string file = Path.Combine(Application.streamingAssetsPath, n.text.ToLowerInvariant());
 				if (!File.Exists(file)) throw new Exception("no asset " + n.text);
-				Type want = t;
-				if (want == typeof(Object) && Path.GetExtension(file).ToLowerInvariant() == ".prefab") want = typeof(GameObject);
-				Object o = AssetFiles.Load(file, want);
+				Object o = AssetFiles.Load(file, t);
 				if (o == null) throw new Exception("asset " + n.text + " does not give a " + t.Name);
 				return o;
 			}
@@ -410,15 +383,14 @@ namespace UnityEngine
 			{
 				object o = NewInstance(t);
 				foreach (KeyValuePair<string, Node> kv in n.fields)
-					o = SetPath(o, new[] { kv.Key }, 0, kv.Value, ctx);
+					o = SetPath(o, new[] { kv.Key }, 0, kv.Value, root);
 				return o;
 			}
 			throw new Exception("cannot make a " + t.Name + " of '" + n.text + "'");
 		}
 
-		static object Reference(Node n, Type t, Ctx ctx)
+		static object Reference(Node n, Type t, GameObject root)
 		{
-			GameObject root = ctx.root;
 			Transform tr = null;
 			string p = n.text.Trim('/');
 			if (p.Length == 0 || p == ".") tr = root.m_Transform;

@@ -5,46 +5,35 @@ using System;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
 		protected int m_Width, m_Height;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
 	public class Texture2D : Texture
 	{
 		private Color[] m_Pixels;
-		public TextureFormat format { get; private set; }
 
 		/// <summary>A new texture is opaque white.</summary>
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			m_Width = Math.Max(1, width);
-			m_Height = Math.Max(1, height);
-			this.format = format;
+			m_Width = width;
+			m_Height = height;
 			m_Pixels = new Color[m_Width * m_Height];
 			for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Color.white;
 		}
 
+		/// <summary>Coordinates wrap (repeat), as Unity's default wrap mode does.</summary>
 		private int Index(int x, int y)
 		{
-			if (wrapMode == TextureWrapMode.Clamp)
-			{
-				x = Mathf.Clamp(x, 0, m_Width - 1);
-				y = Mathf.Clamp(y, 0, m_Height - 1);
-			}
-			else
-			{
-				x = ((x % m_Width) + m_Width) % m_Width;
-				y = ((y % m_Height) + m_Height) % m_Height;
-			}
+			x = ((x % m_Width) + m_Width) % m_Width;
+			y = ((y % m_Height) + m_Height) % m_Height;
 			return y * m_Width + x;
 		}
 
@@ -56,15 +45,11 @@ namespace UnityEngine
 
 		public void SetPixels(Color[] colors)
 		{
-			if (colors == null || colors.Length != m_Pixels.Length)
-				throw new ArgumentException("Array size must be at least width*height");
 			Array.Copy(colors, m_Pixels, m_Pixels.Length);
 		}
 
 		public void Apply() { }
 	}
-
-	public class RenderTexture : Texture { }
 
 	public class Sprite : Object
 	{
@@ -92,7 +77,7 @@ namespace UnityEngine
 			s.texture = texture;
 			s.rect = rect;
 			s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			s.pixelsPerUnit = pixelsPerUnit > 0 ? pixelsPerUnit : 100f;
+			s.pixelsPerUnit = pixelsPerUnit;
 			s.name = "";
 			return s;
 		}
@@ -102,7 +87,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		// AssetFiles.Make creates a .mat file's material through this constructor
+		// a .mat asset is loaded as new Material(null)
 		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 	}
 
@@ -133,9 +118,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		private Vector3[] m_Positions = new Vector3[2];
-
-		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public static class GL

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public struct UICharInfo
 	{
 		public Vector2 cursorPos;
-		public float charWidth;
 	}
 
 	public struct TextGenerationSettings
@@ -16,8 +15,6 @@ namespace UnityEngine
 		public Vector2 generationExtents;
 		public int fontSize;
 		public float lineSpacing;
-		public bool richText;
-		public float scaleFactor;
 		public bool generateOutOfBounds;
 	}
 
@@ -31,7 +28,7 @@ namespace UnityEngine
 		public IList<UICharInfo> characters { get { return m_Characters; } }
 		public int lineCount { get { return m_LineCount; } }
 
-		public static float CharWidth(char c, int fontSize)
+		private static float CharWidth(char c, int fontSize)
 		{
 			return c < 0x2E80 ? fontSize * 0.5f : fontSize;
 		}
@@ -41,10 +38,8 @@ namespace UnityEngine
 		public bool Populate(string str, TextGenerationSettings settings)
 		{
 			m_Characters.Clear();
-			str = str ?? "";
-			int size = settings.fontSize > 0 ? settings.fontSize : 14;
-			float scale = settings.scaleFactor > 0 ? settings.scaleFactor : 1f;
-			float lineHeight = size * (settings.lineSpacing > 0 ? settings.lineSpacing : 1f);
+			int size = settings.fontSize;
+			float lineHeight = size * settings.lineSpacing;
 			float maxWidth = settings.generationExtents.x;
 			float x = 0, width = 0;
 			int line = 0;
@@ -52,7 +47,7 @@ namespace UnityEngine
 			{
 				if (c == '\n')
 				{
-					m_Characters.Add(new UICharInfo { cursorPos = new Vector2(x, -line * lineHeight) * scale, charWidth = 0 });
+					m_Characters.Add(new UICharInfo { cursorPos = new Vector2(x, -line * lineHeight) });
 					x = 0;
 					line++;
 					continue;
@@ -63,13 +58,13 @@ namespace UnityEngine
 					x = 0;
 					line++;
 				}
-				m_Characters.Add(new UICharInfo { cursorPos = new Vector2(x, -line * lineHeight) * scale, charWidth = w * scale });
+				m_Characters.Add(new UICharInfo { cursorPos = new Vector2(x, -line * lineHeight) });
 				x += w;
 				if (x > width) width = x;
 			}
 			m_LineCount = line + 1;
-			m_Width = width * scale;
-			m_Height = m_LineCount * lineHeight * scale;
+			m_Width = width;
+			m_Height = m_LineCount * lineHeight;
 			return true;
 		}
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World = 0, Self = 1 }
-
 	public class Transform : Component
 	{
 		[NonSerialized] internal Vector3 m_LocalPosition;
@@ -14,22 +12,12 @@ namespace UnityEngine
 		[NonSerialized] internal Transform m_Parent;
 		[NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
 
-		public bool hasChanged { get; set; }
-
 		// ---- hierarchy ----
-		public Transform parent
-		{
-			get { return m_Parent; }
-			set { SetParent(value, true); }
-		}
+		public Transform parent { get { return m_Parent; } }
 
 		public int childCount { get { return m_Children.Count; } }
 
-		public Transform GetChild(int index)
-		{
-			if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
-			return m_Children[index];
-		}
+		public Transform GetChild(int index) { return m_Children[index]; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -90,12 +78,9 @@ namespace UnityEngine
 		// a path of child names below this transform; inactive children too
 		public Transform Find(string n)
 		{
-			if (n == null) throw new ArgumentNullException("name");
 			Transform t = this;
 			foreach (string part in n.Split('/'))
 			{
-				if (part.Length == 0) continue;
-				if (part == "..") { t = t.m_Parent; if (t == null) return null; continue; }
 				t = t.FindDirectChild(part);
 				if (t == null) return null;
 			}
@@ -104,9 +89,9 @@ namespace UnityEngine
 		[Obsolete] public Transform FindChild(string n) { return Find(n); }
 
 		// ---- placement ----
-		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = Quaternion.Normalize(value); hasChanged = true; } }
-		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = Quaternion.Normalize(value); } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
@@ -140,13 +125,7 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
 		}
 
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
-			else rotation = q * rotation;
-		}
+		public void Rotate(Vector3 eulers) { localRotation = m_LocalRotation * Quaternion.Euler(eulers); }
 
 		internal virtual void CopyFrom(Transform src)
 		{
@@ -198,7 +177,7 @@ namespace UnityEngine
 		public Vector2 anchoredPosition
 		{
 			get { return (Vector2)m_LocalPosition - AnchorReference(); }
-			set { Vector2 r = AnchorReference(); m_LocalPosition = new Vector3(value.x + r.x, value.y + r.y, m_LocalPosition.z); hasChanged = true; }
+			set { Vector2 r = AnchorReference(); m_LocalPosition = new Vector3(value.x + r.x, value.y + r.y, m_LocalPosition.z); }
 		}
 
 		public Vector2 offsetMin

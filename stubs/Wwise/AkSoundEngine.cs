@@ -4,13 +4,9 @@ using UnityEngine;
 
 public class AkSoundEngine
 {
-	private static uint playingId;
-
-	/// <summary>Returns a new playing id for each event.</summary>
-	public static uint PostEvent(string eventName, GameObject gameObject)
+	public static void PostEvent(string eventName, GameObject gameObject)
 	{
-		Debug.Log("Wwise PostEvent " + eventName + (gameObject != null ? " on " + gameObject.name : ""));
-		return ++playingId;
+		Debug.Log("Wwise PostEvent " + eventName + " on " + gameObject.name);
 	}
 
 	public static void Suspend()
@@ -32,6 +28,6 @@ public class AkEvent : MonoBehaviour
 
 	public void HandleEvent(GameObject in_gameObject)
 	{
-		AkSoundEngine.PostEvent(gameObject.name, useOtherObject && in_gameObject != null ? in_gameObject : gameObject);
+		AkSoundEngine.PostEvent(gameObject.name, useOtherObject ? in_gameObject : gameObject);
 	}
 }

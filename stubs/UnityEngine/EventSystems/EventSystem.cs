@@ -22,14 +22,7 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-		public Vector2 position;
-		public Vector2 pressPosition;
 		public GameObject pointerPress;
-		public GameObject rawPointerPress;
-		public GameObject lastPress;
-		public bool eligibleForClick;
-		public int clickCount;
-		public float clickTime;
 	}
 
 	public abstract class UIBehaviour : MonoBehaviour
@@ -39,7 +32,7 @@ namespace UnityEngine.EventSystems
 
 	public abstract class BaseInputModule : UIBehaviour { }
 
-	/// <summary>Holds its values; the host's commands go through EventSystem directly.</summary>
+	/// <summary>The host's commands go through EventSystem directly.</summary>
 	public class StandaloneInputModule : BaseInputModule
 	{
 	}
@@ -47,10 +40,10 @@ namespace UnityEngine.EventSystems
 	public static class ExecuteEvents
 	{
 		/// <summary>The components of go that take T: enabled ones on an object active in the hierarchy.</summary>
-		internal static List<T> Handlers<T>(GameObject go) where T : class, IEventSystemHandler
+		private static List<T> Handlers<T>(GameObject go) where T : class, IEventSystemHandler
 		{
 			var list = new List<T>();
-			if (go == null || !go.activeInHierarchy) return list;
+			if (!go.activeInHierarchy) return list;
 			foreach (var c in go.GetComponents<Component>())
 			{
 				var h = c as T;
@@ -63,26 +56,20 @@ namespace UnityEngine.EventSystems
 		}
 
 		/// <summary>Calls f on every handler of T on go; an exception is logged, as Unity does.</summary>
-		public static bool Execute<T>(GameObject go, Action<T> f) where T : class, IEventSystemHandler
+		public static void Execute<T>(GameObject go, Action<T> f) where T : class, IEventSystemHandler
 		{
-			var list = Handlers<T>(go);
-			foreach (var h in list)
+			foreach (var h in Handlers<T>(go))
 			{
 				try { f(h); }
 				catch (Exception e) { Debug.LogException(e); }
 			}
-			return list.Count > 0;
 		}
 
 		/// <summary>The nearest object, from go up the hierarchy, with a handler of T.</summary>
 		public static GameObject GetEventHandler<T>(GameObject go) where T : class, IEventSystemHandler
 		{
-			Transform t = go != null ? go.transform : null;
-			while (t != null)
-			{
+			for (Transform t = go.transform; t != null; t = t.parent)
 				if (Handlers<T>(t.gameObject).Count > 0) return t.gameObject;
-				t = t.parent;
-			}
 			return null;
 		}
 	}
@@ -94,11 +81,6 @@ namespace UnityEngine.EventSystems
 		[NonSerialized] private GameObject m_CurrentSelected;
 		[NonSerialized] private PointerEventData m_Press;
 		[NonSerialized] private GameObject m_PressTarget;
-
-		protected virtual void Awake()
-		{
-			if (current == null) current = this;
-		}
 
 		protected virtual void OnEnable()
 		{
@@ -128,33 +110,17 @@ namespace UnityEngine.EventSystems
 
 		// ---- stand-in input: the host's commands ----
 
-		/// <summary>False when go is missing, inactive in the hierarchy, under a CanvasGroup that blocks it, or
-		/// its control is a non-interactable Selectable.</summary>
-		public static bool IsReachable(GameObject go)
+		/// <summary>False when go is missing, inactive in the hierarchy, or under a CanvasGroup that blocks it or
+		/// a disabled GraphicRaycaster.</summary>
+		private static bool IsReachable(GameObject go)
 		{
 			if (go == null || !go.activeInHierarchy) return false;
-			bool groupsDone = false;
-			bool raycasterSeen = false;
 			for (Transform t = go.transform; t != null; t = t.parent)
 			{
-				if (!groupsDone)
-				{
-					foreach (var g in t.GetComponents<CanvasGroup>())
-					{
-						if (!g.enabled) continue;
-						if (!g.blocksRaycasts || !g.interactable) return false;
-						if (g.ignoreParentGroups) groupsDone = true;
-					}
-				}
-				if (!raycasterSeen)
-				{
-					var r = t.GetComponent<GraphicRaycaster>();
-					if (r != null)
-					{
-						if (!r.enabled) return false;
-						raycasterSeen = true;
-					}
-				}
+				foreach (var g in t.GetComponents<CanvasGroup>())
+					if (g.enabled && (!g.blocksRaycasts || !g.interactable)) return false;
+				var r = t.GetComponent<GraphicRaycaster>();
+				if (r != null && !r.enabled) return false;
 			}
 			return true;
 		}
@@ -172,19 +138,13 @@ namespace UnityEngine.EventSystems
 			return ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
 		}
 
-		/// <summary>Screen position of an object: a UI object through its canvas camera (or as is on an
-		/// overlay canvas), a world object through the main camera.</summary>
-		public static Vector2 ScreenPositionOf(GameObject go)
+		/// <summary>Screen position of an object: a UI object's as is (its canvas sits on the screen), a world
+		/// object's through the main camera.</summary>
+		private static Vector2 ScreenPositionOf(GameObject go)
 		{
 			if (go == null) return Vector2.zero;
 			Vector3 pos = go.transform.position;
-			Canvas canvas = go.GetComponentInParent<Canvas>();
-			if (canvas != null)
-			{
-				Canvas root = canvas.rootCanvas;
-				if (root.renderMode == RenderMode.ScreenSpaceOverlay || root.worldCamera == null) return pos;
-				return root.worldCamera.WorldToScreenPoint(pos);
-			}
+			if (go.GetComponentInParent<Canvas>() != null) return pos;
 			Camera cam = Camera.main;
 			return cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : (Vector2)pos;
 		}
@@ -195,18 +155,11 @@ namespace UnityEngine.EventSystems
 			if (!IsReachable(go)) return false;
 			GameObject handler = PressHandler(go);
 			if (ControlBlocked(handler)) return false;
-			Vector2 pos = ScreenPositionOf(go);
-			Input.SetMouse(true, pos);
+			Input.SetMouse(true, ScreenPositionOf(go));
 
 			var data = new PointerEventData(this);
-			data.position = pos;
-			data.pressPosition = pos;
-			data.eligibleForClick = true;
-			data.clickTime = Time.time;
-			data.rawPointerPress = go;
 			// The selection moves: the old selection is deselected when another object takes the press.
-			GameObject selectTarget = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
-			if (selectTarget != m_CurrentSelected) SetSelectedGameObject(selectTarget, data);
+			SetSelectedGameObject(ExecuteEvents.GetEventHandler<ISelectHandler>(go), data);
 
 			data.pointerPress = handler;
 			if (handler != null) ExecuteEvents.Execute<IPointerDownHandler>(handler, h => h.OnPointerDown(data));
@@ -242,7 +195,6 @@ namespace UnityEngine.EventSystems
 			{
 				if (!reachable) return false;
 				data = new PointerEventData(this);
-				data.position = ScreenPositionOf(go);
 				data.pointerPress = PressHandler(go);
 			}
 			GameObject press = data.pointerPress;
@@ -251,13 +203,8 @@ namespace UnityEngine.EventSystems
 			{
 				GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
 				if (clickHandler != null && clickHandler == press && !ControlBlocked(clickHandler))
-				{
-					data.clickCount = 1;
 					ExecuteEvents.Execute<IPointerClickHandler>(clickHandler, h => h.OnPointerClick(data));
-				}
 			}
-			data.lastPress = press;
-			data.pointerPress = null;
 			return reachable;
 		}
 
@@ -269,9 +216,9 @@ namespace UnityEngine.EventSystems
 			InputField field = go.GetComponent<InputField>() ?? go.GetComponentInParent<InputField>();
 			if (field == null || !field.IsActive() || !field.IsInteractable()) return false;
 			if (!Click(go)) return false;
-			if (m_CurrentSelected != field.gameObject) SetSelectedGameObject(field.gameObject);
+			SetSelectedGameObject(field.gameObject);
 			field.ActivateInputField();
-			field.TypeText(text ?? "");
+			field.TypeText(text);
 			field.EndEdit();
 			return true;
 		}

@@ -19,9 +19,8 @@ namespace UnityEngine.UI
 		[SerializeField] private string m_Text = "";
 		public int fontSize = 14;
 		public float lineSpacing = 1f;
-		public bool supportRichText = true;
 
-		private TextGenerator m_Generator;
+		private readonly TextGenerator m_Generator = new TextGenerator();
 
 		public virtual string text
 		{
@@ -34,10 +33,7 @@ namespace UnityEngine.UI
 		{
 			get
 			{
-				if (m_Generator == null) m_Generator = new TextGenerator();
-				RectTransform rt = rectTransform;
-				Vector2 size = rt != null ? rt.rect.size : Vector2.zero;
-				m_Generator.Populate(m_Text, GetGenerationSettings(size));
+				m_Generator.Populate(m_Text, GetGenerationSettings(rectTransform.rect.size));
 				return m_Generator;
 			}
 		}
@@ -48,9 +44,6 @@ namespace UnityEngine.UI
 			s.generationExtents = extents;
 			s.fontSize = fontSize;
 			s.lineSpacing = lineSpacing;
-			s.richText = supportRichText;
-			s.scaleFactor = 1f;
-			s.generateOutOfBounds = true;
 			return s;
 		}
 

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 		public enum InputType { Standard, AutoCorrect, Password }
 		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
-		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
 
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -23,12 +22,10 @@ namespace UnityEngine.UI
 		[SerializeField] private ContentType m_ContentType = ContentType.Standard;
 		public InputType inputType = InputType.Standard;
 		public CharacterValidation characterValidation = CharacterValidation.None;
-		public LineType lineType = LineType.SingleLine;
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 
 		[NonSerialized] private bool m_Focused;
-		[NonSerialized] private bool m_SelectAllOnType;
 		[NonSerialized] private int m_CaretPosition;
 
 		public int selectionFocusPosition { get { return m_CaretPosition; } set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); } }
@@ -91,7 +88,6 @@ namespace UnityEngine.UI
 		{
 			if (!IsActive() || !IsInteractable()) return;
 			m_Focused = true;
-			m_SelectAllOnType = true;
 		}
 
 		public void DeactivateInputField()
@@ -116,17 +112,14 @@ namespace UnityEngine.UI
 
 		/// <summary>Stand-in only (EventSystem.Type): types the characters one by one; the first replaces the
 		/// whole text (a focused field selects all), each accepted one raises onValueChanged.</summary>
-		public void TypeText(string chars)
+		internal void TypeText(string chars)
 		{
-			if (!m_Focused) ActivateInputField();
-			if (!m_Focused) return;
-			bool replace = m_SelectAllOnType;
-			m_SelectAllOnType = false;
-			if (replace && chars.Length == 0) text = "";
+			bool replace = true;
+			if (chars.Length == 0) text = "";
 			foreach (char c in chars)
 			{
 				string t = replace ? "" : m_Text;
-				int pos = replace ? 0 : Mathf.Clamp(m_CaretPosition, 0, m_Text.Length);
+				int pos = replace ? 0 : m_CaretPosition;
 				if (m_CharacterLimit > 0 && t.Length >= m_CharacterLimit) break;
 				char v = Validate(t, pos, c);
 				if (v == '\0') continue;
@@ -136,7 +129,7 @@ namespace UnityEngine.UI
 		}
 
 		/// <summary>Stand-in only (EventSystem.Type): the keyboard's done key: the edit ends, onEndEdit runs.</summary>
-		public void EndEdit()
+		internal void EndEdit()
 		{
 			if (!m_Focused) return;
 			DeactivateInputField();
@@ -145,7 +138,7 @@ namespace UnityEngine.UI
 
 		private char Validate(string t, int pos, char ch)
 		{
-			if (lineType == LineType.SingleLine && (ch == '\n' || ch == '\r')) return '\0';
+			if (ch == '\n' || ch == '\r') return '\0';
 			switch (characterValidation)
 			{
 				case CharacterValidation.Integer:

@@ -7,19 +7,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class CanvasScaler : UIBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-		public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
 		public Vector2 referenceResolution = new Vector2(800, 600);
-		public float matchWidthOrHeight;
-		public float scaleFactor = 1f;
-
-		internal float ScaleFor(int width, int height)
-		{
-			if (uiScaleMode != ScaleMode.ScaleWithScreenSize || referenceResolution.x <= 0 || referenceResolution.y <= 0) return scaleFactor > 0 ? scaleFactor : 1f;
-			float w = Mathf.Log(width / referenceResolution.x, 2), h = Mathf.Log(height / referenceResolution.y, 2);
-			return Mathf.Pow(2, Mathf.Lerp(w, h, matchWidthOrHeight));
-		}
 	}
 
 	/// <summary>When disabled, nothing under its canvas takes input (EventSystem checks it).</summary>
@@ -35,11 +23,7 @@ namespace UnityEngine.UI
 		public Vector2 spacing = Vector2.zero;
 	}
 
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-	}
-
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : LayoutGroup { }
 
 	[RequireComponent(typeof(RectTransform))]
 	public class LayoutElement : UIBehaviour
