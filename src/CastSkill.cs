@@ -664,7 +664,7 @@ public class CastSkill : MonoBehaviour
     bool skillTrigger(uint skillID)
     {
         SkillData skillData = TableDataManager.instance.getSkillData(skillID);
-        // Skills released at the birth position trigger a state on the main role's controller and
+        // Skills released only to add a state trigger it on the main role's controller and
         // spawn no bullet.
         if(skillData.releaseType == (int)SkillReleaseType.enOnlyAddStateRelease)
         {

@@ -1,31 +1,8 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
-/// In-game log: keeps the last log lines the game writes (Application.logMessageReceived).
+/// In-game log component that Global adds to its object.
 /// </summary>
 public class InGameLog : MonoBehaviour
 {
-    const int maxLines = 200;
-
-    private Queue<string> lines = new Queue<string>();
-
-    void Awake()
-    {
-        Application.logMessageReceived += onLogMessage;
-    }
-
-    void OnDestroy()
-    {
-        Application.logMessageReceived -= onLogMessage;
-    }
-
-    void onLogMessage(string condition, string stackTrace, LogType type)
-    {
-        if (lines.Count >= maxLines)
-        {
-            lines.Dequeue();
-        }
-        lines.Enqueue("[" + type + "] " + condition);
-    }
 }

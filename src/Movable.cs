@@ -418,10 +418,10 @@ public class Movable : MonoBehaviour {
         if (this.isForbidMovePos(next)) {
             return false;
         }
-        if (!this.CheckMovePower(next)) {
+        if (!this.checkMoveAngle()) {
             return false;
         }
-        if (!this.checkMoveAngle()) {
+        if (!this.CheckMovePower(next)) {
             return false;
         }
         return true;

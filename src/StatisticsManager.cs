@@ -213,7 +213,7 @@ public class StatisticsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Each tab reads its own table and field: skin uses TankDataBuyTable.price, item uses
+    /// Each tab reads its own table and field: tank uses TankDataBuyTable.price, item uses
     /// ItemDataTable.itemPrice, gold uses ResDataBuyTable.price.
     /// </summary>
     private double getItemInfo(ShopTabType itemType, int itemID)

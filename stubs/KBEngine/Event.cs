@@ -82,15 +82,6 @@ namespace KBEngine
 			process(events_in, firedEvents_in);
 		}
 
-		/// <summary>Stand-in only: forgets every handler and queued event (a new run of the host in the same process).</summary>
-		public static void clear()
-		{
-			events_out.Clear();
-			events_in.Clear();
-			firedEvents_out.Clear();
-			firedEvents_in.Clear();
-		}
-
 		static bool register(Dictionary<string, List<Pair>> events, string eventname, object obj, string funcname)
 		{
 			MethodInfo method = obj.GetType().GetMethod(funcname);

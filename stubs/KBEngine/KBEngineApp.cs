@@ -26,17 +26,13 @@ namespace KBEngine
 
 		// error codes the server stand-in answers with, and their names
 		public const UInt16 ERR_SUCCESS = 0;
-		public const UInt16 ERR_SRV_NO_READY = 1;
 		public const UInt16 ERR_NAME_PASSWORD = 4;
 		public const UInt16 ERR_NAME = 5;
-		public const UInt16 ERR_ACCOUNT_OFFLINE = 9;
 		static Dictionary<UInt16, string> serverErrs = new Dictionary<UInt16, string>()
 		{
 			{ERR_SUCCESS, "SUCCESS"},
-			{ERR_SRV_NO_READY, "SRV_NO_READY"},
 			{ERR_NAME_PASSWORD, "NAME_PASSWORD"},
 			{ERR_NAME, "NAME"},
-			{ERR_ACCOUNT_OFFLINE, "ACCOUNT_OFFLINE"},
 		};
 
 		public KBEngineApp(string ip, int port)

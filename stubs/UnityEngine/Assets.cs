@@ -111,8 +111,6 @@ namespace UnityEngine
 			name = Path.GetFileName(file);
 		}
 
-		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? new AssetBundle(path) : null; }
-
 		public Object LoadAsset(string name, Type type)
 		{
 			if (!string.Equals(name, Path.GetFileNameWithoutExtension(m_File), StringComparison.OrdinalIgnoreCase)) return null;

@@ -46,7 +46,6 @@ namespace UnityEngine
 			Console.Out.WriteLine(mark + message);
 			if (!string.IsNullOrEmpty(stack)) Console.Out.WriteLine(stack.TrimEnd());
 			Console.Out.Flush();
-			Application.RaiseLog(message, stack ?? "", type);
 		}
 
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
@@ -62,21 +61,6 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-		public static event LogCallback logMessageReceived;
-
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			LogCallback a = logMessageReceived;
-			if (a == null || s_InLogCallback) return;
-			s_InLogCallback = true;
-			try { a(condition, stackTrace, type); }
-			catch (Exception e) { Console.Out.WriteLine("[Error] " + e); }
-			finally { s_InLogCallback = false; }
-		}
-		static bool s_InLogCallback;
-
 		static string s_ContentRoot, s_Persistent;
 
 		// the folder that holds Assets/

@@ -41,9 +41,10 @@ public class BattleRuleTests : IDisposable
 
 	public void Dispose()
 	{
+		foreach (var hurter in Object.FindObjectsOfType(typeof(Hurter)))
+			KBEngine.Event.deregisterOut(hurter);       // Hurter never deregisters (its onDestroy is not Unity's OnDestroy)
 		foreach (var o in Engine.RootObjects.Where(o => !before.Contains(o)).ToList())
 			Object.DestroyImmediate(o);
-		KBEngine.Event.clear();                         // Hurter never deregisters (its onDestroy is not Unity's OnDestroy)
 		RoomManager.instance = null;
 		TableDataManager.instance = null;
 		ResourceManager.instance = null;
@@ -107,11 +108,31 @@ public class BattleRuleTests : IDisposable
 		Assert.Equal(-2f, DestroyedObject.GetScenePosition(new Vector2(5, -2), 0).y, 0.02f);
 	}
 
+	[Fact]
+	public void AStepUpASlopeTooSteepIsRefusedAndCostsNothing()
+	{
+		// tank 1 (move cost 1, steepest slope 45°) drives right from the floor of a crater of radius 1.5 and stops at its wall
+		BulletAction.bulletDestroySynInfo(0, 1002, new Vector3(2, -2, 0), Vector3.down, 10);
+		var tank = Tank(2, 1);
+		tank.transform.position = new Vector3(2, -3.5f, 0);
+		var entity = new KBEngine.Tank();
+		entity.onTankAttributeList(1, new List<object> { 0f, 1000f, 2f, 300f, 200f, 0f, 10f, 80f, 45f, 1f });
+		tank.AddComponent<PlayerController>().tankEntity = entity;
+		var mover = tank.AddComponent<Movable>();
+		mover.leftMoveDist = 2f;
+		Engine.Run(0.2f);
+		mover.moveState = 1;
+		Engine.Run(8f);
+		Assert.InRange(tank.transform.position.x, 2.8f, 3.2f);
+		Assert.InRange(mover.leftMoveDist, 0.5f, 1f);        // the way to the wall cost about 1.2, the refused steps at it nothing
+	}
+
 	/// <summary>The tank prefab on the ground at x, with the parts the battle adds to a tank that takes hits.</summary>
 	static GameObject Tank(float x, int id)
 	{
-		var bundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/prefabs/tanks/tank_1.prefab");
-		var tank = Object.Instantiate((GameObject)bundle.LoadAsset("tank_1", typeof(GameObject)));
+		GameObject tank = null;
+		ResourceManager.instance.loadResource(RoomManager.instance.getTankPerfabName(1), typeof(GameObject), o => tank = (GameObject)o);
+		Engine.Run(0.2f);
 		tank.transform.position = new Vector3(x, -2, 0);
 		tank.AddComponent<ManualPlayer>().playerID = id;
 		tank.AddComponent<Hurter>();

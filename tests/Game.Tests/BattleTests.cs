@@ -101,10 +101,11 @@ public class BattleTests
 	public void GivingUpLosesAndTheResultsLeadBackToTheRoom()
 	{
 		var run = new HostRun();
-		var output = Battle(run, "press ControlPanel/bt_quit\nrelease ControlPanel/bt_quit\nwait 4\nshow gui_root/tip\n" +
+		// the bot's turn: the quit button is greyed, but its press still reaches the game, which gives up at once
+		var output = Battle(run, "show gui_root/tip\n" +
 			"click BalancePanel/bg_panel/info_list/balance_info(Clone)/btn_add_friend\nwait 2\nclick BalancePanel/bt_close\nwait 5\nshow",
-			null, "press ControlPanel/bt_quit\nwait 1");              // the bot's turn: the button takes no input
-		Assert.Contains("! ControlPanel/bt_quit takes no input", output);
+			null, "show ControlPanel/bt_quit\npress ControlPanel/bt_quit\nrelease ControlPanel/bt_quit");
+		Assert.Contains("bt_quit (disabled)", output);
 		var results = After(output, "> show gui_root/tip");
 		Assert.Contains("Music_Defeat", output);
 		var rows = results.Split("balance_info(Clone)");

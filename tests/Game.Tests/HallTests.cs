@@ -171,7 +171,7 @@ public class HallTests
 		var locked = After(output, "show " + Tanks);
 		Assert.Contains("GameObject\n    img_tank_lock\n    img_tank_name_s [name_tank_2_", locked);
 		Assert.Contains("bt_ok (disabled)", locked);
-		Assert.Contains("takes no input", After(output, "click " + Tanks + "bt_ok"));
+		Assert.DoesNotContain("! no active object", After(output, "click " + Tanks + "tank_item1"));   // the greyed button kept the panel
 		var seat = After(output, "show " + Seat(1));
 		Assert.Contains("img_camp [icon_camp_1_s]", seat);
 		Assert.Contains("ui_tank_1", seat);
@@ -288,12 +288,12 @@ public class HallTests
 	public void TheOwnerStartsOnlyWithEveryoneReadyInTwoCamps()
 	{
 		// Bot-Cid sits down in camp 2 and gets ready
-		var output = Lobby(new HostRun(), CreateRoom + "\n" + Camp(0, 2) + "\nshow " + Room + "bt_ready\nclick " + Room + "bt_ready\n" + Camp(0, 1)
+		var output = Lobby(new HostRun(), CreateRoom + "\n" + Camp(0, 2) + "\nshow " + Room + "bt_ready\nclick " + Room + "bt_ready\nwait 0.5\nshow gui_root/cover\n" + Camp(0, 1)
 			+ "\nshow " + Room + "bt_ready\nclick " + Room + "bt_ready\nwait 0.5\nshow gui_root/cover\nwait 3");
 		Assert.Contains("bt_ready (disabled)\n  Text \"Start\"", After(output, "show " + Room + "bt_ready"));
-		Assert.Contains("takes no input", After(output, "click " + Room + "bt_ready"));
+		Assert.DoesNotContain("loading", After(output, "show gui_root/cover"));   // the greyed button starts nothing
 		Assert.Contains("bt_ready\n  Text \"Start\"", After(output, "show " + Room + "bt_ready", 2));
-		Assert.Contains("loading", After(output, "show gui_root/cover"));
+		Assert.Contains("loading", After(output, "show gui_root/cover", 2));
 		Assert.Contains("[Log] onIntoRoom sceneName:Stage_1", After(output, "wait 3"));
 	}
 }

@@ -125,14 +125,6 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
-		private static bool ControlBlocked(GameObject handler)
-		{
-			if (handler == null) return false;
-			foreach (var s in handler.GetComponents<Selectable>())
-				if (s.enabled && !s.IsInteractable()) return true;
-			return false;
-		}
-
 		private static GameObject PressHandler(GameObject go)
 		{
 			return ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
@@ -154,7 +146,6 @@ namespace UnityEngine.EventSystems
 		{
 			if (!IsReachable(go)) return false;
 			GameObject handler = PressHandler(go);
-			if (ControlBlocked(handler)) return false;
 			Input.SetMouse(true, ScreenPositionOf(go));
 
 			var data = new PointerEventData(this);
@@ -202,7 +193,7 @@ namespace UnityEngine.EventSystems
 			if (click && reachable)
 			{
 				GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-				if (clickHandler != null && clickHandler == press && !ControlBlocked(clickHandler))
+				if (clickHandler != null && clickHandler == press)
 					ExecuteEvents.Execute<IPointerClickHandler>(clickHandler, h => h.OnPointerClick(data));
 			}
 			return reachable;
