@@ -4,7 +4,7 @@
 //  1. Bot-Ann and Bot-Bob each own a room in the hall ("Bot-Ann's room" open, "Bot-Bob's room" with the
 //     password BOB_ROOM_PASSWORD); when they are in no room they open it again.
 //  2. A bot that owns a room starts the game as soon as every other player in it is ready and at least two
-//     camps are there (the owner's start button rule).
+//     camps are there (the owner's start button rule); a room with no human player does not start.
 //  3. Bot-Cid takes a seat in a room owned by a player when no bot sits there yet, there is a free seat and
 //     he was not kicked from it; he picks a camp other than the owner's. He leaves a room without players.
 //  4. A bot seated in someone else's room with a player in it gets ready.
@@ -126,10 +126,10 @@ namespace KBEngine
 				if (r.state != ROOM_WAITING)
 					continue;
 				Member me = memberOf(r, b.acc);
-				if (r.ownerID == me.id)
+				if (r.ownerID == me.id && (b.ownsRoom || hasHuman(r)))
 				{
 					// rule 2
-					if (r.players.Count > 1 && canStart(r))
+					if (hasHuman(r) && canStart(r))
 						startGame(r);
 				}
 				else if (!hasHuman(r))
