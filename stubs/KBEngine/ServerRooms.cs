@@ -180,6 +180,8 @@ namespace KBEngine
 				pos = freeSeat(r);
 			if (pos < 0)
 				return null;
+			foreach (Invite own in r.invites.FindAll(iv => iv.acc == a))
+				r.seats[own.pos] = SEAT_EMPTY;
 			r.invites.RemoveAll(iv => iv.acc == a || iv.pos == pos);
 			Member m = new Member();
 			m.acc = a;

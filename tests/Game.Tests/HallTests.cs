@@ -248,7 +248,8 @@ public class HallTests
 		const string Row = "FriendPanel/ScrollView/Viewport/Content/Friend/friend_infoitem";
 		var closeAll = string.Concat(Enumerable.Range(3, 5).Select(i => "click " + Seat(i) + "\nwait 0.6\n"));
 		var output = Lobby(new HostRun(), CreateRoom + "\nclick " + Room + "bt_inviteFriend\nwait 1\nclick " + Row + "/bt_view\nwait 0.5\nshow " + Room + "player_list/player_item2\n"
-			+ "wait 3\nshow " + Seat(2) + "\nclick " + Row + "/CloseBG\n" + closeAll + "click " + Room + "bt_inviteFriend\nwait 1\nshow " + Row, null, "bot:dee");
+			+ "wait 3\nshow " + Seat(2) + "\nclick " + Row + "/CloseBG\n" + closeAll + "click " + Room + "bt_inviteFriend\nwait 1\nshow " + Row
+			+ "\nclick " + Room + "bt_close\nwait 2\n" + CreateRoom + "\nshow " + Seat(1), null, "bot:dee");
 		var waiting = After(output, "show " + Room + "player_list/player_item2");
 		Assert.Contains("img_bg [player_wait]", waiting);
 		// counted down from 20 s on the server's clock
@@ -260,6 +261,8 @@ public class HallTests
 		var row = After(output, "show " + Row);
 		Assert.Contains("Bot-Dee", row);
 		Assert.DoesNotContain("bt_view", row);
+		// left with Bot-Cid and the ready Bot-Dee, the room does not start: Bot-Cid leaves it and sits down in the next one
+		Assert.Contains("txt_name \"Bot-Cid\"", After(output, "show " + Seat(1)));
 	}
 
 	[Fact]
@@ -275,12 +278,12 @@ public class HallTests
 		var room = After(accept, "show " + Room);
 		Assert.Contains("txt_roomname \"Bot-Ann's room\"", room);
 		Assert.Contains("player_item1\n      img_bg [player_self]", room);
-		// refused or run out, the invited seat is free again at once: the player then takes it
-		foreach (var answer in new[] { "click " + Msgbox + "bt_cancle\nwait 1", "wait 18.5" })
+		// refused or run out, the invited seat is free again at once: the player then takes it; closed with X, it is freed when he joins
+		foreach (var (answer, seat) in new[] { ("click " + Msgbox + "bt_cancle\nwait 1", "[player_self]"), ("wait 18.5", "[player_self]"), ("click " + Msgbox + "bt_close", "[seat_null_") })
 		{
 			var output = host.Run(HostRun.TouristLogin + "\n" + answer + "\nshow gui_root/cover\nclick " + AnnsRoom + "\nwait 0.2\nshow " + Seat(1));
 			Assert.Equal("cover", After(output, "show gui_root/cover").Split('\n')[1].Trim());
-			Assert.Contains("img_bg [player_self]", After(output, "show " + Seat(1)));
+			Assert.Contains("img_bg " + seat, After(output, "show " + Seat(1)));
 		}
 	}
 
