@@ -167,7 +167,7 @@ namespace UnityEngine
 			{
 				if (go.name != parts[0]) continue;
 				Transform t = go.m_Transform;
-				for (int i = 1; i < parts.Length && t != null; i++) t = t.FindDirectChild(parts[i]);
+				for (int i = 1; i < parts.Length && t != null; i++) t = t.FindActiveChild(parts[i]);
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
 			return null;

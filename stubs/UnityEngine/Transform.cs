@@ -75,6 +75,17 @@ namespace UnityEngine
 			return null;
 		}
 
+		// the first active child of a name (GameObject.Find); `NAME#N` (the host's commands) the N-th active one
+		internal Transform FindActiveChild(string n)
+		{
+			int hash = n.LastIndexOf('#'), k;
+			if (hash < 0 || !int.TryParse(n.Substring(hash + 1), out k)) k = 1;
+			else n = n.Substring(0, hash);
+			foreach (Transform c in m_Children)
+				if (!c.m_Destroyed && c.m_GameObject.activeSelf && c.m_GameObject.name == n && --k == 0) return c;
+			return null;
+		}
+
 		// a path of child names below this transform; inactive children too
 		public Transform Find(string n)
 		{

@@ -10,8 +10,8 @@ public class HallTests
 	const string Room = "RoomInfoPanel/bg_room_pew/";
 	const string Tanks = "RoomInfoPanel/select_tank/";
 	const string AnnsRoom = Hall + "room_list/room_item";
-	// only the row of the room with a password (Bot-Bob's) shows the lock
-	const string LockedRoom = "img_lock";
+	// the second row: the room with a password (Bot-Bob's)
+	const string LockedRoom = Hall + "room_list/room_item#2";
 	const string Msgbox = "MsgboxPanel/img_bg/";
 	const string Input = "RoomInputPanel/img_bg/";
 
