@@ -140,7 +140,7 @@ public class GuideHallCtrl : MonoBehaviour
     void onJoinGuideRoom()
     {
         // Fixed map and mode values for the practice match, passed to the simulated player data.
-        int map_uid = 1;
+        int map_uid = 5;
         int mode_id = 1;
         RoomInfoMgr.Instance.simulateGuidePlayerData(map_uid, mode_id);
 

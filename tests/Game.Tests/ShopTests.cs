@@ -34,7 +34,7 @@ public class ShopTests
 		var output = InLobby(run, a => { }, OpenShop + "\nshow ShopPanel\nclick ShopPanel/bt_type_item\nwait 1\nshow ShopPanel\nclick ShopPanel/bt_type_gold\nwait 1\nshow ShopPanel\n"
 			+ "click ShopPanel/bt_type_tank\nwait 1\nclick ShopPanel/bg_storeTank/ScrollView/toggle_hide\nwait 1\nshow ShopPanel");
 		var tanks = Shown(output, "ShopPanel");
-		Assert.Contains("shop_tank_item_2", tanks);
+		Assert.Contains("shop_tank_item_3", tanks);
 		Assert.Contains("ui_tank_1", tanks);
 		Assert.DoesNotContain("bg_storeItem", tanks);
 		var items = Shown(output, "ShopPanel", 1);
@@ -47,7 +47,7 @@ public class ShopTests
 		Assert.Contains("toggle_hide (on)", hidden);
 		Assert.DoesNotContain("ui_tank_1", hidden);
 		Assert.Contains("img_name [name_tank_2_cn]", hidden);
-		Assert.DoesNotContain("shop_tank_item_2", hidden);
+		Assert.DoesNotContain("shop_tank_item_3", hidden);
 
 		output = run.Run(HostRun.TouristLogin + "\n" + OpenShop + "\nshow ShopPanel/bg_storeTank");
 		Assert.Contains("toggle_hide (on)", output);

@@ -13,7 +13,7 @@ public class TutorialTests
 		"click Practice Room\nwait 2\nclick player_item1/img_bg\nwait 1\nclick select_tank/img_camp1\nwait 1\n" +
 		"click select_tank/bt_ok\nwait 1\nclick bg_room_pew/bt_ready\nwait 6\nshow\nclick guild_root/cover_panel\nwait 1\n" +
 		"press bt_right\nwait 6\nrelease bt_right\nwait 1\npress bt_up\nwait 3\nrelease bt_up\nwait 1\n" +
-		"press bt_power\nwait 1.6\nrelease bt_power\nwait 8\nshow tank_1\nshow tank_2\nshow ControlPanel/guide_panel\n" +
+		"press bt_power\nwait 1.6\nrelease bt_power\nwait 8\nshow tank_5\nshow tank_12\nshow ControlPanel/guide_panel\n" +
 		"press bt_down\nwait 0.5\nrelease bt_down\nwait 1\npress bt_power\nwait 1.05\nrelease bt_power\nwait 7\n" +
 		"show BalancePanel\nclick BalancePanel/bt_close\nwait 6";
 
@@ -36,8 +36,8 @@ public class TutorialTests
 		Assert.Contains("txt_name \"练习房间\"", hall);                              // the guide hall's practice room
 		Assert.Contains("infoTips \"点击练习房间，开始训练对战。\"", hall);
 		Assert.Contains("content \"欢迎来到训练场，指挥官！点击屏幕继续。\"", After(output, "> show\n"));
-		Assert.Contains("txt_name \"新玩家\"\n    sl_blood slider=0.9", After(output, "> show tank_1"));   // the enemy's shot
-		Assert.Contains("txt_name \"敌人\"\n    sl_blood slider=0.5", After(output, "> show tank_2"));   // the first shot
+		Assert.Contains("txt_name \"新玩家\"\n    sl_blood slider=0.9", After(output, "> show tank_5"));   // the enemy's shot
+		Assert.Contains("txt_name \"敌人\"\n    sl_blood slider=0.5", After(output, "> show tank_12"));   // the first shot
 		Assert.Contains("压低炮口", After(output, "> show ControlPanel/guide_panel"));
 		var balance = After(output, "> show BalancePanel");
 		Assert.Contains("img_status [balance_win]", balance);
