@@ -166,8 +166,10 @@ public class HallTests
 	{
 		var host = new HostRun();
 		var output = Lobby(host, "click " + AnnsRoom + "\nwait 1\nclick " + Seat(1) + "\nshow " + Tanks + "tank_item2\nclick " + Tanks + "tank_item2\nshow " + Tanks
-			+ "\nclick " + Tanks + "bt_ok\nwait 0.5\nclick " + Tanks + "tank_item1\nclick " + Tanks + "img_camp0\nclick " + Tanks + "bt_ok\nwait 1\nshow " + Seat(1));
+			+ "\nclick " + Tanks + "bt_ok\nwait 0.5\nclick " + Tanks + "tank_item0\nwait 0.5\nshow " + Tanks + "GameObject\nclick " + Tanks + "tank_item1\nclick " + Tanks + "img_camp0\nclick " + Tanks + "bt_ok\nwait 1\nshow " + Seat(1));
+		Assert.DoesNotContain("[Error]", output);
 		Assert.Contains("tank_item2 [icon_tank_2_disable]", After(output, "show " + Tanks + "tank_item2"));
+		Assert.Contains("img_tank_name_s [random_name_en]", After(output, "show " + Tanks + "GameObject"));   // the random tank
 		var locked = After(output, "show " + Tanks);
 		Assert.Contains("GameObject\n    img_tank_lock\n    img_tank_name_s [name_tank_2_", locked);
 		Assert.Contains("bt_ok (disabled)", locked);
@@ -195,12 +197,12 @@ public class HallTests
 		var output = Lobby(new HostRun(), "click " + Hall + "bt_createroom\ntype CreateRoomPanel/bg_notice/input_pwd 999\nclick CreateRoomPanel/bg_notice/bt_create\nwait 2\n"
 			// the current map (random) only closes the panel
 			+ "click " + Room + "bt_map_item\nwait 1\nclick " + Map + "map_item\nwait 1\nshow gui_root/tip\n"
-			+ "click " + Room + "bt_map_item\nwait 1\nclick " + Map + "map_item(Clone)\nwait 1\nshow " + Room + "bt_map_item\n"
+			+ "click " + Room + "bt_map_item\nwait 1\nclick " + Map + "map_item(Clone)#2\nwait 1\nshow " + Room + "bt_map_item\n"
 			+ "click " + Room + "bt_score\nwait 1\nclick " + Score + "bt_lowadd\nwait 1\nclick " + Score + "bt_highreduce\nwait 1\nshow " + Score + "\nshow " + Room + "bt_score\n"
 			+ "click " + Room + "bt_score\nwait 1\nclick " + Room + "bt_game_speed\nwait 1\nclick " + Room + "bt_itemswitch\nwait 1\n"
 			+ "click " + Room + "bt_modifypwd\nwait 1\nshow DelRoompwdPanel\nclick DelRoompwdPanel/img_bg/bt_ok\nwait 1\nshow gui_root/tip\nshow " + Room);
 		Assert.DoesNotContain("SelectMapPanel", After(output, "show gui_root/tip"));
-		Assert.Contains("img_mapicon [icon_map_1]\n  txt_mapname \"Grassland\"", After(output, "show " + Room + "bt_map_item"));
+		Assert.Contains("img_mapicon [icon_map_2]\n  txt_mapname \"Desert\"", After(output, "show " + Room + "bt_map_item"));
 		Assert.Contains("img_scorelow [icon_score_2]\n  img_scorehigh [icon_score_2]", After(output, "show " + Score));
 		Assert.Contains("img_low [icon_score_2]\n  img_high [icon_score_2]", After(output, "show " + Room + "bt_score"));
 		Assert.Contains("txt_title \"Room password: 999. Remove it?\"", After(output, "show DelRoompwdPanel"));
@@ -211,7 +213,7 @@ public class HallTests
 		Assert.Contains("bt_game_speed [speed_enable]\n    Text \"Fast\"", room);
 		Assert.Contains("bt_itemswitch [item_enable]\n    Text \"Items off\"", room);
 		Assert.DoesNotContain("bt_modifypwd", room);
-		Assert.Contains("txt_mapname \"Grassland\"", room);
+		Assert.Contains("txt_mapname \"Desert\"", room);
 	}
 
 	[Fact]
