@@ -580,9 +580,10 @@ public class BulletAction : MonoBehaviour
         }
         else
         {
-            // Damage is computed only on the shooter's own client from each victim's distance to
+            // Damage is computed only on the shooter's own client (an AI tank's shell on the client
+            // that plays it, which also reports the AI tank's moves) from each victim's distance to
             // the impact; distInfo and hurtList stay index-aligned.
-            if (tank.isMainRole())
+            if (tank.isMainRole() || !tank.isPlayer())
             {
                 Hurter hurter = tank.GetComponent<Hurter>();
                 if (hurter != null)

@@ -10,6 +10,26 @@ public class PlayerController : TankController
     {
         base.initEvent();
         KBEngine.Event.registerOut("onTerminalSkilll", this, "onTerminalSkilll");
+        KBEngine.Event.registerOut("moveStop", this, "moveStop");
+        KBEngine.Event.registerOut("dropEnd", this, "dropEnd");
+    }
+
+    /// <summary>
+    /// A tank's move has stopped (Movable names none): the main role reports where its tank stands.
+    /// </summary>
+    public void moveStop()
+    {
+        dropEnd(playerID);
+    }
+
+    /// <summary>
+    /// A drop has ended: the main role's tank reports its place, as RoomManager reports the spawn.
+    /// </summary>
+    public void dropEnd(int id)
+    {
+        if (id != playerID || !isMainRole())
+            return;
+        KBEngine.Event.fireIn("updateTank", transform.position, transform.rotation.eulerAngles);
     }
 
     CastSkill getCastSkill()

@@ -160,6 +160,7 @@ public class RoomManager : MonoBehaviour
             // Server z becomes scene y, and scene z is fixed at 0.
             player.transform.position = new Vector3(entity.position.x, entity.position.z, 0);
             player.GetComponent<Movable>().setRotation(entity.direction);
+            player.GetComponent<Movable>().DelayPutOnGround();
             player.tankEntity = (SceneEntity)entity;
             entity.renderObj = player;
             leftPlayerNum -= 1;

@@ -61,8 +61,9 @@ namespace KBEngine
 	
 	public void updateTank(Vector3 pos, Vector3 dir)
 	{
-		// This only updates the local copy; nothing is sent to the server.
-		position = pos;
+		// The plugin sends the player's position to the server, in the server layout (x, 0, y) that
+		// set_position and the reconnect read; pos is a scene position (x, y, 0).
+		position = new Vector3(pos.x, pos.z, pos.y);
 		direction =  dir;
 	}
 	

@@ -16,7 +16,9 @@
 //  8. A bot answers a message by sending the same text back one second later on the same channel: a private
 //     message to it, a room message in its room, and (Bot-Dee, who stays in the hall) a hall message.
 //  9. In battle each bot plays as an AiTank (ServerBattle.cs): on its turn it moves towards the nearest
-//     enemy, then fires at it.
+//     enemy, then fires at it: its shell leaves BOT_GUN_HEIGHT above it and flies the client's parabola
+//     (the turn's wind, gravity) in BOT_FLIGHT_TIME to the point BOT_AIM_MISS short of the enemy's place,
+//     where it bursts; the damage is what the client reports for the tanks in the blast (calHurt).
 namespace KBEngine
 {
 	using System;

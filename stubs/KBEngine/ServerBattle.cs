@@ -1,10 +1,15 @@
 // Stand-in for the game server: the battle space of a started room. The client's Player entity gives way to
 // Tank entities for the humans and AiTank entities for the bots (properties set before __init__), then
 // onIntoRoom, the tanks' attributes, onGameStart and the intro tour once the scene is loaded, turns by
-// isInTurn, echoes of moves and shots to every tank, damage from calHurt, weather, the result
-// (onBalanceResult) and, on exitGame, a new Player entity back in the room.
+// isInTurn (a turn ends when its own fighter asks, nextTurn, or at its time), echoes of moves and shots to
+// every tank, damage from calHurt, weather, the result (onBalanceResult) and, on exitGame, a new Player
+// entity back in the room.
 // Numbers: hp, guns and angles from d_tankDataInfo; damage = the gun's hurt (mainGunHurt / slaveGunHurt of
-// the shooter's tank, ITEM_HURT for item skills) x DAMAGE_FALLOFF by the distance the client measured.
+// the shooter's tank, ITEM_HURT for item skills) x DAMAGE_FALLOFF by the distance the client measured, for
+// a bot's shell as for a player's: the client resolves the blast and reports the tanks in it (calHurt).
+// Places: each tank stands at its spawn spot of the map the client loaded until it reports another (the
+// client's tank by its entity's position, a bot by refreshPos); kept as scene positions (x, y, 0), sent
+// to the client and read from its entity in the server layout (x, 0, y).
 // Wind: the battle's n-th turn (from 0) blows WINDS[n % WINDS.Length], so a battle plays the same way again.
 // Weather: a battle takes the weather of its map (the ScenesTable row the room plays): snow (snow 1, enableSnow 1)
 // on SNOW_SCENES, fog (enableFog 1) on FOG_SCENES, clear on the others; set when the first turn begins.
@@ -28,6 +33,9 @@ namespace KBEngine
 		public const int WIN_SCORE = 20, WIN_EXP = 50, WIN_GOLD = 100;      // the balance of a winner
 		public const int LOSE_SCORE = -10, LOSE_EXP = 20, LOSE_GOLD = 30;   // and of a loser
 		public const float BOT_AIM_MISS = 0.5f;           // a bot's shot lands this far from its target
+		public const float BOT_GUN_HEIGHT = 0.5f;         // a bot's shell leaves this far above its place
+		public const float BOT_FLIGHT_TIME = 2f;          // and flies this long
+		public const float GRAVITY = 9.8f;                // a shell's fall (BulletParabolaPath)
 
 		class Fighter
 		{
@@ -194,6 +202,12 @@ namespace KBEngine
 			if (b == null || b.loaded)
 				return;
 			b.loaded = true;
+			foreach (Fighter f in b.fighters)
+			{
+				Transform spot = RoomManager.instance.getSpawnSpot(f.side, f.order, 0);
+				if (spot != null)
+					f.pos = spot.position;
+			}
 			toClient("onGameStart");
 			List<object> ids = new List<object>();
 			foreach (Fighter f in b.fighters)
@@ -288,7 +302,7 @@ namespace KBEngine
 		{
 			Battle b = myBattle();
 			Fighter f = b == null ? null : inTurn(b);
-			if (f == null || (f.id != eid && !f.isBot))
+			if (f == null || f.id != eid)
 				return;
 			endTurn(b, delay);
 		}
@@ -651,25 +665,27 @@ namespace KBEngine
 			{
 				if (b.turnSerial != serial) return;
 				UInt32 skill = (UInt32)tankRow(bot.tankID).mainGun;
-				Vector3 dir = new Vector3(t.pos.x < bot.pos.x ? -1f : 1f, 1f, 0f);
-				float power = 0.7f;
-				toEntity(bot.id, "onFire", skill, bot.pos, dir, power);
+				// the velocity whose parabola (the turn's wind across, gravity down) reaches the aim point in the flight time
+				Vector3 from = bot.pos + new Vector3(0f, BOT_GUN_HEIGHT, 0f);
+				Vector3 land = new Vector3(t.pos.x + (forward == 1 ? BOT_AIM_MISS : -BOT_AIM_MISS), t.pos.y, 0f);
+				float time = BOT_FLIGHT_TIME;
+				Vector3 v = new Vector3(land.x - from.x - b.wind * time * time / 2f, land.y - from.y + GRAVITY * time * time / 2f, 0f) / time;
+				toEntity(bot.id, "onFire", skill, from, v.normalized, v.magnitude);
 				UInt64 ssid = ((UInt64)(UInt32)bot.id << 48) | ((UInt64)(++b.shotSerial) << 16);
 				// an AiTank has no onTankFire of its own: the shot goes out as the Tank's out-event with the bot's id
-				Event.fireOut("onTankFire", bot.id, skill, bot.pos, dir, power, ssid);
-				Vector3 land = new Vector3(t.pos.x + (forward == 1 ? BOT_AIM_MISS : -BOT_AIM_MISS), t.pos.y, 0f);
-				after(2f, () =>
+				Event.fireOut("onTankFire", bot.id, skill, from, v.normalized, v.magnitude, ssid);
+				Vector3 fall = new Vector3(v.x + b.wind * time, v.y - GRAVITY * time, 0f).normalized;
+				after(time, () =>
 				{
 					if (b.over) return;
-					toClient("onBulletDestroy", bot.id, skill, ssid, land, dir, power);
-					hurtTank(b, bot, t, gunHurt(bot, skill) * Mathf.Max(DAMAGE_MIN, 1f - BOT_AIM_MISS / DAMAGE_RANGE));
+					toClient("onBulletDestroy", bot.id, skill, ssid, land, fall, v.magnitude);
 					if (!b.over && b.turnSerial == serial)
 						endTurn(b, 1f);
 				});
 			});
 		}
 
-		/// <summary>The client's own tank position, as the plugin uploads it each frame.</summary>
+		/// <summary>The client's own tank position, as the plugin uploads it each frame (server layout (x, 0, y)).</summary>
 		void syncPlayerPosition()
 		{
 			Battle b = myBattle();
@@ -678,7 +694,7 @@ namespace KBEngine
 			Fighter f = fighter(b, cur.entityId);
 			Entity e = client.player();
 			if (f != null && e != null)
-				f.pos = e.position;
+				f.pos = new Vector3(e.position.x, e.position.z, 0);
 		}
 	}
 }

@@ -2,8 +2,8 @@ namespace Game.Tests;
 
 /// <summary>
 /// The battle, played from the lobby as a player plays it: join Bot-Ann's room, get ready, and the bot's owner
-/// rule starts the game. Bot-Ann has the first turn (she moves, fires at the player: 300 x (1 - 0.5 / 3) = 250),
-/// the player's turn begins about 15 s after the ready click.
+/// rule starts the game. Bot-Ann has the first turn (she moves, fires at the player's place: her shell bursts 0.5 short
+/// of it, 0.56 from the tank's hurt centre: 300 x (1 - 0.56 / 3) = 244), the player's turn begins about 15 s after the ready click.
 /// </summary>
 public class BattleTests
 {
@@ -36,8 +36,8 @@ public class BattleTests
 		Assert.Contains("    bt_power\n", output);                      // the player's turn: the power button is on
 		Assert.Matches("txt_countdown \"1[0-5]\"", output);
 		Assert.Contains("txt_name \"<color=#F85151>Bot-Ann</color>\"", output);   // the bot's head bar
-		Assert.Contains("Text \"250\"", output);                        // the bot's shot hit the player
-		Assert.Contains("sl_hp slider=0.75", output);
+		Assert.Contains("Text \"244\"", output);                        // the bot's shot hit the player
+		Assert.Contains("sl_hp slider=0.76", output);
 		Assert.Contains("stage_fog(Clone)", After(output, "> show stage_fog(Clone)"));   // the desert's fog
 		Assert.DoesNotContain("[Error]", output);
 	}
@@ -78,8 +78,10 @@ public class BattleTests
 	public void AnItemIsFiredInTheTurnOnlyAndLeavesTheBag()
 	{
 		var run = new HostRun();
-		Battle(run, "click ControlPanel/bt_useitem1\nwait 4", a => a["package"] = "{\"1\":{\"item\":101},\"2\":{\"item\":102}}",
+		var output = Battle(run, "click ControlPanel/bt_useitem1\npress ControlPanel/bg_power/bt_power\nwait 0.6\nrelease ControlPanel/bg_power/bt_power\n" +
+			"wait 8\nshow hit_tip(Clone)", a => a["package"] = "{\"1\":{\"item\":101},\"2\":{\"item\":102}}",
 			"click ControlPanel/bt_useitem0\nwait 1");          // the bot's turn: nothing happens
+		Assert.Contains("Text \"258\"", After(output, "> show hit_tip(Clone)"));   // the gun shell's late next turn left Bot-Ann her shot
 		var package = (string)run.Account()["package"];
 		Assert.Contains("\"1\":{\"item\":101}", package);
 		Assert.Contains("\"2\":{\"item\":0}", package);
@@ -131,25 +133,26 @@ public class BattleTests
 			"click RoomInfoPanel/bg_room_pew/bt_ready\nwait 16\nshow node_root\nshow ControlPanel/sl_wind\nshow hit_tip(Clone)\nshow stage_fog(Clone)");
 		Assert.InRange(After(output, "> show node_root").Split("stage_snow(Clone)").Length - 1, 1, 30);   // snow falls, at most maxWindNodeNum flakes
 		Assert.Contains("sl_wind_l slider=-0.4", output);                    // the second turn's wind, -1.5
-		Assert.Contains("Text \"250\"", output);                           // Bot-Bob's shot hit the player
+		Assert.Contains("Text \"244\"", output);                           // Bot-Bob's shot hit the player
 		Assert.Contains("! no active object stage_fog(Clone)", output);
 		Assert.DoesNotContain("[Error]", output);
 	}
 
 	[Fact]
-	public void FourGoodShotsWinTheBattleInTheOwnRoomAgainstBotCid()
+	public void ShotsAndABombWinTheBattleInTheOwnRoomAgainstBotCid()
 	{
 		// the player's own room: Bot-Cid sits down in camp 2 and gets ready, the owner starts and has the first turn;
-		// the winds of the player's turns are 1, 0.5, -2.5, 1 (ServerBattle.cs WINDS); from the second turn on the
-		// player sits in the crater of Bot-Cid's shots, nose down, and aims with the gun raised; 266 + 276 + 286 + 200 hp
-		// come off Bot-Cid's 1000 before his fourth shot would take the player's last 250
+		// the winds of the player's turns are 1, 0.5, -2.5 (ServerBattle.cs WINDS); Bot-Cid's shells dig the player ever
+		// deeper into a hole, so in the third turn the player drives down to its floor, lowers the gun to 67° and sends
+		// a full-power shell and the huge bomb after it into the head wind: 266 + 277 + 255 + 346 hp off Bot-Cid's 1000
 		const string Up = "press ControlPanel/bg_remote/bt_up\nwait 1\nrelease ControlPanel/bg_remote/bt_up\n";
 		static string Fire(string hold) => "press ControlPanel/bg_power/bt_power\nwait " + hold + "\nrelease ControlPanel/bg_power/bt_power\n";
-		var down = string.Concat(Enumerable.Repeat("press ControlPanel/bg_remote/bt_down\nrelease ControlPanel/bg_remote/bt_down\n", 9));
+		var down = string.Concat(Enumerable.Repeat("press ControlPanel/bg_remote/bt_down\nrelease ControlPanel/bg_remote/bt_down\n", 13));
 		var run = new HostRun();
 		var output = run.InLobby("click HallPanel/bg_room/bt_createroom\nclick CreateRoomPanel/bg_notice/bt_create\nwait 4\n" +
-			"click RoomInfoPanel/bg_room_pew/bt_ready\nwait 10\n" + Fire("1") + "wait 2\nshow hit_tip(Clone)\nwait 10\n" +
-			Up + Fire("1.05") + "wait 12\n" + Up + Fire("1.2") + "wait 12\n" + Up + down + Fire("1") + "wait 2\nshow RoundPanel\nwait 3\nshow gui_root/tip");
+			"click RoomInfoPanel/bg_room_pew/bt_ready\nwait 10\n" + Fire("1") + "wait 2\nshow hit_tip(Clone)\nwait 10\n" + Up + Fire("1.05") +
+			"wait 12\npress ControlPanel/bg_remote/bt_right\nwait 1\nrelease ControlPanel/bg_remote/bt_right\n" + down + Fire("2.2") +
+			"click ControlPanel/bt_useitem0\nwait 4\nshow RoundPanel\nwait 3\nshow gui_root/tip", a => a["package"] = "{\"1\":{\"item\":103}}");
 		Assert.Contains("Text \"266\"", After(output, "> show hit_tip(Clone)"));   // a direct hit: 300 x (1 - 0.34 / 3)
 		Assert.Contains("turn_end_succeed", After(output, "> show RoundPanel"));
 		Assert.Contains("Music_Victory", output);
@@ -165,12 +168,14 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ADropInTheBattleReconnectsAndTheBattleGoesOn()
+	public void AMoveAndADropInTheBattleReconnectAndTheBattleGoesOn()
 	{
-		var output = Battle(new HostRun(), "drop\nwait 6\nshow\nwait 20\nshow hit_tip(Clone)\nshow ControlPanel/sl_hp");
+		// the player drives down to the floor of the crater of Bot-Ann's first shot, then the connection drops
+		var output = Battle(new HostRun(), "press ControlPanel/bg_remote/bt_left\nwait 1\nrelease ControlPanel/bg_remote/bt_left\n" +
+			"drop\nwait 6\nshow\nwait 20\nshow ControlPanel/sl_hp");
 		Assert.Contains("连接状态： True", output);
 		Assert.Contains("ControlPanel", After(output, "> show\n"));
-		Assert.Contains("sl_hp slider=0.5", output);                     // the bot's second hit after the reconnect
+		Assert.Contains("sl_hp slider=0.51", output);                    // her second shot, at the new place: 244 again
 		Assert.DoesNotContain("[Error]", output);
 	}
 }
