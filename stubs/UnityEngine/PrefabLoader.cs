@@ -15,7 +15,6 @@ namespace UnityEngine
 		{
 			public char kind; // s string, n number, i identifier, l list, o object, t tuple, c colour, r reference, a asset
 			public string text;
-			public string type;
 			public List<Node> items;
 			public List<KeyValuePair<string, Node>> fields;
 		}
@@ -70,7 +69,7 @@ namespace UnityEngine
 			foreach (string raw in lines)
 			{
 				string s = raw.Trim();
-				if (s.Length == 0 || s[0] == '=' || s[0] == '#' || s.StartsWith("//")) continue;
+				if (s.Length == 0 || s[0] == '=') continue;
 				int colon = NameEnd(s);
 				if (colon < 0) continue;
 				foreach (string cn in s.Substring(colon + 2).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
@@ -90,7 +89,7 @@ namespace UnityEngine
 				{
 					string raw = lines[ln].Replace("\t", "  ");
 					string s = raw.Trim();
-					if (s.Length == 0 || s[0] == '#' || s.StartsWith("//")) continue;
+					if (s.Length == 0) continue;
 					int indent = raw.Length - raw.TrimStart(' ').Length;
 					while (stack.Count > 0 && stack[stack.Count - 1].Key >= indent) stack.RemoveAt(stack.Count - 1);
 					if (s[0] == '=')
@@ -146,13 +145,7 @@ namespace UnityEngine
 			return root;
 		}
 
-		static int NameEnd(string s)
-		{
-			int i = s.IndexOf(" :", StringComparison.Ordinal);
-			while (i >= 0 && i + 2 < s.Length && s[i + 2] != ' ' && s[i + 2] != '\t') i = s.IndexOf(" :", i + 1, StringComparison.Ordinal);
-			if (i >= 0) return i;
-			return -1;
-		}
+		static int NameEnd(string s) { return s.IndexOf(" :", StringComparison.Ordinal); }
 
 		static string Where(string file, int line) { return "Prefab " + Path.GetFileName(file) + ":" + (line + 1) + ": "; }
 
@@ -160,12 +153,11 @@ namespace UnityEngine
 		static void Apply(Assign a, GameObject root)
 		{
 			string[] parts = a.member.Split('.');
-			if (parts.Length < 2) throw new Exception("expected Component.field");
+			if (parts.Length != 2) throw new Exception("expected Component.field");
 			object target = FindTarget(a.go, parts[0]);
 			if (target == null) throw new Exception("no component " + parts[0] + " on " + a.go.name);
 			int pos = 0;
-			Node value = Parse(a.value, ref pos);
-			SetPath(target, parts, 1, value, root);
+			SetField(target, parts[1], Parse(a.value, ref pos), root);
 		}
 
 		static object FindTarget(GameObject go, string typeName)
@@ -192,32 +184,14 @@ namespace UnityEngine
 			return null;
 		}
 
-		static Type MemberType(MemberInfo m) { return m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType; }
-		static object GetMember(MemberInfo m, object target) { return m is FieldInfo f ? f.GetValue(target) : ((PropertyInfo)m).GetValue(target); }
-		static void SetMember(MemberInfo m, object target, object v)
+		static void SetField(object target, string name, Node value, GameObject root)
 		{
-			if (m is FieldInfo f) { f.SetValue(target, v); return; }
+			MemberInfo m = FindMember(target.GetType(), name);
+			if (m == null) throw new Exception("no field or property " + name + " in " + target.GetType().Name);
+			if (m is FieldInfo f) { f.SetValue(target, Convert(value, f.FieldType, root)); return; }
 			PropertyInfo p = (PropertyInfo)m;
 			if (!p.CanWrite) throw new Exception("property " + p.Name + " has no setter");
-			p.SetValue(target, v);
-		}
-
-		static object SetPath(object target, string[] parts, int i, Node value, GameObject root)
-		{
-			MemberInfo m = FindMember(target.GetType(), parts[i]);
-			if (m == null) throw new Exception("no field or property " + parts[i] + " in " + target.GetType().Name);
-			Type mt = MemberType(m);
-			if (i == parts.Length - 1)
-			{
-				SetMember(m, target, Convert(value, mt, root));
-				return target;
-			}
-			object cur = GetMember(m, target);
-			bool wasNull = cur == null;
-			if (wasNull) cur = NewInstance(mt);
-			cur = SetPath(cur, parts, i + 1, value, root);
-			if (wasNull || mt.IsValueType) SetMember(m, target, cur);
-			return target;
+			p.SetValue(target, Convert(value, p.PropertyType, root));
 		}
 
 		static object NewInstance(Type t)
@@ -238,23 +212,11 @@ namespace UnityEngine
 			char c = s[i];
 			if (c == '"')
 			{
-				StringBuilder b = new StringBuilder();
-				i++;
-				while (i < s.Length && s[i] != '"')
-				{
-					if (s[i] == '\\' && i + 1 < s.Length)
-					{
-						char e = s[++i];
-						if (e == 'n') b.Append('\n');
-						else if (e == 't') b.Append('\t');
-						else if (e == 'r') b.Append('\r');
-						else b.Append(e);
-					}
-					else b.Append(s[i]);
-					i++;
-				}
-				i++;
-				return new Node { kind = 's', text = b.ToString() };
+				int end = s.IndexOf('"', i + 1);
+				if (end < 0) end = s.Length;
+				string text = s.Substring(i + 1, end - i - 1);
+				i = end + 1;
+				return new Node { kind = 's', text = text };
 			}
 			if (c == '[' || c == '(')
 			{
@@ -294,13 +256,7 @@ namespace UnityEngine
 			string tok = s.Substring(start, i - start).Trim();
 			if (c == '#') return new Node { kind = 'c', text = tok.Substring(1) };
 			if (c == '$') return new Node { kind = 'a', text = tok.Substring(1).Trim() };
-			if (c == '@')
-			{
-				string p = tok.Substring(1).Trim(), type = null;
-				int colon = p.LastIndexOf(':');
-				if (colon >= 0) { type = p.Substring(colon + 1).Trim(); p = p.Substring(0, colon).Trim(); }
-				return new Node { kind = 'r', text = p, type = type };
-			}
+			if (c == '@') return new Node { kind = 'r', text = tok.Substring(1).Trim() };
 			if (decimal.TryParse(tok, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal _)) return new Node { kind = 'n', text = tok };
 			return new Node { kind = 'i', text = tok };
 		}
@@ -315,27 +271,11 @@ namespace UnityEngine
 		static float ToFloat(string s) { return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture); }
 		static float At(float[] f, int i, float def) { return i < f.Length ? f[i] : def; }
 
-		static Color HexColor(string hex)
-		{
-			float B(int k) { return k + 2 <= hex.Length ? int.Parse(hex.Substring(k, 2), NumberStyles.HexNumber) / 255f : 1f; }
-			return new Color(B(0), B(2), B(4), hex.Length >= 8 ? B(6) : 1f);
-		}
-
 		static object Convert(Node n, Type t, GameObject root)
 		{
-			if (n.kind == 'i' && (n.text == "null" || n.text == "none")) return null;
-			if (t == typeof(object)) return n.text;
 			if (t == typeof(string)) return n.text ?? "";
-			if (t == typeof(bool))
-			{
-				if (n.kind == 'n') return decimal.Parse(n.text, NumberStyles.Float, CultureInfo.InvariantCulture) != 0;
-				return string.Equals(n.text, "true", StringComparison.OrdinalIgnoreCase);
-			}
-			if (t.IsEnum)
-			{
-				if (n.kind == 'n') return Enum.ToObject(t, int.Parse(n.text, CultureInfo.InvariantCulture));
-				return Enum.Parse(t, n.text.Replace('|', ','), true);
-			}
+			if (t == typeof(bool)) return string.Equals(n.text, "true", StringComparison.OrdinalIgnoreCase);
+			if (t.IsEnum) return Enum.Parse(t, n.text, true);
 			if (t.IsPrimitive || t == typeof(decimal))
 			{
 				if (n.kind != 'n')
@@ -347,14 +287,10 @@ namespace UnityEngine
 			}
 			if (t == typeof(Vector2)) { float[] f = Floats(n); return new Vector2(At(f, 0, 0), At(f, 1, 0)); }
 			if (t == typeof(Vector3)) { float[] f = Floats(n); return new Vector3(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0)); }
-			if (t == typeof(Quaternion)) { float[] f = Floats(n); return f.Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0)); }
-			if (t == typeof(Rect)) { float[] f = Floats(n); return new Rect(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0), At(f, 3, 0)); }
-			if (t == typeof(Color) || t == typeof(Color32))
+			if (t == typeof(Color))
 			{
-				Color col;
-				if (n.kind == 'c') col = HexColor(n.text);
-				else { float[] f = Floats(n); col = new Color(At(f, 0, 0), At(f, 1, 0), At(f, 2, 0), At(f, 3, 1)); }
-				return t == typeof(Color) ? (object)col : (Color32)col;
+				float B(int k) { return int.Parse(n.text.Substring(k, 2), NumberStyles.HexNumber) / 255f; }
+				return new Color(B(0), B(2), B(4), 1f);
 			}
 			if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
 			{
@@ -383,7 +319,7 @@ namespace UnityEngine
 			{
 				object o = NewInstance(t);
 				foreach (KeyValuePair<string, Node> kv in n.fields)
-					o = SetPath(o, new[] { kv.Key }, 0, kv.Value, root);
+					SetField(o, kv.Key, kv.Value, root);
 				return o;
 			}
 			throw new Exception("cannot make a " + t.Name + " of '" + n.text + "'");
@@ -391,25 +327,11 @@ namespace UnityEngine
 
 		static object Reference(Node n, Type t, GameObject root)
 		{
-			Transform tr = null;
-			string p = n.text.Trim('/');
-			if (p.Length == 0 || p == ".") tr = root.m_Transform;
-			else
-			{
-				tr = root.m_Transform.Find(p);
-				if (tr == null && (p == root.name || p.StartsWith(root.name + "/")))
-					tr = p == root.name ? root.m_Transform : root.m_Transform.Find(p.Substring(root.name.Length + 1));
-			}
+			Transform tr = n.text == "." ? root.m_Transform : root.m_Transform.Find(n.text.Trim('/'));
 			if (tr == null) throw new Exception("no object @" + n.text);
 			GameObject go = tr.gameObject;
-			if (n.type != null)
-			{
-				object c = FindTarget(go, n.type);
-				if (c == null) throw new Exception("no component " + n.type + " on @" + n.text);
-				return c;
-			}
 			if (t.IsAssignableFrom(typeof(GameObject))) return go;
-			if (typeof(Component).IsAssignableFrom(t) || t.IsInterface)
+			if (typeof(Component).IsAssignableFrom(t))
 			{
 				Component c = go.GetComponent(t);
 				if (c == null) throw new Exception("no " + t.Name + " on @" + n.text);
