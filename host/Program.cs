@@ -6,8 +6,6 @@ using UnityEngine.UI;
 
 public static class Program
 {
-	const string Usage = "usage: Host [--lang zh_CN|en_US] [--data FOLDER] [--device ID] [COMMAND_FILE]";
-
 	public static int Main(string[] args)
 	{
 		var lang = LanguageType.zh_CN;
@@ -19,7 +17,6 @@ public static class Program
 				case "--lang": lang = Enum.Parse<LanguageType>(args[++i]); break;
 				case "--data": data = args[++i]; break;
 				case "--device": device = args[++i]; break;
-				case "--help": Console.WriteLine(Usage); return 0;
 				default: script = args[i]; break;
 			}
 		}

@@ -25,12 +25,10 @@ namespace KBEngine
 		byte[] serverdatas_ = new byte[0];
 
 		// error codes the server stand-in answers with, and their names
-		public const UInt16 ERR_SUCCESS = 0;
 		public const UInt16 ERR_NAME_PASSWORD = 4;
 		public const UInt16 ERR_NAME = 5;
 		static Dictionary<UInt16, string> serverErrs = new Dictionary<UInt16, string>()
 		{
-			{ERR_SUCCESS, "SUCCESS"},
 			{ERR_NAME_PASSWORD, "NAME_PASSWORD"},
 			{ERR_NAME, "NAME"},
 		};

@@ -23,7 +23,6 @@ namespace KBEngine
 			public Account acc;
 			public int id;                 // entity id
 			public int tankID;             // 0: random
-			public Int64 tankDBID;
 			public int camp;               // 1..8
 			public byte isReady;
 		}
@@ -187,7 +186,6 @@ namespace KBEngine
 			m.acc = a;
 			m.id = entityIdOf(a);
 			m.tankID = a.tanks.Count > 0 ? (int)a.tanks[0].tankID : 0;
-			m.tankDBID = a.tanks.Count > 0 ? (Int64)a.tanks[0].tankDBID : 0;
 			m.camp = pos % 2 + 1;
 			r.seats[pos] = m.id;
 			r.players.Add(m);
@@ -227,7 +225,6 @@ namespace KBEngine
 			notifyFriendsState(a, 1);
 		}
 
-		/// <summary>The account leaves its room (and the battle in it).</summary>
 		void leaveAll(Account a)
 		{
 			Room r = roomOf(a);
@@ -305,7 +302,6 @@ namespace KBEngine
 			pending.Add(tableReinfo);
 		}
 
-		/// <summary>The room's state again, only while the player is in a room.</summary>
 		void tableReinfo()
 		{
 			Room r = rebindMember();
@@ -322,7 +318,6 @@ namespace KBEngine
 			Member m = memberOf(r, cur.acc);
 			if (m.id != cur.entityId)
 			{
-				// back from a battle or a new login: the player's hall entity has a new id
 				for (int i = 0; i < SEAT_COUNT; i++)
 				{
 					if (r.seats[i] == m.id)
@@ -456,7 +451,6 @@ namespace KBEngine
 				roomChanged(r);
 				return;
 			}
-			m.tankDBID = tankDBID;
 			m.tankID = tankID;
 			if (camp >= 1 && camp <= SEAT_COUNT)
 				m.camp = camp;
@@ -465,15 +459,15 @@ namespace KBEngine
 
 		void base_operSeat(int eid, Int32 roomID, Int32 pos, bool seatIsClosed)
 		{
-			Member me = ownerOp();
-			if (me == null || pos < 0 || pos >= SEAT_COUNT)
+			if (pos < 0 || pos >= SEAT_COUNT)
 				return;
-			Room r = roomOf(cur.acc);
-			if (r.seats[pos] == SEAT_CLOSED)
-				r.seats[pos] = SEAT_EMPTY;
-			else if (r.seats[pos] == SEAT_EMPTY)
-				r.seats[pos] = SEAT_CLOSED;
-			roomChanged(r);
+			ownerSet(r =>
+			{
+				if (r.seats[pos] == SEAT_CLOSED)
+					r.seats[pos] = SEAT_EMPTY;
+				else if (r.seats[pos] == SEAT_EMPTY)
+					r.seats[pos] = SEAT_CLOSED;
+			});
 		}
 
 		void base_removeSeatPlayer(int eid, Int32 roomID, Int32 pos, Int32 playerID)
@@ -491,50 +485,43 @@ namespace KBEngine
 			roomChanged(r);
 		}
 
-		void base_changeSceneid(int eid, Int32 sceneID)
+		/// <summary>A room setting only its owner changes, outside a battle.</summary>
+		void ownerSet(Action<Room> change)
 		{
 			if (ownerOp() == null)
 				return;
 			Room r = roomOf(cur.acc);
-			r.sceneid = sceneID;
+			change(r);
 			roomChanged(r);
+		}
+
+		void base_changeSceneid(int eid, Int32 sceneID)
+		{
+			ownerSet(r => r.sceneid = sceneID);
 		}
 
 		void base_changeRoundSpeed(int eid, Int32 speed)
 		{
-			if (ownerOp() == null)
-				return;
-			Room r = roomOf(cur.acc);
-			r.roundSpeed = speed;
-			roomChanged(r);
+			ownerSet(r => r.roundSpeed = speed);
 		}
 
 		void base_changeItemOnOff(int eid, Int32 useEnable)
 		{
-			if (ownerOp() == null)
-				return;
-			Room r = roomOf(cur.acc);
-			r.itemOnOff = useEnable;
-			roomChanged(r);
+			ownerSet(r => r.itemOnOff = useEnable);
 		}
 
 		void base_changeEnterPoint(int eid, Int32 low, Int32 high)
 		{
-			if (ownerOp() == null)
-				return;
-			Room r = roomOf(cur.acc);
-			r.minpoint = Math.Min(low, high);
-			r.maxpoint = Math.Max(low, high);
-			roomChanged(r);
+			ownerSet(r =>
+			{
+				r.minpoint = Math.Min(low, high);
+				r.maxpoint = Math.Max(low, high);
+			});
 		}
 
 		void base_cancelEnterPwd(int eid)
 		{
-			if (ownerOp() == null)
-				return;
-			Room r = roomOf(cur.acc);
-			r.password = "";
-			roomChanged(r);
+			ownerSet(r => r.password = "");
 		}
 
 		void base_inviteFriendJoin(int eid, UInt64 friendDBID)
