@@ -38,7 +38,6 @@ public abstract class GameStateBase
     {
     }
 
-    // 进入场景：记录已有物体，通知资源，创建场景初始化组件
     protected void enterScene<T>() where T : Component
     {
         sceneRootsBefore = new HashSet<GameObject>(SceneManager.GetActiveScene().GetRootGameObjects());
@@ -88,7 +87,6 @@ public abstract class GameStateBase
         sceneRootsBefore = null;
     }
 
-    // 显示base, main, tip层
     protected void showUIRoots()
     {
         foreach (Transform layer in getStageLayers())

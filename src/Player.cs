@@ -39,9 +39,6 @@ public class Player : MonoBehaviour
     private SmoothMove smoothMover;
     private Movable mover;
 
-    /// <summary>
-    /// Effects of the active states, by state id.
-    /// </summary>
     private Dictionary<uint, List<GameObject>> stateEffects = new Dictionary<uint, List<GameObject>>();
 
     public Hurter hurter
@@ -71,7 +68,6 @@ public class Player : MonoBehaviour
         KBEngine.Event.registerOut("onRemoveState", this, "onRemoveState");
     }
 
-    // Use this for initialization
     void Start()
     {
         // The other tank components are added after this one, so they are looked up here.
@@ -163,9 +159,6 @@ public class Player : MonoBehaviour
         return System.Convert.ToSingle(attrList[index]);
     }
 
-    /// <summary>
-    /// Rows of StateDataTable for the tank's active states.
-    /// </summary>
     List<StateDataInfo> getStateInfos()
     {
         List<StateDataInfo> infos = new List<StateDataInfo>();
@@ -248,9 +241,6 @@ public class Player : MonoBehaviour
         return hasStateElement(KBEngine.EnumStateElement.EnStateElementFogGas);
     }
 
-    /// <summary>
-    /// The entity's isInTurn property; 1 means in turn.
-    /// </summary>
     public bool isInTurn()
     {
         KBEngine.SceneEntity entity = getEntity();
@@ -277,9 +267,6 @@ public class Player : MonoBehaviour
         return System.Convert.ToSingle(hp) / max <= lowBloodRate;
     }
 
-    /// <summary>
-    /// A shot can start while the tank is alive and can cast.
-    /// </summary>
     public bool checkFire()
     {
         if (getCastSkill() == null)
@@ -290,9 +277,6 @@ public class Player : MonoBehaviour
         return true;
     }
 
-    /// <summary>
-    /// Start of a shot: the ready pose.
-    /// </summary>
     public void FireStart()
     {
         if (getTankAnim() != null)

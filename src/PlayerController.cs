@@ -80,9 +80,6 @@ public class PlayerController : TankController
         KBEngine.Event.fireIn("tankFireStart");
     }
 
-    /// <summary>
-    /// Fires the selected gun's skill at powerRatio (0..1) of the tank's maximum power.
-    /// </summary>
     public void Fire(float powerRatio)
     {
         CastSkill cast = getCastSkill();

@@ -26,7 +26,6 @@ public class ResourceManager : MonoBehaviour
         instance = this;
     }
 
-    // 读取资源包列表
     public IEnumerator init()
     {
         WWW www = new WWW(getResourceRealPath(manifestName));

@@ -44,7 +44,6 @@ public abstract class ScrollCellsMgr<TCell> : MonoBehaviour where TCell : Scroll
         }
     }
 
-    // 全部重建
     public void reloadData()
     {
         initData();
@@ -56,7 +55,6 @@ public abstract class ScrollCellsMgr<TCell> : MonoBehaviour where TCell : Scroll
         updateCells();
     }
 
-    // 刷新正在使用的格子
     public void forceUpdateUsecell()
     {
         if (onDataSourceAdapterHandler == null)

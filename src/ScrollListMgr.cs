@@ -11,7 +11,6 @@ namespace LuaFramework
     {
         public Action<Vector2> eventContentMove;
 
-        // 列表内容的Transform
         public Transform Transform
         {
             get

@@ -96,7 +96,6 @@ public class SkillCache : MonoBehaviour
     {
         if (skillPrefabs.ContainsKey(skillID))
             yield break;
-        // Another caller is loading it already: wait for that load.
         if (loadingSkills.Contains(skillID))
         {
             while (loadingSkills.Contains(skillID))

@@ -153,7 +153,6 @@ namespace KBEngine
 			}
 		}
 
-		/// <summary>Runs the action after the given seconds of game time.</summary>
 		void after(float seconds, Action a)
 		{
 			Timer t = new Timer();
@@ -194,7 +193,6 @@ namespace KBEngine
 
 		// ---------------- to the client ----------------
 
-		/// <summary>Calls a method of the client's player entity.</summary>
 		void toClient(string method, params object[] args)
 		{
 			if (cur == null || !client.connected)
@@ -202,7 +200,6 @@ namespace KBEngine
 			client.callEntity(cur.entityId, method, args);
 		}
 
-		/// <summary>Calls a method of one of the client's entities.</summary>
 		void toEntity(int id, string method, params object[] args)
 		{
 			if (cur == null || !client.connected)

@@ -4,15 +4,6 @@
 // isInTurn (a turn ends when its own fighter asks, nextTurn, or at its time), echoes of moves and shots to
 // every tank, damage from calHurt, weather, the result (onBalanceResult) and, on exitGame, a new Player
 // entity back in the room.
-// Numbers: hp, guns and angles from d_tankDataInfo; damage = the gun's hurt (mainGunHurt / slaveGunHurt of
-// the shooter's tank, ITEM_HURT for item skills) x DAMAGE_FALLOFF by the distance the client measured, for
-// a bot's shell as for a player's: the client resolves the blast and reports the tanks in it (calHurt).
-// Places: each tank stands at its spawn spot of the map the client loaded until it reports another (the
-// client's tank by its entity's position, a bot by refreshPos); kept as scene positions (x, y, 0), sent
-// to the client and read from its entity in the server layout (x, 0, y).
-// Wind: the battle's n-th turn (from 0) blows WINDS[n % WINDS.Length], so a battle plays the same way again.
-// Weather: a battle takes the weather of its map (the ScenesTable row the room plays): snow (snow 1, enableSnow 1)
-// on SNOW_SCENES, fog (enableFog 1) on FOG_SCENES, clear on the others; set when the first turn begins.
 // Part of ServerStandIn (see Server.cs).
 namespace KBEngine
 {
@@ -274,7 +265,6 @@ namespace KBEngine
 			foreach (Fighter x in b.fighters)
 				x.moving = false;
 			setProp(f.id, "isInTurn", (byte)1);
-			// a turn ends at the latest a little after its time
 			after(b.turnTime + 5, () => { if (b.turnSerial == serial) endTurn(b, 0f); });
 			if (f.isBot)
 				botTurn(b, f, serial);
@@ -553,7 +543,6 @@ namespace KBEngine
 			Fighter me = cur == null ? null : b.fighters.Find(f => f.acc == cur.acc);
 			if (me != null)
 				toEntity(me.id, "onBalanceResult", (byte)(alive.Contains(me.camp) ? 1 : 0), rows);
-			// bots leave the battle at once
 			foreach (Fighter f in b.fighters)
 			{
 				if (f.isBot)

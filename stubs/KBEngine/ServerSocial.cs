@@ -65,7 +65,7 @@ namespace KBEngine
 			cur.acc.offlineChats.Clear();
 		}
 
-		/// <summary>Tells the client player that a friend's state changed (0 off, 1 hall, 2 room, 3 game).</summary>
+		/// <summary>Tells the client player that a friend's state changed.</summary>
 		void notifyFriendsState(Account a, int state)
 		{
 			if (cur == null || cur.acc == a)

@@ -57,7 +57,6 @@ namespace KBEngine
 			dirty = true;
 		}
 
-		/// <summary>The first task of the table (by taskID) that is not in the list.</summary>
 		int otherTask(List<Task> tasks)
 		{
 			List<int> ids = new List<int>(table("DailyTaskTable").Keys);

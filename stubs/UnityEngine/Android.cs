@@ -8,13 +8,7 @@
 // has no app to handle it (ActivityNotFoundException).
 //
 // Registration point (stand-in only): AndroidJavaObject.RegisterClass(javaName, handler) puts a Java class
-// on the phone, e.g. a voice SDK stand-in. The handler answers every member of the class:
-//   object handler(AndroidJavaObject self, string member, object[] args)
-// self is null for static members; member is "<init>" for a constructor, else the method or field name.
-// Unknown members should throw AndroidJavaException("java.lang.NoSuchMethodError: ..."). The same class is
-// found by AndroidJNI.FindClass ("a/b/C" or "a.b.C"); JNI calls reach the handler with their jvalue
-// arguments converted by the method's signature (ints, bools, strings, AndroidJavaProxy objects made by
-// AndroidJNIHelper.CreateJavaProxy, AndroidJavaObjects from GetRawObject).
+// on the phone, e.g. a voice SDK stand-in; AndroidJNI.FindClass finds it too.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

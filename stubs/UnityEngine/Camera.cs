@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		private float m_Aspect = -1f;
 
-		/// <summary>The first enabled camera tagged "MainCamera".</summary>
 		public static Camera main
 		{
 			get

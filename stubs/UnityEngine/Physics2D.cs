@@ -55,7 +55,6 @@ namespace UnityEngine
 
 		internal abstract Shape2D GetShape();
 
-		/// <summary>Local point to world, with the Transform's position, rotation and scale.</summary>
 		internal Vector2 World(Vector2 local) { return transform.TransformPoint(local + offset); }
 
 		internal float WorldScale()
@@ -69,7 +68,6 @@ namespace UnityEngine
 			return Mathf.Max(Mathf.Abs(sx), Mathf.Abs(sy));
 		}
 
-		/// <summary>The corners of a local box.</summary>
 		internal static Vector2[] Box(Vector2 center, Vector2 size)
 		{
 			Vector2 h = size * 0.5f;
@@ -126,7 +124,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A world-space circle or polygon.</summary>
 	internal class Shape2D
 	{
 		public bool circle;

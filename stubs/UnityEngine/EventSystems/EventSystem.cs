@@ -141,7 +141,6 @@ namespace UnityEngine.EventSystems
 			return cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : (Vector2)pos;
 		}
 
-		/// <summary>Stand-in only: a finger goes down on go.</summary>
 		public bool PointerDown(GameObject go)
 		{
 			if (!IsReachable(go)) return false;
@@ -165,7 +164,6 @@ namespace UnityEngine.EventSystems
 			return Release(go, false);
 		}
 
-		/// <summary>Stand-in only: down, up and click on go.</summary>
 		public bool Click(GameObject go)
 		{
 			if (!PointerDown(go)) return false;
