@@ -4,6 +4,11 @@
 // isInTurn (a turn ends when its own fighter asks, nextTurn, or at its time), echoes of moves and shots to
 // every tank, damage from calHurt, weather, the result (onBalanceResult) and, on exitGame, a new Player
 // entity back in the room.
+// Damage: the gun's hurt (d_tankDataInfo; ITEM_HURT for item skills), falling off linearly with the distance the
+// client reports in calHurt (for a bot's shell too) to DAMAGE_MIN at DAMAGE_RANGE.
+// Wind: the battle's n-th turn (from 0) blows WINDS[n % WINDS.Length], so a battle plays the same way again.
+// Weather: snow on SNOW_SCENES, fog on FOG_SCENES (the map the room plays), set when the first turn begins.
+// Places: a tank stands at its spawn spot until its client reports another (updateTank, refreshPos).
 // Part of ServerStandIn (see Server.cs).
 namespace KBEngine
 {
