@@ -68,10 +68,11 @@ namespace UnityEngine
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-		internal Transform FindDirectChild(string n)
+		// the k-th child of a name (only active ones if activeOnly)
+		internal Transform FindDirectChild(string n, bool activeOnly = false, int k = 1)
 		{
 			foreach (Transform c in m_Children)
-				if (!c.m_Destroyed && c.m_GameObject.name == n) return c;
+				if (!c.m_Destroyed && (!activeOnly || c.m_GameObject.activeSelf) && c.m_GameObject.name == n && --k == 0) return c;
 			return null;
 		}
 
@@ -79,11 +80,8 @@ namespace UnityEngine
 		internal Transform FindActiveChild(string n)
 		{
 			int hash = n.LastIndexOf('#'), k;
-			if (hash < 0 || !int.TryParse(n.Substring(hash + 1), out k)) k = 1;
-			else n = n.Substring(0, hash);
-			foreach (Transform c in m_Children)
-				if (!c.m_Destroyed && c.m_GameObject.activeSelf && c.m_GameObject.name == n && --k == 0) return c;
-			return null;
+			if (hash < 0 || !int.TryParse(n.Substring(hash + 1), out k)) return FindDirectChild(n, true);
+			return FindDirectChild(n.Substring(0, hash), true, k);
 		}
 
 		// a path of child names below this transform; inactive children too
