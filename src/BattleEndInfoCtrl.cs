@@ -56,8 +56,9 @@ public class BattleEndInfoCtrl: MonoBehaviour
 		delayShowStartBtnTime += C;
 		hideChild ();
 		// Score before the match; the new score arrives later through onRefresPlayerScore and is
-		// compared against this one.
+		// compared against this one. Until it arrives the score counts as unchanged.
 		lastScore = (uint)KBEngine.KBEngineApp.app.player ().getDefinedPropterty ("playerScore");
+		curScore = lastScore;
 		
 		KBEngine.Event.registerOut ("gameEnd", this, "gameEnd");
 		KBEngine.Event.registerOut ("onRefresPlayerScore", this, "onRefresPlayerScore");
@@ -289,8 +290,8 @@ public class BattleEndInfoCtrl: MonoBehaviour
 	//显示徽章效果
 	void showMedalEffect()
 	{
-		// curScore stays 0 until onRefresPlayerScore arrives; if it lands after this runs, the
-		// comparison uses 0 instead of the new score.
+		// curScore holds the score before the match until onRefresPlayerScore arrives; if it lands
+		// after this runs, no medal or star change is shown.
 		uint tempScore = curScore;
 		if (tempScore == lastScore)
 		{
@@ -569,10 +570,15 @@ public class BattleEndInfoCtrl: MonoBehaviour
 			yield return new WaitForSeconds (D);
 		}
 		refreshStar (score, downStar);
-		// After a medal change the whole row is redrawn before the single star effect.
+		// After a medal change the whole row is redrawn before the single star effect; a promotion
+		// lights its star again over the redrawn row.
 		if (changeLevel) 
 		{
 			showStar(score, downStar);
+			if (!downStar)
+			{
+				refreshStar (score, downStar);
+			}
 		}
 		//点亮一颗星
 		showStarEffect(score, downStar);

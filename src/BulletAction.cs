@@ -702,7 +702,6 @@ public class BulletAction : MonoBehaviour
     {
         List<Collider2D> list = new List<Collider2D>();
 
-        Vector2 circleCenter = getCircumcircleCenterPos(skillID, pos, dir);
         Vector2 tempPos = Vector2.zero;
         foreach (Collider2D collider in colliderList)
         {
@@ -720,7 +719,7 @@ public class BulletAction : MonoBehaviour
                 continue;
             }
 
-            Vector2 lineDir = tempPos - circleCenter;
+            Vector2 lineDir = tempPos - (Vector2)pos;
             lineDir.Normalize();
             // Casts from the impact towards each candidate and tests the first Default-layer hit
             // against the shape, so targets shielded by terrain are found as the blocking point

@@ -94,9 +94,13 @@ public class BulletChangePath : BulletPath
             changePath = true;
             flyPathDir = (tank.position - transform.position).normalized;
 
-            effectObj.transform.position = tank.position;
-            effectObj.transform.rotation = tank.rotation;
-            effectObj.SetActive(true);
+            // The aim effect shows only once its asynchronous load has finished.
+            if (effectObj != null)
+            {
+                effectObj.transform.position = tank.position;
+                effectObj.transform.rotation = tank.rotation;
+                effectObj.SetActive(true);
+            }
         }
 
         if (changePath)

@@ -33,8 +33,8 @@ public class BulletWindPillarTrigger : MonoBehaviour
         if (windPillarInfo == null)
         {
             Debug.LogError("风柱上没有挂载信息脚本，使用默认值");
-            // Without WindPillarInfo the direction is still set, but the velocity keeps its old
-            // direction until push succeeds.
+            // Without WindPillarInfo the default power is kept, launched in the new direction.
+            initVelocity = flyDir * flyOutPower;
             return;
         }
 

@@ -177,6 +177,8 @@ public class CameraController : MonoBehaviour
         if(pillarPos != Vector3.zero)
         {
             //有桥首先看桥
+            // Dragging and following stay off during the pillar pan and hold as well.
+            dragMode = false;
             duration = 0.2f;
             dist = Vector2.Distance(getCameraPos(), pillarPos);
             moveSpeed = dist / duration;

@@ -447,29 +447,31 @@ public class CastSkill : MonoBehaviour
         // Positions and directions are computed before any delay, so they come from the moment of
         // casting.
         prepareComposeSkill(skillID, releasePos, releaseDir);
+        List<Vector3> posList = composeSkillReleasePos;
+        List<Vector3> dirList = composeSkillDirList;
 
         float delayTime = getComposeSkillDelayTime(skillID);
         if(delayTime == 0.0f)
         {
-            castComposeSkillImp(skillID, releasePos, releasePower, ssid);
+            castComposeSkillImp(skillID, posList, dirList, releasePower, ssid);
         }
         else
         {
-            StartCoroutine(delayCastComposeSkill(skillID, releasePos, releasePower, delayTime, ssid));
+            StartCoroutine(delayCastComposeSkill(skillID, posList, dirList, releasePower, delayTime, ssid));
         }
     }
 
-    private System.Collections.IEnumerator delayCastComposeSkill(uint skillID, Vector3 releasePos, float releasePower, float delayTime, ulong ssid)
+    private System.Collections.IEnumerator delayCastComposeSkill(uint skillID, List<Vector3> posList, List<Vector3> dirList, float releasePower, float delayTime, ulong ssid)
     {
         yield return new WaitForSeconds(delayTime);
-        castComposeSkillImp(skillID, releasePos, releasePower, ssid);
+        castComposeSkillImp(skillID, posList, dirList, releasePower, ssid);
     }
 
     /// <summary>
-    /// Relies on composeSkillReleasePos and composeSkillDirList being filled for this skill; a
-    /// nested compose cast or another cast during the delay overwrites these shared lists.
+    /// Takes the positions and directions prepareComposeSkill made for this cast, so a nested
+    /// compose cast or another cast during the delay leaves them as they were.
     /// </summary>
-    void castComposeSkillImp(uint skillID, Vector3 releasePos, float releasePower, ulong ssid)
+    void castComposeSkillImp(uint skillID, List<Vector3> posList, List<Vector3> dirList, float releasePower, ulong ssid)
     {
         List<float> skillIDList = getComposeSkillList(skillID);
         for (int i = 0; i < skillIDList.Count; i++)
@@ -477,11 +479,11 @@ public class CastSkill : MonoBehaviour
             ulong ssid2 = generateFollowSSID(ssid);
             if (isComposeSkill((uint)skillIDList[i]))
             {
-                castComposeSkill((uint)skillIDList[i], composeSkillReleasePos[i], composeSkillDirList[i], releasePower, ssid2);
+                castComposeSkill((uint)skillIDList[i], posList[i], dirList[i], releasePower, ssid2);
             }
             else
             {
-                castSkillImp((uint)skillIDList[i], composeSkillReleasePos[i], composeSkillDirList[i], releasePower, ssid2);
+                castSkillImp((uint)skillIDList[i], posList[i], dirList[i], releasePower, ssid2);
             }
         }
     }
@@ -547,10 +549,10 @@ public class CastSkill : MonoBehaviour
             length = interval[0];
         }
 
-        // Both lists are rebuilt for each compose cast and are indexed in the same order as the
+        // Both lists are made anew for each compose cast and are indexed in the same order as the
         // child skill list.
-        composeSkillDirList.Clear();
-        composeSkillReleasePos.Clear();
+        composeSkillDirList = new List<Vector3>();
+        composeSkillReleasePos = new List<Vector3>();
         Vector2 releasePos2 = releasePos;
         for (int i = 0, iTotal = skillIDList.Count; i < iTotal; i++)
         {
@@ -858,7 +860,7 @@ public class CastSkill : MonoBehaviour
         if (null == obj)
             return false;
 
-        return (obj.tag == "PoisonCloud ");
+        return (obj.tag == "PoisonCloud");
     }
 
     // Update is called once per frame

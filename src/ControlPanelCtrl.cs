@@ -303,6 +303,9 @@ public class ControlPanelCtrl : MonoBehaviour
             mainGunSprite = res.resource as Sprite;
         else
             vicGunSprite = res.resource as Sprite;
+        // An icon that loads after the buttons were first drawn is drawn again.
+        if (isInit)
+            showBulletSprite();
     }
 
     string getGunSpriteName(bool mainGun)

@@ -42,6 +42,12 @@ public class DestroyedObject : MonoBehaviour
     /// </summary>
     public void resetSprite()
     {
+        // The texture and sprite of an earlier reset are this object's own copies.
+        if (texture != null)
+        {
+            Destroy(spriteRender.sprite);
+            Destroy(texture);
+        }
         reCreateTexture();
         Sprite mySprite = Sprite.Create(texture, spriteRect, spriteRelativePivot, pixelsPerUnit);
         spriteRender.sprite = mySprite;

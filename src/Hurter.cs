@@ -42,7 +42,7 @@ public class Hurter : MonoBehaviour
         hurtObj = (GameObject)res.resource;
     }
 
-    void onDestroy()
+    void OnDestroy()
     {
         KBEngine.Event.deregisterOut(this);
 

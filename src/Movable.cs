@@ -241,7 +241,7 @@ public class Movable : MonoBehaviour {
     /// <param name="pos"></param>
     /// <returns></returns>
     private bool isSteep(Vector2 pos) {
-        if (Mathf.Abs(pos.y - this.transform.position.y) > 0.05f) {
+        if (Mathf.Abs(pos.y - this.touchPos.y) > 0.05f) {
             return true;
         }
         return false;

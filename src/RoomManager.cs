@@ -204,6 +204,12 @@ public class RoomManager : MonoBehaviour
             yield break;
         }
         GameObject go = res.resource as GameObject;
+        // The entity left the world while its tank was loading.
+        if (!spawnedTankList.Contains(entity.id))
+        {
+            Destroy(go);
+            yield break;
+        }
         go.AddComponent<Movable>();
         go.AddComponent<Hurter>();
 		go.AddComponent<TankAnim>();
@@ -352,6 +358,8 @@ public class RoomManager : MonoBehaviour
         TankController player;
 		if(!players.TryGetValue(playerID, out player))
 		{
+			// A tank still loading is unmarked, so its spawn stops and a re-entry spawns it again.
+			spawnedTankList.Remove(playerID);
 			return;
 		}
 		players.Remove(playerID);

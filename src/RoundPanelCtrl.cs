@@ -15,6 +15,7 @@ public class RoundPanelCtrl : MonoBehaviour
 
 	private GameObject 	balanceObj;
 	private bool 		balanceShow;
+	private List<object> balanceResult;
 
 	private Text 		countDownText;
 	private Coroutine 	countDownCorotine;
@@ -58,8 +59,10 @@ public class RoundPanelCtrl : MonoBehaviour
 			
 			balanceObj.transform.SetParent(UIManager.instance.getTipUIRoot(), false);
 			// The balance panel loads asynchronously, so it takes the visibility stored in
-			// balanceShow rather than assuming hidden.
+			// balanceShow rather than assuming hidden, and a result that came first.
 			balanceObj.SetActive(balanceShow);
+			if (balanceShow)
+				balanceObj.GetComponent<BalancePanelCtrl>().onBalanceResult(balanceResult, false);
 		});
 	}
 
@@ -80,8 +83,8 @@ public class RoundPanelCtrl : MonoBehaviour
 		// untouched.
 		if(KBEngineApp.app.entity_id == id)
 		{
-			countDownCorotine = StartCoroutine(startCountDown());
 			showCountDown = true;
+			countDownCorotine = StartCoroutine(startCountDown());
         }
     }
 
@@ -183,12 +186,14 @@ public class RoundPanelCtrl : MonoBehaviour
         }
 
         // Victory or defeat banner shows for 2 s before the results panel; if the panel has not
-        // finished loading it is skipped.
+        // finished loading it shows the result once it has.
         obj.SetActive(true);
         yield return new WaitForSeconds(2.0f);
         obj.SetActive(false);
 
 		// 展示结算界面
+		balanceShow = true;
+		balanceResult = result;
 		if(balanceObj != null)
 		{
 			balanceObj.SetActive(true);

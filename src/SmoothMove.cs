@@ -10,6 +10,7 @@ public class SmoothMove : MonoBehaviour
     private Vector3 _destPosition;
     private Vector3 moveDirection;
     private float leftMoveTime;
+    private float moveSpeed;
 
     public Vector3 destPosition
     {
@@ -31,9 +32,9 @@ public class SmoothMove : MonoBehaviour
             }
             else
             {
-                float moveSpeed = player.getMoveSpeed();
+                moveSpeed = player.getMoveSpeed();
                 // A zero speed falls back to 0.5, so the time division below never divides by
-                // zero.
+                // zero, and moveStep moves at the same speed.
                 moveSpeed = moveSpeed == 0 ? 0.5f : moveSpeed;
                 float time = distance / moveSpeed;
                 leftMoveTime = time;
@@ -81,7 +82,7 @@ public class SmoothMove : MonoBehaviour
         if (leftMoveTime > Time.deltaTime)
         {
             leftMoveTime -= Time.deltaTime;
-            transform.position = transform.position + moveDirection * Time.deltaTime * player.getMoveSpeed();
+            transform.position = transform.position + moveDirection * Time.deltaTime * moveSpeed;
         }
         else
         {

@@ -148,7 +148,7 @@ public class WindNodeGenerator : NodeGenerator {
 			foreach (GameObject obj in firePoints) {
 				Destroy (obj.transform.parent.gameObject);
 			}
-			GameObject[] cloudPoints = GameObject.FindGameObjectsWithTag("PoisonCloud ");
+			GameObject[] cloudPoints = GameObject.FindGameObjectsWithTag("PoisonCloud");
 			foreach (GameObject obj in cloudPoints) {
 				Destroy (obj.transform.parent.gameObject);
 			}

@@ -5,7 +5,8 @@ namespace Game.Tests;
 
 /// <summary>
 /// The rules a battle rests on, which the host's show cannot see, run in this process on the engine stand-in with the game's
-/// own classes: a shell's flight and where it lands, the crater carved in the ground's pixels, and which tanks the blast hurts.
+/// own classes: a shell's flight and where it lands, the crater carved in the ground's pixels, which tanks the blast hurts,
+/// a compound shell's spread and a tank's spawn.
 /// The ground is the map's (Stage_1): 20 x 3 units of opaque pixels on the Terrian layer, its surface at y = -2.
 /// </summary>
 [Collection("host in this process")]
@@ -41,8 +42,6 @@ public class BattleRuleTests : IDisposable
 
 	public void Dispose()
 	{
-		foreach (var hurter in Object.FindObjectsOfType(typeof(Hurter)))
-			KBEngine.Event.deregisterOut(hurter);       // Hurter never deregisters (its onDestroy is not Unity's OnDestroy)
 		foreach (var o in Engine.RootObjects.Where(o => !before.Contains(o)).ToList())
 			Object.DestroyImmediate(o);
 		RoomManager.instance = null;
@@ -150,12 +149,35 @@ public class BattleRuleTests : IDisposable
 		}
 	}
 
-	[Fact]
-	public void TheShootersClientReportsTheTanksInTheBlastWithTheirDistanceAndNotTheOthers()
+	/// <summary>Runs <paramref name="body"/> with the client plugin up, its server stand-in's data in a folder of its own.</summary>
+	static void WithApp(Action<KBEngine.KBEngineApp> body)
 	{
 		var data = Application.persistentDataPath;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("tankgame-rules-").FullName;
 		var app = new KBEngine.KBEngineApp("127.0.0.1", 20013);
+		try
+		{
+			body(app);
+		}
+		finally
+		{
+			app.destroy();
+			Directory.Delete(Application.persistentDataPath, true);
+			Application.persistentDataPath = data;
+		}
+	}
+
+	/// <summary>Adds to the skill table a copy of skill 1001 under <paramref name="id"/>, changed by <paramref name="change"/>.</summary>
+	static void AddSkill(int id, Func<SkillData, SkillData> change)
+	{
+		var skill = TableDataManager.instance.getSkillData(1001);
+		skill.skillID = id;
+		TableDataManager.instance.getTableData("SkillDataBaseTable")[id] = change(skill);
+	}
+
+	[Fact]
+	public void TheShootersClientReportsTheTanksInTheBlastWithTheirDistanceAndNotTheOthers() => WithApp(app =>
+	{
 		var report = new HurtReport();
 		KBEngine.Event.registerIn("calHurt", report, "calHurt");
 		try
@@ -179,13 +201,70 @@ public class BattleRuleTests : IDisposable
 			Assert.Equal(new object[] { 2u, 3u }, report.victims.ToArray());
 			Assert.Equal(0.47f, Convert.ToSingle(report.dists[0]), 0.01f);
 			Assert.Equal(1.23f, Convert.ToSingle(report.dists[1]), 0.01f);
+
+			// a triangle of edge 2 and apex angle 60° pointing up from (-2, -2): its base runs from x = -3 to -1 on the
+			// ground, its circumcentre lies 0.58 above the impact; tank 5's body (x -1.8 to -1.0) reaches into it
+			AddSkill(9001, s => { s.destroyParam = new List<float> { 2, 60, 2 }; return s; });
+			skills.StartCoroutine(skills.loadPrefab(9001));
+			Tank(-1.4f, 5);
+			Engine.Run(0.2f);
+			var wedge = Object.Instantiate(skills.getSkillPrefabObj(9001).bulletObj);
+			wedge.transform.SetParent(new GameObject("BulletPathObj").transform, false);
+			action = wedge.AddComponent<BulletImmediateExplode>();
+			action.pushSkillData(TableDataManager.instance.getSkillData(9001), cast, 2, 10);
+			BulletAction.bulletDestroySynInfo(1, 9001, new Vector3(-2, -2, 0), Vector3.up, 10);
+			action.bulletDestroy(1, 9001, new Vector3(-2, -2, 0), Vector3.up, 10);
+			KBEngine.Event.processInEvents();
+			Assert.Equal(new object[] { 5u }, report.victims.ToArray());
+			Assert.Equal(0.65f, Convert.ToSingle(report.dists[0]), 0.01f);
+
+			foreach (var hurter in Object.FindObjectsOfType(typeof(Hurter)))
+				Object.DestroyImmediate(((Hurter)hurter).gameObject);
+			Assert.False(KBEngine.Event.hasRegisterOut("onRefresHurtFlutter"));   // a destroyed tank listens no more
 		}
 		finally
 		{
 			KBEngine.Event.deregisterIn(report);
-			app.destroy();
-			Directory.Delete(Application.persistentDataPath, true);
-			Application.persistentDataPath = data;
 		}
+	});
+
+	[Fact]
+	public void ACompoundShellFiresEachChildOnItsOwnLineEvenWhenAChildIsCompoundItself()
+	{
+		// skill 9100 fires 9101 (itself a compound of one 1001 shell), 1001 and 1001, spread 10° apart: 0°, -10°, +10°
+		AddSkill(9101, s => { s.composeSkill = new Dictionary<string, List<float>> { ["skillID"] = new List<float> { 1001 } }; return s; });
+		AddSkill(9100, s => { s.composeSkill = new Dictionary<string, List<float>> { ["skillID"] = new List<float> { 9101, 1001, 1001 }, ["angle"] = new List<float> { 10 } }; return s; });
+		var cast = Tank(-6, 1).AddComponent<CastSkill>();
+		Engine.Run(0.2f);
+		cast.castComposeSkill(9100, new Vector3(-6, -1, 0), new Vector3(1, 1, 0).normalized, 5, 1);
+		Engine.Run(0.3f);
+		var heights = Engine.RootObjects.Where(o => o.name == "BulletPathObj").Select(o => o.transform.position.y).OrderBy(y => y).ToArray();
+		Assert.Equal(3, heights.Length);
+		Assert.True(heights[1] - heights[0] > 0.1f && heights[2] - heights[1] > 0.1f);   // launched at 35°, 45° and 55°
 	}
+
+	[Fact]
+	public void ATankWhoseEntityLeavesWhileItLoadsIsNotAddedAndSpawnsWhenItEntersAgain() => WithApp(app =>
+	{
+		Child(root, "spawn", new Vector3(0, -2, 0)).AddComponent<SpawnSpot>();
+		var rooms = RoomManager.instance;
+		rooms.leftPlayerNum = 5;
+		rooms.onSceneLoaded();
+		var entity = new KBEngine.AiTank { id = 7 };
+		var props = (Dictionary<string, object>)typeof(KBEngine.Entity).GetField("defpropertys",
+			System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(entity);
+		props["spawnSide"] = 0;
+		props["spawnOrder"] = 0;
+		props["spawnSeed"] = 0;
+		props["tankIDC"] = 1u;
+		props["camp"] = (byte)2;
+		rooms.onEnterWorld(entity);
+		rooms.onLeaveWorld(entity);
+		Engine.Run(0.5f);
+		Assert.Null(rooms.getPlayer(7));
+		Assert.DoesNotContain(Engine.RootObjects, o => o.name == "tank_1");
+		rooms.onEnterWorld(entity);
+		Engine.Run(0.5f);
+		Assert.NotNull(rooms.getPlayer(7));
+	});
 }
