@@ -390,18 +390,17 @@ public class Voice : MonoBehaviour {
 
                 case 402:
                     Voice.instance.onSendRecordFailed("没获取到语音服务器的地址，语音服务器的过程在初始化的时候完成，所以有可能是初始化失败了");
-                    break;
+                    return;
 
                 case 404:
                     Voice.instance.onSendRecordFailed("没网？！呵呵哒");
-                    break;
+                    return;
 
                 case 405:
                     Voice.instance.onSendRecordFailed("没录音文件上传个毛线啊");
-                    break;
+                    return;
             }
-            // Runs after the cases that use break, so codes 402, 404 and 405 report failure twice;
-            // only 401 returns early.
+            // Any other status code reports failure with the code itself.
             Voice.instance.onSendRecordFailed(statusCode + "");
         }
     }
@@ -412,19 +411,18 @@ public class Voice : MonoBehaviour {
             switch (errcode) {
                 case 302:
                     Voice.instance.onPlayAudioFailed("播放失败");
-                    break;
+                    return;
 
                 case 304:
                     Voice.instance.onPlayAudioFailed("没文件，播放什么哒");
-                    break;
+                    return;
 
                 case 506:
                     Voice.instance.onPlayAudioFailed("播放失败：下载失败");
-                    break;
+                    return;
             }
 
-            // Runs after the matched cases as well, so known error codes show two failure tips and
-            // wake Wwise twice.
+            // Any other error code reports failure with both codes.
             Voice.instance.onPlayAudioFailed(errcode + " " + errcode1);
         }
 
@@ -439,6 +437,7 @@ public class Voice : MonoBehaviour {
         }
 
         public override void onStop() {
+            Voice.instance.onPlayAudioEnd(null);
         }
 
         public override void onCompleted() {

@@ -114,6 +114,10 @@ public class VoicePanelCtrl : MonoBehaviour {
     // ------------------------开始语音------------------------------
     void onStartRecord(GameObject go)
     {
+        // The pointer-down listener fires even while the button is disabled.
+        if (!btVoice.interactable)
+            return;
+
         voiceRecordPanel.SetActive(true);
         // Starting at 7, the tip counts 5, 4, 3, 2, 1 seconds left. On the tick for 2 it shows
         // "Sending" and ends the recording, and about 6 s in the panel closes.

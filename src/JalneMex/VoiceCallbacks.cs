@@ -64,8 +64,7 @@ namespace JalneMex
 		 */
 		public void onSend(int statusCode, AndroidJavaObject bundle)
 		{
-            // With a null bundle onAudioSend is never called, so the status code reaches game code
-            // only through this log.
+            // With a null bundle onAudioSend still gets the status code, with id and duration 0.
             if(bundle != null)
             {
                 // Keys must match what Java puts in the bundle; a missing key reads as 0.
@@ -74,8 +73,10 @@ namespace JalneMex
     			onAudioSend(statusCode,id,duration);
                 // Released after the values are copied out, so the subclass never sees the bundle.
                 bundle.Dispose();
-            }else 
+            }else {
               Debug.Log("SendCallBackListener onSend bundle is null");
+              onAudioSend(statusCode,0,0);
+            }
 		}
 
 		//statusCode 状态码
@@ -92,6 +93,7 @@ namespace JalneMex
 		public void onFailed(long id,string reason)
 		{
             Debug.Log("DownloadCallBackListener onFailed id : "+id + "  var2: " +reason);
+			onDownloadFailed(StatusCode.DOWNLOAD_FAILED,id);
 		}
 
 		/// <summary>

@@ -277,15 +277,15 @@ namespace JalneMex {
 		};
 	
 		/// <summary>
-		/// Class reference from FindClass in Create; every JniStaticMethod is built on it, so it
-		/// must stay valid while those methods are used.
+		/// Global reference to the class FindClass finds in Create; every JniStaticMethod is built on
+		/// it, so it is kept until Destroy.
 		/// </summary>
 		private static IntPtr _voiceChatJavaClassPtr;
 		private	static AndroidJavaClass _activityClass;
 		private	static AndroidJavaObject _activityContext;
 
 		/// <summary>
-		/// Filled once by Create and only read afterwards. Each wrapper looks up its method here.
+		/// Filled by Create and cleared by Destroy. Each wrapper looks up its method here.
 		/// </summary>
 		private static Dictionary<Method_Enum, JniStaticMethod> _jniMethodDict = new Dictionary<Method_Enum, JniStaticMethod>();
 
@@ -295,7 +295,9 @@ namespace JalneMex {
 		/// time leaves existing dictionary entries in place and only logs the duplicates.
 		/// </summary>
 		public static void Create () {
-			_voiceChatJavaClassPtr = AndroidJNI.FindClass ("com/dalvetra/voicechat/vcinterface/VoiceChatInterface");
+			IntPtr classPtr = AndroidJNI.FindClass ("com/dalvetra/voicechat/vcinterface/VoiceChatInterface");
+			_voiceChatJavaClassPtr = AndroidJNI.NewGlobalRef (classPtr);
+			AndroidJNI.DeleteLocalRef (classPtr);
 	
 			_activityClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 			_activityContext = _activityClass.GetStatic<AndroidJavaObject> ("currentActivity");
@@ -321,11 +323,12 @@ namespace JalneMex {
 		}
 		
 		/// <summary>
-		/// Releases the class reference and the activity class wrapper. The method dictionary is
-		/// not cleared, so calling wrappers after this uses the released class reference.
+		/// Releases the class reference and the activity class wrapper and clears the method
+		/// dictionary, so wrappers called after this fail until Create binds them again.
 		/// </summary>
 		public static void Destroy() {
-			AndroidJNI.DeleteLocalRef (_voiceChatJavaClassPtr);
+			_jniMethodDict.Clear ();
+			AndroidJNI.DeleteGlobalRef (_voiceChatJavaClassPtr);
 			_activityClass.Dispose ();
 		}
 
@@ -682,6 +685,8 @@ namespace JalneMex {
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (timeListener);
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (volumeListener);
 				int returnVal = (int)methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[0].l);
+				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
 			else
@@ -707,6 +712,7 @@ namespace JalneMex {
 				arguments = new jvalue[1];
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (stopListener);
 				int returnVal = (int)methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[0].l);
 				return returnVal;
 			}
 			else
@@ -732,6 +738,7 @@ namespace JalneMex {
 				// The result code comes from Java; 0 is also returned locally when the method is
 				// missing, so 0 alone does not show a Java-side result.
 				int returnVal = (int)methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[0].l);
 				return returnVal;
 			}
 			else
@@ -850,6 +857,7 @@ namespace JalneMex {
 				// value.
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (listener);
 				int returnVal = (int)methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
 			else
@@ -872,6 +880,7 @@ namespace JalneMex {
 				arguments = new jvalue[1];
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (listener);
 				methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[0].l);
 			}
 			else
 			{
@@ -939,6 +948,7 @@ namespace JalneMex {
 				arguments[0].j = id;
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (listener);
 				int returnVal = (int)methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
 			else
@@ -963,6 +973,7 @@ namespace JalneMex {
 				arguments[0].j = id;
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (listener);
 				int returnVal = (int)methodNumThree.Call(arguments);
+				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
 			else

@@ -38,7 +38,9 @@ public static class JniHelper
 		System.IntPtr classPtr = JniHelper.FindClass(classname);
 		System.IntPtr methodPtr = JniHelper.GetStaticMethodID(classPtr,methodname,signature);
 
-		return CallStaticMethod(classPtr,methodPtr,args,type);
+		object retObj = CallStaticMethod(classPtr,methodPtr,args,type);
+		AndroidJNI.DeleteLocalRef(classPtr);
+		return retObj;
 
 	}
 
@@ -80,12 +82,14 @@ public static class JniHelper
 		return retObj;
 	}
 
-	public static object CallMethod(string classname,string methodname,string signature,jvalue[] args,System.Type type)
+	public static object CallMethod(System.IntPtr objPtr,string classname,string methodname,string signature,jvalue[] args,System.Type type)
 	{
 		System.IntPtr classPtr = JniHelper.FindClass(classname);
 		System.IntPtr methodPtr = JniHelper.GetMethodID(classPtr,methodname,signature);
 
-		return CallMethod(classPtr,methodPtr,args,type);
+		object retObj = CallMethod(objPtr,methodPtr,args,type);
+		AndroidJNI.DeleteLocalRef(classPtr);
+		return retObj;
 	}
 
 	public static object CallMethod(System.IntPtr classPtr,System.IntPtr methodPtr,jvalue[] args,System.Type type)

@@ -240,6 +240,9 @@ namespace UnityEngine
 			if (obj != IntPtr.Zero) s_Refs.Remove(obj.ToInt64());
 		}
 
+		public static IntPtr NewGlobalRef(IntPtr obj) { return NewRef(GetObject(obj)); }
+		public static void DeleteGlobalRef(IntPtr obj) { DeleteLocalRef(obj); }
+
 		// The call reaches the registered handler; a missing class or method answers null (the default).
 		private static object Call(IntPtr target, IntPtr methodID, jvalue[] args, bool isStatic)
 		{
