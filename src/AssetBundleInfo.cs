@@ -77,6 +77,7 @@ public class AssetBundleInfo : CustomYieldInstruction
             yield return www;
 
             assetBundle = www.assetBundle;
+            www.Dispose();
 
             loaded = true;
             loading = false;

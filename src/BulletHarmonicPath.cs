@@ -33,17 +33,17 @@ public class BulletHarmonicPath : BulletPath
         // the field at 0, which flattens the swing.
         if (skillData.trackParam.TryGetValue("swing", out resultStr))
         {
-            swing = resultStr.Count > 0 ? float.Parse(resultStr[0]) : 0.5f;
+            swing = resultStr.Count > 0 ? float.Parse(resultStr[0], System.Globalization.CultureInfo.InvariantCulture) : 0.5f;
         }
 
 		if( skillData.trackParam.TryGetValue( "rate", out resultStr ) )
 		{
-			rate = resultStr.Count > 0 ? float.Parse(resultStr[0]) : 20.0f;
+			rate = resultStr.Count > 0 ? float.Parse(resultStr[0], System.Globalization.CultureInfo.InvariantCulture) : 20.0f;
 		}
 
 		if( skillData.trackParam.TryGetValue( "dir", out resultStr ) )
 		{
-			trackDir = resultStr.Count > 0 ? float.Parse(resultStr[0]) : 1;
+			trackDir = resultStr.Count > 0 ? float.Parse(resultStr[0], System.Globalization.CultureInfo.InvariantCulture) : 1;
 		}
     }
 

@@ -28,7 +28,7 @@ public class BulletParabolaPath : BulletPath
         {
             if (forceX.Count > 0)
             {
-                return float.Parse(forceX[0]);
+                return float.Parse(forceX[0], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -42,7 +42,7 @@ public class BulletParabolaPath : BulletPath
         {
             if (forceY.Count > 0)
             {
-                return float.Parse(forceY[0]);
+                return float.Parse(forceY[0], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

@@ -28,7 +28,7 @@ public class BulletWindDirPath : BulletPath {
         {
             if (resultStr.Count > 0)
             {
-                return float.Parse(resultStr[0]);
+                return float.Parse(resultStr[0], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

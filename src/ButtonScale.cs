@@ -44,7 +44,7 @@ public class ButtonScale : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         float scaleOffst = 0f;
         while (timeOffset < duration)
         {
-            timeOffset = Time.realtimeSinceStartup - timer;
+            timeOffset = Mathf.Min(Time.realtimeSinceStartup - timer, duration);
             if (scaleOut)
             {
                 scaleOffst = 1 + timeOffset / duration * (scale - 1);

@@ -89,15 +89,18 @@ public class DiamondCreateCtrl : MonoBehaviour {
 		Quaternion localQua = transform.localRotation;
 		Vector3 rotationEuler = localQua.eulerAngles;
 		
-		float rotateAdd = rotationY + Time.fixedDeltaTime;
+		float rotateAdd = rotationY * Time.fixedDeltaTime;
 		rotationEuler.y += ( roationDir < 5) ? rotateAdd : -rotateAdd;		
+		transform.localRotation = Quaternion.Euler( rotationEuler);
 
 		// Arrival is within 30 units of endPos; it pays out once, destroys the object and reports
-		// the count to MoneyAnimMgr.
+		// the count to MoneyAnimMgr. Destroy takes effect at the end of the frame, so the script is
+		// disabled to keep a later physics step of the same frame from paying out again.
 		if ( ( endPos - transform.localPosition).magnitude < 30f)
 		{
 			Event.fireOut( "eventDiamondIncrease", increaseNum);
 			Destroy( gameObject);
+			enabled = false;
 
 			MoneyAnimMgr.Instance.addDestoryNum();
 		}

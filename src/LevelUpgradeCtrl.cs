@@ -120,7 +120,8 @@ public class LevelUpgradeCtrl : MonoBehaviour
     void showPlayerExp(UInt32 level, UInt32 exp)
     {
         float expValue = 0;
-        // getExp assumes the level has a table row; a missing row makes the cast below fail.
+        // getExp gives 1 for a level with no table row (the top level), so the division stays
+        // finite.
         Int32 maxExp = getExp(level);
 
         // Float division keeps fractions, for example 150 exp out of 200 gives 0.75; extra exp is
@@ -163,6 +164,7 @@ public class LevelUpgradeCtrl : MonoBehaviour
 
         // Rewards are packed by count: one reward sits in the middle slot, two use slots 0 and 1,
         // and three use all three slots in the order diamond, gold, task.
+        upgradeBtn.gameObject.SetActive(true);
         switch (rewardCount)
         {
             case 0:
@@ -339,7 +341,7 @@ public class LevelUpgradeCtrl : MonoBehaviour
     {
         Dictionary<Int32, object> table = TableDataManager.instance.getTableData("LevelRewardTable");
         
-        // A level with no row returns null; every caller except getExp checks for this.
+        // A level with no row returns null; every caller checks for this.
         if(!table.ContainsKey((int)level))
         {
             return null;
@@ -354,6 +356,11 @@ public class LevelUpgradeCtrl : MonoBehaviour
     int getExp(UInt32 level)
     {
         object dataInfo = getTableObject(level);
+        if (dataInfo == null)
+        {
+            return 1;
+        }
+
         LevelRewardDataInfo info = (LevelRewardDataInfo)dataInfo;
 
         return info.exp;
@@ -412,7 +419,9 @@ public class LevelUpgradeCtrl : MonoBehaviour
         StopAllCoroutines();
 
         showUpgradeInfo();
-        StartCoroutine(playSuccessEffect());
+        // A closed panel can start no coroutine; its effect stays off.
+        if (gameObject.activeInHierarchy)
+            StartCoroutine(playSuccessEffect());
     }
 
     IEnumerator playSuccessEffect()

@@ -34,7 +34,9 @@ public sealed class LocalImgUtil
         TextAsset file = Resources.Load(path) as TextAsset;
         if (file == null)
         {
+            // The table stays as it was (empty at first), so lookups log and give empty strings.
             UnityEngine.Debug.LogError(path + " is not exist");
+            return;
         }
         localizationDic = new Dictionary<string, string>();
         // Splitting on both \r and \n and dropping empty entries accepts either line ending and

@@ -37,7 +37,9 @@ public sealed class LocalUtil
         TextAsset file = Resources.Load(path) as TextAsset;
         if (file == null)
         {
+            // The table stays as it was (empty at first), so lookups log and give empty strings.
             UnityEngine.Debug.LogError(path + " is not exist");
+            return;
         }
         localizationDic = new Dictionary<string, string>();
         // Blank lines and either line ending are accepted; only the first '=' separates key from
@@ -124,7 +126,9 @@ public sealed class LocalUtil
         TextAsset file = Resources.Load(path) as TextAsset;
         if (file == null)
         {
+            // msgTransfomDict stays null, so getTransfomKey reports the missing file when it is used.
             UnityEngine.Debug.LogError(path + " is not exist");
+            return;
         }
         msgTransfomDict = new Dictionary<string, string>();
         string[] contents = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);

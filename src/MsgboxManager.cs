@@ -12,6 +12,7 @@ public class MsgboxManager : MonoBehaviour
     public static MsgboxManager instance;
     private bool createPenelFinish = false;
     private GameObject msgObject = null;
+    private bool loadingPanel = false;
     string desc;
     string title;
     string txtButton;
@@ -74,9 +75,13 @@ public class MsgboxManager : MonoBehaviour
         // overwrites the stored text and callbacks.
         if (msgObject == null)
         {
+            if (loadingPanel)
+                return;
+            loadingPanel = true;
             ResourceLoader.loadUIResource("MsgboxPanel", (GameObject go) =>
             {
                 msgObject = go;
+                loadingPanel = false;
                 Transform coverUIRoot = UIManager.instance.getCoverUIRoot();
                 msgObject.transform.SetParent(coverUIRoot);
                 msgObject.transform.localScale = Vector3.one;
@@ -89,7 +94,7 @@ public class MsgboxManager : MonoBehaviour
                 }
             });
         }
-        else
+        else if (createPenelFinish)
         {
             updateAfterCreate();
         }

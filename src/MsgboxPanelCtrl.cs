@@ -145,27 +145,27 @@ public class MsgboxPanelCtrl : MonoBehaviour
 
     #region 界面事件处理
     /// <summary>
-    /// Each handler runs its callback before hiding, so a callback that reopens the box is closed
-    /// again straight after.
+    /// Each handler hides the box before running its callback, so a callback that reopens the box
+    /// keeps it open.
     /// </summary>
     public void onBtnOK()
     {
+        setPanelActive(false);
         if (onCallbackOK != null)
             onCallbackOK();
-        setPanelActive(false);
     }
     public void onBtnYes()
     {
+        setPanelActive(false);
         if (onCallbackYes != null)
             onCallbackYes();
-        setPanelActive(false);
     }
 
     public void onBtnCancle()
     {
+        setPanelActive(false);
         if (onCallbackCancle != null)
             onCallbackCancle();
-        setPanelActive(false);
     }
 
     public void onBtnClose()
@@ -289,10 +289,11 @@ public class MsgboxPanelCtrl : MonoBehaviour
             yield return new WaitForSeconds(1);
         }
 
-        // Runs the timeout callback and then hides the box.
-        if (onCallbackCountDown != null)
-            onCallbackCountDown();
+        // Hides the box and then runs the timeout callback, which hiding clears.
+        UnityAction cbCountDown = onCallbackCountDown;
         setPanelActive(false);
+        if (cbCountDown != null)
+            cbCountDown();
     }
     #endregion
 }

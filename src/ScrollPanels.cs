@@ -171,10 +171,17 @@ public class ScrollPanels : MonoBehaviour
         canvasGroup = gameObject.AddComponent<CanvasGroup>();
     }
 
+    void OnEnable()
+    {
+        // Awake has registered the handlers before the first enable; removing them first keeps a
+        // single registration.
+        removeTouch();
+        registerTouch();
+    }
+
     void OnDisable()
     {
-        // Handlers are also removed on disable, but they are registered only in Awake, so a
-        // re-enabled panel receives no more touch events.
+        // Handlers are removed on disable and registered again in OnEnable.
         removeTouch();
     }
 
@@ -320,6 +327,12 @@ public class ScrollPanels : MonoBehaviour
         //不吸附
         if (!snap)
         {
+            // No snap move follows to give back the input taken at the swipe start, so it is given
+            // back here.
+            if (swipeState != SwipeStateType.NoSwipe)
+            {
+                setEnableScrollRect(getCurIndex(), true);
+            }
             return;
         }
         if (swipeState != SwipeStateType.Swiping)

@@ -293,10 +293,9 @@ public class ShopPanelCtrl : MonoBehaviour
         // reloaded even if the cell count stays the same.
         bool bReload = !(iOldCount == ownerTankList.Count);
 
-        // When hiding owned tanks, the cell count is all tanks minus owned ones. This assumes
-        // every owned tank is in tankIDList, and the count is clamped at 0 in case the player owns
-        // tanks not listed for sale.
-        int iTankCount = bHideBuyTank ? tankIDList.Count - ownerTankList.Count : tankIDList.Count;
+        // When hiding owned tanks, the cell count is the listed tanks the player does not own; owned
+        // tanks that are not for sale (no buy entry) are not in tankIDList and do not count.
+        int iTankCount = bHideBuyTank ? tankIDList.FindAll(id => !isOwnerTank(id)).Count : tankIDList.Count;
         if (iTankCount < 0)
         {
             iTankCount = 0;

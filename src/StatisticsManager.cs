@@ -65,7 +65,7 @@ public class StatisticsManager : MonoBehaviour
 
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         onSignOff();
     }

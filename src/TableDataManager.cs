@@ -482,13 +482,13 @@ public class TableDataManager : MonoBehaviour
                         {
                             for (int i = 0; i < kv.Value.Count; i++)
                             {
-                                // float.Parse uses the current culture, so the decimal separator
-                                // the JSON needs can depend on the device locale.
+                                // Parsed in the invariant culture, so a '.' is the decimal point
+                                // whatever the device locale.
                                 string paramStr = (string)kv.Value[i];
                                 string[] arrStr = paramStr.Split(new char[] { '\'' });
                                 for (int index = 0; index < arrStr.Length; index++)
                                 {
-                                    listParam.Add(float.Parse(arrStr[index]));
+                                    listParam.Add(float.Parse(arrStr[index], System.Globalization.CultureInfo.InvariantCulture));
                                 }
                             }
                         }
@@ -720,7 +720,7 @@ public class TableDataManager : MonoBehaviour
                                 string[] arrStr = paramStr.Split(new char[] { '\'' });
                                 for (int index = 0; index < arrStr.Length; index++)
                                 {
-                                    arrValue.Add(double.Parse(arrStr[index]));
+                                    arrValue.Add(double.Parse(arrStr[index], System.Globalization.CultureInfo.InvariantCulture));
                                 }
                             }
                         }

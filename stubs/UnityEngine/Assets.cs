@@ -156,6 +156,7 @@ namespace UnityEngine
 				return m_Bundle ?? (m_Bundle = new AssetBundle(m_File));
 			}
 		}
+		public void Dispose() { m_Bytes = null; }
 	}
 
 	public static class Caching

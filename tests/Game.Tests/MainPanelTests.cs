@@ -105,6 +105,17 @@ public class MainPanelTests
 		Assert.Contains("bar_gold\n    Text \"1300\"", bar);
 		Assert.Contains("bar_diamond\n    Text \"80\"", bar);
 		Assert.Equal(4, (int)host.Account()["level"]);
+
+		// the last row's exp raises the level to the top one, which has no row
+		host.SetAccount(a => { a["level"] = 10; a["exp"] = 99999999; });
+		output = host.Run(TouristLogin + "\n" + Dismiss + "click " + Res + "/bg_player_exp\nwait 0.5\nclick " + Panel + "/bg/upgrade\nwait 1\nshow " + Panel);
+		var top = After(output, "show " + Panel);
+		Assert.Contains("level \"11\"", top);
+		Assert.Contains("expText \"0/1\"", top);
+		Assert.DoesNotContain("reward", top);
+		Assert.DoesNotContain("upgrade [", top);
+		Assert.Contains("levelup_eff", top);
+		Assert.DoesNotContain("[Error]", output);
 	}
 
 	[Fact]
@@ -149,8 +160,10 @@ public class MainPanelTests
 	public void EmptyFeedbackIsNotSent()
 	{
 		var host = new HostRun();
-		var output = host.InLobby(Dismiss + "click " + Btns + "/bt_set\nwait 0.5\nclick gui_root/tip/FeedbackPanel/SendBtn\nwait 0.5\nshow gui_root/cover");
-		Assert.Contains("txt_desc \"" + Local("Feedback.ContentIsNull") + "\"", After(output, "show gui_root/cover"));
+		var output = host.InLobby(Dismiss + "click " + Btns + "/bt_set\nwait 0.5\nclick gui_root/tip/FeedbackPanel/SendBtn\nclick gui_root/tip/FeedbackPanel/SendBtn\nwait 0.5\nshow gui_root/cover");
+		var box = After(output, "show gui_root/cover");
+		Assert.Contains("txt_desc \"" + Local("Feedback.ContentIsNull") + "\"", box);
+		Assert.Single(box.Split('\n'), l => l.Trim() == "MsgboxPanel");
 		Assert.Empty(Feedback(host));
 	}
 
@@ -187,5 +200,40 @@ public class MainPanelTests
 		Assert.Contains("txt_desc \"" + Local("Common.EscGame") + "\"", After(output, "show gui_root/cover"));
 		Assert.Contains("[Log] Application.Quit", output);
 		Assert.DoesNotContain("> wait 1", output);
+	}
+}
+
+/// <summary>A reward's flying diamond, run in this process on the engine stand-in.</summary>
+[Collection("host in this process")]
+public class FlyingDiamondTests
+{
+	int paid;
+
+	public void onPaid(ulong total) => paid++;
+
+	[Fact]
+	public void ADiamondAtTheBarPaysOutOnceEvenInAFrameOfTwoPhysicsSteps()
+	{
+		var money = new UnityEngine.GameObject("money").AddComponent<MoneyAnimMgr>();
+		KBEngine.Event.registerOut("eventDiamondIncrease", this, "onPaid");
+		try
+		{
+			UnityEngine.Engine.Frame();
+			// at 30 frames a second, two frames in three run two physics steps of 0.02 s
+			for (int i = 0; i < 3; i++)
+			{
+				var diamond = new UnityEngine.GameObject("imgDiamond");
+				diamond.AddComponent<UnityEngine.Rigidbody2D>();
+				diamond.AddComponent<DiamondCreateCtrl>().setInitData(UnityEngine.Vector3.zero, 7, UnityEngine.Vector2.zero, 0);
+				UnityEngine.Engine.Frame();
+			}
+			KBEngine.Event.processOutEvents();
+			Assert.Equal(3, paid);
+		}
+		finally
+		{
+			KBEngine.Event.deregisterOut(this);
+			UnityEngine.Object.DestroyImmediate(money.gameObject);
+		}
 	}
 }

@@ -31,7 +31,8 @@ public class ShopTests
 	public void TheTabsSwitchAndHidingOwnedTanksIsKept()
 	{
 		var run = new HostRun();
-		var output = InLobby(run, a => { }, OpenShop + "\nshow ShopPanel\nclick ShopPanel/bt_type_item\nwait 1\nshow ShopPanel\nclick ShopPanel/bt_type_gold\nwait 1\nshow ShopPanel\n"
+		// besides the starter tank the player owns tank 12, which the shop does not sell
+		var output = InLobby(run, a => a["tanks"].AsArray().Add(new JsonObject { ["tankDBID"] = (long)a["dbid"] * 1000 + 2, ["tankID"] = 12 }), OpenShop + "\nshow ShopPanel\nclick ShopPanel/bt_type_item\nwait 1\nshow ShopPanel\nclick ShopPanel/bt_type_gold\nwait 1\nshow ShopPanel\n"
 			+ "click ShopPanel/bt_type_tank\nwait 1\nclick ShopPanel/bg_storeTank/ScrollView/toggle_hide\nwait 1\nshow ShopPanel");
 		var tanks = Shown(output, "ShopPanel");
 		Assert.Contains("shop_tank_item_3", tanks);
@@ -47,6 +48,7 @@ public class ShopTests
 		Assert.Contains("toggle_hide (on)", hidden);
 		Assert.DoesNotContain("ui_tank_1", hidden);
 		Assert.Contains("img_name [name_tank_2_cn]", hidden);
+		Assert.Contains("shop_tank_item_2", hidden);
 		Assert.DoesNotContain("shop_tank_item_3", hidden);
 
 		output = run.Run(HostRun.TouristLogin + "\n" + OpenShop + "\nshow ShopPanel/bg_storeTank");
