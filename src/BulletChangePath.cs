@@ -45,7 +45,7 @@ public class BulletChangePath : BulletPath
         // at the exact bullet position can be locked.
         if (skillData.trackParam.TryGetValue("radius", out list) && list.Count > 0)
         {
-            return float.Parse(list[0]);
+            return float.Parse(list[0], System.Globalization.CultureInfo.InvariantCulture);
         }
         return 0.0f;
     }

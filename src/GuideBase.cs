@@ -36,7 +36,7 @@ public class GuideBase : MonoBehaviour
             if(info.nextMode == GuideQuitMode.Time)
             {
                 float sec = 0;
-                if (float.TryParse(info.nextParam, out sec) && sec != 0)
+                if (float.TryParse(info.nextParam, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sec) && sec != 0)
                     StartCoroutine(delayNextGuide(sec, info.nextGuide));
             }
             else if (info.nextMode == GuideQuitMode.Event)
@@ -48,7 +48,7 @@ public class GuideBase : MonoBehaviour
             if (info.quitMode == GuideQuitMode.Time)
             {
                 float sec = 0;
-                if (float.TryParse(info.quitParam, out sec) && sec != 0)
+                if (float.TryParse(info.quitParam, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sec) && sec != 0)
                     StartCoroutine(delayQuitGuide(sec));
             }
             else if (info.quitMode == GuideQuitMode.Event)

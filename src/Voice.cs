@@ -159,8 +159,9 @@ public class Voice : MonoBehaviour {
     // 录音过程中返回的音量大小，相当于按钮上红色波纹的变化。
     public void onRecording(string volumn) {
         print("onRecording..................");
-        // Throws if the SDK sends a volume string that float.Parse cannot read.
-        KBEngine.Event.fireOut("onVoiceRecording", float.Parse(volumn));
+        // Throws if the SDK sends a volume string that float.Parse cannot read; its '.' is read as the
+        // decimal point whatever the device locale.
+        KBEngine.Event.fireOut("onVoiceRecording", float.Parse(volumn, System.Globalization.CultureInfo.InvariantCulture));
     }
 
 
