@@ -35,9 +35,10 @@ public class AddFriendCtrl : MonoBehaviour {
         // Empty input just closes the panel.
         if (inputFriendText.text.Length > 0)
         {
-            // Only input of exactly 9 characters is accepted. Any other length shows an error and
-            // closes the panel.
-            if (inputFriendText.text.Length != 9)
+            // Only input of exactly 9 digits is accepted. Anything else shows an error and closes
+            // the panel.
+            ulong dbid;
+            if (inputFriendText.text.Length != 9 || !ulong.TryParse(inputFriendText.text, out dbid))
             {
                 MsgboxManager.instance.setMsgboxInfo(LocalUtil.getText("Common.Sure"), 
                     LocalUtil.getText("Common.Tip"), 
@@ -46,7 +47,6 @@ public class AddFriendCtrl : MonoBehaviour {
                 return;
             }
 
-            ulong dbid = ulong.Parse(inputFriendText.text);
             // Compared with the show ID, the same number shown as the player's own code. Trying to
             // add yourself leaves the panel open.
             if (dbid == ChatFriendManager.instance.myShowID.Value)

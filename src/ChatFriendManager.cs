@@ -332,6 +332,7 @@ public class ChatFriendManager : MonoBehaviour
         foreach (ulong dbid in needRemoveList)
         {
             chatP2PList.Remove(dbid);
+            p2PMsgOrderList.Remove(dbid);
         }
     }
 

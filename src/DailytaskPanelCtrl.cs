@@ -128,10 +128,11 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 
 
 			int tempTaskId = taskInfo.taskID;
-			// A task id absent from the table skips the entry without advancing objIndex, so the
-			// next task takes this slot.
+			// A task id absent from the table hides its slot, as a missing key does.
 			if ( !dailyTaskMap.ContainsKey( tempTaskId))
 			{
+				itemTran.gameObject.SetActive( false);
+				objIndex++;
 				continue;
 			}
 
@@ -187,9 +188,9 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 			
 			itemTran.FindChild( "txt_progress").GetComponent<Text>().text = progressTxt;
 
-			itemTran.FindChild( "img_task_complete").gameObject.SetActive( ( taskInfo.finishNum == curDailyTaskInfo.triggerCount));
-			itemTran.FindChild( "dailytask_complete_eff").gameObject.SetActive( ( taskInfo.finishNum == curDailyTaskInfo.triggerCount));
-			itemTran.FindChild( "diamond_eff").gameObject.SetActive( ( taskInfo.finishNum == curDailyTaskInfo.triggerCount));
+			itemTran.FindChild( "img_task_complete").gameObject.SetActive( ( taskInfo.finishNum >= curDailyTaskInfo.triggerCount));
+			itemTran.FindChild( "dailytask_complete_eff").gameObject.SetActive( ( taskInfo.finishNum >= curDailyTaskInfo.triggerCount));
+			itemTran.FindChild( "diamond_eff").gameObject.SetActive( ( taskInfo.finishNum >= curDailyTaskInfo.triggerCount));
 
 			objIndex++;
 		}
@@ -199,9 +200,8 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 
 
 	/// <summary>
-	/// True when no task swap has been made on the current server day. The last two characters of
-	/// "changedailyquesttime" are read as a day of month; e.g. "20160404" gives 4, which blocks
-	/// swaps only on a server day numbered 4.
+	/// True when no task swap has been made on the current server day. "changedailyquesttime" holds
+	/// the day of the last swap, e.g. "20160404", and is compared with the server's UTC date.
 	/// </summary>
 	private bool getChangeFlag()
 	{
@@ -224,13 +224,11 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 			return true;
 		}
 		
-		string timeDayStr = lastChangeTime.Substring( lastChangeTime.Length - 2, 2);
-
 		// ServerTime is taken as Unix seconds and compared as a UTC day.
 		TimeSpan ts = TimeSpan.FromSeconds( PlayerInfoMgr.Instance.ServerTime);
 		DateTime ServerTime = new DateTime( 1970,1,1,0,0,0, DateTimeKind.Utc).Add( ts);
 
-		return int.Parse( timeDayStr) != ServerTime.Day;
+		return lastChangeTime != ServerTime.ToString( "yyyyMMdd");
 	}
 
 

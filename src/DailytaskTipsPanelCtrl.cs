@@ -74,10 +74,11 @@ public class DailytaskTipsPanelCtrl : MonoBehaviour {
 			}
 
 			int tempTaskId = data.taskID;
-			// Unknown task ids are skipped without using a slot, leaving trailing slots with stale
-			// or prefab text.
+			// An unknown task id hides the slot counted for it.
 			if ( !dailyTaskMap.ContainsKey( tempTaskId))
 			{
+				taskItemBGObj.transform.GetChild( objIndex).gameObject.SetActive( false);
+				objIndex++;
 				continue;
 			}
 			
@@ -109,9 +110,9 @@ public class DailytaskTipsPanelCtrl : MonoBehaviour {
 			
 			itemTran.FindChild( "txt_progress").GetComponent<Text>().text = progressTxt;
 			
-			itemTran.FindChild( "img_task_complete").gameObject.SetActive( ( data.finishNum == curDailyTaskInfo.triggerCount));
-			itemTran.FindChild( "dailytask_complete_eff").gameObject.SetActive( ( data.finishNum == curDailyTaskInfo.triggerCount));
-			itemTran.FindChild( "diamond_eff").gameObject.SetActive( ( data.finishNum == curDailyTaskInfo.triggerCount));
+			itemTran.FindChild( "img_task_complete").gameObject.SetActive( ( data.finishNum >= curDailyTaskInfo.triggerCount));
+			itemTran.FindChild( "dailytask_complete_eff").gameObject.SetActive( ( data.finishNum >= curDailyTaskInfo.triggerCount));
+			itemTran.FindChild( "diamond_eff").gameObject.SetActive( ( data.finishNum >= curDailyTaskInfo.triggerCount));
 			
 			objIndex++;
 		}

@@ -87,9 +87,8 @@ public class FriendChatCtrl : ChatCtrlBase
         }
         uint selfId = (uint)KBEngine.KBEngineApp.app.player().id;
         ulong sendDBID = KBEngine.KBEngineApp.app.player().playerDBID;
-        // First throws when friendID is missing from the friend list, so the null branch below
-        // cannot be reached through it.
-        friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().First(a => { return a.friendID == friendID; });
+        // Null when friendID is missing from the friend list, which takes the branch below.
+        friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().Where(a => { return a.friendID == friendID; }).Cast<friendDataInfo?>().FirstOrDefault();
         if (friendInfo != null)
         {
             // An offline friend gets a local "friend offline" notice in place of the message, but
@@ -116,7 +115,7 @@ public class FriendChatCtrl : ChatCtrlBase
     {
         uint selfId = (uint)KBEngine.KBEngineApp.app.player().id;
         ulong sendDBID = KBEngine.KBEngineApp.app.player().playerDBID;
-        friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().First(a => { return a.friendID == friendID; });
+        friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().Where(a => { return a.friendID == friendID; }).Cast<friendDataInfo?>().FirstOrDefault();
         if (friendInfo != null)
         {
             if (friendInfo.Value.state == EnumFriendState.EnumFriendState_off)

@@ -366,7 +366,7 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	public void updateFriendList()
 	{
-		// Read before the selection is cleared, because getCurChatID depends on curSelectedItem.
+		// Read before the rows are rebuilt, to select the chat partner's row again afterwards.
 		ulong curChatID = getCurChatID();
 		setCurSelectedItem(null);
 		foreach (FriendInfoItem curFriendInfoItem in curFriendInfoItemList)
@@ -603,13 +603,15 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private ulong getCurChatID()
 	{
-		// 0 unless the chat panel is showing and a row is selected.
-		return (!friendChatCtrl || !friendChatCtrl.gameObject.activeInHierarchy || !(curSelectedItem != null)) ? 0 : curSelectedItem.id;
+		// 0 unless the chat panel is showing; read from the chat, not the selection, which a refresh
+		// clears before the rows are filled.
+		return (!friendChatCtrl || !friendChatCtrl.gameObject.activeInHierarchy) ? 0 : friendChatCtrl.friendID;
 	}
 
 	private void updateDeleteFriendState()
 	{
-		delFriendBtn.GetComponentInChildren<Text>().text = LocalUtil.getText((!bDelFriend) ? "Firend.DeleteFriend" : "Firend.CancelDelete");
+		// Inactive children are searched too, since OnDisable calls this once the panel is inactive.
+		delFriendBtn.GetComponentInChildren<Text>(true).text = LocalUtil.getText((!bDelFriend) ? "Firend.DeleteFriend" : "Firend.CancelDelete");
 		curFriendInfoItemList.ForEach(delegate(FriendInfoItem a)
 		{
 			if (bDelFriend)
@@ -705,9 +707,9 @@ public class FriendPanelCtrl : MonoBehaviour
 	public void onBtnDelFriend(FriendInfoItem item)
 	{
 		ulong playerID = item.id;
-		// friendDataInfo is a struct, so the nullable cast lets FirstOrDefault return null when no
-		// friend matches.
-		friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().FirstOrDefault((friendDataInfo a) => a.friendID == playerID);
+		// friendDataInfo is a struct, so the matches are cast to nullable for FirstOrDefault to
+		// return null when no friend matches.
+		friendDataInfo? friendInfo = ChatFriendManager.instance.getFriendInfo().Where((friendDataInfo a) => a.friendID == playerID).Cast<friendDataInfo?>().FirstOrDefault();
 		if (!friendInfo.HasValue)
 		{
 			return;
@@ -736,7 +738,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	public void onBtnInviteFriendGame(ulong playerID)
 	{
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && (id.state == EnumFriendState.EnumFriendState_hall || id.state != EnumFriendState.EnumFriendState_Room));
+		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && id.state == EnumFriendState.EnumFriendState_hall);
 		if (flag)
 		{
 			Event.fireIn("inviteFriendJoin", playerID);

@@ -19,6 +19,8 @@ public class FriendTipsCtrl : MonoBehaviour
     /// </summary>
     ulong curTipsOwner = 0;
 
+    Coroutine fadeMsgTips;          //消息提示的隐藏
+
     Text olNumText;                 //在线好友数量信息
     GameObject flagTip;             //是否有新的好友消息
     Text msgText;                   //消息文本
@@ -160,8 +162,13 @@ public class FriendTipsCtrl : MonoBehaviour
        msgText.text = finalText;
        msgTipsObj.SetActive(true);
        curTipsOwner = sendDBID;
-       // Hides the pop-up after 2 seconds; OnDisable stops this coroutine and hides it at once.
-       StartCoroutine(onFadeMsgTips(2));
+       // Hides the pop-up after 2 seconds; a newer message restarts the wait, and OnDisable stops
+       // this coroutine and hides it at once.
+       if (fadeMsgTips != null)
+       {
+           StopCoroutine(fadeMsgTips);
+       }
+       fadeMsgTips = StartCoroutine(onFadeMsgTips(2));
     }
 
     IEnumerator onFadeMsgTips(int iWait)

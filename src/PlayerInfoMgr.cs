@@ -133,7 +133,10 @@ public class PlayerInfoMgr : MonoBehaviour
                 // Friend entries are keyed by order, so a duplicate order keeps the last record
                 // seen.
                 filter[rank.order] = rank;
-                keyList.Add(rank.order);
+                if (!keyList.Contains(rank.order))
+                {
+                    keyList.Add(rank.order);
+                }
             }
         }
 

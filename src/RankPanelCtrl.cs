@@ -275,7 +275,8 @@ public class RankPanelCtrl : MonoBehaviour
 		RankInfo iRankInfo = PlayerInfoMgr.Instance.getRankSelf (curRankType.Value);
 		GameObject bgRandking = itemSelfObj.transform.FindChild ("bg_ranking").gameObject;
 		int order = iRankInfo.order;
-		bgRandking.SetActive (order<4);
+		// Order 0 means no place, so no medal either.
+		bgRandking.SetActive (order > 0 && order<4);
 		if (order < 4) {
 			bgRandking.GetComponent<Image> ().sprite = getOrderFlag (order);
 		}

@@ -185,7 +185,10 @@ public class TaskInfoMgr : MonoBehaviour
         sortData.Sort();
         foreach (uint date in sortData)
         {
-            dailyTaskList.Add(allDailyTask.Find(id => id.taskDate == date));
+            // Each task is taken once, so tasks sharing a date all stay, in the order received.
+            int idx = allDailyTask.FindIndex(id => id.taskDate == date);
+            dailyTaskList.Add(allDailyTask[idx]);
+            allDailyTask.RemoveAt(idx);
         }
 
         allDailyTask.Clear();
@@ -264,9 +267,9 @@ public class TaskInfoMgr : MonoBehaviour
     public int getDiamondIncrease()
     {
         // Reads the next streak payout from row starRewardTimes + 1 of StarRewardTable. For
-        // example, 2 payouts already taken reads row 3. A missing row gives 0. The stored count is
-        // used without re-parsing.
-        int curRewardTimes = starRewardTimes + 1;
+        // example, 2 payouts already taken reads row 3. A missing row gives 0. The count is
+        // re-read, since a daily-task update resets the stored one.
+        int curRewardTimes = getStarReward() + 1;
         Dictionary<int, object> starDataInfo = TableDataManager.instance.getTableData("StarRewardTable");
         if (!starDataInfo.ContainsKey(curRewardTimes))
         {

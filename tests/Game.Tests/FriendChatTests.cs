@@ -152,13 +152,19 @@ public class FriendChatTests
 		var run = Player("Sam", Cid);
 		var me = (ulong)run.Account()["dbid"];
 		var output = run.Run(HostRun.TouristLogin + "\n" + Open + "\nclick " + Panel + "/bt_del_friend\nshow " + Panel + "/bt_del_friend\nclick " + Row + "/bt_del\nwait 0.5\nshow " + Box
-			+ "\nclick " + Box + "/bt_close\nwait 1\nshow " + Row + "\nclick " + Row + "/bt_del\nwait 0.5\nclick " + Box + "/bt_ok\nwait 1\nshow " + Lists + "/Friend");
+			+ "\nclick " + Box + "/bt_close\nwait 1\nshow " + Row + "\nclick " + Row + "\nwait 0.5\nclick " + Row + "/bt_del\nwait 0.5\nclick " + Box + "/bt_ok"
+			+ "\ntype " + Chat + "/input_chat are you there\nwait 1\nshow " + Lists + "/Friend"
+			+ "\nclick " + Panel + "/CloseBG\nwait 0.5\n" + Open + "\nshow " + Panel + "/bt_del_friend");
 
 		Assert.Equal("bt_del_friend|Text \"取消删除\"", After(output, "show " + Panel + "/bt_del_friend"));
 		Assert.Contains("txt_title \"提醒\"|txt_desc \"确定删除好友Bot-Cid吗？\"", After(output, "show " + Box));
 		// closing the box keeps the friend
 		Assert.StartsWith("friend_infoitem|Text \"<color=#8CFF4AFF>Bot-Cid</color>\"", After(output, "show " + Row));
 		Assert.Equal("Friend|FirendGroupTitleItem|Text \"好友（0/0）\"", After(output, "show " + Lists + "/Friend"));
+		// a message typed into the open chat just after the deletion still goes out
+		Assert.Contains("sendChat fireIn sendFun：sendChat recvID : " + Cid + " sendChannel: 0  sendName :Sam content are you there", output);
+		// closing the panel leaves delete mode, and it opens again in normal mode
+		Assert.Equal("bt_del_friend|Text \"删除好友\"", After(output, "show " + Panel + "/bt_del_friend", 2));
 		var server = Server(run);
 		Assert.DoesNotContain(Of(server, me)["friends"].AsArray(), f => (int)f["isApply"] == 0);
 		Assert.Empty(Of(server, Cid)["friends"].AsArray());

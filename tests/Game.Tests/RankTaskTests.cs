@@ -94,6 +94,17 @@ public class RankTaskTests
 	}
 
 	[Fact]
+	public void TheLoginTipListsEveryTaskEvenWhenTwoShareTheirDate()
+	{
+		var run = new HostRun();
+		var output = ShopTests.InLobby(run, WithTasks("1000:1:0;1000:2:0;1002:4:0;"), "show gui_root/tip/DailytaskTipsPanel");
+		var tip = ShopTests.Shown(output, "gui_root/tip/DailytaskTipsPanel");
+		Assert.Contains("daily_task_item0\n        txt_tank \"打一场\"", tip);
+		Assert.Contains("daily_task_item1\n        txt_tank \"赢一场\"", tip);
+		Assert.Contains("daily_task_item2\n        txt_tank \"用道具\"", tip);
+	}
+
+	[Fact]
 	public void TheTasksAdvanceAsThePlayerPlays()
 	{
 		var run = new HostRun();
