@@ -28,8 +28,8 @@ public class GuideBalance : GuideBase
         if (panel != null)
         {
             balanceObj = panel.gameObject;
-            // The panel is kept inactive here; onBalanceResult gets the rows and the true flag.
-            balanceObj.SetActive(false);
+            // The panel is shown here; onBalanceResult gets the rows and the true flag.
+            balanceObj.SetActive(true);
             panel.GetComponent<BalancePanelCtrl>().onBalanceResult(result, true);
             KBEngine.Event.fireIn("addGuideBalance", score, exp, gold);
         }

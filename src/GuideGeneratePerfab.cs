@@ -28,8 +28,8 @@ public class GuideGeneratePerfab : GuideBase
         {
             return;
         }
-        // new Quaternion() is all zeros, not identity; the position is world space.
-        obj = Instantiate(perfabName, pos, new Quaternion()) as GameObject;
+        // The position is world space.
+        obj = Instantiate(perfabName, pos, Quaternion.identity) as GameObject;
     }
 
     public override void onLeave()

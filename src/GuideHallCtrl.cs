@@ -50,6 +50,13 @@ public class GuideHallCtrl : MonoBehaviour
         string eventName = "guide_event_load_guide_hall_succeed";
         GuideSectionManager.instance.fireOutGuideEvent(eventName);
     }
+    void OnEnable()
+    {
+        // Start adds the listener on the first enable; a later enable adds back what OnDisable
+        // removed.
+        if (createRoomBtn != null)
+            createRoomBtn.onClick.AddListener(createGuideRoom);
+    }
     void OnDisable()
     {
         createRoomBtn.onClick.RemoveAllListeners();

@@ -61,6 +61,8 @@ public class HallPanelCtrl : MonoBehaviour
 
     //当前房间数量
     int roomCount = 0;
+    // Counts the list refreshes, so a load that finishes after a later refresh is known.
+    int refreshSerial = 0;
     void OnEnable()
     {
         //聊天组件
@@ -150,6 +152,7 @@ public class HallPanelCtrl : MonoBehaviour
     {
         roomCount = roomList.Count;
         int curRoomCount = curRoomItemList.Count;
+        int serial = ++refreshSerial;
         // Surplus items are hidden and cached; the completion event fires now because no loads are
         // pending for this case.
         if(curRoomCount > roomCount)
@@ -197,7 +200,7 @@ public class HallPanelCtrl : MonoBehaviour
                     // state from the last refresh, not from when the item was made.
                     item.clickEvent += (id)=>
                         {
-                            roomListData? enterRommData = roomInfoList.FirstOrDefault((a) => { return a.id == id; });
+                            roomListData? enterRommData = roomInfoList.Cast<roomListData?>().FirstOrDefault((a) => { return a.Value.id == id; });
                             if (enterRommData == null)
                             {
                                 MonoBehaviour.print("enterRommData is null");
@@ -243,6 +246,14 @@ public class HallPanelCtrl : MonoBehaviour
                                 requestTableList();
                             }
                         };
+                    // A load from an earlier refresh goes to the cache; the latest refresh loads its
+                    // own items.
+                    if (serial != refreshSerial)
+                    {
+                        item.gameObject.SetActive(false);
+                        cacheRoomItemQueue.Enqueue(item);
+                        return;
+                    }
                     addRoomItem(item);
                 });
             }
@@ -260,8 +271,7 @@ public class HallPanelCtrl : MonoBehaviour
 
     bool checkUpdateRoomIsComplete()
     {
-        // Uses >= because items loaded from an older refresh can still be added after roomCount
-        // shrinks.
+        // Loads from an older refresh are cached, not added, so only this refresh's items count.
         return curRoomItemList.Count >= roomCount;
     }
 

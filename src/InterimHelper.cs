@@ -23,7 +23,7 @@ public class InterimHelper : MonoBehaviour
 
 
 
-    void onDestroy()
+    void OnDestroy()
     {
         KBEngine.Event.deregisterOut(this);
     }

@@ -151,9 +151,9 @@ public class MainPanelCtrl : MonoBehaviour
 				(obj) =>
 				{
 					spriteBtnHall = obj as Sprite;
-					// The load callback can run after this object is destroyed, so transform and
-					// the target are checked before use.
-					if (null != transform)
+					// The load callback can run after this object is destroyed, so this object
+					// and the target are checked before use.
+					if (null != this)
 					{
 						Transform target = transform.Find("main_function/panel_btn_function/bt_hall/img_hall");
 						if (null != target)

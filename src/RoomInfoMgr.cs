@@ -262,16 +262,17 @@ public class RoomInfoMgr : MonoBehaviour
     {
         if (roomPlayerList == null)
             return -1;
-        return roomPlayerList.FirstOrDefault(a => a.DBID == dbid).camp;
+        return roomPlayerList.Where(a => a.DBID == dbid).Select(a => a.camp).DefaultIfEmpty(-1).First();
     }
 
     public bool checkIsMyCamp(UInt64 dbid)
     {
         if (roomPlayerList == null)
             return false;
-        // Comparing camps by the local player's DBID; if either player is absent, the default camp
-        // of FirstOrDefault is what gets compared.
-        return getCamp(dbid) == getCamp(ChatFriendManager.instance.getMyPlayerDBID());
+        // Comparing camps by the local player's DBID; a player absent from the room has camp -1 and
+        // is no ally.
+        int camp = getCamp(dbid);
+        return camp != -1 && camp == getCamp(ChatFriendManager.instance.getMyPlayerDBID());
     }
 
     public bool enableInvite(UInt64 friendDBID)

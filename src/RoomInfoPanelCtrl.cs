@@ -743,8 +743,9 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
         }
         else {
             ResourceHelper.instance.getTankAnim(strPrefab, (GameObject subGo) => {
-                // 已经实例化过了。
-                if (parentGo.transform.FindChild(strPrefab) != null) {
+                // 已经实例化过了。 Also dropped when another tank was picked while it loaded.
+                if (tankid != selectTankID || parentGo.transform.FindChild(strPrefab) != null) {
+                    Destroy(subGo);
                     return;
                 }
 
@@ -1039,8 +1040,8 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
         int count = 0;
         List<int> seatList = RoomInfoMgr.Instance.roomSeats;
         for (int i = 0; i < seatList.Count; ++i) {
-            // Invites are allowed only if some seat is empty or closed.
-            if (seatList[i] == seatStateNull || seatList[i] == seatStateClose) {
+            // Invites are allowed only if some seat is empty.
+            if (seatList[i] == seatStateNull) {
                 count++;
             }
         }

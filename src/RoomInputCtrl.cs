@@ -9,6 +9,7 @@ public class RoomInputCtrl : MonoBehaviour {
 	private string strPlaceHold;
 	private InputField.ContentType inType;
 	private UnityEngine.Events.UnityAction<string, string> callOK;
+	private UnityEngine.Events.UnityAction callCancle;
 
 	void Awake () {
 		gameObject.AddComponent<DisableEasytouch>();
@@ -18,8 +19,8 @@ public class RoomInputCtrl : MonoBehaviour {
 	void Start () {
 		inputPanelObj = this.gameObject;
 		// A click on the root button, outside the inner panel, also dismisses the dialog.
-		this.transform.GetComponent<Button>().onClick.AddListener(onBtnClose);
-		this.transform.FindChild("img_bg/bt_cancle").GetComponent<Button>().onClick.AddListener(onBtnClose);
+		this.transform.GetComponent<Button>().onClick.AddListener(onBtnCancle);
+		this.transform.FindChild("img_bg/bt_cancle").GetComponent<Button>().onClick.AddListener(onBtnCancle);
 		this.transform.FindChild("img_bg/bt_ok").GetComponent<Button>().onClick.AddListener(onBtnOK);
 		updateData();
 	}
@@ -30,6 +31,7 @@ public class RoomInputCtrl : MonoBehaviour {
 		inType = inputType;
 		strArgs = args;
 		callOK = callbackOK;
+		callCancle = callbackCancle;
 		strPlaceHold = placeHold;
 		// Before Start runs, the panel reference is still null, so the values are only stored here
 		// and Start's updateData applies them later.
@@ -74,6 +76,15 @@ public class RoomInputCtrl : MonoBehaviour {
 		{
 			// The caller's argument comes first, then the entered text.
 			callOK(strArgs, inputField.text);
+		}
+		onBtnClose();
+	}
+	
+	public void onBtnCancle()
+	{
+		if(callCancle != null)
+		{
+			callCancle();
 		}
 		onBtnClose();
 	}

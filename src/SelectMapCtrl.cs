@@ -30,9 +30,11 @@ public class SelectMapCtrl : MonoBehaviour
 
 	void updateSceneMap()
 	{
-		// Items are built only on the first enable; later enables reuse the existing list.
+		// Items are built only on the first enable; later enables, even before the load has ended,
+		// reuse the list.
 		if( itemList == null)
 		{
+			itemList = new List<MapItem> ();
 			ResourceLoader.loadUIResource ("map_item", (GameObject go) => {
 
 				MapItem mapItem = go.AddComponent<MapItem>();
@@ -53,8 +55,6 @@ public class SelectMapCtrl : MonoBehaviour
 		// Waits one frame after loading before filling data, so the first item's Awake has already
 		// found its children.
 		yield return null;
-
-		itemList = new List<MapItem> ();
 
 		// 当前地图id
 		int curSceneID = RoomInfoMgr.Instance.curRoomInfo.sceneID;

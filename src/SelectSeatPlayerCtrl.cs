@@ -32,6 +32,8 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
     int curRoomIndex = -1;
     int lastSeatIndex = -1;
     GameObject playerListObj;
+    // The tank animation the popup shows last; a load that finishes for another one is dropped.
+    string curAnimStr;
 
     void Start()
     { 
@@ -216,6 +218,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         {
             return;
         }
+        curAnimStr = animStr;
 
         // 判断是否下载过
         if (playerTrans.transform.FindChild(animStr) != null)
@@ -250,10 +253,15 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         // 从bundle 下载坦动画
         else
         {
-            // Loaded asynchronously. If the popup switches tank before the callback runs, the
-            // previous tank can still be parented here.
+            // Loaded asynchronously. If the popup switches tank before the callback runs, or the same
+            // tank is already placed, the loaded one is dropped.
             ResourceHelper.instance.getTankAnim(animStr, (go) =>
             {
+                if (animStr != curAnimStr || playerTrans.FindChild(animStr) != null)
+                {
+                    GameObject.Destroy(go);
+                    return;
+                }
                 go.transform.SetParent(playerTrans);
                 go.transform.localPosition = new Vector3(0, -50, -0.01f);
                 go.transform.localScale = new Vector3(80, 80, 1);

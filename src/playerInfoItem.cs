@@ -40,6 +40,9 @@ public class playerInfoItem : MonoBehaviour {
 	private int curPlayerID;
 	private int curSeatID;
 	private roomPlayerData curData;
+	// The one running invite countdown, and the tank animation this seat shows last.
+	private Coroutine inviteCount;
+	private string curAnimStr;
 	// Use this for initialization
 	void Start () {
 		initControl();
@@ -268,6 +271,7 @@ public class playerInfoItem : MonoBehaviour {
         {
             return ;
         }
+        curAnimStr = animStr;
         // A child already named after this animation means it is shown, so nothing is rebuilt.
         if (tankTrans.FindChild(animStr) != null)
         {
@@ -293,9 +297,10 @@ public class playerInfoItem : MonoBehaviour {
         {
             ResourceHelper.instance.getTankAnim(animStr, delegate(GameObject go) {
                 // The load completes later, so the same checks run again; a faster or repeated
-                // request may already have placed this animation.
-                if (tankTrans.FindChild(animStr) != null)
+                // request may already have placed this animation, or a later one asked for another.
+                if (animStr != curAnimStr || tankTrans.FindChild(animStr) != null)
                 {
+                    Destroy(go);
                     return;
                 }
                 while (tankTrans.childCount > 0)
@@ -348,9 +353,12 @@ public class playerInfoItem : MonoBehaviour {
 		}
 		else
 		{
-			// A counter coroutine starts on every call that finds an invite, even if one is
-			// already running.
-			StartCoroutine(startInviteCount());
+			// A running counter is stopped first, so one counter runs for the invite.
+			if(inviteCount != null)
+			{
+				StopCoroutine(inviteCount);
+			}
+			inviteCount = StartCoroutine(startInviteCount());
 			if(!inviteObj.activeSelf)
 			{
 				//开始动画
