@@ -228,7 +228,7 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 		TimeSpan ts = TimeSpan.FromSeconds( PlayerInfoMgr.Instance.ServerTime);
 		DateTime ServerTime = new DateTime( 1970,1,1,0,0,0, DateTimeKind.Utc).Add( ts);
 
-		return lastChangeTime != ServerTime.ToString( "yyyyMMdd");
+		return lastChangeTime != ServerTime.ToString( "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 

@@ -57,7 +57,7 @@ public class PillarGenerator : MonoBehaviour {
             }
             var pos = windPillar.transform.position;
             pos.x = randomPos.x;
-            windObj = GameObject.Instantiate(windPillar, pos, new Quaternion()) as GameObject;
+            windObj = GameObject.Instantiate(windPillar, pos, Quaternion.identity) as GameObject;
             BulletWindPillarTrigger comp = windObj.AddComponent<BulletWindPillarTrigger>();
             comp.push(forward);
             KBEngine.Event.fireOut("onGeneratePillar", randomPos);

@@ -20,7 +20,7 @@ namespace KBEngine
 
 		static string today()
 		{
-			return DateTime.UtcNow.ToString("yyyyMMdd");
+			return DateTime.UtcNow.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		class Task
