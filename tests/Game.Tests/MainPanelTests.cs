@@ -207,15 +207,18 @@ public class MainPanelTests
 [Collection("host in this process")]
 public class FlyingDiamondTests
 {
-	int paid;
-
-	public void onPaid(ulong total) => paid++;
+	public class Payouts
+	{
+		public int paid;
+		public void onPaid(ulong total) => paid++;
+	}
 
 	[Fact]
 	public void ADiamondAtTheBarPaysOutOnceEvenInAFrameOfTwoPhysicsSteps()
 	{
 		var money = new UnityEngine.GameObject("money").AddComponent<MoneyAnimMgr>();
-		KBEngine.Event.registerOut("eventDiamondIncrease", this, "onPaid");
+		var payouts = new Payouts();
+		KBEngine.Event.registerOut("eventDiamondIncrease", payouts, "onPaid");
 		try
 		{
 			UnityEngine.Engine.Frame();
@@ -228,11 +231,11 @@ public class FlyingDiamondTests
 				UnityEngine.Engine.Frame();
 			}
 			KBEngine.Event.processOutEvents();
-			Assert.Equal(3, paid);
+			Assert.Equal(3, payouts.paid);
 		}
 		finally
 		{
-			KBEngine.Event.deregisterOut(this);
+			KBEngine.Event.deregisterOut(payouts);
 			UnityEngine.Object.DestroyImmediate(money.gameObject);
 		}
 	}
