@@ -308,12 +308,12 @@ namespace JalneMex {
 				Debug.Log("Getting Method:" + methodInfo._methodName + " " + methodInfo._signature);
 				// Built before the duplicate check, so a duplicate enum still costs one lookup and
 				// is then dropped.
-				JniStaticMethod methodNumThree = new JniStaticMethod(_voiceChatJavaClassPtr, methodInfo._methodName, methodInfo._signature, methodInfo._type);
+				JniStaticMethod jniMethod = new JniStaticMethod(_voiceChatJavaClassPtr, methodInfo._methodName, methodInfo._signature, methodInfo._type);
 				// The two playAudio overloads share a Java name but differ in signature and enum,
 				// so both are stored.
 				if (!_jniMethodDict.ContainsKey(methodInfo._methodEnum))
 				{
-					_jniMethodDict.Add(methodInfo._methodEnum, methodNumThree);
+					_jniMethodDict.Add(methodInfo._methodEnum, jniMethod);
 				}
 				else
 				{
@@ -342,8 +342,8 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool initWithGameId(int GID, int ZID, int UID, String clientName, String clientVer) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.initWithGameId_Context_int_int_int_String_String, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.initWithGameId_Context_int_int_int_String_String, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
@@ -359,7 +359,7 @@ namespace JalneMex {
 
 				// The cast assumes Call returns a boxed bool for a method registered with
 				// typeof(bool); any other return type throws InvalidCastException here.
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				//Free the memory allocated for the strings.
 				AndroidJNI.DeleteLocalRef (arguments[4].l);
 				AndroidJNI.DeleteLocalRef (arguments[5].l);
@@ -377,14 +377,14 @@ namespace JalneMex {
 		//</summary>
 		//<param name="streamType">Stream type.</param>
 		public static void setAudioStreamType(int streamType) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setAudioStreamType_int, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setAudioStreamType_int, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].i = streamType;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -397,15 +397,15 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static string getAppName() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.getAppName, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.getAppName, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				// The Java method takes no arguments; the one-slot array is never filled and only
 				// satisfies the Call parameter.
 				arguments = new jvalue[1];
-				string returnVal = (string)methodNumThree.Call(arguments);
+				string returnVal = (string)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -420,13 +420,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static string getAppVersion() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.getAppVersion, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.getAppVersion, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				string returnVal = (string)methodNumThree.Call(arguments);
+				string returnVal = (string)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -440,13 +440,13 @@ namespace JalneMex {
 		//强行去回收垃圾内存，程序卡死在上传下载的时候强行调用 
 		//</summary>
 		public static void systemGC() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.systemGC, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.systemGC, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -464,15 +464,15 @@ namespace JalneMex {
 		//<param name="isOpen"></param>
 		//<param name="strappid"></param>
 		public static void setVoice2Word(bool isOpen, String strappid) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setVoice2Word_boolean_String, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setVoice2Word_boolean_String, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[2];
 				arguments[0].z = isOpen;
 				arguments[1].l = AndroidJNI.NewStringUTF(strappid);
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[1].l);
 			}
 			else
@@ -486,13 +486,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool getVoice2WordIsOpen() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.isVoice2WordOpen, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.isVoice2WordOpen, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -507,14 +507,14 @@ namespace JalneMex {
 		//@param flag
 		//</summary>
 		public static void setLogDebug(bool flag) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setLogDebug_boolean, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setLogDebug_boolean, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].z = flag;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -528,15 +528,15 @@ namespace JalneMex {
 		//@param port
 		//</summary>
 		public static void setServerAddress(String ip, int port) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setServerAddress_String_int, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setServerAddress_String_int, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[2];
 				arguments[0].l = AndroidJNI.NewStringUTF(ip);
 				arguments[1].i = port;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[0].l);
 			}
 			else
@@ -550,14 +550,14 @@ namespace JalneMex {
 		//@param milliseconds
 		//</summary>
 		public static void setSocketReadTimeOut(int milliseconds) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setSocketReadTimeOut_int, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setSocketReadTimeOut_int, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].i = milliseconds;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -570,14 +570,14 @@ namespace JalneMex {
 		//@param volume
 		//</summary>
 		public static void setPlayVolume(float volume) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setPlayVolume_float, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setPlayVolume_float, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].f = volume;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -591,15 +591,15 @@ namespace JalneMex {
 		//@param right
 		//</summary>
 		public static void setChannelVolume(float left, float right) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setChannelVolume_float_float, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setChannelVolume_float_float, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[2];
 				arguments[0].f = left;
 				arguments[1].f = right;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -612,14 +612,14 @@ namespace JalneMex {
 		//@param maxtime
 		//</summary>
 		public static void setRecordMaxTime(float maxtime) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setRecordMaxTime_float, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setRecordMaxTime_float, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].f = maxtime;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -632,14 +632,14 @@ namespace JalneMex {
 		//@param mintime
 		//</summary>
 		public static void setRecordMinTime(float mintime) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setRecordMinTime_float, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setRecordMinTime_float, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].f = mintime;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -654,14 +654,14 @@ namespace JalneMex {
 		//@param flag
 		//</summary>
 		public static void setRecordSolo(bool flag) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setRecordSolo_boolean, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setRecordSolo_boolean, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].z = flag;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -676,15 +676,15 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int beginRecordingOnMoreThan10s(TimeOutCallBackListsener timeListener, VolumeCallBackListener volumeListener) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.beginRecordingOnMoreThan10s_TimeOutCallBackListsener_VolumeCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.beginRecordingOnMoreThan10s_TimeOutCallBackListsener_VolumeCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[2];
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (timeListener);
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (volumeListener);
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[0].l);
 				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
@@ -704,14 +704,14 @@ namespace JalneMex {
 		public static int stopAudioOnCompletion(StopCallBackListener stopListener) {
 			// Stores the recording locally without uploading it; compare sendAudioOnCompletion,
 			// which stops and sends.
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.stopAudioOnCompletion_StopCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.stopAudioOnCompletion_StopCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (stopListener);
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[0].l);
 				return returnVal;
 			}
@@ -728,8 +728,8 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int sendAudioOnCompletion(SendCallBackListener listener) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.sendAudioOnCompletion_SendCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.sendAudioOnCompletion_SendCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
@@ -737,7 +737,7 @@ namespace JalneMex {
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (listener);
 				// The result code comes from Java; 0 is also returned locally when the method is
 				// missing, so 0 alone does not show a Java-side result.
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[0].l);
 				return returnVal;
 			}
@@ -753,13 +753,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int cancelRecordingOnCompletion() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.cancelRecordingOnCompletion, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.cancelRecordingOnCompletion, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -775,15 +775,15 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static string getVoiceNameByID(long id) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.getVoiceNameByID_long, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.getVoiceNameByID_long, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				// Voice ids are Java longs, so the j (long) slot of jvalue is used.
 				arguments[0].j = id;
-				string returnVal = (string)methodNumThree.Call(arguments);
+				string returnVal = (string)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -799,14 +799,14 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool isVoiceFileExist(long id) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.isVoiceFileExist_long, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.isVoiceFileExist_long, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].j = id;
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -822,14 +822,14 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool deleteVoiceFileByID(long id) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.deleteVoiceFileByID_long, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.deleteVoiceFileByID_long, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].j = id;
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -846,8 +846,8 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int downloadVoiceFile(long id, DownloadCallBackListener listener) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.downloadVoiceFile_long_DownloadCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.downloadVoiceFile_long_DownloadCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
@@ -856,7 +856,7 @@ namespace JalneMex {
 				// Download progress arrives through the proxied listener, not through the return
 				// value.
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (listener);
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
@@ -872,14 +872,14 @@ namespace JalneMex {
 		//@param listener
 		//</summary>
 		public static void setPlayCallBackListener(PlayCallBackListener listener) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setPlayCallBackListener_PlayCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setPlayCallBackListener_PlayCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].l = AndroidJNIHelper.CreateJavaProxy (listener);
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[0].l);
 			}
 			else
@@ -893,13 +893,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int getCurrentPlayPosition() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.getCurrentPlayPosition, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.getCurrentPlayPosition, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -915,14 +915,14 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int playAudio(long id) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.playAudio_long, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.playAudio_long, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].j = id;
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -939,15 +939,15 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int playAudio(long id, PlayCallBackListener listener) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.playAudio_long_PlayCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.playAudio_long_PlayCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[2];
 				arguments[0].j = id;
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (listener);
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
@@ -964,15 +964,15 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static int convertVoice2Word(long id, VoiceToWordCallBackListener listener) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.convertVoice2Word_long_VoiceToWordCallBackListener, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.convertVoice2Word_long_VoiceToWordCallBackListener, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[2];
 				arguments[0].j = id;
 				arguments[1].l = AndroidJNIHelper.CreateJavaProxy (listener);
-				int returnVal = (int)methodNumThree.Call(arguments);
+				int returnVal = (int)jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[1].l);
 				return returnVal;
 			}
@@ -988,13 +988,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool getAudioSpeakerOn() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.getAudioSpeakerOn, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.getAudioSpeakerOn, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -1010,14 +1010,14 @@ namespace JalneMex {
 		//</summary>
 		//<param name="on"></param>
 		public static void setAudioSpeakerOn(bool on) {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setAudioSpeakerOn_boolean, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setAudioSpeakerOn_boolean, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].z = on;
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1030,13 +1030,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool isAudioPause() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.isAudioPause, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.isAudioPause, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -1051,13 +1051,13 @@ namespace JalneMex {
 		//@return
 		//</summary>
 		public static bool isAudioPlaying() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.isAudioPlaying, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.isAudioPlaying, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)methodNumThree.Call(arguments);
+				bool returnVal = (bool)jniMethod.Call(arguments);
 				return returnVal;
 			}
 			else
@@ -1071,13 +1071,13 @@ namespace JalneMex {
 		//继续播放语音文件
 		//</summary>
 		public static void resumeAudioPlay() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.resumeAudioPlay, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.resumeAudioPlay, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1089,13 +1089,13 @@ namespace JalneMex {
 		//暂停播放语音文件
 		//</summary>
 		public static void pauseAudioPlay() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.pauseAudioPlay, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.pauseAudioPlay, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1107,13 +1107,13 @@ namespace JalneMex {
 		//停止播放语音文件
 		//</summary>
 		public static void stopAudioPlay() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.stopAudioPlay, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.stopAudioPlay, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1125,13 +1125,13 @@ namespace JalneMex {
 		//清除本地历史缓存语音文件
 		//</summary>
 		public static void clearAllAudioFile() {
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.clearAllAudioFile, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.clearAllAudioFile, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1145,8 +1145,8 @@ namespace JalneMex {
 		//<param name="language"></param>
 		public static void setVoiceLanguage(String language) {
 			Debug.Log("setVoiceLanguage ............." + language);
-			JniStaticMethod methodNumThree;
-			bool success = _jniMethodDict.TryGetValue(Method_Enum.setVoiceLanguage, out methodNumThree);
+			JniStaticMethod jniMethod;
+			bool success = _jniMethodDict.TryGetValue(Method_Enum.setVoiceLanguage, out jniMethod);
 			if (success)
 			{
 				jvalue[] arguments = null;
@@ -1154,7 +1154,7 @@ namespace JalneMex {
 				// The language string is converted and its local ref is deleted after the call, as
 				// with the other string arguments.
 				arguments[0].l = AndroidJNI.NewStringUTF(language);
-				methodNumThree.Call(arguments);
+				jniMethod.Call(arguments);
 				AndroidJNI.DeleteLocalRef (arguments[0].l);
 			}
 			else
