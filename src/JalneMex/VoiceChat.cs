@@ -405,8 +405,7 @@ namespace JalneMex {
 				// The Java method takes no arguments; the one-slot array is never filled and only
 				// satisfies the Call parameter.
 				arguments = new jvalue[1];
-				string returnVal = (string)jniMethod.Call(arguments);
-				return returnVal;
+				return (string)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -426,8 +425,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				string returnVal = (string)jniMethod.Call(arguments);
-				return returnVal;
+				return (string)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -492,8 +490,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)jniMethod.Call(arguments);
-				return returnVal;
+				return (bool)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -759,8 +756,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				int returnVal = (int)jniMethod.Call(arguments);
-				return returnVal;
+				return (int)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -783,8 +779,7 @@ namespace JalneMex {
 				arguments = new jvalue[1];
 				// Voice ids are Java longs, so the j (long) slot of jvalue is used.
 				arguments[0].j = id;
-				string returnVal = (string)jniMethod.Call(arguments);
-				return returnVal;
+				return (string)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -806,8 +801,7 @@ namespace JalneMex {
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].j = id;
-				bool returnVal = (bool)jniMethod.Call(arguments);
-				return returnVal;
+				return (bool)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -829,8 +823,7 @@ namespace JalneMex {
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].j = id;
-				bool returnVal = (bool)jniMethod.Call(arguments);
-				return returnVal;
+				return (bool)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -899,8 +892,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				int returnVal = (int)jniMethod.Call(arguments);
-				return returnVal;
+				return (int)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -922,8 +914,7 @@ namespace JalneMex {
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
 				arguments[0].j = id;
-				int returnVal = (int)jniMethod.Call(arguments);
-				return returnVal;
+				return (int)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -994,8 +985,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)jniMethod.Call(arguments);
-				return returnVal;
+				return (bool)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1036,8 +1026,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)jniMethod.Call(arguments);
-				return returnVal;
+				return (bool)jniMethod.Call(arguments);
 			}
 			else
 			{
@@ -1057,8 +1046,7 @@ namespace JalneMex {
 			{
 				jvalue[] arguments = null;
 				arguments = new jvalue[1];
-				bool returnVal = (bool)jniMethod.Call(arguments);
-				return returnVal;
+				return (bool)jniMethod.Call(arguments);
 			}
 			else
 			{
