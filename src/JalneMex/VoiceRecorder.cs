@@ -13,8 +13,7 @@ public static class JniHelper
 	/// </summary>
 	public static System.IntPtr FindClass(string classname)
 	{
-		System.IntPtr classPtr = AndroidJNI.FindClass(classname);
-		return classPtr;
+		return AndroidJNI.FindClass(classname);
 	}
 
 	/// <summary>
@@ -23,14 +22,12 @@ public static class JniHelper
 	/// </summary>
 	public static System.IntPtr GetMethodID(System.IntPtr classPtr,string methodName,string signature)
 	{
-		System.IntPtr methodPtr = AndroidJNI.GetMethodID(classPtr,methodName,signature);
-		return methodPtr;
+		return AndroidJNI.GetMethodID(classPtr,methodName,signature);
 	}
 
 	public static System.IntPtr GetStaticMethodID(System.IntPtr classPtr,string methodName,string signature)
 	{
-		System.IntPtr methodPtr = AndroidJNI.GetStaticMethodID(classPtr,methodName,signature);
-		return methodPtr;
+		return AndroidJNI.GetStaticMethodID(classPtr,methodName,signature);
 	}
 
 	public static object CallStaticMethod(string classname,string methodname,string signature,jvalue[] args,System.Type type)
@@ -164,8 +161,7 @@ public class JniStaticMethod
 	/// </summary>
 	public object Call(jvalue[] args)
 	{
-		object retObj = JniHelper.CallStaticMethod(_classPtr,_methodPtr,args,_type);
-		return retObj;
+		return JniHelper.CallStaticMethod(_classPtr,_methodPtr,args,_type);
 	}
 }
 
