@@ -89,33 +89,33 @@ public static class JniHelper
 		return retObj;
 	}
 
-	public static object CallMethod(System.IntPtr classPtr,System.IntPtr methodPtr,jvalue[] args,System.Type type)
+	public static object CallMethod(System.IntPtr objPtr,System.IntPtr methodPtr,jvalue[] args,System.Type type)
 	{
 		object retObj = null;
 
 		if(type == typeof(void))
 		{
-			AndroidJNI.CallVoidMethod(classPtr,methodPtr,args);
+			AndroidJNI.CallVoidMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(int)){
-			retObj = AndroidJNI.CallIntMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallIntMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(float)){
-			retObj = AndroidJNI.CallFloatMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallFloatMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(short)){
-			retObj = AndroidJNI.CallShortMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallShortMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(char)){
-			retObj = AndroidJNI.CallCharMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallCharMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(long)){
-			retObj = AndroidJNI.CallLongMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallLongMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(double)){
-			retObj = AndroidJNI.CallDoubleMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallDoubleMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(byte)){
-			retObj = AndroidJNI.CallByteMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallByteMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(string)){
-			retObj = AndroidJNI.CallStringMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallStringMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(bool)){
-			retObj = AndroidJNI.CallBooleanMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallBooleanMethod(objPtr,methodPtr,args);
 		}else{
-			retObj = AndroidJNI.CallObjectMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallObjectMethod(objPtr,methodPtr,args);
 		}
 		
 		return retObj;
