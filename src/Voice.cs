@@ -280,35 +280,35 @@ public class Voice : MonoBehaviour {
         // after 20 seconds.
         int ret = JalneMex.VoiceChat.beginRecordingOnMoreThan10s(new VoiceTimeOutCallBackListsener(), new VoiceVolumeCallBackListener());
         switch(ret) {
-            case 201:
+            case JalneMex.StatusCode.RECORD_START:
                 onRecordStart("开始录音");
             break;
             
-            case 202:
+            case JalneMex.StatusCode.RECORD_OCCUPIED:
                 onRecordOccupied("录音设备被占用");
             break;
 
-            case 203:
+            case JalneMex.StatusCode.RECORD_NOT_PREPARED:
             onRecordNotPerpared("亲，我还没准备好嘛");
             break;
 
-            case 204:
+            case JalneMex.StatusCode.RECORD_END:
                 onRecordEnd("录好了，再见");
             break;
 
-            case 205:
+            case JalneMex.StatusCode.RECORD_CANCEL:
                 onRecordCancel("是你取消了录音，怪我咯");
             break;
 
-            case 206:
+            case JalneMex.StatusCode.RECORD_TIMEUP:
                 onRecordTimeUp("录音超过最大时长，已经停止");
             break;
 
-            case 207:
+            case JalneMex.StatusCode.RECORD_TOO_SHORT:
                 onRecordMinTime("亲，你等我反应过来吧，我只需要0.5秒钟准备");
             break;
             
-            case 213:
+            case JalneMex.StatusCode.RECORD_START_FAIL:
                 UIManager.instance.showTip("Voice.StartFail", true);
                 recordFail();
                 break;
@@ -318,11 +318,11 @@ public class Voice : MonoBehaviour {
     public void stopRecordForAD() {
         int ret = JalneMex.VoiceChat.stopAudioOnCompletion(new VoiceStopCallBackListener());
         switch (ret) {
-            case 204:
+            case JalneMex.StatusCode.RECORD_END:
                 onRecordEnd("录音结束");
                 break;
 
-            case 207:
+            case JalneMex.StatusCode.RECORD_TOO_SHORT:
                 onRecordMinTime("录音时间太短");
                 break;
         }
@@ -364,7 +364,7 @@ public class Voice : MonoBehaviour {
 
         public override void onTimeUp(int message) {
             // Only code 206 stops the recording; other codes are ignored.
-            if (message == 206) {
+            if (message == JalneMex.StatusCode.RECORD_TIMEUP) {
                 Debug.Log("达到" + JalneMex.VoiceMessageParam.record_long_time + "秒录音的最大时间，已自动停止录音");
 
                 // Calls the stop directly, skipping endRecord's state check and leaving the state
@@ -384,20 +384,20 @@ public class Voice : MonoBehaviour {
     class VoiceSendCallBackListener : JalneMex.SendCallBackListener {
         public override void onAudioSend(int statusCode, long id, float duration) {
             switch (statusCode) {
-                case 401:
+                case JalneMex.StatusCode.SEND_SUCCESS:
                     // 语音上传成功
                     Voice.instance.onSendRecordSuccess(id.ToString());
                     return;
 
-                case 402:
+                case JalneMex.StatusCode.SEND_FAILED_NO_IP:
                     Voice.instance.onSendRecordFailed("没获取到语音服务器的地址，语音服务器的过程在初始化的时候完成，所以有可能是初始化失败了");
                     return;
 
-                case 404:
+                case JalneMex.StatusCode.SEND_FAILED_NO_NETWORK:
                     Voice.instance.onSendRecordFailed("没网？！呵呵哒");
                     return;
 
-                case 405:
+                case JalneMex.StatusCode.SEND_FAILED_NO_RECORD:
                     Voice.instance.onSendRecordFailed("没录音文件上传个毛线啊");
                     return;
             }
@@ -410,15 +410,15 @@ public class Voice : MonoBehaviour {
 
         public override void onError(int errcode, int errcode1) {
             switch (errcode) {
-                case 302:
+                case JalneMex.StatusCode.PLAY_FAILED:
                     Voice.instance.onPlayAudioFailed("播放失败");
                     return;
 
-                case 304:
+                case JalneMex.StatusCode.PLAY_NO_FILE:
                     Voice.instance.onPlayAudioFailed("没文件，播放什么哒");
                     return;
 
-                case 506:
+                case JalneMex.StatusCode.DOWNLOAD_FAILED:
                     Voice.instance.onPlayAudioFailed("播放失败：下载失败");
                     return;
             }
