@@ -247,8 +247,7 @@ public class VoicePanelCtrl : MonoBehaviour {
         // Every new message restarts the 10 s display window checked by voicePanelHiding.
         voicePanelShowTime = Time.realtimeSinceStartup;
 
-        AudioDataRecive info;
-        info = new AudioDataRecive();
+        AudioDataRecive info = new AudioDataRecive();
         // leftTime is the arrival time, used by the 15 s expiry in voiceReciveUpdate.
         info.leftTime = Time.realtimeSinceStartup;
         info.sender = playerName;
@@ -281,7 +280,6 @@ public class VoicePanelCtrl : MonoBehaviour {
     //更新聊天框
     void voiceReciveUpdate(float curStartTime)
     {
-        int  MAX_NUM = 3;
         int disappearStrTime = 15;
         
         //多余数量检测
@@ -324,7 +322,7 @@ public class VoicePanelCtrl : MonoBehaviour {
             voiceShowPanel[i].transform.Find("content").GetComponent<Text>().color = name_c;
         }
         // Hide the rows left over once messages have expired.
-        for (int i = audioInfo.Count; i < MAX_NUM; i++)
+        for (int i = audioInfo.Count; i < voiceShowMax; i++)
         {
             if (voiceShowPanel[i].activeSelf)
             {
