@@ -92,7 +92,7 @@ namespace JalneMex
 
 		public void onFailed(long id,string reason)
 		{
-            Debug.Log("DownloadCallBackListener onFailed id : "+id + "  var2: " +reason);
+            Debug.Log("DownloadCallBackListener onFailed id : "+id + "  reason: " +reason);
 			onDownloadFailed(StatusCode.DOWNLOAD_FAILED,id);
 		}
 
