@@ -13,8 +13,7 @@ public static class JniHelper
 	/// </summary>
 	public static System.IntPtr FindClass(string classname)
 	{
-		System.IntPtr classPtr = AndroidJNI.FindClass(classname);
-		return classPtr;
+		return AndroidJNI.FindClass(classname);
 	}
 
 	/// <summary>
@@ -23,14 +22,12 @@ public static class JniHelper
 	/// </summary>
 	public static System.IntPtr GetMethodID(System.IntPtr classPtr,string methodName,string signature)
 	{
-		System.IntPtr methodPtr = AndroidJNI.GetMethodID(classPtr,methodName,signature);
-		return methodPtr;
+		return AndroidJNI.GetMethodID(classPtr,methodName,signature);
 	}
 
 	public static System.IntPtr GetStaticMethodID(System.IntPtr classPtr,string methodName,string signature)
 	{
-		System.IntPtr methodPtr = AndroidJNI.GetStaticMethodID(classPtr,methodName,signature);
-		return methodPtr;
+		return AndroidJNI.GetStaticMethodID(classPtr,methodName,signature);
 	}
 
 	public static object CallStaticMethod(string classname,string methodname,string signature,jvalue[] args,System.Type type)
@@ -92,33 +89,33 @@ public static class JniHelper
 		return retObj;
 	}
 
-	public static object CallMethod(System.IntPtr classPtr,System.IntPtr methodPtr,jvalue[] args,System.Type type)
+	public static object CallMethod(System.IntPtr objPtr,System.IntPtr methodPtr,jvalue[] args,System.Type type)
 	{
 		object retObj = null;
 
 		if(type == typeof(void))
 		{
-			AndroidJNI.CallVoidMethod(classPtr,methodPtr,args);
+			AndroidJNI.CallVoidMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(int)){
-			retObj = AndroidJNI.CallIntMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallIntMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(float)){
-			retObj = AndroidJNI.CallFloatMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallFloatMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(short)){
-			retObj = AndroidJNI.CallShortMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallShortMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(char)){
-			retObj = AndroidJNI.CallCharMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallCharMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(long)){
-			retObj = AndroidJNI.CallLongMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallLongMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(double)){
-			retObj = AndroidJNI.CallDoubleMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallDoubleMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(byte)){
-			retObj = AndroidJNI.CallByteMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallByteMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(string)){
-			retObj = AndroidJNI.CallStringMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallStringMethod(objPtr,methodPtr,args);
 		}else if(type == typeof(bool)){
-			retObj = AndroidJNI.CallBooleanMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallBooleanMethod(objPtr,methodPtr,args);
 		}else{
-			retObj = AndroidJNI.CallObjectMethod(classPtr,methodPtr,args);
+			retObj = AndroidJNI.CallObjectMethod(objPtr,methodPtr,args);
 		}
 		
 		return retObj;
@@ -164,8 +161,7 @@ public class JniStaticMethod
 	/// </summary>
 	public object Call(jvalue[] args)
 	{
-		object retObj = JniHelper.CallStaticMethod(_classPtr,_methodPtr,args,_type);
-		return retObj;
+		return JniHelper.CallStaticMethod(_classPtr,_methodPtr,args,_type);
 	}
 }
 
