@@ -84,56 +84,55 @@ public class CreateRoomPanelCtrl : MonoBehaviour
 
     private void initScoreInfo()
     {
-        string text = (string)KBEngineApp.app.player().getDefinedPropterty("roomconfig");
-        LitJson.JsonData jsonData = LitJson.JsonMapper.ToObject(text);
+        string roomConfig = (string)KBEngineApp.app.player().getDefinedPropterty("roomconfig");
+        LitJson.JsonData jsonData = LitJson.JsonMapper.ToObject(roomConfig);
         if (LitJson.JsonMapper.HasInterpretError())
         {
             return;
         }
         // Checks the raw text rather than the JSON keys, so a config without "roomname" is never
         // indexed for it.
-        bool flag = text.Contains("roomname");
-        string text2 = string.Empty;
-        if (flag)
+        string roomName = string.Empty;
+        if (roomConfig.Contains("roomname"))
         {
-            text2 = (string)jsonData["roomname"];
+            roomName = (string)jsonData["roomname"];
         }
-        if (text2.Length == 0)
+        if (roomName.Length == 0)
         {
-            text2 = LocalUtil.getText("Room.Room", new object[]
+            roomName = LocalUtil.getText("Room.Room", new object[]
             {
                 KBEngineApp.app.player().getDefinedPropterty("name").ToString()
             });
         }
         if (base.transform != null)
         {
-            base.transform.Find("bg_notice/room_name").GetComponent<InputField>().text = text2;
+            base.transform.Find("bg_notice/room_name").GetComponent<InputField>().text = roomName;
         }
-        int num = (int)jsonData["minpoint"];
-        int num2 = (int)jsonData["maxpoint"];
+        int minPoint = (int)jsonData["minpoint"];
+        int maxPoint = (int)jsonData["maxpoint"];
         this.curScoreLow = 0;
         // Picks the last tier whose [score, scoreHigh] range holds each stored point. With tiers
         // 0-99 and 100-199, a minpoint of 150 gives index 1. curScoreHigh is not reset, so if
         // nothing matches it keeps its earlier value.
         for (int i = 0; i < this.scoreSortData.Count; i++)
         {
-            if (this.scoreSortData[i].score <= num)
+            if (this.scoreSortData[i].score <= minPoint)
             {
-                if (num <= this.scoreSortData[i].scoreHigh)
+                if (minPoint <= this.scoreSortData[i].scoreHigh)
                 {
                     this.curScoreLow = i;
                 }
             }
-            if (this.scoreSortData[i].score <= num2)
+            if (this.scoreSortData[i].score <= maxPoint)
             {
-                if (num2 <= this.scoreSortData[i].scoreHigh)
+                if (maxPoint <= this.scoreSortData[i].scoreHigh)
                 {
                     this.curScoreHigh = i;
                 }
             }
         }
         // A maxpoint of 0 means no upper limit, so the top tier is used.
-        if (num2 == 0)
+        if (maxPoint == 0)
         {
             this.curScoreHigh = this.scoreSortData.Count - 1;
         }
@@ -142,8 +141,8 @@ public class CreateRoomPanelCtrl : MonoBehaviour
     private void onCreateTable()
     {
         this.checkValidatScore();
-        int num = 0;
-        int num2 = 0;
+        int scoreLow = 0;
+        int scoreHigh = 0;
         if (this.curScoreLow < 0)
         {
             this.curScoreLow = 0;
@@ -156,24 +155,24 @@ public class CreateRoomPanelCtrl : MonoBehaviour
         // covers both chosen tiers whole.
         if (this.curScoreLow < this.scoreSortData.Count)
         {
-            num = this.scoreSortData[this.curScoreLow].score;
+            scoreLow = this.scoreSortData[this.curScoreLow].score;
         }
         if (this.curScoreHigh < this.scoreSortData.Count)
         {
-            num2 = this.scoreSortData[this.curScoreHigh].scoreHigh;
+            scoreHigh = this.scoreSortData[this.curScoreHigh].scoreHigh;
         }
         // A zero upper bound falls back to the top tier's upper bound.
-        if (num2 == 0)
+        if (scoreHigh == 0)
         {
-            num2 = this.scoreSortData[this.scoreSortData.Count - 1].scoreHigh;
+            scoreHigh = this.scoreSortData[this.scoreSortData.Count - 1].scoreHigh;
         }
-        string text = base.transform.Find("bg_notice/input_pwd").GetComponent<InputField>().text;
+        string password = base.transform.Find("bg_notice/input_pwd").GetComponent<InputField>().text;
         KBEngine.Event.fireIn("createTable", new object[]
         {
             this.roomNameTxt.text,
-            (uint) num,
-            (uint) num2,
-            text
+            (uint) scoreLow,
+            (uint) scoreHigh,
+            password
         });
         // Clears the name and password after sending. The panel stays open.
         base.transform.Find("bg_notice/room_name").GetComponent<InputField>().text = string.Empty;
