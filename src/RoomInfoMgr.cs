@@ -79,50 +79,50 @@ public class RoomInfoMgr : MonoBehaviour
         }
         tableInfo.Add("name", roomName );
         tableInfo.Add("password", string.Empty);
-        List<object>  listseat = new List<object>();
+        List<object>  seatList = new List<object>();
         // Eight seats: seat 0 holds the scripted enemy with id 1, seat 1 the local player, and 0
         // marks the six empty seats.
-        listseat.Add(1);
-        listseat.Add((Int32)KBEngine.KBEngineApp.app.entity_id);
+        seatList.Add(1);
+        seatList.Add(KBEngine.KBEngineApp.app.entity_id);
         for (int i = 0; i < 6; ++i )
-            listseat.Add(0);
-        tableInfo.Add("seats", listseat);
+            seatList.Add(0);
+        tableInfo.Add("seats", seatList);
 
-        List<object>  listplayerd = new List<object>();
-        Dictionary<string, object> iaid = new Dictionary<string, object>();
-        iaid.Add("id", 1);
-        iaid.Add("dbid", (UInt64)0);
+        List<object>  playerList = new List<object>();
+        Dictionary<string, object> enemyInfo = new Dictionary<string, object>();
+        enemyInfo.Add("id", 1);
+        enemyInfo.Add("dbid", (UInt64)0);
         string name = "Enemy";
         if (GlobalConfig.instance != null && GlobalConfig.instance.Language == LanguageType.zh_CN)
         {
             name = "敌人";
         }
-        iaid.Add("name", name);
+        enemyInfo.Add("name", name);
         // The enemy always uses tank 12 on camp 1; the player's tank and camp come from the
         // caller.
-        iaid.Add("tankID", 12);
-        iaid.Add("camp", 1);
-        iaid.Add("isReady", (byte)0);
-        iaid.Add("state", 1);
-        iaid.Add("point",100);
-        listplayerd.Add(iaid);
+        enemyInfo.Add("tankID", 12);
+        enemyInfo.Add("camp", 1);
+        enemyInfo.Add("isReady", (byte)0);
+        enemyInfo.Add("state", 1);
+        enemyInfo.Add("point",100);
+        playerList.Add(enemyInfo);
 
-        Dictionary<string, object> iaid2 = new Dictionary<string, object>();
-        iaid2.Add("id", (Int32)KBEngine.KBEngineApp.app.entity_id);
-        iaid2.Add("dbid", (UInt64)0);
+        Dictionary<string, object> selfInfo = new Dictionary<string, object>();
+        selfInfo.Add("id", KBEngine.KBEngineApp.app.entity_id);
+        selfInfo.Add("dbid", (UInt64)0);
         string myname = (string)KBEngine.KBEngineApp.app.player().getDefinedPropterty("name");
-        iaid2.Add("name", myname);
-        iaid2.Add("tankID", tankID);
-        iaid2.Add("camp", camp);
-        iaid2.Add("isReady", (byte)0);
-        iaid2.Add("state", 1);
-        iaid2.Add("point", 300);
-        listplayerd.Add(iaid2);
-        tableInfo.Add("players", listplayerd);
-        List<object> listiaid = new List<object>();
+        selfInfo.Add("name", myname);
+        selfInfo.Add("tankID", tankID);
+        selfInfo.Add("camp", camp);
+        selfInfo.Add("isReady", (byte)0);
+        selfInfo.Add("state", 1);
+        selfInfo.Add("point", 300);
+        playerList.Add(selfInfo);
+        tableInfo.Add("players", playerList);
+        List<object> inviteList = new List<object>();
         // An empty invite list still has to be present, because the refresh reads the key
         // unconditionally.
-        tableInfo.Add("inviteplayers", listiaid);
+        tableInfo.Add("inviteplayers", inviteList);
 
         KBEngine.Event.fireOut("onRefreshTableInfo", tableInfo);
     }
@@ -158,34 +158,34 @@ public class RoomInfoMgr : MonoBehaviour
             roomSeats.Add(seat);
         }
 
-        seats = (List<object>)tableInfo["players"];
-        foreach (Dictionary<string, object> player in seats)
+        List<object> players = (List<object>)tableInfo["players"];
+        foreach (Dictionary<string, object> player in players)
         {
-            roomPlayerData roompd = new roomPlayerData();
+            roomPlayerData playerData = new roomPlayerData();
 
-            roompd.id = (Int32)player["id"];
-            roompd.DBID = (UInt64)player["dbid"];
-            roompd.name = (string)player["name"];
-            roompd.tankID = (Int32)player["tankID"];
-            roompd.camp = (Int32)player["camp"];
-            roompd.isReady = (byte)player["isReady"] == 1;
-            roompd.state = (int)player["state"];
-            roompd.score = (int)player["point"];
+            playerData.id = (Int32)player["id"];
+            playerData.DBID = (UInt64)player["dbid"];
+            playerData.name = (string)player["name"];
+            playerData.tankID = (Int32)player["tankID"];
+            playerData.camp = (Int32)player["camp"];
+            playerData.isReady = (byte)player["isReady"] == 1;
+            playerData.state = (int)player["state"];
+            playerData.score = (int)player["point"];
 
-            roomPlayerList.Add(roompd);
+            roomPlayerList.Add(playerData);
         }
 
-        seats = (List<object>)tableInfo["inviteplayers"];
-        foreach (Dictionary<string, object> player in seats)
+        List<object> invites = (List<object>)tableInfo["inviteplayers"];
+        foreach (Dictionary<string, object> invite in invites)
         {
             roomInviteInfo roomInvite = new roomInviteInfo();
 
-            roomInvite.id = (Int32)player["id"];
-            roomInvite.seatPos = (Int32)player["pos"];
-            roomInvite.inviteTime = (UInt32)player["time"];
+            roomInvite.id = (Int32)invite["id"];
+            roomInvite.seatPos = (Int32)invite["pos"];
+            roomInvite.inviteTime = (UInt32)invite["time"];
             // The invite dbid is unboxed as Int64 and then converted, unlike the player dbid,
             // which is unboxed directly as UInt64.
-            roomInvite.playerDBID = (UInt64)(Int64)player["dbid"];
+            roomInvite.playerDBID = (UInt64)(Int64)invite["dbid"];
 
             inviteSeatInfo.Add(roomInvite);
         }
@@ -205,8 +205,8 @@ public class RoomInfoMgr : MonoBehaviour
     public bool playerInRoom(UInt64 playerID)
     {
         // True if the player is either seated or holds any invite entry, whatever its time.
-        bool ingame = roomPlayerList.Exists(id => { return id.DBID == playerID; });
-        bool inviting = inviteSeatInfo.Exists(id => { return id.playerDBID == playerID; });
+        bool ingame = roomPlayerList.Exists(player => { return player.DBID == playerID; });
+        bool inviting = inviteSeatInfo.Exists(invite => { return invite.playerDBID == playerID; });
         return ingame || inviting;
     }
 
