@@ -315,7 +315,7 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
         // the prefab only when seats outnumber rows. Surplus rows are left as they are.
         for (int i = 0; i < count; ++i) {
             int roomSeat = roomSeats[i];
-            roomPlayerData equalItem = RoomInfoMgr.Instance.getRoomPlayerData(roomSeat);
+            roomPlayerData seatPlayer = RoomInfoMgr.Instance.getRoomPlayerData(roomSeat);
             Transform itemTrans = null;
             if (i < playerListObj.transform.childCount) {
                 itemTrans = playerListObj.transform.GetChild(i);
@@ -338,7 +338,7 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
                 onBtnClickPlayer(roomIndex, roomSeat);
             });
 
-            itemTrans.GetComponent<playerInfoItem>().setSeatInfo(equalItem, roomSeat, roomIndex);
+            itemTrans.GetComponent<playerInfoItem>().setSeatInfo(seatPlayer, roomSeat, roomIndex);
         }
 
         // 刷新好友面板
@@ -593,16 +593,16 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
     }
 
     void updateUseItem() {
-        // adjust[i] stays 0 for slots with no item. Such slots are cleared and hidden in the
+        // slotItemIDs[i] stays 0 for slots with no item. Such slots are cleared and hidden in the
         // second pass below.
-        uint[] adjust = new uint[itemObjList.Count];
+        uint[] slotItemIDs = new uint[itemObjList.Count];
         var items = ChatFriendManager.instance.getGameUseItems();
         foreach (var item in items) {
             // Only keys inside the slot count with a nonzero item id are shown. Other entries are
             // ignored.
             if (item.Key < itemObjList.Count && item.Value > 0) {
                 int index = (int)item.Key;
-                adjust[index] = item.Value;
+                slotItemIDs[index] = item.Value;
 
                 Image img = itemObjList[index].transform.Find("img_props_icon").GetComponent<Image>();
                 ResourceHelper.instance.getItemIcon((int)item.Value, (Sprite sp) => {
@@ -615,8 +615,8 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
             }
         }
 
-        for (int i = 0; i < adjust.Length; ++i) {
-            if (adjust[i] == 0) {
+        for (int i = 0; i < slotItemIDs.Length; ++i) {
+            if (slotItemIDs[i] == 0) {
                 itemObjList[i].transform.Find("img_props_icon").GetComponent<Image>().sprite = null;
                 itemObjList[i].transform.Find("img_props_icon").gameObject.SetActive(false);
             }
@@ -701,7 +701,7 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
         Dictionary<int, object> buyDataTable = TableDataManager.instance.getTableData("TankDataBuyTable");
         // By default the name image is the random-tank name sprite. A tank found in the buy table
         // overrides it with its own image name.
-        string tankImgName = ((Sprite)spriteRandomName).name;
+        string tankImgName = spriteRandomName.name;
         if (buyDataTable.ContainsKey(selectTankID)) {
             tankDataBuyInfo curBuyInfo = (tankDataBuyInfo)buyDataTable[selectTankID];
             tankImgName = curBuyInfo.imgName;
@@ -803,10 +803,10 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
         else {
             // Counts the distinct camps, including the owner's, and how many players other than
             // the owner are ready.
-            HashSet<int> counterSet = new HashSet<int>();
+            HashSet<int> campSet = new HashSet<int>();
             int readyCount = 0;
             foreach (var item in roomPlayerList) {
-                counterSet.Add(item.camp);
+                campSet.Add(item.camp);
                 if (item.id == entityID) continue;
 
                 if (item.isReady) {
@@ -818,7 +818,7 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
             // present. For example, 3 players in camps {1,1,2} with 2 ready enables start, but all
             // in camp 1 does not.
             bool enable = (readyCount == roomPlayerList.Count - 1);
-            if (counterSet.Count <= 1) {
+            if (campSet.Count <= 1) {
                 enable = false;
             }
 
@@ -959,8 +959,8 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
 
         // Toggles between 0 and 1. The local value is not changed here; the display follows the
         // server's refresh.
-        int isRun = (RoomInfoMgr.Instance.curRoomInfo.roundSpeed + 1) % 2;     // 0慢速 1加速
-        Event.fireIn("changeRoundSpeed", isRun);
+        int roundSpeed = (RoomInfoMgr.Instance.curRoomInfo.roundSpeed + 1) % 2;     // 0慢速 1加速
+        Event.fireIn("changeRoundSpeed", roundSpeed);
     }
 
     // 炮弹范围
@@ -979,12 +979,12 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
             go.GetComponent<SelectScoreCtrl>().onSelectFinish();
         }
         else {
-            GameObject go = Instantiate(selectScorePrefab) as GameObject;
+            GameObject go = Instantiate(selectScorePrefab);
             go.name = selectScorePrefab.name;
             go.transform.SetParent(tipUIRoot);
-            RectTransform poo = go.transform.GetComponent<RectTransform>();
-            poo.localPosition = Vector3.zero;
-            poo.localScale = Vector3.one;
+            RectTransform rectTrans = go.transform.GetComponent<RectTransform>();
+            rectTrans.localPosition = Vector3.zero;
+            rectTrans.localScale = Vector3.one;
             go.transform.SetAsLastSibling();
             go.SetActive(true);
         }
@@ -996,8 +996,8 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
             return;
         }
 
-        int isRun = RoomInfoMgr.Instance.curRoomInfo.itemEnable ? 0 : 1;     // 0关 1开
-        Event.fireIn("changeItemOnOff", isRun);
+        int itemOnOff = RoomInfoMgr.Instance.curRoomInfo.itemEnable ? 0 : 1;     // 0关 1开
+        Event.fireIn("changeItemOnOff", itemOnOff);
     }
 
     // 房间密码
@@ -1020,12 +1020,12 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
             go.SetActive(true);
         }
         else {
-            GameObject go = Instantiate(delpwdPrefab) as GameObject;
+            GameObject go = Instantiate(delpwdPrefab);
             go.name = delpwdPrefab.name;
             go.transform.SetParent(tipUIRoot);
-            RectTransform poo = go.transform.GetComponent<RectTransform>();
-            poo.localPosition = Vector3.zero;
-            poo.localScale = Vector3.one;
+            RectTransform rectTrans = go.transform.GetComponent<RectTransform>();
+            rectTrans.localPosition = Vector3.zero;
+            rectTrans.localScale = Vector3.one;
             go.transform.SetAsLastSibling();
             go.SetActive(true);
         }
@@ -1219,6 +1219,6 @@ public class RoomInfoPanelCtrl: MonoBehaviour {
 
         // True only if at least one seat holds seatStateNull (0), that is, an empty seat a friend
         // could be invited into.
-        return RoomInfoMgr.Instance.roomSeats.Any(a => a == 0);
+        return RoomInfoMgr.Instance.roomSeats.Any(a => a == seatStateNull);
     }
 }
