@@ -92,16 +92,16 @@ public class playerInfoItem : MonoBehaviour {
 	//更新item
 	private void updateItemInfo()
 	{
-		bool bData = false;
+		bool hasPlayer = false;
 		// Only positive IDs carry a roomPlayerData, so curData is read only on this branch.
 		if(curPlayerID > 0)
 		{
-			bData = true;
+			hasPlayer = true;
 
 		}
 
 		Sprite sp = null;
-		if(bData)
+		if(hasPlayer)
 		{
 			txtName.text = curData.name;
             updatePlayerAnim(curData.tankID);
@@ -170,15 +170,15 @@ public class playerInfoItem : MonoBehaviour {
 		}
 
 		transform.FindChild("img_bg").GetComponent<Image>().sprite = sp;
-		imgScore.gameObject.SetActive(bData);
-		imgCamp.gameObject.SetActive(bData);
+		imgScore.gameObject.SetActive(hasPlayer);
+		imgCamp.gameObject.SetActive(hasPlayer);
 		// The countdown text is shown only for the waiting-for-friend state (-2).
-		txtCountDown.gameObject.SetActive(curPlayerID == -2);
+		txtCountDown.gameObject.SetActive(curPlayerID == seatStateWaitFriend);
 		
 
 		foreach(GameObject go in objBG)
 		{
-			go.SetActive(bData);
+			go.SetActive(hasPlayer);
 		}
 	}
 
@@ -188,15 +188,15 @@ public class playerInfoItem : MonoBehaviour {
 	/// </summary>
 	public void checkItemBG()
 	{
-		bool bData = false;
+		bool hasPlayer = false;
 		if(curPlayerID > 0)
 		{
-			bData = true;
+			hasPlayer = true;
 
 		}
 		
 		Sprite sp = null;
-		if(bData)
+		if(hasPlayer)
 		{
 			Sprite spState = getStateIcon(curData.isReady,curData.state);
 			if(spState)
@@ -314,8 +314,8 @@ public class playerInfoItem : MonoBehaviour {
                 // among its children, because its sortingOrder is set without a null check.
                 go.transform.localScale = new Vector3(80, 80, 1);
                 go.layer = LayerMask.NameToLayer("UI");
-                SpriteRenderer iswithmotion = go.GetComponentInChildren<SpriteRenderer>();
-                iswithmotion.sortingOrder = 1;
+                SpriteRenderer spriteRenderer = go.GetComponentInChildren<SpriteRenderer>();
+                spriteRenderer.sortingOrder = 1;
                 
             });
         }
@@ -328,9 +328,9 @@ public class playerInfoItem : MonoBehaviour {
 		List<roomInviteInfo> listInvite = RoomInfoMgr.Instance.inviteSeatInfo;
 		// A seat is in the invite state while an entry with its seat position exists in
 		// inviteSeatInfo.
-		bool isInvite = listInvite.Exists(delegate(roomInviteInfo id)
+		bool isInvite = listInvite.Exists(delegate(roomInviteInfo invite)
 		{
-			return id.seatPos == curSeatID;
+			return invite.seatPos == curSeatID;
 		});
 		if(!isInvite)
 		{
@@ -381,8 +381,7 @@ public class playerInfoItem : MonoBehaviour {
 		yield return new WaitForSeconds(0.03f);
 		while(true)
 		{
-			bool bWait = updateInviteCount();
-			if(bWait == false)
+			if(updateInviteCount() == false)
 			{
 				break;
 			}
@@ -401,11 +400,11 @@ public class playerInfoItem : MonoBehaviour {
 		// when no seat matches.
 		if(data.id > 0)
 		{
-			UInt32 tempTime = PlayerInfoMgr.Instance.ServerTime;
+			UInt32 serverTime = PlayerInfoMgr.Instance.ServerTime;
 
 			// Invites last 20 seconds. Example: inviteTime 1000 and server time 1007 give 13. The
 			// test avoids unsigned underflow once the time has passed.
-			UInt32 sec = data.inviteTime + 20 > tempTime ? data.inviteTime + 20 - tempTime : 0;
+			UInt32 sec = data.inviteTime + 20 > serverTime ? data.inviteTime + 20 - serverTime : 0;
 			if(sec > 0)
 			{
 				string strTime = LocalUtil.getText("Room.Countdown",sec);
