@@ -90,10 +90,10 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         }
     }
 
-    public void setPlayerInfo(int roomIndex, GameObject gameObj)
+    public void setPlayerInfo(int roomIndex, GameObject playerListObj)
     {
         this.curRoomIndex = roomIndex;
-        this.playerListObj = gameObj;
+        this.playerListObj = playerListObj;
 
 
         // playerBGObj is null until initControl runs in Start. Start then does this refresh
@@ -126,8 +126,8 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
 
         curPlayerID = playerID;
         
-        bool isKick = checkDelPlayer();
-        bool isFriend = checkAddFriend();
+        bool canKick = checkDelPlayer();
+        bool canAddFriend = checkAddFriend();
         
         gameObject.SetActive(true);
         // Moved last so it draws above the sibling seat entries.
@@ -136,7 +136,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         setSelectPlayerInfo(playerID);
 
         // 更新桌位显示
-        Sprite sp = isFriend ? spNormal : spDisable;
+        Sprite sp = canAddFriend ? spNormal : spDisable;
         playerBGObj.transform.Find("bt_addfriend").GetComponent<Image>().sprite = sp;
         SpriteState state = addBtn.spriteState;
         state.highlightedSprite = sp;
@@ -145,7 +145,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
 
         // Only the sprite changes. The button stays interactable, so onBtnSeatDel checks ownership
         // again.
-        delBtn.image.sprite = isKick ? kickoutNormalSprite : spDisable;
+        delBtn.image.sprite = canKick ? kickoutNormalSprite : spDisable;
 
         //切换按钮点击回调方法
         addBtn.onClick.RemoveAllListeners();
@@ -167,7 +167,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         roomInfoData roomInfo = RoomInfoMgr.Instance.curRoomInfo;
         int currentPlayerID = KBEngine.KBEngineApp.app.entity_id;
 
-        roomPlayerData player = playerInfos.Find((roomPlayerData infos) => { return infos.id == playerID; });
+        roomPlayerData player = playerInfos.Find((roomPlayerData info) => { return info.id == playerID; });
 
         playerName.text = player.name;
 
@@ -236,7 +236,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         // 播放随机坦动画
         if (tankID == 0)
         {
-            GameObject go = GameObject.Instantiate(randomTankObj) as GameObject;
+            GameObject go = GameObject.Instantiate(randomTankObj);
             go.transform.SetParent(playerTrans);
             go.transform.localPosition = new Vector3(0, -60, -0.01f);
             go.transform.localScale = Vector3.one * 0.9f;
@@ -332,7 +332,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
 
         // get roomPlayerData
         List<roomPlayerData> playerInfos = RoomInfoMgr.Instance.roomPlayerList;
-        roomPlayerData player = playerInfos.Find((roomPlayerData infos) => { return infos.id == playerID; });
+        roomPlayerData player = playerInfos.Find((roomPlayerData info) => { return info.id == playerID; });
 
         // get is friend
         bool isFriend = ChatFriendManager.instance.isFriend(player.DBID);
@@ -366,7 +366,7 @@ public class SelectSeatPlayerCtrl : MonoBehaviour
         if (checkAddFriend())
         {
             List<roomPlayerData> roomPlayers = RoomInfoMgr.Instance.roomPlayerList;
-            roomPlayerData player = roomPlayers.Find((roomPlayerData infos) => { return infos.id == playerID; });
+            roomPlayerData player = roomPlayers.Find((roomPlayerData info) => { return info.id == playerID; });
 
             if (player.id > 0)
             {
