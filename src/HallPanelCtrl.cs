@@ -297,7 +297,7 @@ public class HallPanelCtrl : MonoBehaviour
             return;
         }
         // Created under the lobby's parent and stretched to fill it.
-        roomInfoObj = GameObject.Instantiate(roomPanelPerfab) as GameObject;
+        roomInfoObj = GameObject.Instantiate(roomPanelPerfab);
         roomInfoObj.name = roomPanelPerfab.name;
         roomInfoObj.transform.SetParent(transform.parent);
         RectTransform rectTrans = roomInfoObj.transform as RectTransform;
@@ -385,17 +385,17 @@ public class HallPanelCtrl : MonoBehaviour
     {
     }
 
-    public void onRealyJoinTable(string args1, string arg2)
+    public void onRealyJoinTable(string roomID, string password)
     {
-        if (args1.Length == 0)
+        if (roomID.Length == 0)
         {
             return;
         }
         // int.Parse throws on text that is not a whole number; only an empty string is caught
         // above.
-        int id = int.Parse(args1);
+        int id = int.Parse(roomID);
 
-        KBEngine.Event.fireIn("joinTable", id, arg2);
+        KBEngine.Event.fireIn("joinTable", id, password);
     }
 
     void createRoom()
@@ -434,15 +434,15 @@ public class HallPanelCtrl : MonoBehaviour
             LocalUtil.getText("Hall.InputRoomID"),string.Empty, (p1,p2)=>{ onSearchInputOK(p1,p2); });
     }
     //搜索房间
-    public void onSearchInputOK(string args1, string args2)
+    public void onSearchInputOK(string args, string roomID)
     {
         // Uses the second argument, which carries the typed text; the first is the empty args
         // value.
-        if (args2.Length == 0)
+        if (roomID.Length == 0)
         {
             return;
         }
-        int id = int.Parse(args2);
+        int id = int.Parse(roomID);
         KBEngine.Event.fireIn("searchTable", id);
     }
 
@@ -494,10 +494,10 @@ public class HallPanelCtrl : MonoBehaviour
     /// </summary>
     void activeInputPanel(string desc,InputField.ContentType inType,string placeHold, string args ,UnityAction<string,string> callOK = null, UnityAction callCancle = null)
     {
-        GameObject obj = onBtnCreateInput();
-        if (obj != null)
+        GameObject inputObj = onBtnCreateInput();
+        if (inputObj != null)
         {
-            obj.GetComponent<RoomInputCtrl>().onInitDataInfo(desc,
+            inputObj.GetComponent<RoomInputCtrl>().onInitDataInfo(desc,
             inType,
                 placeHold,args, callOK, callCancle);
         }
