@@ -35,15 +35,15 @@ public class DelRoompwdCtrl : MonoBehaviour {
 	
 	private void updatePwdInfo()
 	{
-		roomInfoData tempRoomData = RoomInfoMgr.Instance.curRoomInfo;
+		roomInfoData roomInfo = RoomInfoMgr.Instance.curRoomInfo;
 		// Rooms without a password keep the title's prefab text.
-		if ( tempRoomData.needPwd == 0)
+		if ( roomInfo.needPwd == 0)
 		{
 			return;
 		}
 		
-		Text tempText = transform.Find( "img_bg/txt_title").GetComponent<Text>();
-		tempText.text = LocalUtil.getText( "Room.Password", tempRoomData.password);
+		Text titleText = transform.Find( "img_bg/txt_title").GetComponent<Text>();
+		titleText.text = LocalUtil.getText( "Room.Password", roomInfo.password);
 		
 	}
 	
