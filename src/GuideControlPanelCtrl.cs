@@ -41,8 +41,7 @@ public class GuideControlPanelCtrl : MonoBehaviour
     {
         // Outside guide mode this component stays as it is and the regular ControlPanelCtrl on the
         // same object is switched on instead.
-        bool guide = RoomManager.instance.isGuideMode();
-        if (guide)
+        if (RoomManager.instance.isGuideMode())
         {
             enabled = true;
         }
@@ -184,13 +183,12 @@ public class GuideControlPanelCtrl : MonoBehaviour
     }
     string getGunSpriteName(bool mainGun)
     {
-        Dictionary<int, object> TankDataTable = TableDataManager.instance.getTableData("TankDataInfoTable");
-        if (!TankDataTable.ContainsKey(player.guideTankID))
+        Dictionary<int, object> tankDataTable = TableDataManager.instance.getTableData("TankDataInfoTable");
+        if (!tankDataTable.ContainsKey(player.guideTankID))
         {
             return string.Empty;
         }
-        object data = TankDataTable[player.guideTankID];
-        TankDataInfo tankInfo = (TankDataInfo)data;
+        TankDataInfo tankInfo = (TankDataInfo)tankDataTable[player.guideTankID];
         return mainGun ? tankInfo.mainGunIcon:tankInfo.vicGunIcon;
     }
 
@@ -333,13 +331,13 @@ public class GuideControlPanelCtrl : MonoBehaviour
         {
             // Charging fills at 0.5 per second, so a full bar takes 2 seconds; at the cap the
             // value is clamped to 1 and recorded as the last ratio.
-            float foo = spSlider.value + Time.deltaTime * 0.5f;
-            if (foo > 1.0f)
+            float powerRatio = spSlider.value + Time.deltaTime * 0.5f;
+            if (powerRatio > 1.0f)
             {
-                foo = 1.0f;
-                lastPowerRatio = foo;
+                powerRatio = 1.0f;
+                lastPowerRatio = powerRatio;
             }
-            spSlider.value = foo;
+            spSlider.value = powerRatio;
         }
     }
     void refreshAngleText()
