@@ -22,8 +22,8 @@ public class GuideCover : GuideBase
     {
         base.onEnter();
         parentRect = createRootPanel();
-        GameObject tips = GameObject.Find(targetName);
-        if (tips == null)
+        GameObject target = GameObject.Find(targetName);
+        if (target == null)
         {
             // With no target found, a single full-screen cover is used and the four strips are
             // never created.
@@ -35,9 +35,8 @@ public class GuideCover : GuideBase
         upRect = createCover("up_panel", parentRect);
         downRect = createCover("down_panel", parentRect);
 
-        Camera cm = GameObject.Find("gui_camera").GetComponent<Camera>();
-        RectTransform targetRect = tips.GetComponent<RectTransform>();
-        RectTransform parentPanel = parentRect;
+        Camera guiCamera = GameObject.Find("gui_camera").GetComponent<Camera>();
+        RectTransform targetRect = target.GetComponent<RectTransform>();
 
         // World corners are ordered bottom-left, top-left, top-right, bottom-right, so index 1 is
         // top-left and index 3 is bottom-right.
@@ -45,7 +44,7 @@ public class GuideCover : GuideBase
         targetRect.GetWorldCorners(targetCorners);
 
         Vector3[] parentCorners = new Vector3[4];
-        parentPanel.GetWorldCorners(parentCorners);
+        parentRect.GetWorldCorners(parentCorners);
 
         // All strips anchor to the bottom-left of the root, so sizeDelta is their actual size in
         // root-local units.
@@ -53,36 +52,36 @@ public class GuideCover : GuideBase
         leftRect.anchorMin = downRect.anchorMin = upRect.anchorMin = rightRect.anchorMin = Vector2.zero;
 
 
-        Vector2 point1 = RectTransformUtility.WorldToScreenPoint(cm, targetCorners[1]);
+        Vector2 topLeft = RectTransformUtility.WorldToScreenPoint(guiCamera, targetCorners[1]);
         // The corner is converted to local coordinates of the root, whose pivot is at its
-        // bottom-left, so point1.x is the width left of the target and point1.y its top edge
+        // bottom-left, so topLeft.x is the width left of the target and topLeft.y its top edge
         // height.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(parentPanel, point1, cm, out point1);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, topLeft, guiCamera, out topLeft);
 
-        Vector2 point2 = RectTransformUtility.WorldToScreenPoint(cm, targetCorners[3]);
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(parentPanel, point2, cm, out point2);
+        Vector2 bottomRight = RectTransformUtility.WorldToScreenPoint(guiCamera, targetCorners[3]);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, bottomRight, guiCamera, out bottomRight);
 
         // The left strip hangs from the target's top-left corner and extends leftward to the
         // screen edge.
         leftRect.pivot = new Vector2(1, 1);
         leftRect.transform.position = targetCorners[1];
-        leftRect.sizeDelta = new Vector2(point1.x, targetRect.rect.height);
+        leftRect.sizeDelta = new Vector2(topLeft.x, targetRect.rect.height);
 
         upRect.pivot = new Vector2(0, 0);
         upRect.transform.position = new Vector3(parentCorners[0].x, targetCorners[1].y, targetCorners[1].z);
         // The top strip covers from the target's top edge to the top of the root: a 720 root with
         // the target top at 500 gives a height of 220.
-        upRect.sizeDelta = new Vector2(parentPanel.rect.width, parentPanel.rect.height - point1.y);
+        upRect.sizeDelta = new Vector2(parentRect.rect.width, parentRect.rect.height - topLeft.y);
 
         rightRect.pivot = new Vector2(0, 0);
         rightRect.transform.position = targetCorners[3];
-        rightRect.sizeDelta = new Vector2(parentPanel.rect.width - point2.x, targetRect.rect.height);
+        rightRect.sizeDelta = new Vector2(parentRect.rect.width - bottomRight.x, targetRect.rect.height);
 
         downRect.pivot = new Vector2(0, 1);
         downRect.transform.position = new Vector3(parentCorners[0].x, targetCorners[0].y, targetCorners[0].z);
         // The bottom strip hangs down from the target's bottom edge, and its height equals that
         // edge's local y.
-        downRect.sizeDelta = new Vector2(parentPanel.rect.width, point2.y);
+        downRect.sizeDelta = new Vector2(parentRect.rect.width, bottomRight.y);
     }
 
     void coverAll()
