@@ -53,8 +53,7 @@ public class GuideCastSkill : GuideBase
         float tSquare = 0.5f * getAcc() * xOffset * xOffset / (speedDir.x * speedDir.x * yOffset - speedDir.x * speedDir.y * xOffset);
 
         // The square root gives the launch speed for the unit direction, used as the shot's power.
-        float tmp = Mathf.Sqrt(tSquare);
-        return tmp;
+        return Mathf.Sqrt(tSquare);
     }
 
     float getAcc()
@@ -88,8 +87,7 @@ public class GuideCastSkill : GuideBase
         // direction of travel.
         if (!mover.IsMoveForward())
             angle = -angle;
-        Vector2 dir = (Vector2)(Quaternion.Euler(0, 0, angle) * mover.moveDir);
-        return dir;
+        return (Vector2)(Quaternion.Euler(0, 0, angle) * mover.moveDir);
     }
 
     bool isLeft(GameObject caster, GameObject suffer)

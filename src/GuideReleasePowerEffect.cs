@@ -76,18 +76,16 @@ public class GuideReleasePowerEffect : GuideBase
     float getReleasePower()
     {
         Vector2 releaseDir = getReleaseDir();
-        Vector2 gun = new Vector2(caster.transform.position.x, caster.transform.position.y);
-        Vector2 to = new Vector2(suffer.transform.position.x, suffer.transform.position.y);
+        Vector2 casterPos = new Vector2(caster.transform.position.x, caster.transform.position.y);
+        Vector2 sufferPos = new Vector2(suffer.transform.position.x, suffer.transform.position.y);
 
-        float x = to.x - gun.x;
-        float y = to.y - gun.y;
+        float x = sufferPos.x - casterPos.x;
+        float y = sufferPos.y - casterPos.y;
 
         // Projectile motion with g = -9.8: v0 squared equals g times x squared over 2 times (dx
         // squared times y minus dx times dy times x). A negative result makes Sqrt return NaN.
-        float tepV0 = 0.5f * getAcc() * x * x / (releaseDir.x * releaseDir.x * y - releaseDir.x * releaseDir.y * x);
-        float finalV0 = Mathf.Sqrt(tepV0);
-
-        return finalV0;
+        float v0Square = 0.5f * getAcc() * x * x / (releaseDir.x * releaseDir.x * y - releaseDir.x * releaseDir.y * x);
+        return Mathf.Sqrt(v0Square);
     }
 
     Vector2 getReleaseDir()
@@ -107,8 +105,7 @@ public class GuideReleasePowerEffect : GuideBase
             // When aiming left, the angle is mirrored so that raising the gun still tilts upward.
             releaseAngle = -releaseAngle;
         }
-        Vector2 dirTemp = Quaternion.Euler(0, 0, releaseAngle) * releaseDir;
-        return dirTemp;
+        return Quaternion.Euler(0, 0, releaseAngle) * releaseDir;
     }
 
     bool isLeft()
