@@ -9,7 +9,7 @@ using KBEngine;
 public class GuideHeadInfo : MonoBehaviour {
 
     private Player player;
-    private Hurter hurt;
+    private Hurter hurter;
     private Text nameTxt;
     private Slider bloodSlider;
     private RectTransform headInfoTrans;
@@ -23,7 +23,7 @@ public class GuideHeadInfo : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         player = GetComponent<Player>();
-        hurt = GetComponent<Hurter>();
+        hurter = GetComponent<Hurter>();
 
         tankNameColor[0] = new Color32(193, 253, 139, 255);
         tankNameColor[1] = new Color32(252, 86, 42, 0xff);
@@ -49,7 +49,7 @@ public class GuideHeadInfo : MonoBehaviour {
     /// Damage equal to or above the remaining hp clamps curHp to 0 and kills the player; for
     /// example, 1000 hp hit by 1000 dies, while a hit of 999 leaves 1.
     /// </summary>
-    public void subHp(float hp, bool fireEvent, Transform t1, Transform t2)
+    public void subHp(float hp, bool fireEvent, Transform attacker, Transform sufferer)
     {
         string eventName = string.Empty;
         if (curHp > hp)
@@ -70,13 +70,13 @@ public class GuideHeadInfo : MonoBehaviour {
             GuideSectionManager.instance.fireOutGuideEvent(eventName);
         }
 
-        GameObject hurtFlutter = (GameObject)Instantiate(hurt.hurtObj, this.transform.position, Quaternion.Euler(0, 0, 0));
+        GameObject hurtFlutter = Instantiate(hurter.hurtObj, this.transform.position, Quaternion.Euler(0, 0, 0));
         if (hurtFlutter == null)
             return;
         hurtFlutter.SetActive(true);
-        GuideHurtFlutter hurtf = hurtFlutter.AddComponent<GuideHurtFlutter>();
+        GuideHurtFlutter flutter = hurtFlutter.AddComponent<GuideHurtFlutter>();
         // The popup shows hp truncated to an int, so a hit of 99.7 reads as 99.
-        hurtf.showFlutter((int)hp, t1, t2);
+        flutter.showFlutter((int)hp, attacker, sufferer);
         hurtFlutter.AddComponent<AutoDestroy>();
     }
 

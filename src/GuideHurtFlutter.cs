@@ -24,35 +24,35 @@ public class GuideHurtFlutter : MonoBehaviour {
         
 	}
 
-    public void showFlutter(int hp, Transform t1, Transform t2)
+    public void showFlutter(int hp, Transform attacker, Transform sufferer)
     {
         // The mid tip and both secondary tips stay hidden; only one primary tip shows the number.
         midTrans.gameObject.SetActive(false);
         leftTrans1.gameObject.SetActive(false);
         rightTrans1.gameObject.SetActive(false);
-        if (!isLeft(t1, t2))
+        if (!isLeft(attacker, sufferer))
         {
             leftTrans0.gameObject.SetActive(true);
             rightTrans0.gameObject.SetActive(false);
-            Text nameText = leftTrans0.FindChild("bg_hit_tip_left_0/Text").GetComponent<Text>();
-            nameText.text = hp.ToString();
+            Text hpText = leftTrans0.FindChild("bg_hit_tip_left_0/Text").GetComponent<Text>();
+            hpText.text = hp.ToString();
         }
         else
         {
             leftTrans0.gameObject.SetActive(false);
             rightTrans0.gameObject.SetActive(true);
-            Text nameText = rightTrans0.FindChild("bg_hit_tip_right_0/Text").GetComponent<Text>();
-            nameText.text = hp.ToString();
+            Text hpText = rightTrans0.FindChild("bg_hit_tip_right_0/Text").GetComponent<Text>();
+            hpText.text = hp.ToString();
         }
     }
 
     /// <summary>
-    /// Returns true only when t1 is strictly left of t2; equal x counts as not left.
+    /// Returns true only when attacker is strictly left of sufferer; equal x counts as not left.
     /// </summary>
-    bool isLeft(Transform t1, Transform t2)
+    bool isLeft(Transform attacker, Transform sufferer)
     {
-        Vector3 p1 = t1.transform.position;
-        Vector3 p2 = t2.transform.position;
+        Vector3 p1 = attacker.transform.position;
+        Vector3 p2 = sufferer.transform.position;
 
         if (p1.x >= p2.x)
             return false;
