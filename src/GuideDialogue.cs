@@ -64,7 +64,7 @@ public class GuideDialogue : GuideBase
             }
             if (headPrefab != null)
             {
-                head = Instantiate(headPrefab) as GameObject;
+                head = Instantiate(headPrefab);
                 head.transform.SetParent(dialoguePanelHead, false);
             }
             Text dialoguePanelContentText = dialogueObj.transform.FindChild("bg/content").GetComponent<Text>();

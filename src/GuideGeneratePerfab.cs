@@ -29,7 +29,7 @@ public class GuideGeneratePerfab : GuideBase
             return;
         }
         // The position is world space.
-        obj = Instantiate(perfabName, pos, Quaternion.identity) as GameObject;
+        obj = Instantiate(perfabName, pos, Quaternion.identity);
     }
 
     public override void onLeave()

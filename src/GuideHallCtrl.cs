@@ -76,7 +76,7 @@ public class GuideHallCtrl : MonoBehaviour
             }
             else
             {
-                createRoomObj = Instantiate(createRoomPerfab) as GameObject;
+                createRoomObj = Instantiate(createRoomPerfab);
                 createRoomObj.name = createRoomPerfab.name;
                 createRoomObj.transform.SetParent(transform.parent);
                 createRoomObj.transform.localPosition = Vector3.zero;
@@ -88,7 +88,7 @@ public class GuideHallCtrl : MonoBehaviour
     }
     void addGuideTable()
     {
-        GameObject go = Instantiate(roomItemPerfab) as GameObject;
+        GameObject go = Instantiate(roomItemPerfab);
         go.transform.SetParent(roomListObj.transform);
         string title = "Practice Room";
         go.transform.name = title;
@@ -135,7 +135,7 @@ public class GuideHallCtrl : MonoBehaviour
             roomInfoObj = roomInfoPanel.gameObject;
             return;
         }
-        roomInfoObj = Instantiate(roomPanelPerfab) as GameObject;
+        roomInfoObj = Instantiate(roomPanelPerfab);
         roomInfoObj.name = roomPanelPerfab.name;
         roomInfoObj.transform.SetParent(transform.parent);
         roomInfoObj.SetActive(false);
