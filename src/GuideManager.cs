@@ -94,7 +94,6 @@ public class GuideManager : MonoBehaviour
         {
             return null;
         }
-        GuideBase currGuide = currStep.GetComponent<GuideBase>();
-        return currGuide;
+        return currStep.GetComponent<GuideBase>();
     }
 }

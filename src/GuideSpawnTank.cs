@@ -32,9 +32,7 @@ public class GuideSpawnTank : GuideBase
         ResourceLoader res = new ResourceLoader(resName, typeof(GameObject), spawnPos, Quaternion.Euler(rotation));
         // Waits for the asynchronous load before components are added.
         yield return res;
-        GameObject obj = (GameObject)(res.resource);
-
-        GameObject go = obj;
+        GameObject go = (GameObject)(res.resource);
         go.AddComponent<CastSkill>();
         go.AddComponent<Movable>();
         TankController tankController = go.AddComponent<TankController>();
