@@ -60,22 +60,21 @@ public class GuideText : GuideBase
         cloneObj.transform.localPosition = pos;
         cloneObj.SetActive(true);
         Text txt = cloneObj.transform.FindChild("infoTips").GetComponent<Text>();
-        string newString = text_EN;
+        string content = text_EN;
         if (GlobalConfig.instance.Language == LanguageType.zh_CN)
         {
-            newString = text_CN;
+            content = text_CN;
         }
         // A literal backslash-n in the configured text becomes a real line break.
-        txt.text = newString.Replace("\\n", "\n");
+        txt.text = content.Replace("\\n", "\n");
     }
 
     GameObject getTextDialogObj()
     {
         GameObject goTextDialog = null;
-        LanguageType languageType = GlobalConfig.instance.Language;
         // Only English and Chinese have dialogs; any other language returns null and no hint is
         // shown.
-        switch (languageType)
+        switch (GlobalConfig.instance.Language)
         {
             case LanguageType.en_US:
                 goTextDialog = GameObject.Find("gui_root/guide_panel/guide_dialog/Guide_TextPanel_EN").gameObject;
