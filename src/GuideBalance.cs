@@ -67,7 +67,7 @@ public class GuideBalance : GuideBase
         enemyKv["score"] = 0;
         string enemyName = "Enemy";
         // Language 0 shows the Chinese name; any other value, or no config, shows English.
-        if (GlobalConfig.instance != null && GlobalConfig.instance.Language == 0)
+        if (GlobalConfig.instance != null && GlobalConfig.instance.Language == LanguageType.zh_CN)
             enemyName = "敌人";
         enemyKv["name"] = enemyName;
         enemyKv["level"] = 1;
