@@ -23,12 +23,12 @@ public class GuideCamerFollow : GuideBase
     public void guideCameraFollow()
     {
         // Looks the object up by its GameObject name; if none is found the step does nothing.
-        GameObject obj = GameObject.Find(followPerfabName);
-        if (obj == null)
+        GameObject target = GameObject.Find(followPerfabName);
+        if (target == null)
             return;
         // Drag mode lets the camera follow freely; onLeave turns it back off.
         CameraController.instance.dragMode = true;
-        CameraController.instance.follow(obj.transform, duration);
+        CameraController.instance.follow(target.transform, duration);
 	}
 
     public override void onLeave()

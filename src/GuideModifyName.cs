@@ -32,12 +32,12 @@ public class GuideModifyName : GuideBase
     public override void onLeave()
     {
         base.onLeave();
-        Transform pRoot = UIManager.instance.getBaseUIRoot();
+        Transform baseRoot = UIManager.instance.getBaseUIRoot();
         // Removes the panel by its name under the base UI root; if it is absent, nothing happens.
-        Transform tf = pRoot.Find("GuideModifyName");
-        if (tf != null)
+        Transform panel = baseRoot.Find("GuideModifyName");
+        if (panel != null)
         {
-            Destroy(tf.gameObject);
+            Destroy(panel.gameObject);
         }
     }
 

@@ -17,10 +17,10 @@ public class GuideShowLevelUpgrade : GuideBase
     {
         base.onEnter();
         Transform tipRoot = UIManager.instance.getTipUIRoot();
-        Transform tf = tipRoot.Find("LevelUpgradePanel");
-        if (tf != null)
+        Transform panel = tipRoot.Find("LevelUpgradePanel");
+        if (panel != null)
         {
-            tf.gameObject.SetActive(show);
+            panel.gameObject.SetActive(show);
             // Hiding the panel counts as closing it, so the close event fires at once.
             if (!show)
             {
@@ -34,10 +34,10 @@ public class GuideShowLevelUpgrade : GuideBase
     {
         base.onLeave();
         Transform tipRoot = UIManager.instance.getTipUIRoot();
-        Transform tf = tipRoot.Find("LevelUpgradePanel");
-        if (tf != null)
+        Transform panel = tipRoot.Find("LevelUpgradePanel");
+        if (panel != null)
         {
-            tf.gameObject.SetActive(false);
+            panel.gameObject.SetActive(false);
 
             // Leaving always hides the panel and reports it closed, but only if the panel is
             // found.
