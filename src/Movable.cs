@@ -231,8 +231,7 @@ public class Movable : MonoBehaviour {
         if(!IsMoveForward()) {
             dist = -dist;
         }
-        Vector2 pos = DestroyedObject.GetScenePosition(touchPos,dist);
-        return pos;
+        return DestroyedObject.GetScenePosition(touchPos,dist);
     }
 
     /// <summary>
@@ -390,12 +389,12 @@ public class Movable : MonoBehaviour {
     /// <param name="pos"></param>
     /// <returns></returns>
     private bool CheckDrop(Vector2 pos){
-        bool b = false;
+        bool needDrop = false;
         Vector2 diff = pos - touchPos;
         if (this.isCliffPos(pos) || Mathf.Abs(diff.y) > cliffHeight){
-            b = true;
+            needDrop = true;
         }
-        return b;
+        return needDrop;
     }
 
     private bool CheckMovePower(Vector2 pos){
@@ -467,8 +466,7 @@ public class Movable : MonoBehaviour {
                 }
                 if (Mathf.Abs(touchPos.x - guidePos) <= 0.1f && 
                     GuideSectionManager.instance.curSection == 0) {
-                    string key = "guide_event_arrive_target";
-                    GuideSectionManager.instance.fireOutGuideEvent(key);
+                    GuideSectionManager.instance.fireOutGuideEvent("guide_event_arrive_target");
 
                     KBEngine.Event.fireOut("cancelMove", player.playerID);
                 }
@@ -504,9 +502,7 @@ public class Movable : MonoBehaviour {
         pos3.x = destPos.x;
         touchPos = pos3;
         //计算掉落距离
-        float raiseDist = touchPos.y - destPos.y;
-
-        this.dropDist = raiseDist;
+        this.dropDist = touchPos.y - destPos.y;
         dropAdjustRota = false;
         startDropTime = Time.time;
         dropBeginPos = touchPos;
@@ -623,13 +619,13 @@ public class Movable : MonoBehaviour {
         if (player == null || !player.IsMainRole() || player.playerID != id) {
             return;
         }
-        float _maxMoveDist = player.getTankAttribute(KBEngine.EnumTankAttribute.EnMoveDist);
-        var delay = _maxMoveDist - leftMoveDist;
-        if (delay < 0) {
-            Debug.LogError("used move dist is error !!!! " + _maxMoveDist + "  --  " + leftMoveDist);
+        float maxMoveDist = player.getTankAttribute(KBEngine.EnumTankAttribute.EnMoveDist);
+        var usedMoveDist = maxMoveDist - leftMoveDist;
+        if (usedMoveDist < 0) {
+            Debug.LogError("used move dist is error !!!! " + maxMoveDist + "  --  " + leftMoveDist);
             return;
         }
-        KBEngine.Event.fireIn("addDelayValue", delay * 50);
+        KBEngine.Event.fireIn("addDelayValue", usedMoveDist * 50);
     }
 
     public void setRotation(Vector3 angles) {
@@ -653,8 +649,8 @@ public class Movable : MonoBehaviour {
                 if (hit.collider == null || hit.collider.GetComponent<DestroyedObject>() == null) {
                     continue;
                 }
-                DestroyedObject obj = hit.collider.GetComponent<DestroyedObject>();
-                var newPos = obj.getTouchPoint(hit.point);
+                DestroyedObject ground = hit.collider.GetComponent<DestroyedObject>();
+                var newPos = ground.getTouchPoint(hit.point);
                 if (newPos == Vector2.zero) {
                     continue;
                 }
