@@ -252,8 +252,7 @@ public class CameraController : MonoBehaviour
     void setCameraPos(Vector2 pos)
     {
         // Z is fixed at -10 so the camera stays in front of the scene.
-        var newPos = AdjustCameraPos(new Vector3(pos.x, pos.y, -10f));
-        transform.position = newPos;
+        transform.position = AdjustCameraPos(new Vector3(pos.x, pos.y, -10f));
     }
     Vector2 getCameraPos()
     {
@@ -503,11 +502,11 @@ public class CameraController : MonoBehaviour
         }       
         if (Input.GetMouseButtonDown(0))
         {
-            Vector3 dist0 = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 pointerWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             // Converts a one-pixel move to world units per axis, so the drag keeps the point under
             // the finger fixed.
-            Vector3 dist1 = Camera.main.ScreenToWorldPoint(Input.mousePosition+new Vector3(1,1,0));
-            relativeDist = dist1 - dist0;
+            Vector3 nextPixelWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition+new Vector3(1,1,0));
+            relativeDist = nextPixelWorldPos - pointerWorldPos;
             oldMousePos = Input.mousePosition;
             oldCameraPos = transform.position;
         }
@@ -518,8 +517,8 @@ public class CameraController : MonoBehaviour
             if (oldCameraPos != Vector3.zero)
             {
                 Vector2 delta = (Vector2)(Input.mousePosition - oldMousePos);
-                var delta1 = new Vector2(delta.x * relativeDist.x, delta.y * relativeDist.y);
-                Vector3 newPos = oldCameraPos - new Vector3(delta1.x, delta1.y, 0);
+                var worldDelta = new Vector2(delta.x * relativeDist.x, delta.y * relativeDist.y);
+                Vector3 newPos = oldCameraPos - new Vector3(worldDelta.x, worldDelta.y, 0);
                 newPos = AdjustCameraPos(newPos);
                 setCameraPos(newPos);
             }
@@ -588,7 +587,7 @@ public class CameraController : MonoBehaviour
 
     IEnumerator cameraSizeScaleImp(float desSize, float duration)
     {
-        float v = desSize - Camera.main.orthographicSize;
+        float sizeChange = desSize - Camera.main.orthographicSize;
         // A zero duration sets the size at once; a negative one is treated as finished on the
         // first frame.
         if(duration == 0)
@@ -597,7 +596,7 @@ public class CameraController : MonoBehaviour
         }
         else
         {
-            float speed = v / duration;             
+            float speed = sizeChange / duration;             
             while (true)
             {
                 if (duration > Time.deltaTime)
