@@ -320,10 +320,10 @@ public class ControlPanelCtrl : MonoBehaviour
         var tdTable = TableDataManager.instance.getTableData("TankDataInfoTable");
         if (!tdTable.ContainsKey((int)tankTableId))
             return string.Empty;
-        object obj;
-        if (tdTable.TryGetValue((int)tankTableId, out obj))
+        object tableEntry;
+        if (tdTable.TryGetValue((int)tankTableId, out tableEntry))
         {
-            TankDataInfo tankDataInfo = (TankDataInfo)obj;
+            TankDataInfo tankDataInfo = (TankDataInfo)tableEntry;
             return mainGun ? tankDataInfo.mainGunIcon : tankDataInfo.vicGunIcon;
         }
         return string.Empty;
@@ -338,11 +338,11 @@ public class ControlPanelCtrl : MonoBehaviour
 
     bool onInit()
     {
-        GameObject ga = RoomManager.instance.getMainRole();
-        if (ga == null)
+        GameObject mainRole = RoomManager.instance.getMainRole();
+        if (mainRole == null)
             return false;
 
-        tankController = ga.GetComponent<PlayerController>();
+        tankController = mainRole.GetComponent<PlayerController>();
         if (tankController == null)
             return false;
 
@@ -610,15 +610,15 @@ public class ControlPanelCtrl : MonoBehaviour
         // powerState drops to 0, so the later button release finds nothing to fire.
         if (powerState == 1)
         {
-            var temp = spSlider.value + (Time.deltaTime * 0.5f);
-            if (temp > 1f)
+            var powerRatio = spSlider.value + (Time.deltaTime * 0.5f);
+            if (powerRatio > 1f)
             {
-                temp = 1f;
+                powerRatio = 1f;
                 powerState = 0;
-                tankController.Fire(temp);
-                lastPowerRatio = temp;
+                tankController.Fire(powerRatio);
+                lastPowerRatio = powerRatio;
             }
-            spSlider.value = temp;
+            spSlider.value = powerRatio;
         }
     }
     void refreshWind()
@@ -680,29 +680,29 @@ public class ControlPanelCtrl : MonoBehaviour
             return;
         uint itemType = itemDic[useIndex];
 
-        var dics = TableDataManager.instance.getTableData("ItemDataTable");
+        var itemTable = TableDataManager.instance.getTableData("ItemDataTable");
 
-        if (dics.ContainsKey((int)itemType))
+        if (itemTable.ContainsKey((int)itemType))
         {
-            object result = dics[(int)itemType];
-            if (result != null)
+            object tableEntry = itemTable[(int)itemType];
+            if (tableEntry != null)
             {
-                ItemDataInfo infoData = (ItemDataInfo)result;
-                Player skill = tankController.GetComponent<Player>();
-                if (skill != null)
+                ItemDataInfo itemInfo = (ItemDataInfo)tableEntry;
+                Player shooter = tankController.GetComponent<Player>();
+                if (shooter != null)
                 {
                     //进入发射流程
-                    CastSkill castSkill = skill.GetComponent<CastSkill>();
+                    CastSkill castSkill = shooter.GetComponent<CastSkill>();
                     Vector3 shootPoint = castSkill.shootSpot.transform.position;
 
-                    skill.GetComponent<PlayerController>().requestFire(infoData.skillID, shootPoint,
+                    shooter.GetComponent<PlayerController>().requestFire(itemInfo.skillID, shootPoint,
                         castSkill.releaseDir, castSkill.maxPower);
 
                     //同步信息
                     string posIndex = (useIndex + 1).ToString();
                     KBEngine.Event.fireAll("useItem", posIndex);
 
-                    StatisticsManager.Instance.Use(itemType.ToString(), 1, infoData.itemPrice);
+                    StatisticsManager.Instance.Use(itemType.ToString(), 1, itemInfo.itemPrice);
                 }
             }
         }
@@ -981,16 +981,14 @@ public class ControlPanelCtrl : MonoBehaviour
             var maxHP = ent.getDefinedPropterty("maxHP");
             if (maxHP == null)
                 continue;
-            float selfMaxHP = (float)maxHP;
+            float playerMaxHP = (float)maxHP;
 
             if (!p.isDie)
                 aliveCount++;
 
-            int tempIndex = tempPlayerIndex;
-
             Slider sliHP = playerObjList[tempPlayerIndex].transform.FindChild("bar_blood_B").GetComponent<Slider>();
             sliHP.interactable = false;
-            sliHP.value = curHP / selfMaxHP;
+            sliHP.value = curHP / playerMaxHP;
 
             tempPlayerIndex++;
         }
