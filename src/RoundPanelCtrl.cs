@@ -170,26 +170,26 @@ public class RoundPanelCtrl : MonoBehaviour
 
     IEnumerator balancing(bool isWin, List<object> result)
     {
-        GameObject obj = null;
+        GameObject banner = null;
 
         if (isWin)
         {
-            obj = turnEndSucceed;
+            banner = turnEndSucceed;
 
 			AkSoundEngine.PostEvent("Music_Victory", gameObject);
         }
         else
         {
-            obj = turnEndFailed;
+            banner = turnEndFailed;
 
 			AkSoundEngine.PostEvent("Music_Defeat", gameObject);
         }
 
         // Victory or defeat banner shows for 2 s before the results panel; if the panel has not
         // finished loading it shows the result once it has.
-        obj.SetActive(true);
+        banner.SetActive(true);
         yield return new WaitForSeconds(2.0f);
-        obj.SetActive(false);
+        banner.SetActive(false);
 
 		// 展示结算界面
 		balanceShow = true;
