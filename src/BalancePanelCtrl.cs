@@ -68,9 +68,9 @@ public class BalancePanelCtrl : MonoBehaviour
             int isWin = (int)info["isWin"];
             infoObj.transform.Find("img_status").GetComponent<Image>().sprite = getStatusSprite(isWin);
 
-            TankDataInfo tdi = ResourceHelper.instance.getTankDataInfo((int)info["tankID"]);
+            TankDataInfo tankDataInfo = ResourceHelper.instance.getTankDataInfo((int)info["tankID"]);
             Image imgID = infoObj.transform.Find("img_tank_id").GetComponent<Image>();
-            ResourceHelper.instance.getTankIcon(tdi.tankSelectIcon, (Sprite sp) =>
+            ResourceHelper.instance.getTankIcon(tankDataInfo.tankSelectIcon, (Sprite sp) =>
             {
                 imgID.sprite = sp;
             });
@@ -156,8 +156,7 @@ public class BalancePanelCtrl : MonoBehaviour
     {
         if (RoomManager.instance.isGuideMode())
         {
-            string guideString = "guide_event_close_balance";
-            GuideSectionManager.instance.fireOutGuideEvent(guideString);
+            GuideSectionManager.instance.fireOutGuideEvent("guide_event_close_balance");
         }
 
         KBEngine.Event.fireIn("exitGame");
@@ -179,13 +178,13 @@ public class BalancePanelCtrl : MonoBehaviour
         {
             return false;
         }
-        object dbI= entity.getDefinedPropterty("playerDBID");
-        if (dbI == null)
+        object selfDBID= entity.getDefinedPropterty("playerDBID");
+        if (selfDBID == null)
         {
             return false;
         }
         // The unboxing cast needs playerDBID to be stored as a boxed long.
-        if ((long)dbI == (long)playerDBID)
+        if ((long)selfDBID == (long)playerDBID)
         {
             return true;
         }
