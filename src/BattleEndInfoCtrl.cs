@@ -196,9 +196,7 @@ public class BattleEndInfoCtrl: MonoBehaviour
 		// An even index means the score sits at or above a medal's start, so the pair is (index,
 		// index+1); odd means (index-1, index). An even top index with no following entry would
 		// read past the list.
-		int res = medalIndex % 2;
-
-		if (res == 0)
+		if (medalIndex % 2 == 0)
 		{
 			smallSectionStart = medalScoreList[medalIndex];
 			bigSectionEnd = medalScoreList[medalIndex + 1];
@@ -378,7 +376,7 @@ public class BattleEndInfoCtrl: MonoBehaviour
 
 		string lightStarPath = starRoot + "/" + lightStarIndex;
 
-		RectTransform startRect = transform.FindChild (lightStarPath).GetComponent<RectTransform> ();
+		RectTransform lightStarRect = transform.FindChild (lightStarPath).GetComponent<RectTransform> ();
 		RectTransform starEffectRect = null;
 		if (downStar) 
 		{
@@ -392,12 +390,12 @@ public class BattleEndInfoCtrl: MonoBehaviour
 
 		starEffectRect.gameObject.SetActive (true);
 
-		Vector2 vec2 = startRect.anchoredPosition;
+		Vector2 effectPos = lightStarRect.anchoredPosition;
 		
 		// X comes from the star slot, Y from the row root, so the effect lines up with the row.
-		vec2.y = transform.FindChild (starRoot).GetComponent<RectTransform> ().anchoredPosition.y;
+		effectPos.y = transform.FindChild (starRoot).GetComponent<RectTransform> ().anchoredPosition.y;
 		
-		starEffectRect.anchoredPosition = vec2;
+		starEffectRect.anchoredPosition = effectPos;
 
 	}
 
