@@ -9,7 +9,7 @@ public class TankPointer : MonoBehaviour
     private Sprite normalSprite;
     public Sprite limitSprite;
 
-    private SpriteRenderer s;
+    private SpriteRenderer pointerRenderer;
 
     private Transform firePointer;
     private Transform fireTips;
@@ -27,8 +27,8 @@ public class TankPointer : MonoBehaviour
         tankCastSkill = transform.GetComponent<CastSkill>();
         movable = transform.GetComponent<Movable>();
         firePointer = transform.FindChild("body/Direction/FirePointer");
-        s = firePointer.GetComponent<SpriteRenderer>();
-        normalSprite = s.sprite;
+        pointerRenderer = firePointer.GetComponent<SpriteRenderer>();
+        normalSprite = pointerRenderer.sprite;
         fireTips = transform.FindChild("body/Direction");
         maxPointer = transform.FindChild("body/Direction/Max");
         minPointer = transform.FindChild("body/Direction/Min");
@@ -76,23 +76,22 @@ public class TankPointer : MonoBehaviour
             if (((tankCastSkill.angleState > 0) && (tankCastSkill.gunAngle >= tankCastSkill.MaxGunAngle)) ||
                 ((tankCastSkill.angleState < 0) && (tankCastSkill.gunAngle <= tankCastSkill.minGunAngle)))
             {
-                s.sprite = limitSprite;
+                pointerRenderer.sprite = limitSprite;
                 // The guide event fires only at the upper bound, and again every frame while the
                 // gun is held there.
                 if (RoomManager.instance.isGuideMode() && (tankCastSkill.gunAngle >= tankCastSkill.MaxGunAngle))
                 {
-                    string guideString = "guide_event_angle_limit";
-                    GuideSectionManager.instance.fireOutGuideEvent(guideString);
+                    GuideSectionManager.instance.fireOutGuideEvent("guide_event_angle_limit");
                 }
             }
             else
             {
-                s.sprite = normalSprite;
+                pointerRenderer.sprite = normalSprite;
             }
         }
         else
         {
-            s.sprite = normalSprite;
+            pointerRenderer.sprite = normalSprite;
         }
 
         Vector3 ea = new Vector3();
