@@ -36,8 +36,7 @@ public class SmoothMove : MonoBehaviour
                 // A zero speed falls back to 0.5, so the time division below never divides by
                 // zero, and moveStep moves at the same speed.
                 moveSpeed = moveSpeed == 0 ? 0.5f : moveSpeed;
-                float time = distance / moveSpeed;
-                leftMoveTime = time;
+                leftMoveTime = distance / moveSpeed;
                 moveDirection = (_destPosition - transform.position).normalized;
             }
         }
@@ -101,9 +100,9 @@ public class SmoothMove : MonoBehaviour
         float dt = Time.time - dropBeginTime;
         // Free fall from the start point: after 1 s the tank is 0.5 * 9.8 * 1 * 1 = 4.9 units
         // lower.
-        float od = 0.5f * getAcc() * dt * dt;
+        float fallDist = 0.5f * getAcc() * dt * dt;
         Vector3 p = dropBeginPos;
-        p.y -= od;
+        p.y -= fallDist;
 
         mover.touchPos = p;
     }
