@@ -104,8 +104,8 @@ namespace KBEngine
 	public void set_isInTurn(object old)
 	{
 	    	// Same rule: only 1 counts as in turn.
-	    	bool isTT = ((byte)getDefinedPropterty("isInTurn") == 1) ? true : false;
-		Event.fireOut("inTurn", new object[]{this.id, isTT});
+	    	bool isInTurn = ((byte)getDefinedPropterty("isInTurn") == 1) ? true : false;
+		Event.fireOut("inTurn", new object[]{this.id, isInTurn});
 	}
 	
 	// client
