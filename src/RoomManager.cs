@@ -333,12 +333,11 @@ public class RoomManager : MonoBehaviour
 
 	public Transform getSpawnSpot(int side, int order, int seed)
 	{
-		SpawnSpot spw = spawnSpot;
-		if(spw == null)
+		if(spawnSpot == null)
 		{
 			return null;
 		}
-		return spw.getSpot(side, order, seed);
+		return spawnSpot.getSpot(side, order, seed);
 	}
 
 	public void addPlayer(TankController player)
@@ -418,7 +417,7 @@ public class RoomManager : MonoBehaviour
         }
         // Guide mode means hasFinishGuide exists and is not 1. A missing app, player or property
         // counts as not in guide mode.
-        return (byte)hasFinishGuide == (byte)1 ? false : true;
+        return (byte)hasFinishGuide == 1 ? false : true;
     }
 
 
