@@ -24,9 +24,9 @@ public class Backgroud : MonoBehaviour {
     {
         Vector3 camPos = Camera.main.transform.position;
         // With moveRatio 0.5 and the camera at (4, 2), the background sits at (2, 1).
-        Vector3 v1 = camPos * moveRatio;
-        v1.z = levelZ;
-        transform.position = v1;
+        Vector3 bgPos = camPos * moveRatio;
+        bgPos.z = levelZ;
+        transform.position = bgPos;
     }
 
     // Update is called once per frame
