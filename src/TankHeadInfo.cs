@@ -33,10 +33,10 @@ public class TankHeadInfo : MonoBehaviour
 
     private void initName()
     {
-        KBEngine.Entity em = KBEngine.KBEngineApp.app.findEntity(player.playerID);
-        if (em != null)
+        KBEngine.Entity entity = KBEngine.KBEngineApp.app.findEntity(player.playerID);
+        if (entity != null)
         {
-            nameStr = (string)em.getDefinedPropterty("nameC");
+            nameStr = (string)entity.getDefinedPropterty("nameC");
             nameTxt.text = string.Format(RoomManager.instance.getNameColor(player.playerID, false), nameStr);
         }
     }
@@ -91,12 +91,12 @@ public class TankHeadInfo : MonoBehaviour
 
     private void updateBlood()
     {
-        KBEngine.Entity em = KBEngine.KBEngineApp.app.findEntity(player.playerID);
-        if (em != null && em.getDefinedPropterty("hp") != null)
+        KBEngine.Entity entity = KBEngine.KBEngineApp.app.findEntity(player.playerID);
+        if (entity != null && entity.getDefinedPropterty("hp") != null)
         {
             // The casts need hp and maxHP to be stored as boxed floats.
-            float hp = (float)em.getDefinedPropterty("hp");
-            float maxHP = (float)em.getDefinedPropterty("maxHP");
+            float hp = (float)entity.getDefinedPropterty("hp");
+            float maxHP = (float)entity.getDefinedPropterty("maxHP");
             // A zero maxHP leaves the bar as it was and avoids dividing by zero.
             if (maxHP == 0)
             {
