@@ -364,9 +364,9 @@ public class CameraController : MonoBehaviour
         dragMode = mode;
     }
 
-    public void bulletEject(GameObject obj)
+    public void bulletEject(GameObject bullet)
     {
-        if (obj == null)
+        if (bullet == null)
         {
             return;
         }
@@ -377,7 +377,7 @@ public class CameraController : MonoBehaviour
         }
         isPowerPressFollow = false;
         resetOldCameraPos();
-        follow(obj.transform);
+        follow(bullet.transform);
     }
 
     public void bulletDestroy()
