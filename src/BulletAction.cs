@@ -97,7 +97,7 @@ public class BulletAction : MonoBehaviour
             SkillData skillData = TableDataManager.instance.getSkillData(skillID);
             if (skillData.destroyParam.Count == 2)
             {
-                return (float)skillData.destroyParam[1];
+                return skillData.destroyParam[1];
             }
         }
 
@@ -115,7 +115,7 @@ public class BulletAction : MonoBehaviour
             SkillData skillData = TableDataManager.instance.getSkillData(skillID);
             if (skillData.destroyParam.Count == 3)
             {
-                return (float)skillData.destroyParam[1];
+                return skillData.destroyParam[1];
             }
         }
 
@@ -133,7 +133,7 @@ public class BulletAction : MonoBehaviour
             SkillData skillData = TableDataManager.instance.getSkillData(skillID);
             if (skillData.destroyParam.Count == 3)
             {
-                return (float)skillData.destroyParam[2];
+                return skillData.destroyParam[2];
             }
         }
 
@@ -170,7 +170,7 @@ public class BulletAction : MonoBehaviour
             SkillData skillData = TableDataManager.instance.getSkillData(skillID);
             if (skillData.destroyParam.Count == 4)
             {
-                return (float)skillData.destroyParam[2];
+                return skillData.destroyParam[2];
             }
         }
 
@@ -188,7 +188,7 @@ public class BulletAction : MonoBehaviour
             SkillData skillData = TableDataManager.instance.getSkillData(skillID);
             if (skillData.destroyParam.Count == 4)
             {
-                return (float)skillData.destroyParam[3];
+                return skillData.destroyParam[3];
             }
         }
 
