@@ -471,8 +471,8 @@ public class BulletAction : MonoBehaviour
 
     private static void refreshPlayerOnGround(uint skillID, Vector2 pos, Vector2 dir)
     {
-        List<Collider2D> list = getOverlapAreaCollider(skillID, pos, dir);
-        foreach (Collider2D collider in list)
+        List<Collider2D> areaColliders = getOverlapAreaCollider(skillID, pos, dir);
+        foreach (Collider2D collider in areaColliders)
         {
             Movable target = collider.GetComponentInParent<Movable>();
             if (target != null)
@@ -489,8 +489,8 @@ public class BulletAction : MonoBehaviour
         {
             return;
         }
-        List<Collider2D> list = getOverlapAreaCollider(skillID, pos, dir);
-        foreach (Collider2D collider in list)
+        List<Collider2D> areaColliders = getOverlapAreaCollider(skillID, pos, dir);
+        foreach (Collider2D collider in areaColliders)
         {
             BulletAction bullet = collider.GetComponent<BulletAction>();
             if (bullet == null)
@@ -539,14 +539,14 @@ public class BulletAction : MonoBehaviour
 
     private void CheckHurt(uint skillID, Vector2 pos, Vector2 dir)
     {
-        List<Collider2D> list = getOverlapAreaCollider(skillID, pos, dir);
+        List<Collider2D> areaColliders = getOverlapAreaCollider(skillID, pos, dir);
 
         TankController tank = tankCastSkill.GetComponent<TankController>();
         if (RoomManager.instance.isGuideMode())
         {
             bool isMainRole = tank.isMainRole();
 
-            if (list.Count == 0)
+            if (areaColliders.Count == 0)
             {
                 if (isMainRole)
                 {
@@ -557,7 +557,7 @@ public class BulletAction : MonoBehaviour
             }
             else
             {
-                foreach (Collider2D col in list)
+                foreach (Collider2D col in areaColliders)
                 {
                     GuideHeadInfo headInfo = col.GetComponentInParent<GuideHeadInfo>();
                     if (headInfo == null)
@@ -591,7 +591,7 @@ public class BulletAction : MonoBehaviour
                     List<object> distInfo = new List<object>();
                     List<object> hurtList = new List<object>();
 
-                    foreach (Collider2D col in list)
+                    foreach (Collider2D col in areaColliders)
                     {
                         Hurter other = col.GetComponentInParent<Hurter>();
                         if (other == null)
@@ -700,26 +700,26 @@ public class BulletAction : MonoBehaviour
 
     private static List<Collider2D> getOverlapAreaCollider(uint skillID, Vector3 pos, Vector2 dir)
     {
-        List<Collider2D> list = new List<Collider2D>();
+        List<Collider2D> areaColliders = new List<Collider2D>();
 
-        Vector2 tempPos = Vector2.zero;
+        Vector2 targetPos = Vector2.zero;
         foreach (Collider2D collider in colliderList)
         {
             Player player = collider.GetComponentInParent<Player>();
             if (player != null)
             {
-                tempPos = player.hurter.hurtTrans.position;
+                targetPos = player.hurter.hurtTrans.position;
             }
             else if (collider.GetComponent<BulletAction>() != null)
             {
-                tempPos = collider.GetComponent<BulletAction>().transform.position;
+                targetPos = collider.GetComponent<BulletAction>().transform.position;
             }
             else
             {
                 continue;
             }
 
-            Vector2 lineDir = tempPos - (Vector2)pos;
+            Vector2 lineDir = targetPos - (Vector2)pos;
             lineDir.Normalize();
             // Casts from the impact towards each candidate and tests the first Default-layer hit
             // against the shape, so targets shielded by terrain are found as the blocking point
@@ -731,11 +731,11 @@ public class BulletAction : MonoBehaviour
             }
             if (isInArea(skillID, pos, dir, hitinfo.point))
             {
-                list.Add(collider);
+                areaColliders.Add(collider);
             }
         }
 
-        return list;
+        return areaColliders;
     }
 
     private static bool isInArea(uint skillID, Vector2 center, Vector2 dir, Vector2 hitPos)
