@@ -561,7 +561,7 @@ public class CastSkill : MonoBehaviour
             Vector3 releaseDir2;
             float realLength = 0.0f;
             //0-均匀 1-顺时针 2-逆时针
-            if ((int)dir == 0)
+            if (dir == ComposeSkillDir.enBalance)
             {
                 // Balanced spread alternates sides; integer division gives angles 0, -a, +a, -2a,
                 // +2a for i = 0..4.
@@ -755,15 +755,15 @@ public class CastSkill : MonoBehaviour
         #region 运动轨迹
         BulletPath bulletPath = null;
         // Release types 1 and 4 align with the barrel; type 2 uses releaseDir as Euler angles.
-        if (skillData.releaseType == 1 || skillData.releaseType == 4)
+        if (skillData.releaseType == (int)SkillReleaseType.enGunDirRelease || skillData.releaseType == (int)SkillReleaseType.enTeleportExplodePos)
         {
             //射角对齐炮管
             pathObj.transform.rotation = shootSpot.transform.rotation;
-            if (skillData.bulletTrackType == 1)
+            if (skillData.bulletTrackType == (int)SkillTrackType.enParabolaTrack)
             {
                 bulletPath = pathObj.AddComponent<BulletParabolaPath>();
             }
-            else if (skillData.bulletTrackType == 2)
+            else if (skillData.bulletTrackType == (int)SkillTrackType.enHarmonicTrack)
             {
                 bulletPath = pathObj.AddComponent<BulletParabolaPath>();
                 // Track type 2 uses a harmonic motion on the bullet on top of the parabola on the
@@ -774,26 +774,26 @@ public class CastSkill : MonoBehaviour
                     bulletHarmonicPath.pushPathData(releaseDir * releasePower, this, skillData, releasePower);
                 }
             }
-            else if (skillData.bulletTrackType == 3)
+            else if (skillData.bulletTrackType == (int)SkillTrackType.enChangeTrack)
             {
 
                 bulletPath = pathObj.AddComponent<BulletChangePath>();
             }
         }
-        else if (skillData.releaseType == 2)
+        else if (skillData.releaseType == (int)SkillReleaseType.enAssignPosRelease)
         {
             pathObj.transform.rotation = Quaternion.Euler(releaseDir);
-            if (skillData.bulletTrackType == 4)
+            if (skillData.bulletTrackType == (int)SkillTrackType.enWindDirectionTrack)
             {
                 bulletPath = pathObj.AddComponent<BulletWindDirPath>();
             }
-            else if (skillData.bulletTrackType == 5)
+            else if (skillData.bulletTrackType == (int)SkillTrackType.enVerticalDownTrack)
             {
                 bulletPath = pathObj.AddComponent<BulletVerticalDownPath>();
                 ((BulletVerticalDownPath)bulletPath).playSatellite(skillData);
                 ((BulletVerticalDownPath)bulletPath).setBulletEffectActive(false);
             }
-            else if (skillData.bulletTrackType == 6)
+            else if (skillData.bulletTrackType == (int)SkillTrackType.enFreeFallTrack)
             {
                 //台风
                 pathObj.AddComponent<BulletFreeFallPath>();
@@ -808,15 +808,15 @@ public class CastSkill : MonoBehaviour
         
 
         BulletAction ba = null;
-        if (skillData.triggerType == 1)
+        if (skillData.triggerType == (int)SkillTriggerType.enImmediatelyTrigger)
         {
             ba = bullet.AddComponent<BulletImmediateExplode>();
         }
-        else if (skillData.triggerType == 2)
+        else if (skillData.triggerType == (int)SkillTriggerType.enTankTrigger)
         {
             ba = bullet.AddComponent<BulletDelayExplode>();
         }
-        else if (skillData.triggerType == 3)
+        else if (skillData.triggerType == (int)SkillTriggerType.enRegionTrigger)
         {
             ba = bullet.AddComponent<BulletRegionTrigger>();
         }
