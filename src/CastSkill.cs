@@ -266,11 +266,11 @@ public class CastSkill : MonoBehaviour
 
     public BulletAction getBullet(ulong skillSerialID)
     {
-        foreach (var v in bullets)
+        foreach (var bullet in bullets)
         {
-            if (v.skillSerialID == skillSerialID)
+            if (bullet.skillSerialID == skillSerialID)
             {
-                return v;
+                return bullet;
             }
         }
         return null;
@@ -335,10 +335,10 @@ public class CastSkill : MonoBehaviour
     /// Adds the running follow counter to the parent ID; after 65535 follow-ups the sum spills into
     /// the serial bits.
     /// </summary>
-    public ulong generateFollowSSID(ulong perentSSID)
+    public ulong generateFollowSSID(ulong parentSSID)
     {
         followSkillSerialID++;
-        ulong r = perentSSID + followSkillSerialID;
+        ulong r = parentSSID + followSkillSerialID;
         return r;
     }
 
@@ -476,14 +476,14 @@ public class CastSkill : MonoBehaviour
         List<float> skillIDList = getComposeSkillList(skillID);
         for (int i = 0; i < skillIDList.Count; i++)
         {
-            ulong ssid2 = generateFollowSSID(ssid);
+            ulong followSSID = generateFollowSSID(ssid);
             if (isComposeSkill((uint)skillIDList[i]))
             {
-                castComposeSkill((uint)skillIDList[i], posList[i], dirList[i], releasePower, ssid2);
+                castComposeSkill((uint)skillIDList[i], posList[i], dirList[i], releasePower, followSSID);
             }
             else
             {
-                castSkillImp((uint)skillIDList[i], posList[i], dirList[i], releasePower, ssid2);
+                castSkillImp((uint)skillIDList[i], posList[i], dirList[i], releasePower, followSSID);
             }
         }
     }
@@ -553,27 +553,27 @@ public class CastSkill : MonoBehaviour
         // child skill list.
         composeSkillDirList = new List<Vector3>();
         composeSkillReleasePos = new List<Vector3>();
-        Vector2 releasePos2 = releasePos;
+        Vector2 childReleasePos = releasePos;
         for (int i = 0, iTotal = skillIDList.Count; i < iTotal; i++)
         {
             //偏离角度
-            float angle2 = 0.0f;
-            Vector3 releaseDir2;
+            float childAngle = 0.0f;
+            Vector3 childReleaseDir;
             float realLength = 0.0f;
             //0-均匀 1-顺时针 2-逆时针
             if (dir == ComposeSkillDir.enBalance)
             {
                 // Balanced spread alternates sides; integer division gives angles 0, -a, +a, -2a,
                 // +2a for i = 0..4.
-                angle2 = (i % 2 == 0) ? (i + 1) / 2 * angle : (-(i + 1) / 2 * angle);
+                childAngle = (i % 2 == 0) ? (i + 1) / 2 * angle : (-(i + 1) / 2 * angle);
             }
             else if(dir == ComposeSkillDir.enClockWise)
             {
-                angle2 = i * angle;
+                childAngle = i * angle;
             }
             else if(dir == ComposeSkillDir.enAntiClockWise)
             {
-                angle2 = -(i * angle);
+                childAngle = -(i * angle);
             }
             else if(dir == ComposeSkillDir.enHorizontalDistribute)
             {
@@ -581,13 +581,13 @@ public class CastSkill : MonoBehaviour
                 // higher, then snapped to the scene surface.
                 realLength = (i + 1) / 2 * length;
                 Vector2 offset = i % 2 == 0 ? new Vector2(1, 0) : new Vector2(-1, 0);
-                releasePos2 = (Vector2)releasePos + offset * realLength;
-                releasePos2.y += 0.5f;
-                releasePos2 = DestroyedObject.GetScenePosition(releasePos2, 0.0f);
+                childReleasePos = (Vector2)releasePos + offset * realLength;
+                childReleasePos.y += 0.5f;
+                childReleasePos = DestroyedObject.GetScenePosition(childReleasePos, 0.0f);
             }
-            releaseDir2 = Quaternion.Euler(0, 0, angle2) * releaseDir;
-            composeSkillDirList.Add(releaseDir2);
-            composeSkillReleasePos.Add(releasePos2);
+            childReleaseDir = Quaternion.Euler(0, 0, childAngle) * releaseDir;
+            composeSkillDirList.Add(childReleaseDir);
+            composeSkillReleasePos.Add(childReleasePos);
         }
     }
 
@@ -629,8 +629,8 @@ public class CastSkill : MonoBehaviour
         if(isComposeSkill(tempSkillID))
         {
             // A compose skill gets a new follow ID here, while a single skill keeps the stored ID.
-            ulong ssid2 = generateFollowSSID(tempSSID);
-            castComposeSkill(tempSkillID, tempReleasePos, tempReleaseDir, tempReleasePower, ssid2);
+            ulong followSSID = generateFollowSSID(tempSSID);
+            castComposeSkill(tempSkillID, tempReleasePos, tempReleaseDir, tempReleasePower, followSSID);
         }
         else
         {
@@ -672,8 +672,8 @@ public class CastSkill : MonoBehaviour
         {
             if(player.IsMainRole())
             {
-                TankController controll = player.GetComponent<TankController>();
-                controll.skillStateTrigger(skillID);
+                TankController controller = player.GetComponent<TankController>();
+                controller.skillStateTrigger(skillID);
             }
             return true;
         }
@@ -741,13 +741,13 @@ public class CastSkill : MonoBehaviour
         //弹药道具强化特效
         if (player.isTrail())
         {
-            Transform t = bullet.transform.FindChild("eff_powerup");
-            if (t != null)
+            Transform powerTrs = bullet.transform.FindChild("eff_powerup");
+            if (powerTrs != null)
             {
-                GameObject o = t.gameObject;
-                if (o != null)
+                GameObject powerObj = powerTrs.gameObject;
+                if (powerObj != null)
                 {
-                    o.SetActive(true);
+                    powerObj.SetActive(true);
                 }
             }
         }
@@ -807,26 +807,26 @@ public class CastSkill : MonoBehaviour
         #endregion
         
 
-        BulletAction ba = null;
+        BulletAction bulletAction = null;
         if (skillData.triggerType == (int)SkillTriggerType.enImmediatelyTrigger)
         {
-            ba = bullet.AddComponent<BulletImmediateExplode>();
+            bulletAction = bullet.AddComponent<BulletImmediateExplode>();
         }
         else if (skillData.triggerType == (int)SkillTriggerType.enTankTrigger)
         {
-            ba = bullet.AddComponent<BulletDelayExplode>();
+            bulletAction = bullet.AddComponent<BulletDelayExplode>();
         }
         else if (skillData.triggerType == (int)SkillTriggerType.enRegionTrigger)
         {
-            ba = bullet.AddComponent<BulletRegionTrigger>();
+            bulletAction = bullet.AddComponent<BulletRegionTrigger>();
         }
 
-        if (null != ba)
+        if (null != bulletAction)
         {
-            ba.pushSkillData(skillData, this, ssid, releasePower);
+            bulletAction.pushSkillData(skillData, this, ssid, releasePower);
             // Only bullets with a known trigger type are tracked; onBulletDestroy removes them
             // again.
-            bullets.Add(ba);
+            bullets.Add(bulletAction);
         }
 
         //摄像机跟随
@@ -839,10 +839,10 @@ public class CastSkill : MonoBehaviour
     //播放卡炮和瞬移特效
     System.Collections.IEnumerator playCasterEffect(GameObject effectObj, float delayDestroyTime)
     {
-        GameObject obj = (GameObject)Instantiate(effectObj, this.transform.position, this.transform.rotation);
-        obj.SetActive(true);
+        GameObject effect = (GameObject)Instantiate(effectObj, this.transform.position, this.transform.rotation);
+        effect.SetActive(true);
         yield return new WaitForSeconds(delayDestroyTime);
-        Destroy(obj);
+        Destroy(effect);
     }
 
     //助燃剂
