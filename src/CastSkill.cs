@@ -327,8 +327,7 @@ public class CastSkill : MonoBehaviour
     {
         ulong pre = ((ulong)player.playerID) << 48;
         skillSerialID++;
-        ulong r = pre | (skillSerialID << 16);
-        return r;
+        return pre | (skillSerialID << 16);
     }
 
     /// <summary>
@@ -338,8 +337,7 @@ public class CastSkill : MonoBehaviour
     public ulong generateFollowSSID(ulong parentSSID)
     {
         followSkillSerialID++;
-        ulong r = parentSSID + followSkillSerialID;
-        return r;
+        return parentSSID + followSkillSerialID;
     }
 
     /// <summary>
