@@ -77,9 +77,9 @@ public class BulletFreeFallPath : MonoBehaviour {
             return;
         }
 
-        float dist = Time.time - startFallTime;
+        float t = Time.time - startFallTime;
         // After 1 second the drop is 4.9 units, after 2 seconds 19.6 units.
-        float traj = 4.9f * dist * dist;
+        float traj = 4.9f * t * t;
         // Snapping to the target stops the fall from overshooting within one frame.
         if (traj >= fallDist)
         {

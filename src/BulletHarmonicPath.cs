@@ -49,10 +49,10 @@ public class BulletHarmonicPath : BulletPath
 
     private void UpdatePos()
     {
-        float dist = Time.realtimeSinceStartup - startPathTime;
+        float t = Time.realtimeSinceStartup - startPathTime;
 		// With swing 0.5 and rate 20 the offset runs between -0.5 and 0.5 about every 0.31
 		// seconds.
-		transform.localPosition = trackDir*swing * Mathf.Sin(dist * rate) * Vector3.right;
+		transform.localPosition = trackDir*swing * Mathf.Sin(t * rate) * Vector3.right;
     }
 	
 

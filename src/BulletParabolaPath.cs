@@ -78,15 +78,15 @@ public class BulletParabolaPath : BulletPath
             }
         }
 
-        float dist = Time.time - startTime;
+        float t = Time.time - startTime;
 
         float mx = 0.0f;
         float my = 0.0f;
 
         //mx = v0 x t + (1/2wind)*t平方
-        mx = initVelocity.x * dist + 0.5f * wind * dist * dist;
+        mx = initVelocity.x * t + 0.5f * wind * t * t;
         //my = v0 y t + (1/2 gravity)*t平方
-        my = initVelocity.y * dist + 0.5f * getAccY() * dist * dist;
+        my = initVelocity.y * t + 0.5f * getAccY() * t * t;
         Vector2 curPos = new Vector2(initPos.x + mx, initPos.y + my);
         Vector2 prePos =(Vector2) this.transform.position;
         this.transform.position = curPos;
