@@ -88,7 +88,6 @@ public class BulletFreeFallPath : MonoBehaviour {
             return;
         }
 
-        Vector3 pos = this.transform.position;
         this.transform.position = new Vector2(fallBeginPos.x, fallBeginPos.y - traj);
     }
 	

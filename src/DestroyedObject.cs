@@ -100,8 +100,6 @@ public class DestroyedObject : MonoBehaviour
         pos = worldPosToTexturePos(pos);
         radius *= pixelsPerUnit;
 
-        float beginTime = Time.realtimeSinceStartup;
-
         // Scans the bounding square; the upper bound is exclusive, so the last pixel row and
         // column of the square are skipped.
         for (int x = (int)(pos.x - radius); x < (int)(pos.x + radius); ++x)
@@ -267,7 +265,6 @@ public class DestroyedObject : MonoBehaviour
     //贴图坐标系转世界坐标
     private Vector2 texturePosToWorldPos(Vector2 texPos)
     {
-        var sprite = spriteRender.sprite;
         Vector2 worldPos = texPos;
         worldPos -= spritePivot;
         worldPos /= pixelsPerUnit;
