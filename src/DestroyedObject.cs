@@ -138,8 +138,8 @@ public class DestroyedObject : MonoBehaviour
         focusLen *= pixelsPerUnit;
         len *= pixelsPerUnit;
         dir = worldDirToTextureDir(dir);
-        Vector2 camberPos1 = pos + dir * focusLen;
-        Vector2 camberPos2 = pos - dir * focusLen;
+        Vector2 focusPos1 = pos + dir * focusLen;
+        Vector2 focusPos2 = pos - dir * focusLen;
         // The half-width of the scan square is len, which is larger than the ellipse's semi-major
         // axis len/2, so the square covers the whole shape.
         float edgeLen = len;
@@ -148,7 +148,7 @@ public class DestroyedObject : MonoBehaviour
         {
             for (int y = (int)(pos.y - edgeLen); y < (int)(pos.y + edgeLen); ++y)
             {
-                if (isValidPos(new Vector2(x, y)) && inEllipse(new Vector2(x, y), camberPos1, camberPos2, len))
+                if (isValidPos(new Vector2(x, y)) && inEllipse(new Vector2(x, y), focusPos1, focusPos2, len))
                 {
                     texture.SetPixel(x, y, Color.clear);
                 }
@@ -190,8 +190,8 @@ public class DestroyedObject : MonoBehaviour
         Vector2 minPos = new Vector2(10000, 10000);
         Vector2 maxPos = new Vector2(-10000, -10000);
 
-        Vector2[] ps = { mid, p1, p2 };
-        foreach (Vector2 p in ps)
+        Vector2[] vertices = { mid, p1, p2 };
+        foreach (Vector2 p in vertices)
         {
             minPos.x = Mathf.Min(minPos.x, p.x);
             minPos.y = Mathf.Min(minPos.y, p.y);
@@ -354,34 +354,34 @@ public class DestroyedObject : MonoBehaviour
         Vector2 startPos = touchPos + new Vector2(0, 0.3f);
         // Probe point is 0.3 units above touchPos and moved sideways by dist.
         startPos += new Vector2(dist, 0);
-        var objs = Physics2D.OverlapPointAll(startPos, 1 << LayerMask.NameToLayer("Terrian"));
-        foreach(var col in objs)
+        var colliders = Physics2D.OverlapPointAll(startPos, 1 << LayerMask.NameToLayer("Terrian"));
+        foreach(var col in colliders)
         {
-            DestroyedObject des = col.GetComponent<DestroyedObject>();
+            DestroyedObject terrain = col.GetComponent<DestroyedObject>();
             // Vector2.one is a marker meaning the probe starts buried in solid terrain, not a real
             // position.
-            if (des != null && des.isTouch(startPos))
+            if (terrain != null && terrain.isTouch(startPos))
                 return Vector2.one;
         }
 
         //获取和地形的交点
-        var sceenHits = Physics2D.RaycastAll(startPos, new Vector2(0, -1), 1000, 1 << LayerMask.NameToLayer("Terrian"));
+        var hits = Physics2D.RaycastAll(startPos, new Vector2(0, -1), 1000, 1 << LayerMask.NameToLayer("Terrian"));
 
-        Vector2 sceenP = Vector2.zero;
-        foreach (var hit in sceenHits)
+        Vector2 scenePos = Vector2.zero;
+        foreach (var hit in hits)
         {
             if(hit.collider == null || hit.collider.GetComponent<DestroyedObject>() == null)
                 continue;
-            var des = hit.collider.GetComponent<DestroyedObject>();
-            var touPoint = des.getTouchPoint(hit.point);
-            if (touPoint == Vector2.zero)
+            var terrain = hit.collider.GetComponent<DestroyedObject>();
+            var touchPoint = terrain.getTouchPoint(hit.point);
+            if (touchPoint == Vector2.zero)
                 continue;
             // Of all terrain hit, the highest surface point wins; zero stays as the no-ground
             // result.
-            if (sceenP == Vector2.zero || sceenP.y < touPoint.y)
-                sceenP = touPoint;
+            if (scenePos == Vector2.zero || scenePos.y < touchPoint.y)
+                scenePos = touchPoint;
         }
-        return sceenP;
+        return scenePos;
     }
 
     void Update()
