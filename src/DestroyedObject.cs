@@ -49,8 +49,7 @@ public class DestroyedObject : MonoBehaviour
             Destroy(texture);
         }
         reCreateTexture();
-        Sprite mySprite = Sprite.Create(texture, spriteRect, spriteRelativePivot, pixelsPerUnit);
-        spriteRender.sprite = mySprite;
+        spriteRender.sprite = Sprite.Create(texture, spriteRect, spriteRelativePivot, pixelsPerUnit);
 
         // 一定要在改变Sprite之后，给新的Sprite添加碰撞体
         PolygonCollider2D collider = GetComponent<PolygonCollider2D>();
