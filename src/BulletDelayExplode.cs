@@ -28,10 +28,10 @@ public class BulletDelayExplode : BulletAction {
 
         // Terrain ends the skill at once and is also kept so FixedUpdate can check the detect
         // points.
-        DestroyedObject obj = other.GetComponent<DestroyedObject>();
-        if (obj != null)
+        DestroyedObject terrain = other.GetComponent<DestroyedObject>();
+        if (terrain != null)
         {
-            detectedObject = obj;
+            detectedObject = terrain;
             terminalSkilll();
         }
         else

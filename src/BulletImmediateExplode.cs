@@ -52,8 +52,8 @@ public class BulletImmediateExplode : BulletAction {
             return;
         }
 
-        DestroyedObject obj = other.GetComponent<DestroyedObject>();
-        if (obj == null)
+        DestroyedObject terrain = other.GetComponent<DestroyedObject>();
+        if (terrain == null)
         {
             if (skillData.delayCollider)
             {
@@ -68,7 +68,7 @@ public class BulletImmediateExplode : BulletAction {
         {
             // Terrain does not explode here; FixedUpdate waits until a detect point is actually
             // inside it.
-            detectedObject = obj;
+            detectedObject = terrain;
         }
     }
 

@@ -40,12 +40,12 @@ public class BulletRegionTrigger : BulletAction
 			return;
 		}
 
-        DestroyedObject obj = other.GetComponent<DestroyedObject>();
+        DestroyedObject terrain = other.GetComponent<DestroyedObject>();
 
 		
-        if (obj != null)
+        if (terrain != null)
         {
-            detectedObject = obj;
+            detectedObject = terrain;
             terminalSkilll();
         }
         else
@@ -59,8 +59,8 @@ public class BulletRegionTrigger : BulletAction
 					Debug.Log( "坦克进入触发区域,tankID" + controller.playerID );
 					// Time that has passed since pushSkillData, not the time spent inside the
 					// zone.
-					float leavedTime = Time.time - beginTime;
-					controller.enterRegion( skillSerialID, skillID, leavedTime );
+					float elapsedTime = Time.time - beginTime;
+					controller.enterRegion( skillSerialID, skillID, elapsedTime );
 				}
 			}
         }
