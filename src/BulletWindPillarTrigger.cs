@@ -143,7 +143,7 @@ public class BulletWindPillarTrigger : MonoBehaviour
 
         // The changes are collected in a new dictionary because a dictionary cannot be changed
         // while foreach runs over it.
-        Dictionary<ulong, stBullet> dict = new Dictionary<ulong, stBullet>();
+        Dictionary<ulong, stBullet> flownOut = new Dictionary<ulong, stBullet>();
 
         foreach (KeyValuePair<ulong, stBullet> item in delObjDict)
         {
@@ -173,21 +173,21 @@ public class BulletWindPillarTrigger : MonoBehaviour
                 path.enabled = true;
             }
 
-            BulletChangePath path2 = delSt.obj.GetComponent<BulletChangePath>();
-            if (path2 != null)
+            BulletChangePath changePath = delSt.obj.GetComponent<BulletChangePath>();
+            if (changePath != null)
             {
-                path2.pushPathData(initVelocity, path2.tankCastSkill, path2.skillData, flyOutPower);
-                path2.enabled = true;
+                changePath.pushPathData(initVelocity, changePath.tankCastSkill, changePath.skillData, flyOutPower);
+                changePath.enabled = true;
             }
 
             // stBullet is copied by value, so the change has to be written back into delObjDict
             // afterwards.
             stBullet buffSt = item.Value;
             buffSt.hasFlyOut = true;
-            dict.Add(item.Key, buffSt);
+            flownOut.Add(item.Key, buffSt);
         }
 
-        foreach (KeyValuePair<ulong, stBullet> item in dict)
+        foreach (KeyValuePair<ulong, stBullet> item in flownOut)
         {
             if (delObjDict.ContainsKey(item.Key))
             {

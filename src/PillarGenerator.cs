@@ -58,8 +58,8 @@ public class PillarGenerator : MonoBehaviour {
             var pos = windPillar.transform.position;
             pos.x = randomPos.x;
             windObj = GameObject.Instantiate(windPillar, pos, Quaternion.identity) as GameObject;
-            BulletWindPillarTrigger comp = windObj.AddComponent<BulletWindPillarTrigger>();
-            comp.push(forward);
+            BulletWindPillarTrigger windTrigger = windObj.AddComponent<BulletWindPillarTrigger>();
+            windTrigger.push(forward);
             KBEngine.Event.fireOut("onGeneratePillar", randomPos);
         } else {
             GameObject.Destroy(windObj);
@@ -70,8 +70,8 @@ public class PillarGenerator : MonoBehaviour {
         if (windObj == null) {
             return;
         }
-        var comp = windObj.GetComponent<BulletWindPillarTrigger>();
-        comp.push(forward);
+        var windTrigger = windObj.GetComponent<BulletWindPillarTrigger>();
+        windTrigger.push(forward);
     }
 	
 	void Update () {
