@@ -52,9 +52,9 @@ public class BulletChangePath : BulletPath
 
     private Transform getTankInRange()
     {
-        Dictionary<int, TankController> dict = RoomManager.instance.players;
+        Dictionary<int, TankController> players = RoomManager.instance.players;
         // Returns the first living enemy tank in range in dictionary order, not the nearest.
-        foreach (TankController tank in dict.Values)
+        foreach (TankController tank in players.Values)
         {
             if (tank.playerID == tankCastSkill.player.playerID)
             {

@@ -50,18 +50,18 @@ public class BulletVerticalDownPath : BulletPath
 		ResourceLoader res = new ResourceLoader( prefabName, typeof( GameObject ) );
         yield return res;
 		
-		GameObject obj = (GameObject)res.resource;
+		GameObject satellite = (GameObject)res.resource;
 		
         // Waits on ResourceLoader; the loaded object is used directly and is not instantiated
         // here.
-        obj.transform.position = this.transform.position;
-		obj.transform.rotation = this.transform.rotation;
-		obj.AddComponent<LaserSatellite>();
-        AutoDestroy auto = obj.AddComponent<AutoDestroy>();
+        satellite.transform.position = this.transform.position;
+		satellite.transform.rotation = this.transform.rotation;
+		satellite.AddComponent<LaserSatellite>();
+        AutoDestroy auto = satellite.AddComponent<AutoDestroy>();
 		
         auto.destroyTime = 7.0f;
 
-        Vector3 pos = obj.transform.FindChild("bullet_20_satellite_anim/bullet_20_satellite_anim").position;
+        Vector3 pos = satellite.transform.FindChild("bullet_20_satellite_anim/bullet_20_satellite_anim").position;
         StartCoroutine(delayShowBullet(pos));
     }
 

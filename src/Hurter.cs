@@ -80,15 +80,15 @@ public class Hurter : MonoBehaviour
         if (null == hurtObj)
             return;
 
-        GameObject obj = (GameObject)Instantiate(hurtObj, hurtTrans.position, Quaternion.Euler(0, 0, 0));
-        if (null == obj)
+        GameObject popup = (GameObject)Instantiate(hurtObj, hurtTrans.position, Quaternion.Euler(0, 0, 0));
+        if (null == popup)
             return;
 
-        obj.SetActive(true);
-        HurtFlutter hurt = obj.AddComponent<HurtFlutter>();
+        popup.SetActive(true);
+        HurtFlutter hurt = popup.AddComponent<HurtFlutter>();
         hurt.showFlutter(sub, hp, critical, attackID, sufferID);
 
         // Each hit creates its own popup, which cleans itself up through AutoDestroy.
-        obj.AddComponent<AutoDestroy>();
+        popup.AddComponent<AutoDestroy>();
     }
 }
