@@ -57,9 +57,9 @@ public class WindNodeGenerator : NodeGenerator {
 		}
 		float span = 1.0f / generateSpeed;
 		float totalTime = lastFrameLeftTime +Time.deltaTime;
-		int num = (int)(totalTime / span);
+		int spawnCount = (int)(totalTime / span);
 		lastFrameLeftTime = totalTime % span;
-		return  num;
+		return  spawnCount;
 	}
 
 	private void Spawn(){
@@ -67,13 +67,13 @@ public class WindNodeGenerator : NodeGenerator {
 		if (RoomManager.instance != null) {
 			wind = RoomManager.instance.wind;
 		}
-		int value = UnityEngine.Random.Range(0, 100);
+		int roll = UnityEngine.Random.Range(0, 100);
 		Vector3 initialPos;
 		Vector3 dir;
 		float offset = UnityEngine.Random.Range(0, 1.0f);
 		// About 20% of spawns enter from the top edge when there is wind, on the upwind side; the
 		// rest spread along the top edge.
-		if (value < 20 && wind != 0) {
+		if (roll < 20 && wind != 0) {
 			dir = topToBottom;
 			if (wind < 0) {
 				initialPos = rightTop;
@@ -96,9 +96,9 @@ public class WindNodeGenerator : NodeGenerator {
 
 	// Update is called once per frame
 	void Update () {
-		int num = SpawnNum ();
-		if (num != 0) {
-			for (int i = 0; i < num; ++i) {
+		int spawnCount = SpawnNum ();
+		if (spawnCount != 0) {
+			for (int i = 0; i < spawnCount; ++i) {
 				Spawn ();
 			}
 		}
@@ -120,12 +120,12 @@ public class WindNodeGenerator : NodeGenerator {
 			res = freeWindNodes [0];
 			freeWindNodes.RemoveAt (0);
 		} else {
-			GameObject obj = Instantiate (windNodePerfab) as GameObject;
+			GameObject nodeObj = Instantiate (windNodePerfab) as GameObject;
 			if (nodeRoot == null) {
 				nodeRoot = new GameObject ("node_root");
 			}
-			obj.transform.SetParent (nodeRoot.transform);
-			res = obj.GetComponent<WindNode> ();
+			nodeObj.transform.SetParent (nodeRoot.transform);
+			res = nodeObj.GetComponent<WindNode> ();
 		}
 		// Every fetched node is tracked so disabling snow can recycle all active ones.
 		windNodes.Add (res);
@@ -145,12 +145,12 @@ public class WindNodeGenerator : NodeGenerator {
 		enableSnow = enable;
 		if (enable) {
 			GameObject[] firePoints = GameObject.FindGameObjectsWithTag("Comburent");
-			foreach (GameObject obj in firePoints) {
-				Destroy (obj.transform.parent.gameObject);
+			foreach (GameObject point in firePoints) {
+				Destroy (point.transform.parent.gameObject);
 			}
 			GameObject[] cloudPoints = GameObject.FindGameObjectsWithTag("PoisonCloud");
-			foreach (GameObject obj in cloudPoints) {
-				Destroy (obj.transform.parent.gameObject);
+			foreach (GameObject point in cloudPoints) {
+				Destroy (point.transform.parent.gameObject);
 			}
 		} 
 		if (!enable) {
