@@ -339,7 +339,7 @@ public class BulletAction : MonoBehaviour
             SkillCacheInfo info = SkillCache.instance.getSkillPrefabObj(skillID);
             if (info.destroyObj != null)
             { 
-                GameObject destroyEffect = (GameObject)GameObject.Instantiate(info.destroyObj, pos, Quaternion.identity);
+                GameObject destroyEffect = GameObject.Instantiate(info.destroyObj, pos, Quaternion.identity);
                 destroyEffect.SetActive(true);
                 destroyEffect.AddComponent<AutoDestroy>();
             }

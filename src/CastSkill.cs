@@ -705,7 +705,7 @@ public class CastSkill : MonoBehaviour
         {
             StartCoroutine(playCasterEffect(skillCacheInfo.effectObj, skillData.effectDelayDestroyTime));
         }
-        bullet = Instantiate(skillCacheInfo.bulletObj) as GameObject;
+        bullet = Instantiate(skillCacheInfo.bulletObj);
 
         //拉近雪景性能
         if (RoomManager.instance.enableSnow)
@@ -837,7 +837,7 @@ public class CastSkill : MonoBehaviour
     //播放卡炮和瞬移特效
     System.Collections.IEnumerator playCasterEffect(GameObject effectObj, float delayDestroyTime)
     {
-        GameObject effect = (GameObject)Instantiate(effectObj, this.transform.position, this.transform.rotation);
+        GameObject effect = Instantiate(effectObj, this.transform.position, this.transform.rotation);
         effect.SetActive(true);
         yield return new WaitForSeconds(delayDestroyTime);
         Destroy(effect);

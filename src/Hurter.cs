@@ -80,7 +80,7 @@ public class Hurter : MonoBehaviour
         if (null == hurtObj)
             return;
 
-        GameObject popup = (GameObject)Instantiate(hurtObj, hurtTrans.position, Quaternion.Euler(0, 0, 0));
+        GameObject popup = Instantiate(hurtObj, hurtTrans.position, Quaternion.Euler(0, 0, 0));
         if (null == popup)
             return;
 

@@ -35,7 +35,7 @@ public class PillarGenerator : MonoBehaviour {
             }
             var pos = transform.position;
             pos.x = randomPos.x;
-            fireObj = GameObject.Instantiate(firePillar,pos,new Quaternion()) as GameObject;
+            fireObj = GameObject.Instantiate(firePillar,pos,new Quaternion());
 
             fireObj.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 90));
             fireObj.AddComponent<BulletFirePillarTrigger>();
@@ -57,7 +57,7 @@ public class PillarGenerator : MonoBehaviour {
             }
             var pos = windPillar.transform.position;
             pos.x = randomPos.x;
-            windObj = GameObject.Instantiate(windPillar, pos, Quaternion.identity) as GameObject;
+            windObj = GameObject.Instantiate(windPillar, pos, Quaternion.identity);
             BulletWindPillarTrigger windTrigger = windObj.AddComponent<BulletWindPillarTrigger>();
             windTrigger.push(forward);
             KBEngine.Event.fireOut("onGeneratePillar", randomPos);

@@ -120,7 +120,7 @@ public class WindNodeGenerator : NodeGenerator {
 			res = freeWindNodes [0];
 			freeWindNodes.RemoveAt (0);
 		} else {
-			GameObject nodeObj = Instantiate (windNodePerfab) as GameObject;
+			GameObject nodeObj = Instantiate (windNodePerfab);
 			if (nodeRoot == null) {
 				nodeRoot = new GameObject ("node_root");
 			}
