@@ -518,70 +518,65 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		List<chatDataInfo> unviewMsg = ChatFriendManager.instance.getUnviewMsg(EnumChatType.EnumChatType_p2p);
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		List<ulong> list = new List<ulong>();
-		List<ulong> list2 = new List<ulong>();
+		List<ulong> sortedIDs = new List<ulong>();
+		List<ulong> laterIDs = new List<ulong>();
 		// Walks from the end so the newest unread message decides a sender's place, and each
 		// sender is added only once.
-		for (int num = unviewMsg.Count - 1; num >= 0; num--)
+		for (int i = unviewMsg.Count - 1; i >= 0; i--)
 		{
-			bool flag = list.Exists((ulong id) => id == unviewMsg[num].sendDBID);
-			if (flag)
+			if (sortedIDs.Exists((ulong id) => id == unviewMsg[i].sendDBID))
 			{
 				continue;
 			}
-			bool flag2 = friendInfo.Exists((friendDataInfo id) => id.friendID == unviewMsg[num].sendDBID && id.state != EnumFriendState.EnumFriendState_off);
-			if (flag2)
+			if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == unviewMsg[i].sendDBID && friend.state != EnumFriendState.EnumFriendState_off))
 			{
-				list.Add(unviewMsg[num].sendDBID);
+				sortedIDs.Add(unviewMsg[i].sendDBID);
 			}
 			else
 			{
-				list2.Add(unviewMsg[num].sendDBID);
+				laterIDs.Add(unviewMsg[i].sendDBID);
 			}
 		}
-		list.AddRange(list2);
-		list2.Clear();
+		sortedIDs.AddRange(laterIDs);
+		laterIDs.Clear();
 		List<ulong> p2PMsgPlayers = ChatFriendManager.instance.getP2PMsgPlayers();
-		foreach (ulong info in p2PMsgPlayers)
+		foreach (ulong playerID in p2PMsgPlayers)
 		{
-			bool flag3 = list.Exists((ulong id) => id == info);
-			if (flag3)
+			if (sortedIDs.Exists((ulong id) => id == playerID))
 			{
 				continue;
 			}
-			bool flag4 = friendInfo.Exists((friendDataInfo id) => id.friendID == info && !id.isApply && id.state != EnumFriendState.EnumFriendState_off);
-			if (flag4)
+			if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == playerID && !friend.isApply && friend.state != EnumFriendState.EnumFriendState_off))
 			{
-				list.Add(info);
+				sortedIDs.Add(playerID);
 			}
 			else
 			{
-				list2.Add(info);
+				laterIDs.Add(playerID);
 			}
 		}
-		list.AddRange(list2);
-		list2.Clear();
-		foreach (friendDataInfo info2 in friendInfo)
+		sortedIDs.AddRange(laterIDs);
+		laterIDs.Clear();
+		foreach (friendDataInfo friend in friendInfo)
 		{
-			if (!info2.isApply)
+			if (!friend.isApply)
 			{
-				bool flag5 = list.Exists((ulong id) => id == info2.friendID);
-				if (!flag5)
+				if (!sortedIDs.Exists((ulong id) => id == friend.friendID))
 				{
-					if (info2.state == EnumFriendState.EnumFriendState_off)
+					if (friend.state == EnumFriendState.EnumFriendState_off)
 					{
-						list2.Add(info2.friendID);
+						laterIDs.Add(friend.friendID);
 					}
 					else
 					{
-						list.Add(info2.friendID);
+						sortedIDs.Add(friend.friendID);
 					}
 				}
 			}
 		}
-		list.AddRange(list2);
-		list2.Clear();
-		return list;
+		sortedIDs.AddRange(laterIDs);
+		laterIDs.Clear();
+		return sortedIDs;
 	}
 
 	private IEnumerator onRefresFriendInfoListDelay()
