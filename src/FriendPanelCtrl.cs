@@ -202,8 +202,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		{
 			// Entities of class "Player" keep their name in "name"; any other class uses "nameC".
 			string propertyName = ((!(entity.className == "Player")) ? "nameC" : "name");
-			string text = (string)entity.getDefinedPropterty(propertyName);
-			nameText.text = text;
+			nameText.text = (string)entity.getDefinedPropterty(propertyName);
 		}
 	}
 
@@ -249,8 +248,7 @@ public class FriendPanelCtrl : MonoBehaviour
 			List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
 			// Closes the chat when its partner is no longer in the friend data, for example after
 			// being deleted.
-			bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == chatPlayer);
-			if (!flag)
+			if (!friendInfo.Exists((friendDataInfo friend) => friend.friendID == chatPlayer))
 			{
 				friendChatCtrl.gameObject.SetActive(false);
 			}
@@ -491,8 +489,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		}
 		if (inviteFriendGame)
 		{
-			bool flag = info.state == EnumFriendState.EnumFriendState_hall && RoomInfoMgr.Instance.enableInvite(info.friendID);
-			if (flag)
+			if (info.state == EnumFriendState.EnumFriendState_hall && RoomInfoMgr.Instance.enableInvite(info.friendID))
 			{
 				item.showViewBtn();
 			}
@@ -724,8 +721,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	public void onBtnViewFriend(ulong playerID)
 	{
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && id.state == EnumFriendState.EnumFriendState_Game);
-		if (flag)
+		if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == playerID && friend.state == EnumFriendState.EnumFriendState_Game))
 		{
 		}
 	}
@@ -733,8 +729,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	public void onBtnInviteFriendGame(ulong playerID)
 	{
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && id.state == EnumFriendState.EnumFriendState_hall);
-		if (flag)
+		if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == playerID && friend.state == EnumFriendState.EnumFriendState_hall))
 		{
 			Event.fireIn("inviteFriendJoin", playerID);
 		}
