@@ -91,10 +91,10 @@ public class FriendPanelCtrl : MonoBehaviour
 		nameText = TransformUtil.findChild<Text>(titleTrans, "bg_name/txt_player_name");
 		TransformUtil.findChild<Button>(base.transform, "bt_add_friend").onClick.AddListener((UnityEngine.Events.UnityAction)delegate
 		{
-			AddFriendCtrl panelInTip = UIManager.instance.getPanelInTip<AddFriendCtrl>();
-			if (panelInTip != null)
+			AddFriendCtrl addFriendPanel = UIManager.instance.getPanelInTip<AddFriendCtrl>();
+			if (addFriendPanel != null)
 			{
-				panelInTip.gameObject.SetActive(true);
+				addFriendPanel.gameObject.SetActive(true);
 			}
 			else
 			{
@@ -137,8 +137,8 @@ public class FriendPanelCtrl : MonoBehaviour
 		}
 		updateScore();
 		inviteFriendGame = false;
-		RoomInfoPanelCtrl panelInBase = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
-		if (panelInBase != null && panelInBase.enableInviteFriend())
+		RoomInfoPanelCtrl roomInfoPanel = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
+		if (roomInfoPanel != null && roomInfoPanel.enableInviteFriend())
 		{
 			inviteFriendGame = true;
 		}
@@ -210,29 +210,29 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		if (KBEngineApp.app.player() != null)
 		{
-			int num = 0;
-			object definedPropterty = KBEngineApp.app.player().getDefinedPropterty("score");
+			int score = 0;
+			object scoreValue = KBEngineApp.app.player().getDefinedPropterty("score");
 			// Falls back to "playerScore", which holds a uint and is unboxed as uint before the
 			// cast to int; "score" is unboxed directly as int.
-			if (definedPropterty == null)
+			if (scoreValue == null)
 			{
-				definedPropterty = KBEngineApp.app.player().getDefinedPropterty("playerScore");
-				if (definedPropterty == null)
+				scoreValue = KBEngineApp.app.player().getDefinedPropterty("playerScore");
+				if (scoreValue == null)
 				{
 					return;
 				}
-				num = (int)(uint)definedPropterty;
+				score = (int)(uint)scoreValue;
 			}
 			else
 			{
-				num = (int)definedPropterty;
+				score = (int)scoreValue;
 			}
 			// The icon is loaded only when the score changes, avoiding a reload each time the
 			// panel opens.
-			if (num != backupScore)
+			if (score != backupScore)
 			{
-				backupScore = num;
-				ResourceHelper.instance.getScoreIcon(num, delegate(Sprite sprite)
+				backupScore = score;
+				ResourceHelper.instance.getScoreIcon(score, delegate(Sprite sprite)
 				{
 					scoreImage.sprite = sprite;
 				});
@@ -294,11 +294,11 @@ public class FriendPanelCtrl : MonoBehaviour
 			cacheFriendInviteItemQueue.Enqueue(a);
 		});
 		curFriendInviteItemList.Clear();
-		List<friendDataInfo> list = (from a in ChatFriendManager.instance.getFriendInfo()
+		List<friendDataInfo> inviteList = (from a in ChatFriendManager.instance.getFriendInfo()
 			where a.isApply
 			orderby a.applyTime descending
 			select a).ToList();
-		int inviteCount = list.Count;
+		int inviteCount = inviteList.Count;
 		if (inviteCount > 0)
 		{
 			if ((bool)inviteTitleGO)
@@ -319,9 +319,9 @@ public class FriendPanelCtrl : MonoBehaviour
 					updateInviteCount(inviteCount);
 				});
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < inviteList.Count; i++)
 			{
-				friendDataInfo info = list[i];
+				friendDataInfo info = inviteList[i];
 				// Pooled rows are set up at once, new ones only when their load finishes, so rows
 				// loaded late may end up after pooled ones.
 				if (cacheFriendInviteItemQueue.Count > 0)
@@ -336,22 +336,22 @@ public class FriendPanelCtrl : MonoBehaviour
 				{
 					ResourceLoader.loadUIResource("friend_inviteitem", delegate(GameObject go)
 					{
-						FriendInviteItem friendInviteItem2 = go.AddComponent<FriendInviteItem>();
-						friendInviteItem2.transform.SetParent(inviteParent);
-						friendInviteItem2.transform.SetAsLastSibling();
-						friendInviteItem2.transform.localScale = Vector3.one;
-						updateFriendInviteItem(friendInviteItem2, info);
+						FriendInviteItem newInviteItem = go.AddComponent<FriendInviteItem>();
+						newInviteItem.transform.SetParent(inviteParent);
+						newInviteItem.transform.SetAsLastSibling();
+						newInviteItem.transform.localScale = Vector3.one;
+						updateFriendInviteItem(newInviteItem, info);
 						// Handlers are attached only when a row is created; pooled rows keep them,
 						// so adding them on reuse would fire twice. 1 accepts and 0 refuses.
-						friendInviteItem2.agreeEvent += delegate(ulong id)
+						newInviteItem.agreeEvent += delegate(ulong id)
 						{
 							Event.fireIn("replyAddFriend", id, 1u);
 						};
-						friendInviteItem2.refuseEvent += delegate(ulong id)
+						newInviteItem.refuseEvent += delegate(ulong id)
 						{
 							Event.fireIn("replyAddFriend", id, 0u);
 						};
-						curFriendInviteItemList.Add(friendInviteItem2);
+						curFriendInviteItemList.Add(newInviteItem);
 					});
 				}
 			}
@@ -397,15 +397,15 @@ public class FriendPanelCtrl : MonoBehaviour
 		List<chatDataInfo> unviewMsg = ChatFriendManager.instance.getUnviewMsg(EnumChatType.EnumChatType_p2p);
 		// Each later sort is stable and becomes the main key: online first, then players with p2p
 		// history, then those with unread messages.
-		List<friendDataInfo> list = ChatFriendManager.instance.getFriendInfo()
+		List<friendDataInfo> sortedList = ChatFriendManager.instance.getFriendInfo()
 			.Where((friendDataInfo a) => !a.isApply)
 			.OrderByDescending((friendDataInfo a) => unviewMsg.Any((chatDataInfo b) => b.sendDBID == a.friendID))
 			.OrderByDescending((friendDataInfo a) => ChatFriendManager.instance.getP2PMsgPlayers().Any((ulong c) => c == a.friendID))
 			.OrderBy((friendDataInfo a) => a.state == EnumFriendState.EnumFriendState_off)
 			.ToList();
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < sortedList.Count; j++)
 		{
-			friendDataInfo info = list[j];
+			friendDataInfo info = sortedList[j];
 			if (cacheFriendInfoItemQueue.Count > 0)
 			{
 				FriendInfoItem friendInfoItem = cacheFriendInfoItemQueue.Dequeue();
@@ -418,28 +418,28 @@ public class FriendPanelCtrl : MonoBehaviour
 			{
 				ResourceLoader.loadUIResource("friend_infoitem", delegate(GameObject go)
 				{
-					FriendInfoItem friendInfoItem2 = go.AddComponent<FriendInfoItem>();
-					friendInfoItem2.transform.SetParent(friendParent);
-					friendInfoItem2.transform.SetAsLastSibling();
-					friendInfoItem2.transform.localScale = Vector3.one;
-					updateFriendInfoItem(friendInfoItem2, info);
-					friendInfoItem2.chatEvent += delegate(FriendInfoItem selectedItem)
+					FriendInfoItem newFriendItem = go.AddComponent<FriendInfoItem>();
+					newFriendItem.transform.SetParent(friendParent);
+					newFriendItem.transform.SetAsLastSibling();
+					newFriendItem.transform.localScale = Vector3.one;
+					updateFriendInfoItem(newFriendItem, info);
+					newFriendItem.chatEvent += delegate(FriendInfoItem selectedItem)
 					{
 						onFriendClick(selectedItem);
 					};
-					friendInfoItem2.deleteEvent += delegate(FriendInfoItem deleteItem)
+					newFriendItem.deleteEvent += delegate(FriendInfoItem deleteItem)
 					{
 						onBtnDelFriend(deleteItem);
 					};
-					friendInfoItem2.inviteEvent += delegate(ulong friendID)
+					newFriendItem.inviteEvent += delegate(ulong friendID)
 					{
 						onBtnInviteFriendGame(friendID);
 					};
-					friendInfoItem2.viewEvent += delegate(ulong friendID)
+					newFriendItem.viewEvent += delegate(ulong friendID)
 					{
 						onBtnViewFriend(friendID);
 					};
-					curFriendInfoItemList.Add(friendInfoItem2);
+					curFriendInfoItemList.Add(newFriendItem);
 				});
 			}
 		}
