@@ -183,7 +183,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		}
 		// Hands the refresh to the tips panel of the current game state so its marks match what
 		// was just seen here.
-		if ((bool)friendTipsCtrl)
+		if (friendTipsCtrl)
 		{
 			friendTipsCtrl.onRefresFriendInfoList();
 		}
@@ -242,7 +242,7 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void updateChatPanel()
 	{
-		if ((bool)friendChatCtrl)
+		if (friendChatCtrl)
 		{
 			ulong chatPlayer = friendChatCtrl.friendID;
 			List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
@@ -259,7 +259,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		if (!item)
 		{
-			if ((bool)friendChatCtrl)
+			if (friendChatCtrl)
 			{
 				friendChatCtrl.gameObject.SetActive(false);
 			}
@@ -273,11 +273,11 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void setCurSelectedItem(FriendInfoItem item)
 	{
-		if ((bool)curSelectedItem)
+		if (curSelectedItem)
 		{
 			curSelectedItem.deselected();
 		}
-		if ((bool)item)
+		if (item)
 		{
 			item.selected();
 		}
@@ -301,7 +301,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		int inviteCount = inviteList.Count;
 		if (inviteCount > 0)
 		{
-			if ((bool)inviteTitleGO)
+			if (inviteTitleGO)
 			{
 				inviteTitleGO.SetActive(true);
 				updateInviteCount(inviteCount);
@@ -356,7 +356,7 @@ public class FriendPanelCtrl : MonoBehaviour
 				}
 			}
 		}
-		else if ((bool)inviteTitleGO)
+		else if (inviteTitleGO)
 		{
 			inviteTitleGO.SetActive(false);
 		}
@@ -378,7 +378,7 @@ public class FriendPanelCtrl : MonoBehaviour
 			where !a.isApply
 			select a).ToList();
 		int onlineCount = infoList.Count((friendDataInfo a) => a.state != EnumFriendState.EnumFriendState_off);
-		if ((bool)friendTitleGO)
+		if (friendTitleGO)
 		{
 			friendTitleGO.SetActive(true);
 			updateFriendCount(onlineCount, infoList.Count);
@@ -463,7 +463,7 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void updateFriendInviteItem(FriendInviteItem item, friendDataInfo info)
 	{
-		if (!(item == null))
+		if (item != null)
 		{
 			item.updateInfo(info.friendID, info.name, info.applyTime);
 		}
@@ -619,7 +619,7 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void hideChatPanel()
 	{
-		if ((bool)friendChatCtrl)
+		if (friendChatCtrl)
 		{
 			friendChatCtrl.gameObject.SetActive(false);
 		}
@@ -739,7 +739,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		FriendInfoItem friendInfoItem = curFriendInfoItemList.FirstOrDefault((FriendInfoItem a) => a.id == sendDBID);
 		// No mark on the selected row, because that chat is already open.
-		if ((bool)friendInfoItem && curSelectedItem != friendInfoItem)
+		if (friendInfoItem && curSelectedItem != friendInfoItem)
 		{
 			friendInfoItem.setHasUnreadMsg(true);
 		}
