@@ -106,10 +106,10 @@ public class ChatFriendManager : MonoBehaviour
             Entity player = KBEngineApp.app.player();
             if (player != null)
             {
-                object obj = player.getDefinedPropterty("showid");
-                if (obj != null)
+                object showid = player.getDefinedPropterty("showid");
+                if (showid != null)
                 {
-                    myShowID = (ulong)obj;
+                    myShowID = (ulong)showid;
                 }
             }
         }
@@ -321,12 +321,11 @@ public class ChatFriendManager : MonoBehaviour
     private void checkFriendChat()
     {
         List<ulong> needRemoveList = new List<ulong>();
-        foreach (KeyValuePair<ulong, List<chatDataInfo>> info in chatP2PList)
+        foreach (KeyValuePair<ulong, List<chatDataInfo>> pair in chatP2PList)
         {
-            bool has = friendInfoList.Exists(id => info.Key == id.friendID);
-            if (!has)
+            if (!friendInfoList.Exists(friend => pair.Key == friend.friendID))
             {
-                needRemoveList.Add(info.Key);
+                needRemoveList.Add(pair.Key);
             }
         }
         foreach (ulong dbid in needRemoveList)
@@ -460,7 +459,7 @@ public class ChatFriendManager : MonoBehaviour
             if (friendInfoList[i].friendID == DBID)
             {
                 friendDataInfo info = friendInfoList[i];
-                info.state = (EnumFriendState)(int)state;
+                info.state = (EnumFriendState)state;
                 friendInfoList[i] = info;
                 break;
             }
@@ -487,15 +486,14 @@ public class ChatFriendManager : MonoBehaviour
     {
         updateGameUseItems();
         bool bNeedAutoBuy = checkNeedAutoBuy();
-        bool bNewBuy = checkAutobuy(bNeedAutoBuy);
-        if (bNewBuy)
+        if (checkAutobuy(bNeedAutoBuy))
         {
             onAutoBuyItems();
         }
     }
 
     // 检查并自动购买
-    public bool checkAutobuy(bool cancelAutoBuy = false)
+    public bool checkAutobuy(bool needAutoBuy = false)
     {
         bool ret = false;
         ulong myDBID = KBEngineApp.app.player().playerDBID;
@@ -509,7 +507,7 @@ public class ChatFriendManager : MonoBehaviour
         }
 
         // 大厅换房不能自动购买
-        if (ret && cancelAutoBuy)
+        if (ret && needAutoBuy)
         {
             uint price = getAutobuyMoney();
             ulong myMoney = (ulong)KBEngineApp.app.player().getDefinedPropterty("money");
@@ -526,10 +524,10 @@ public class ChatFriendManager : MonoBehaviour
 
     private object getItemInfo(uint itemType, uint itemID)
     {
-        Dictionary<int, object> dicT = TableDataManager.instance.getTableData("ItemDataTable");
-        if (dicT.ContainsKey((int)itemID))
+        Dictionary<int, object> itemTable = TableDataManager.instance.getTableData("ItemDataTable");
+        if (itemTable.ContainsKey((int)itemID))
         {
-            return dicT[(int)itemID];
+            return itemTable[(int)itemID];
         }
         return null;
     }
@@ -554,10 +552,10 @@ public class ChatFriendManager : MonoBehaviour
                 }
                 uint type = 0;
                 uint id = uint.Parse(ar[i]);
-                object o = getItemInfo(type, id);
-                if (o != null)
+                object itemData = getItemInfo(type, id);
+                if (itemData != null)
                 {
-                    ItemDataInfo info = (ItemDataInfo)o;
+                    ItemDataInfo info = (ItemDataInfo)itemData;
                     ret += info.itemPrice;
                     ++iItemCount;
                 }
