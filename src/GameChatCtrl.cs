@@ -147,10 +147,10 @@ public class GameChatCtrl : ChatCtrlBase
     void recoveryItem(ChatContentItem item)
     {
         item.gameObject.SetActive(false);
-        // allHide is true while any line is still active; the background is hidden only when none
+        // anyShown is true while any line is still active; the background is hidden only when none
         // are.
-        bool allHide = curItemList.Any((ChatContentItem a) => { return a.gameObject.activeInHierarchy; });
-        if (!allHide)
+        bool anyShown = curItemList.Any((ChatContentItem a) => { return a.gameObject.activeInHierarchy; });
+        if (!anyShown)
         {
             chatBackground.enabled = false;
         }
