@@ -139,19 +139,19 @@ public class FriendChatCtrl : ChatCtrlBase
     {
         clearChatInfo();
         var friends = ChatFriendManager.instance.getFriendInfo();
-        foreach (var firendVar in friends)
+        foreach (var friend in friends)
         {
-            if (firendVar.friendID == friendID)
+            if (friend.friendID == friendID)
             {
-                titleTxt.text = LocalUtil.getText("Firend.Chating", firendVar.name);
+                titleTxt.text = LocalUtil.getText("Firend.Chating", friend.name);
                 break;
             }
         }
         reviewHistory();
         int inputType = ChatFriendManager.instance.getInputTypeP2P(friendID);
         // An input type of 0 means voice is off; a mismatch with bInputVoice flips the input mode.
-        bool text = inputType == 0 ? false : true;
-        if (text != bInputVoice)
+        bool inputVoice = inputType == 0 ? false : true;
+        if (inputVoice != bInputVoice)
         {
             onBtnInputChange();
         }
