@@ -186,7 +186,7 @@ public class TaskInfoMgr : MonoBehaviour
         foreach (uint date in sortData)
         {
             // Each task is taken once, so tasks sharing a date all stay, in the order received.
-            int idx = allDailyTask.FindIndex(id => id.taskDate == date);
+            int idx = allDailyTask.FindIndex(task => task.taskDate == date);
             dailyTaskList.Add(allDailyTask[idx]);
             allDailyTask.RemoveAt(idx);
         }
@@ -287,14 +287,14 @@ public class TaskInfoMgr : MonoBehaviour
     /// </summary>
     public int getDiamondIncrease(int taskID)
     {
-        int costNum = 0;
-        Dictionary<int, object> starDataInfo = TableDataManager.instance.getTableData("DailyTaskTable");
-        if (starDataInfo.ContainsKey(taskID))
+        int diamond = 0;
+        Dictionary<int, object> taskTable = TableDataManager.instance.getTableData("DailyTaskTable");
+        if (taskTable.ContainsKey(taskID))
         {
             object value;
-            starDataInfo.TryGetValue(taskID, out value);
-            costNum = ((DailyTaskDataInfo)value).diamond;
+            taskTable.TryGetValue(taskID, out value);
+            diamond = ((DailyTaskDataInfo)value).diamond;
         }
-        return costNum;
+        return diamond;
     }
 }
