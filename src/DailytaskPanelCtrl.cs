@@ -110,9 +110,9 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 			}
 			uint taskKey = temptaskKey;
 
-			DailyTaskData taskInfo = myTaskList.Find( delegate( DailyTaskData id)
+			DailyTaskData taskInfo = myTaskList.Find( delegate( DailyTaskData task)
 			                                         {
-				return id.taskDate == taskKey;
+				return task.taskDate == taskKey;
 			});
 
 			Transform itemTran =  taskItemBGObj.transform.GetChild( objIndex);
@@ -254,7 +254,7 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 
 			for ( int i = taskItemBGObj.transform.childCount; i < taskNum; i++)
 			{
-				GameObject newItemObj = (GameObject)GameObject.Instantiate( taskItemPerfab);
+				GameObject newItemObj = GameObject.Instantiate( taskItemPerfab);
 				newItemObj.transform.SetParent( taskItemBGObj.transform);
 				newItemObj.transform.name = taskItemPerfab.name + i.ToString();
 				newItemObj.transform.localScale = Vector3.one;
@@ -327,8 +327,7 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 	public void onBtnTaskChange( uint taskKey)
 	{
 		// 刷新机会是否达到限定值
-		bool activeChange = getChangeFlag();
-		if ( activeChange)
+		if ( getChangeFlag())
 		{
 			Event.fireIn( "requestChangeDailyQuest", new object[]{ taskKey});
 		}
@@ -342,9 +341,9 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 	public void onTaskReward( uint taskKey)
 	{
 		List<DailyTaskData> myTaskList = TaskInfoMgr.Instance.getDailyTask();
-		DailyTaskData taskData = myTaskList.Find( delegate( DailyTaskData id)
+		DailyTaskData taskData = myTaskList.Find( delegate( DailyTaskData task)
 		                                         {
-			return id.taskDate == taskKey;
+			return task.taskDate == taskKey;
 		});
 		
 		int taskId = taskData.taskID;
@@ -373,8 +372,8 @@ public class DailytaskPanelCtrl : MonoBehaviour {
 		
 		Vector2 startPos = getStartUIPos( childIndex);
 
-		int animGold = TaskInfoMgr.Instance.getDiamondIncrease( taskId);
-		MoneyAnimMgr.Instance.setAnimData( startPos, getDiamondUIPos(), ( uint)animGold, 0);
+		int animDiamond = TaskInfoMgr.Instance.getDiamondIncrease( taskId);
+		MoneyAnimMgr.Instance.setAnimData( startPos, getDiamondUIPos(), ( uint)animDiamond, 0);
 
 		MoneyAnimMgr.Instance.setFInishCallback( () => {
 			onCallbackRewardFinish();

@@ -139,7 +139,7 @@ public class DailytaskTipsPanelCtrl : MonoBehaviour {
 			
 			for ( int i = taskItemBGObj.transform.childCount; i < taskNum; i++)
 			{
-				GameObject newItemObj = (GameObject)GameObject.Instantiate( taskItemPerfab);
+				GameObject newItemObj = GameObject.Instantiate( taskItemPerfab);
 				newItemObj.transform.SetParent( taskItemBGObj.transform);
 				newItemObj.transform.name = taskItemPerfab.name + i.ToString();
 				newItemObj.transform.localScale = new Vector3( 1f,1f,1f);
