@@ -107,22 +107,22 @@ public class PlayerInfoMgr : MonoBehaviour
 
         Dictionary<int, RankInfo> filter = new Dictionary<int, RankInfo>();
         List<int> keyList = new List<int>();
-        string[] list = data.Split(';');
-        for (int i = 0; i < list.Length; i++)
+        string[] records = data.Split(';');
+        for (int i = 0; i < records.Length; i++)
         {
-            if (list[i].Length == 0)
+            if (records[i].Length == 0)
             {
                 continue;
             }
-            string[] info = list[i].Split(':');
+            string[] fields = records[i].Split(':');
             RankInfo rank = new RankInfo();
-            rank.order = int.Parse(info[0]);
-            rank.dbid = UInt64.Parse(info[1]);
-            rank.score = int.Parse(info[2]);
-            rank.level = int.Parse(info[3]);
-            rank.name = info[4];
+            rank.order = int.Parse(fields[0]);
+            rank.dbid = UInt64.Parse(fields[1]);
+            rank.score = int.Parse(fields[2]);
+            rank.level = int.Parse(fields[3]);
+            rank.name = fields[4];
             // trunNum is the rank change. Example: previous order 5 and current order 3 give 2.
-            rank.trunNum = int.Parse(info[5]) - rank.order;
+            rank.trunNum = int.Parse(fields[5]) - rank.order;
 
             if (rType == RankType.RankType_Person)
             {

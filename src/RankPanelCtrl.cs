@@ -331,15 +331,15 @@ public class RankPanelCtrl : MonoBehaviour
 		RectTransform contentRect = scrollList.transform.parent.transform as RectTransform;
         Vector2 cellPos = scrollList.cellPositionFromIndex(selfIndex);
         Vector2 anchoredPos = scrollList.Transform.GetComponent<RectTransform>().anchoredPosition;
-        float fs = (anchoredPos.y+cellPos.y);
+        float selfCellY = (anchoredPos.y+cellPos.y);
 		// An index past the end of the list also counts as above, so ranks outside the list stay
 		// pinned at the top.
-		if (fs < rankItemSize.y || selfIndex >= scrollList.cellsCount)
+		if (selfCellY < rankItemSize.y || selfIndex >= scrollList.cellsCount)
         {
 			//在上面
 			pSelf.Set(0,1,0);
 			bSelfActive = true;
-		}else if(fs > contentRect.rect.height){
+		}else if(selfCellY > contentRect.rect.height){
 			//在下面
 			pSelf.Set(0,contentRect.rect.height-rankItemSize.y-1,0);
 			bSelfActive = true;
