@@ -378,7 +378,7 @@ public class ChatCtrlBase : MonoBehaviour
             }
             item.transform.SetAsFirstSibling();
             item.updateInfo((chatDataInfo)info);
-            curItemList.Add((ChatContentItem)item);
+            curItemList.Add(item);
             endIdx++;
             taskCount--;
 
