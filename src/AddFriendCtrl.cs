@@ -56,10 +56,10 @@ public class AddFriendCtrl : MonoBehaviour {
                     LocalUtil.getText("Firend.CantAddSelf"));
                 return;
             }
-            List<friendDataInfo> list= ChatFriendManager.instance.getFriendInfo();
+            List<friendDataInfo> friends= ChatFriendManager.instance.getFriendInfo();
             // A player already listed, whether a friend or a pending request, only gets a message.
             // The panel stays open.
-            foreach (friendDataInfo info in list)
+            foreach (friendDataInfo info in friends)
             {
                 if (info.friendID == dbid)
                 {

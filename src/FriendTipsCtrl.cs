@@ -83,8 +83,8 @@ public class FriendTipsCtrl : MonoBehaviour
 
     public void onBtnFriendPanel()
     {
-        RoomInfoPanelCtrl ctrl = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
-        bool inviteFriend = (ctrl != null && ctrl.gameObject.activeInHierarchy);
+        RoomInfoPanelCtrl roomInfoPanel = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
+        bool inviteFriend = (roomInfoPanel != null && roomInfoPanel.gameObject.activeInHierarchy);
         loadFriendPanel( inviteFriend );
     }
 
