@@ -502,8 +502,8 @@ public class ChatFriendManager : MonoBehaviour
         string autobuy = PlayerPrefs.GetString(keyWord_autobuy + myDBID.ToString());
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
-            ret = bool.Parse(ar[0]);
+            string[] fields = autobuy.Split(':');
+            ret = bool.Parse(fields[0]);
         }
 
         // 大厅换房不能自动购买
@@ -541,17 +541,17 @@ public class ChatFriendManager : MonoBehaviour
         uint ret = 0;
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
+            string[] fields = autobuy.Split(':');
             // Items begin at field 2 and are summed only up to the number of current slots.
             // Unknown IDs add nothing. An ID of 0 is also looked up in the item table.
-            for (int i = 2; i < ar.Length; i++)
+            for (int i = 2; i < fields.Length; i++)
             {
                 if (iItemCount >= gameUseItems.Count)
                 {
                     break;
                 }
                 uint type = 0;
-                uint id = uint.Parse(ar[i]);
+                uint id = uint.Parse(fields[i]);
                 object itemData = getItemInfo(type, id);
                 if (itemData != null)
                 {
@@ -577,10 +577,10 @@ public class ChatFriendManager : MonoBehaviour
         int money = 0;
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
-            if (ar.Length > 1)
+            string[] fields = autobuy.Split(':');
+            if (fields.Length > 1)
             {
-                money = int.Parse(ar[1]);
+                money = int.Parse(fields[1]);
             }
         }
 
@@ -616,26 +616,26 @@ public class ChatFriendManager : MonoBehaviour
 
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
+            string[] fields = autobuy.Split(':');
             // At least six fields are needed, because the buy request always sends fields 2 to 5.
-            if (ar.Length >= 6)
+            if (fields.Length >= 6)
             {
-                Dictionary<uint, uint> dic = gameUseItems;
+                Dictionary<uint, uint> items = gameUseItems;
                 bool bBuyItem = false;
 
-                for (uint i = 0; i < dic.Count; i++)
+                for (uint i = 0; i < items.Count; i++)
                 {
                     uint uValue;
                     // Skips slots whose saved item is 0 or cannot be parsed. A slot needs buying
                     // when its current item differs from the saved one.
-                    if (!uint.TryParse(ar[i + 2], out uValue) || uValue == 0)
+                    if (!uint.TryParse(fields[i + 2], out uValue) || uValue == 0)
                     {
                         continue;
                     }
 
-                    if (dic.ContainsKey(i) && dic[i] == uValue)
+                    if (items.ContainsKey(i) && items[i] == uValue)
                     {
-                        ar[i + 2] = "0";
+                        fields[i + 2] = "0";
                     }
                     else
                     {
@@ -647,7 +647,7 @@ public class ChatFriendManager : MonoBehaviour
                 {
                     // Sends the four saved item fields as they are, including slots that already
                     // hold their item.
-                    string szParam = string.Format("{0}:{1}:{2}:{3}", ar[2], ar[3], ar[4], ar[5]);
+                    string szParam = string.Format("{0}:{1}:{2}:{3}", fields[2], fields[3], fields[4], fields[5]);
                     KBEngine.Event.fireIn("buyItemForAuto", szParam);
                 }
             }
@@ -655,7 +655,7 @@ public class ChatFriendManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Does the same comparison as onAutoBuyItems without buying. The writes to ar only change the
+    /// Does the same comparison as onAutoBuyItems without buying. The writes to fields only change the
     /// local copy.
     /// </summary>
     private bool checkNeedAutoBuy()
@@ -668,25 +668,25 @@ public class ChatFriendManager : MonoBehaviour
             return false;
         }
 
-        string[] ar = autobuy.Split(':');
-        if (ar.Length < 6)
+        string[] fields = autobuy.Split(':');
+        if (fields.Length < 6)
         {
             return false;
         }
 
-        Dictionary<uint, uint> dic = gameUseItems;
+        Dictionary<uint, uint> items = gameUseItems;
         bool bBuyItem = false;
-        for (uint i = 0; i < dic.Count; i++)
+        for (uint i = 0; i < items.Count; i++)
         {
             uint uValue;
-            if (!uint.TryParse(ar[i + 2], out uValue) || uValue == 0)
+            if (!uint.TryParse(fields[i + 2], out uValue) || uValue == 0)
             {
                 continue;
             }
 
-            if (dic.ContainsKey(i) && dic[i] == uValue)
+            if (items.ContainsKey(i) && items[i] == uValue)
             {
-                ar[i + 2] = "0";
+                fields[i + 2] = "0";
             }
             else
             {
@@ -770,8 +770,8 @@ public class ChatFriendManager : MonoBehaviour
                 string autobuy = PlayerPrefs.GetString(keyWord_autobuy + myDBID.ToString());
                 if (autobuy.Length > 0)
                 {
-                    string[] ar = autobuy.Split(':');
-                    bool bEnable = bool.Parse(ar[0]);
+                    string[] fields = autobuy.Split(':');
+                    bool bEnable = bool.Parse(fields[0]);
                     setAutobuyEnable(bEnable);
                 }
             }
