@@ -270,14 +270,14 @@ public class TaskInfoMgr : MonoBehaviour
         // example, 2 payouts already taken reads row 3. A missing row gives 0. The count is
         // re-read, since a daily-task update resets the stored one.
         int curRewardTimes = getStarReward() + 1;
-        Dictionary<int, object> starDataInfo = TableDataManager.instance.getTableData("StarRewardTable");
-        if (!starDataInfo.ContainsKey(curRewardTimes))
+        Dictionary<int, object> starTable = TableDataManager.instance.getTableData("StarRewardTable");
+        if (!starTable.ContainsKey(curRewardTimes))
         {
             return 0;
         }
 
         object value;
-        starDataInfo.TryGetValue(curRewardTimes, out value);
+        starTable.TryGetValue(curRewardTimes, out value);
         StarRewardDataInfo starResult = (StarRewardDataInfo)value;
         return starResult.rewardNum;
     }
