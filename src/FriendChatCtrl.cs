@@ -59,8 +59,8 @@ public class FriendChatCtrl : ChatCtrlBase
             return;
         }
         // Own messages are stored under the friend's ID, so both sides share one history list.
-        ulong sendPlayerId = ChatFriendManager.instance.isSelf(sendDBID) ? friendID : sendDBID;
-        ChatFriendManager.instance.addP2PMsg(sendPlayerId, chatType, sendID, sendDBID, sender, content, audioStr, false);
+        ulong keyID = ChatFriendManager.instance.isSelf(sendDBID) ? friendID : sendDBID;
+        ChatFriendManager.instance.addP2PMsg(keyID, chatType, sendID, sendDBID, sender, content, audioStr, false);
         // Unviewed entries are removed by sendDBID, which is self for echoed own messages.
         ChatFriendManager.instance.removeUnviewMsg(chatType, sendDBID);
         tryUpdateContent();
