@@ -106,10 +106,10 @@ public class ChatFriendManager : MonoBehaviour
             Entity player = KBEngineApp.app.player();
             if (player != null)
             {
-                object obj = player.getDefinedPropterty("showid");
-                if (obj != null)
+                object showid = player.getDefinedPropterty("showid");
+                if (showid != null)
                 {
-                    myShowID = (ulong)obj;
+                    myShowID = (ulong)showid;
                 }
             }
         }
@@ -321,12 +321,11 @@ public class ChatFriendManager : MonoBehaviour
     private void checkFriendChat()
     {
         List<ulong> needRemoveList = new List<ulong>();
-        foreach (KeyValuePair<ulong, List<chatDataInfo>> info in chatP2PList)
+        foreach (KeyValuePair<ulong, List<chatDataInfo>> pair in chatP2PList)
         {
-            bool has = friendInfoList.Exists(id => info.Key == id.friendID);
-            if (!has)
+            if (!friendInfoList.Exists(friend => pair.Key == friend.friendID))
             {
-                needRemoveList.Add(info.Key);
+                needRemoveList.Add(pair.Key);
             }
         }
         foreach (ulong dbid in needRemoveList)
@@ -460,7 +459,7 @@ public class ChatFriendManager : MonoBehaviour
             if (friendInfoList[i].friendID == DBID)
             {
                 friendDataInfo info = friendInfoList[i];
-                info.state = (EnumFriendState)(int)state;
+                info.state = (EnumFriendState)state;
                 friendInfoList[i] = info;
                 break;
             }
@@ -487,15 +486,14 @@ public class ChatFriendManager : MonoBehaviour
     {
         updateGameUseItems();
         bool bNeedAutoBuy = checkNeedAutoBuy();
-        bool bNewBuy = checkAutobuy(bNeedAutoBuy);
-        if (bNewBuy)
+        if (checkAutobuy(bNeedAutoBuy))
         {
             onAutoBuyItems();
         }
     }
 
     // 检查并自动购买
-    public bool checkAutobuy(bool cancelAutoBuy = false)
+    public bool checkAutobuy(bool needAutoBuy = false)
     {
         bool ret = false;
         ulong myDBID = KBEngineApp.app.player().playerDBID;
@@ -504,12 +502,12 @@ public class ChatFriendManager : MonoBehaviour
         string autobuy = PlayerPrefs.GetString(keyWord_autobuy + myDBID.ToString());
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
-            ret = bool.Parse(ar[0]);
+            string[] fields = autobuy.Split(':');
+            ret = bool.Parse(fields[0]);
         }
 
         // 大厅换房不能自动购买
-        if (ret && cancelAutoBuy)
+        if (ret && needAutoBuy)
         {
             uint price = getAutobuyMoney();
             ulong myMoney = (ulong)KBEngineApp.app.player().getDefinedPropterty("money");
@@ -526,10 +524,10 @@ public class ChatFriendManager : MonoBehaviour
 
     private object getItemInfo(uint itemType, uint itemID)
     {
-        Dictionary<int, object> dicT = TableDataManager.instance.getTableData("ItemDataTable");
-        if (dicT.ContainsKey((int)itemID))
+        Dictionary<int, object> itemTable = TableDataManager.instance.getTableData("ItemDataTable");
+        if (itemTable.ContainsKey((int)itemID))
         {
-            return dicT[(int)itemID];
+            return itemTable[(int)itemID];
         }
         return null;
     }
@@ -543,21 +541,21 @@ public class ChatFriendManager : MonoBehaviour
         uint ret = 0;
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
+            string[] fields = autobuy.Split(':');
             // Items begin at field 2 and are summed only up to the number of current slots.
             // Unknown IDs add nothing. An ID of 0 is also looked up in the item table.
-            for (int i = 2; i < ar.Length; i++)
+            for (int i = 2; i < fields.Length; i++)
             {
                 if (iItemCount >= gameUseItems.Count)
                 {
                     break;
                 }
                 uint type = 0;
-                uint id = uint.Parse(ar[i]);
-                object o = getItemInfo(type, id);
-                if (o != null)
+                uint id = uint.Parse(fields[i]);
+                object itemData = getItemInfo(type, id);
+                if (itemData != null)
                 {
-                    ItemDataInfo info = (ItemDataInfo)o;
+                    ItemDataInfo info = (ItemDataInfo)itemData;
                     ret += info.itemPrice;
                     ++iItemCount;
                 }
@@ -579,10 +577,10 @@ public class ChatFriendManager : MonoBehaviour
         int money = 0;
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
-            if (ar.Length > 1)
+            string[] fields = autobuy.Split(':');
+            if (fields.Length > 1)
             {
-                money = int.Parse(ar[1]);
+                money = int.Parse(fields[1]);
             }
         }
 
@@ -618,26 +616,26 @@ public class ChatFriendManager : MonoBehaviour
 
         if (autobuy.Length > 0)
         {
-            string[] ar = autobuy.Split(':');
+            string[] fields = autobuy.Split(':');
             // At least six fields are needed, because the buy request always sends fields 2 to 5.
-            if (ar.Length >= 6)
+            if (fields.Length >= 6)
             {
-                Dictionary<uint, uint> dic = gameUseItems;
+                Dictionary<uint, uint> items = gameUseItems;
                 bool bBuyItem = false;
 
-                for (uint i = 0; i < dic.Count; i++)
+                for (uint i = 0; i < items.Count; i++)
                 {
                     uint uValue;
                     // Skips slots whose saved item is 0 or cannot be parsed. A slot needs buying
                     // when its current item differs from the saved one.
-                    if (!uint.TryParse(ar[i + 2], out uValue) || uValue == 0)
+                    if (!uint.TryParse(fields[i + 2], out uValue) || uValue == 0)
                     {
                         continue;
                     }
 
-                    if (dic.ContainsKey(i) && dic[i] == uValue)
+                    if (items.ContainsKey(i) && items[i] == uValue)
                     {
-                        ar[i + 2] = "0";
+                        fields[i + 2] = "0";
                     }
                     else
                     {
@@ -649,7 +647,7 @@ public class ChatFriendManager : MonoBehaviour
                 {
                     // Sends the four saved item fields as they are, including slots that already
                     // hold their item.
-                    string szParam = string.Format("{0}:{1}:{2}:{3}", ar[2], ar[3], ar[4], ar[5]);
+                    string szParam = string.Format("{0}:{1}:{2}:{3}", fields[2], fields[3], fields[4], fields[5]);
                     KBEngine.Event.fireIn("buyItemForAuto", szParam);
                 }
             }
@@ -657,7 +655,7 @@ public class ChatFriendManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Does the same comparison as onAutoBuyItems without buying. The writes to ar only change the
+    /// Does the same comparison as onAutoBuyItems without buying. The writes to fields only change the
     /// local copy.
     /// </summary>
     private bool checkNeedAutoBuy()
@@ -670,25 +668,25 @@ public class ChatFriendManager : MonoBehaviour
             return false;
         }
 
-        string[] ar = autobuy.Split(':');
-        if (ar.Length < 6)
+        string[] fields = autobuy.Split(':');
+        if (fields.Length < 6)
         {
             return false;
         }
 
-        Dictionary<uint, uint> dic = gameUseItems;
+        Dictionary<uint, uint> items = gameUseItems;
         bool bBuyItem = false;
-        for (uint i = 0; i < dic.Count; i++)
+        for (uint i = 0; i < items.Count; i++)
         {
             uint uValue;
-            if (!uint.TryParse(ar[i + 2], out uValue) || uValue == 0)
+            if (!uint.TryParse(fields[i + 2], out uValue) || uValue == 0)
             {
                 continue;
             }
 
-            if (dic.ContainsKey(i) && dic[i] == uValue)
+            if (items.ContainsKey(i) && items[i] == uValue)
             {
-                ar[i + 2] = "0";
+                fields[i + 2] = "0";
             }
             else
             {
@@ -772,8 +770,8 @@ public class ChatFriendManager : MonoBehaviour
                 string autobuy = PlayerPrefs.GetString(keyWord_autobuy + myDBID.ToString());
                 if (autobuy.Length > 0)
                 {
-                    string[] ar = autobuy.Split(':');
-                    bool bEnable = bool.Parse(ar[0]);
+                    string[] fields = autobuy.Split(':');
+                    bool bEnable = bool.Parse(fields[0]);
                     setAutobuyEnable(bEnable);
                 }
             }

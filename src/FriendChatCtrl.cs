@@ -59,8 +59,8 @@ public class FriendChatCtrl : ChatCtrlBase
             return;
         }
         // Own messages are stored under the friend's ID, so both sides share one history list.
-        ulong sendPlayerId = ChatFriendManager.instance.isSelf(sendDBID) ? friendID : sendDBID;
-        ChatFriendManager.instance.addP2PMsg(sendPlayerId, chatType, sendID, sendDBID, sender, content, audioStr, false);
+        ulong keyID = ChatFriendManager.instance.isSelf(sendDBID) ? friendID : sendDBID;
+        ChatFriendManager.instance.addP2PMsg(keyID, chatType, sendID, sendDBID, sender, content, audioStr, false);
         // Unviewed entries are removed by sendDBID, which is self for echoed own messages.
         ChatFriendManager.instance.removeUnviewMsg(chatType, sendDBID);
         tryUpdateContent();
@@ -139,19 +139,19 @@ public class FriendChatCtrl : ChatCtrlBase
     {
         clearChatInfo();
         var friends = ChatFriendManager.instance.getFriendInfo();
-        foreach (var firendVar in friends)
+        foreach (var friend in friends)
         {
-            if (firendVar.friendID == friendID)
+            if (friend.friendID == friendID)
             {
-                titleTxt.text = LocalUtil.getText("Firend.Chating", firendVar.name);
+                titleTxt.text = LocalUtil.getText("Firend.Chating", friend.name);
                 break;
             }
         }
         reviewHistory();
         int inputType = ChatFriendManager.instance.getInputTypeP2P(friendID);
         // An input type of 0 means voice is off; a mismatch with bInputVoice flips the input mode.
-        bool text = inputType == 0 ? false : true;
-        if (text != bInputVoice)
+        bool inputVoice = inputType == 0 ? false : true;
+        if (inputVoice != bInputVoice)
         {
             onBtnInputChange();
         }

@@ -91,10 +91,10 @@ public class FriendPanelCtrl : MonoBehaviour
 		nameText = TransformUtil.findChild<Text>(titleTrans, "bg_name/txt_player_name");
 		TransformUtil.findChild<Button>(base.transform, "bt_add_friend").onClick.AddListener((UnityEngine.Events.UnityAction)delegate
 		{
-			AddFriendCtrl panelInTip = UIManager.instance.getPanelInTip<AddFriendCtrl>();
-			if (panelInTip != null)
+			AddFriendCtrl addFriendPanel = UIManager.instance.getPanelInTip<AddFriendCtrl>();
+			if (addFriendPanel != null)
 			{
-				panelInTip.gameObject.SetActive(true);
+				addFriendPanel.gameObject.SetActive(true);
 			}
 			else
 			{
@@ -137,8 +137,8 @@ public class FriendPanelCtrl : MonoBehaviour
 		}
 		updateScore();
 		inviteFriendGame = false;
-		RoomInfoPanelCtrl panelInBase = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
-		if (panelInBase != null && panelInBase.enableInviteFriend())
+		RoomInfoPanelCtrl roomInfoPanel = UIManager.instance.getPanelInBase<RoomInfoPanelCtrl>();
+		if (roomInfoPanel != null && roomInfoPanel.enableInviteFriend())
 		{
 			inviteFriendGame = true;
 		}
@@ -183,7 +183,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		}
 		// Hands the refresh to the tips panel of the current game state so its marks match what
 		// was just seen here.
-		if ((bool)friendTipsCtrl)
+		if (friendTipsCtrl)
 		{
 			friendTipsCtrl.onRefresFriendInfoList();
 		}
@@ -202,8 +202,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		{
 			// Entities of class "Player" keep their name in "name"; any other class uses "nameC".
 			string propertyName = ((!(entity.className == "Player")) ? "nameC" : "name");
-			string text = (string)entity.getDefinedPropterty(propertyName);
-			nameText.text = text;
+			nameText.text = (string)entity.getDefinedPropterty(propertyName);
 		}
 	}
 
@@ -211,29 +210,29 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		if (KBEngineApp.app.player() != null)
 		{
-			int num = 0;
-			object definedPropterty = KBEngineApp.app.player().getDefinedPropterty("score");
+			int score = 0;
+			object scoreValue = KBEngineApp.app.player().getDefinedPropterty("score");
 			// Falls back to "playerScore", which holds a uint and is unboxed as uint before the
 			// cast to int; "score" is unboxed directly as int.
-			if (definedPropterty == null)
+			if (scoreValue == null)
 			{
-				definedPropterty = KBEngineApp.app.player().getDefinedPropterty("playerScore");
-				if (definedPropterty == null)
+				scoreValue = KBEngineApp.app.player().getDefinedPropterty("playerScore");
+				if (scoreValue == null)
 				{
 					return;
 				}
-				num = (int)(uint)definedPropterty;
+				score = (int)(uint)scoreValue;
 			}
 			else
 			{
-				num = (int)definedPropterty;
+				score = (int)scoreValue;
 			}
 			// The icon is loaded only when the score changes, avoiding a reload each time the
 			// panel opens.
-			if (num != backupScore)
+			if (score != backupScore)
 			{
-				backupScore = num;
-				ResourceHelper.instance.getScoreIcon(num, delegate(Sprite sprite)
+				backupScore = score;
+				ResourceHelper.instance.getScoreIcon(score, delegate(Sprite sprite)
 				{
 					scoreImage.sprite = sprite;
 				});
@@ -243,14 +242,13 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void updateChatPanel()
 	{
-		if ((bool)friendChatCtrl)
+		if (friendChatCtrl)
 		{
 			ulong chatPlayer = friendChatCtrl.friendID;
 			List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
 			// Closes the chat when its partner is no longer in the friend data, for example after
 			// being deleted.
-			bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == chatPlayer);
-			if (!flag)
+			if (!friendInfo.Exists((friendDataInfo friend) => friend.friendID == chatPlayer))
 			{
 				friendChatCtrl.gameObject.SetActive(false);
 			}
@@ -261,7 +259,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		if (!item)
 		{
-			if ((bool)friendChatCtrl)
+			if (friendChatCtrl)
 			{
 				friendChatCtrl.gameObject.SetActive(false);
 			}
@@ -275,11 +273,11 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void setCurSelectedItem(FriendInfoItem item)
 	{
-		if ((bool)curSelectedItem)
+		if (curSelectedItem)
 		{
 			curSelectedItem.deselected();
 		}
-		if ((bool)item)
+		if (item)
 		{
 			item.selected();
 		}
@@ -296,14 +294,14 @@ public class FriendPanelCtrl : MonoBehaviour
 			cacheFriendInviteItemQueue.Enqueue(a);
 		});
 		curFriendInviteItemList.Clear();
-		List<friendDataInfo> list = (from a in ChatFriendManager.instance.getFriendInfo()
+		List<friendDataInfo> inviteList = (from a in ChatFriendManager.instance.getFriendInfo()
 			where a.isApply
 			orderby a.applyTime descending
 			select a).ToList();
-		int inviteCount = list.Count;
+		int inviteCount = inviteList.Count;
 		if (inviteCount > 0)
 		{
-			if ((bool)inviteTitleGO)
+			if (inviteTitleGO)
 			{
 				inviteTitleGO.SetActive(true);
 				updateInviteCount(inviteCount);
@@ -321,9 +319,9 @@ public class FriendPanelCtrl : MonoBehaviour
 					updateInviteCount(inviteCount);
 				});
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < inviteList.Count; i++)
 			{
-				friendDataInfo info = list[i];
+				friendDataInfo info = inviteList[i];
 				// Pooled rows are set up at once, new ones only when their load finishes, so rows
 				// loaded late may end up after pooled ones.
 				if (cacheFriendInviteItemQueue.Count > 0)
@@ -338,27 +336,27 @@ public class FriendPanelCtrl : MonoBehaviour
 				{
 					ResourceLoader.loadUIResource("friend_inviteitem", delegate(GameObject go)
 					{
-						FriendInviteItem friendInviteItem2 = go.AddComponent<FriendInviteItem>();
-						friendInviteItem2.transform.SetParent(inviteParent);
-						friendInviteItem2.transform.SetAsLastSibling();
-						friendInviteItem2.transform.localScale = Vector3.one;
-						updateFriendInviteItem(friendInviteItem2, info);
+						FriendInviteItem newInviteItem = go.AddComponent<FriendInviteItem>();
+						newInviteItem.transform.SetParent(inviteParent);
+						newInviteItem.transform.SetAsLastSibling();
+						newInviteItem.transform.localScale = Vector3.one;
+						updateFriendInviteItem(newInviteItem, info);
 						// Handlers are attached only when a row is created; pooled rows keep them,
 						// so adding them on reuse would fire twice. 1 accepts and 0 refuses.
-						friendInviteItem2.agreeEvent += delegate(ulong id)
+						newInviteItem.agreeEvent += delegate(ulong id)
 						{
 							Event.fireIn("replyAddFriend", id, 1u);
 						};
-						friendInviteItem2.refuseEvent += delegate(ulong id)
+						newInviteItem.refuseEvent += delegate(ulong id)
 						{
 							Event.fireIn("replyAddFriend", id, 0u);
 						};
-						curFriendInviteItemList.Add(friendInviteItem2);
+						curFriendInviteItemList.Add(newInviteItem);
 					});
 				}
 			}
 		}
-		else if ((bool)inviteTitleGO)
+		else if (inviteTitleGO)
 		{
 			inviteTitleGO.SetActive(false);
 		}
@@ -380,7 +378,7 @@ public class FriendPanelCtrl : MonoBehaviour
 			where !a.isApply
 			select a).ToList();
 		int onlineCount = infoList.Count((friendDataInfo a) => a.state != EnumFriendState.EnumFriendState_off);
-		if ((bool)friendTitleGO)
+		if (friendTitleGO)
 		{
 			friendTitleGO.SetActive(true);
 			updateFriendCount(onlineCount, infoList.Count);
@@ -399,15 +397,15 @@ public class FriendPanelCtrl : MonoBehaviour
 		List<chatDataInfo> unviewMsg = ChatFriendManager.instance.getUnviewMsg(EnumChatType.EnumChatType_p2p);
 		// Each later sort is stable and becomes the main key: online first, then players with p2p
 		// history, then those with unread messages.
-		List<friendDataInfo> list = ChatFriendManager.instance.getFriendInfo()
+		List<friendDataInfo> sortedList = ChatFriendManager.instance.getFriendInfo()
 			.Where((friendDataInfo a) => !a.isApply)
 			.OrderByDescending((friendDataInfo a) => unviewMsg.Any((chatDataInfo b) => b.sendDBID == a.friendID))
 			.OrderByDescending((friendDataInfo a) => ChatFriendManager.instance.getP2PMsgPlayers().Any((ulong c) => c == a.friendID))
 			.OrderBy((friendDataInfo a) => a.state == EnumFriendState.EnumFriendState_off)
 			.ToList();
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < sortedList.Count; j++)
 		{
-			friendDataInfo info = list[j];
+			friendDataInfo info = sortedList[j];
 			if (cacheFriendInfoItemQueue.Count > 0)
 			{
 				FriendInfoItem friendInfoItem = cacheFriendInfoItemQueue.Dequeue();
@@ -420,28 +418,28 @@ public class FriendPanelCtrl : MonoBehaviour
 			{
 				ResourceLoader.loadUIResource("friend_infoitem", delegate(GameObject go)
 				{
-					FriendInfoItem friendInfoItem2 = go.AddComponent<FriendInfoItem>();
-					friendInfoItem2.transform.SetParent(friendParent);
-					friendInfoItem2.transform.SetAsLastSibling();
-					friendInfoItem2.transform.localScale = Vector3.one;
-					updateFriendInfoItem(friendInfoItem2, info);
-					friendInfoItem2.chatEvent += delegate(FriendInfoItem selectedItem)
+					FriendInfoItem newFriendItem = go.AddComponent<FriendInfoItem>();
+					newFriendItem.transform.SetParent(friendParent);
+					newFriendItem.transform.SetAsLastSibling();
+					newFriendItem.transform.localScale = Vector3.one;
+					updateFriendInfoItem(newFriendItem, info);
+					newFriendItem.chatEvent += delegate(FriendInfoItem selectedItem)
 					{
 						onFriendClick(selectedItem);
 					};
-					friendInfoItem2.deleteEvent += delegate(FriendInfoItem deleteItem)
+					newFriendItem.deleteEvent += delegate(FriendInfoItem deleteItem)
 					{
 						onBtnDelFriend(deleteItem);
 					};
-					friendInfoItem2.inviteEvent += delegate(ulong friendID)
+					newFriendItem.inviteEvent += delegate(ulong friendID)
 					{
 						onBtnInviteFriendGame(friendID);
 					};
-					friendInfoItem2.viewEvent += delegate(ulong friendID)
+					newFriendItem.viewEvent += delegate(ulong friendID)
 					{
 						onBtnViewFriend(friendID);
 					};
-					curFriendInfoItemList.Add(friendInfoItem2);
+					curFriendInfoItemList.Add(newFriendItem);
 				});
 			}
 		}
@@ -465,7 +463,7 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void updateFriendInviteItem(FriendInviteItem item, friendDataInfo info)
 	{
-		if (!(item == null))
+		if (item != null)
 		{
 			item.updateInfo(info.friendID, info.name, info.applyTime);
 		}
@@ -491,8 +489,7 @@ public class FriendPanelCtrl : MonoBehaviour
 		}
 		if (inviteFriendGame)
 		{
-			bool flag = info.state == EnumFriendState.EnumFriendState_hall && RoomInfoMgr.Instance.enableInvite(info.friendID);
-			if (flag)
+			if (info.state == EnumFriendState.EnumFriendState_hall && RoomInfoMgr.Instance.enableInvite(info.friendID))
 			{
 				item.showViewBtn();
 			}
@@ -518,70 +515,65 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		List<chatDataInfo> unviewMsg = ChatFriendManager.instance.getUnviewMsg(EnumChatType.EnumChatType_p2p);
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		List<ulong> list = new List<ulong>();
-		List<ulong> list2 = new List<ulong>();
+		List<ulong> sortedIDs = new List<ulong>();
+		List<ulong> laterIDs = new List<ulong>();
 		// Walks from the end so the newest unread message decides a sender's place, and each
 		// sender is added only once.
-		for (int num = unviewMsg.Count - 1; num >= 0; num--)
+		for (int i = unviewMsg.Count - 1; i >= 0; i--)
 		{
-			bool flag = list.Exists((ulong id) => id == unviewMsg[num].sendDBID);
-			if (flag)
+			if (sortedIDs.Exists((ulong id) => id == unviewMsg[i].sendDBID))
 			{
 				continue;
 			}
-			bool flag2 = friendInfo.Exists((friendDataInfo id) => id.friendID == unviewMsg[num].sendDBID && id.state != EnumFriendState.EnumFriendState_off);
-			if (flag2)
+			if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == unviewMsg[i].sendDBID && friend.state != EnumFriendState.EnumFriendState_off))
 			{
-				list.Add(unviewMsg[num].sendDBID);
+				sortedIDs.Add(unviewMsg[i].sendDBID);
 			}
 			else
 			{
-				list2.Add(unviewMsg[num].sendDBID);
+				laterIDs.Add(unviewMsg[i].sendDBID);
 			}
 		}
-		list.AddRange(list2);
-		list2.Clear();
+		sortedIDs.AddRange(laterIDs);
+		laterIDs.Clear();
 		List<ulong> p2PMsgPlayers = ChatFriendManager.instance.getP2PMsgPlayers();
-		foreach (ulong info in p2PMsgPlayers)
+		foreach (ulong playerID in p2PMsgPlayers)
 		{
-			bool flag3 = list.Exists((ulong id) => id == info);
-			if (flag3)
+			if (sortedIDs.Exists((ulong id) => id == playerID))
 			{
 				continue;
 			}
-			bool flag4 = friendInfo.Exists((friendDataInfo id) => id.friendID == info && !id.isApply && id.state != EnumFriendState.EnumFriendState_off);
-			if (flag4)
+			if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == playerID && !friend.isApply && friend.state != EnumFriendState.EnumFriendState_off))
 			{
-				list.Add(info);
+				sortedIDs.Add(playerID);
 			}
 			else
 			{
-				list2.Add(info);
+				laterIDs.Add(playerID);
 			}
 		}
-		list.AddRange(list2);
-		list2.Clear();
-		foreach (friendDataInfo info2 in friendInfo)
+		sortedIDs.AddRange(laterIDs);
+		laterIDs.Clear();
+		foreach (friendDataInfo friend in friendInfo)
 		{
-			if (!info2.isApply)
+			if (!friend.isApply)
 			{
-				bool flag5 = list.Exists((ulong id) => id == info2.friendID);
-				if (!flag5)
+				if (!sortedIDs.Exists((ulong id) => id == friend.friendID))
 				{
-					if (info2.state == EnumFriendState.EnumFriendState_off)
+					if (friend.state == EnumFriendState.EnumFriendState_off)
 					{
-						list2.Add(info2.friendID);
+						laterIDs.Add(friend.friendID);
 					}
 					else
 					{
-						list.Add(info2.friendID);
+						sortedIDs.Add(friend.friendID);
 					}
 				}
 			}
 		}
-		list.AddRange(list2);
-		list2.Clear();
-		return list;
+		sortedIDs.AddRange(laterIDs);
+		laterIDs.Clear();
+		return sortedIDs;
 	}
 
 	private IEnumerator onRefresFriendInfoListDelay()
@@ -627,7 +619,7 @@ public class FriendPanelCtrl : MonoBehaviour
 
 	private void hideChatPanel()
 	{
-		if ((bool)friendChatCtrl)
+		if (friendChatCtrl)
 		{
 			friendChatCtrl.gameObject.SetActive(false);
 		}
@@ -729,8 +721,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	public void onBtnViewFriend(ulong playerID)
 	{
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && id.state == EnumFriendState.EnumFriendState_Game);
-		if (flag)
+		if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == playerID && friend.state == EnumFriendState.EnumFriendState_Game))
 		{
 		}
 	}
@@ -738,8 +729,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	public void onBtnInviteFriendGame(ulong playerID)
 	{
 		List<friendDataInfo> friendInfo = ChatFriendManager.instance.getFriendInfo();
-		bool flag = friendInfo.Exists((friendDataInfo id) => id.friendID == playerID && id.state == EnumFriendState.EnumFriendState_hall);
-		if (flag)
+		if (friendInfo.Exists((friendDataInfo friend) => friend.friendID == playerID && friend.state == EnumFriendState.EnumFriendState_hall))
 		{
 			Event.fireIn("inviteFriendJoin", playerID);
 		}
@@ -749,7 +739,7 @@ public class FriendPanelCtrl : MonoBehaviour
 	{
 		FriendInfoItem friendInfoItem = curFriendInfoItemList.FirstOrDefault((FriendInfoItem a) => a.id == sendDBID);
 		// No mark on the selected row, because that chat is already open.
-		if ((bool)friendInfoItem && curSelectedItem != friendInfoItem)
+		if (friendInfoItem && curSelectedItem != friendInfoItem)
 		{
 			friendInfoItem.setHasUnreadMsg(true);
 		}
