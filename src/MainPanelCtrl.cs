@@ -35,7 +35,7 @@ public class MainPanelCtrl : MonoBehaviour
 	private GameObject vogueBGObj;
 
 	private BottomBtnType currentPanelType = BottomBtnType.BottomBtnType_main;
-	private GameObject[] bottomBtnList = new GameObject[7];
+	private GameObject[] bottomBtnList = new GameObject[(int)BottomBtnType.BottomBtnType_max];
 
 	private GameObject playerObj;
 	private GameObject diamondObj;
@@ -197,13 +197,13 @@ public class MainPanelCtrl : MonoBehaviour
 		bottomBtnList[(int)BottomBtnType.BottomBtnType_set] = bottomPanelObj.transform.FindChild("bt_set").gameObject;
 
 		// Only buttons from BottomBtnType_mail up to index 6 get a moveToPanel listener, so this
-		// assumes mail is the lowest enum value of the seven slots. The bound 7 must match the
-		// length of bottomBtnList. The copy into temp gives each lambda its own value instead of
-		// sharing the loop variable.
-		for (BottomBtnType i = BottomBtnType.BottomBtnType_mail; (int)i < 7; i = (BottomBtnType)((int)i + 1))
+		// assumes mail is the lowest enum value of the seven slots. The bound BottomBtnType_max must
+		// match the length of bottomBtnList. The copy into btnType gives each lambda its own value
+		// instead of sharing the loop variable.
+		for (BottomBtnType i = BottomBtnType.BottomBtnType_mail; i < BottomBtnType.BottomBtnType_max; i++)
 		{
-			BottomBtnType temp = i;
-			bottomBtnList[(int)i].GetComponent<Button>().onClick.AddListener(() => moveToPanel(temp));
+			BottomBtnType btnType = i;
+			bottomBtnList[(int)i].GetComponent<Button>().onClick.AddListener(() => moveToPanel(btnType));
 		}
 
 		diamondObj = topPanelObj.transform.FindChild("bar_diamond").gameObject;
@@ -321,7 +321,7 @@ public class MainPanelCtrl : MonoBehaviour
 		canvas.sortingLayerID = SortingLayer.NameToID("Default");
 		canvas.sortingOrder = 10;
 
-		Image sprite = vogueBGObj.AddComponent<Image>();
+		vogueBGObj.AddComponent<Image>();
 	}
 
 	/// <summary>
@@ -569,18 +569,18 @@ public class MainPanelCtrl : MonoBehaviour
 		// Exactly one chest image is active. Index 0 means stars are still missing, 1 means all
 		// three stars are lit and the reward can be claimed, and 2 means every reward is claimed.
 		// For example, starNum 3 with rewards left gives index 1.
-		int starIndex = 0;
+		int boxIndex = 0;
         if (starReward >= table.Count)
         {
-            starIndex = 2;
+            boxIndex = 2;
         }
         else if (starNum == starObjList.Length)
         {
-           starIndex = 1;
+           boxIndex = 1;
         }
 		for (int i = 0; i < boxObjList.Length; ++i)
 		{
-			boxObjList[i].SetActive(i == starIndex);
+			boxObjList[i].SetActive(i == boxIndex);
 		}
 
 		// 动画
@@ -686,9 +686,9 @@ public class MainPanelCtrl : MonoBehaviour
 
     void initScrollPanels()
 	{
-		GameObject obj = new GameObject("ScrollPanels");
-		obj.transform.SetParent(UIManager.instance.getBaseUIRoot());
-		scrollPanels = obj.AddComponent<ScrollPanels>();
+		GameObject scrollPanelsObj = new GameObject("ScrollPanels");
+		scrollPanelsObj.transform.SetParent(UIManager.instance.getBaseUIRoot());
+		scrollPanels = scrollPanelsObj.AddComponent<ScrollPanels>();
 		string[] panelNames = { "RankPanel", "HallPanel", "ShopPanel", "DailyTaskPanel"} ;
 		// Page 1 is the hall, matching BottomBtnType_main's position in scrollPanelList, so the
 		// screen opens on the hall.
@@ -810,16 +810,16 @@ public class MainPanelCtrl : MonoBehaviour
 		UInt32 level = (UInt32)player.getDefinedPropterty("level");
 		playerObj.transform.FindChild("txt_level").GetComponent<Text>().text  = level.ToString();
 		
-		float temp = 0;
+		float expValue = 0;
 		UInt32 exp = (UInt32)player.getDefinedPropterty("exp");
 		// getLevelExp returns 1 for a level with no table row, which avoids dividing by zero; the
 		// bar is then full as soon as exp is at least 1. The ratio is capped at 1, so exp 150
 		// against levelExp 100 still shows a full bar.
 		int levelExp = getLevelExp((int)level);
-		temp = (float)exp / levelExp;
-		if(temp >= 1)
-		    temp = 1;
-		playerExpSlider.value = temp;
+		expValue = (float)exp / levelExp;
+		if(expValue >= 1)
+		    expValue = 1;
+		playerExpSlider.value = expValue;
 	}
 
 	object getLevelObject(int level)
