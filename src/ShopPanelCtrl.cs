@@ -1270,22 +1270,22 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     void initShopCtrl()
     {
-        const uint rmbIndex = 0;
-        const uint diamondIndex = 1;
+        const uint tankIndex = 0;
+        const uint itemIndex = 1;
         const uint goldIndex = 2;
 
-        typeTabObj[rmbIndex] = transform.Find("bt_type_tank").gameObject;
-        typeTabObj[diamondIndex] = transform.Find("bt_type_item").gameObject;
+        typeTabObj[tankIndex] = transform.Find("bt_type_tank").gameObject;
+        typeTabObj[itemIndex] = transform.Find("bt_type_item").gameObject;
         typeTabObj[goldIndex] = transform.Find("bt_type_gold").gameObject;
 
         // setup the Tank comsume
-        typeTabObj[rmbIndex].GetComponent<Button>().onClick.AddListener(() =>
+        typeTabObj[tankIndex].GetComponent<Button>().onClick.AddListener(() =>
         {
             onBtnShopItem(ShopTabType.ShopTabType_tank);
         });
 
         // setup the Item comsume
-        typeTabObj[diamondIndex].GetComponent<Button>().onClick.AddListener(() =>
+        typeTabObj[itemIndex].GetComponent<Button>().onClick.AddListener(() =>
         {
             onBtnShopItem(ShopTabType.ShopTabType_item);
         });
@@ -1296,13 +1296,13 @@ public class ShopPanelCtrl : MonoBehaviour
             onBtnShopItem(ShopTabType.ShopTabType_gold);
         });
 
-        spriteNormal[rmbIndex] = typeTabObj[rmbIndex].GetComponent<Image>().sprite;
-        spriteNormal[diamondIndex] = typeTabObj[diamondIndex].GetComponent<Image>().sprite;
+        spriteNormal[tankIndex] = typeTabObj[tankIndex].GetComponent<Image>().sprite;
+        spriteNormal[itemIndex] = typeTabObj[itemIndex].GetComponent<Image>().sprite;
         spriteNormal[goldIndex] = typeTabObj[goldIndex].GetComponent<Image>().sprite;
 
 
-        storeTypeObj[rmbIndex] = transform.Find("bg_storeTank").gameObject;
-        storeTypeObj[diamondIndex] = transform.Find("bg_storeItem").gameObject;
+        storeTypeObj[tankIndex] = transform.Find("bg_storeTank").gameObject;
+        storeTypeObj[itemIndex] = transform.Find("bg_storeItem").gameObject;
         storeTypeObj[goldIndex] = transform.Find("bg_storeGold").gameObject;
     }
 
@@ -1311,7 +1311,7 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     void initTankCtrl()
     {
-        const int rmbIndex = 0;
+        const int tankIndex = 0;
 
         string strHideTank = PlayerPrefs.GetString(keyWord_hidebuy);
         // An empty value means the setting was never saved, so the default of showing owned tanks
@@ -1322,7 +1322,7 @@ public class ShopPanelCtrl : MonoBehaviour
             bHideBuyTank = iHideFlag == 0 ? false : true;
         }
 
-        GameObject tank = storeTypeObj[rmbIndex];
+        GameObject tank = storeTypeObj[tankIndex];
 
         //隐藏已购坦克
         toggleHideTank = tank.transform.FindChild("ScrollView/toggle_hide").GetComponent<Toggle>();
@@ -1353,17 +1353,17 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     void initItemCtrl()
     {
-        const int rmbIndex = 1;
+        const int itemIndex = 1;
 
-        GameObject diamond = storeTypeObj[rmbIndex];
+        GameObject item = storeTypeObj[itemIndex];
 
         //自动购买按钮事件
-        diamond.transform.Find("bt_autobuy").GetComponent<Button>().onClick.AddListener(() =>
+        item.transform.Find("bt_autobuy").GetComponent<Button>().onClick.AddListener(() =>
         {
             onBtnAutobuyDesc();
         });
 
-        toggleAutoBuy = diamond.transform.Find("toggle_autobuy").GetComponent<Toggle>();
+        toggleAutoBuy = item.transform.Find("toggle_autobuy").GetComponent<Toggle>();
         toggleAutoBuy.onValueChanged.AddListener(this.onToggleAutoBuy);
 
 
@@ -1371,7 +1371,7 @@ public class ShopPanelCtrl : MonoBehaviour
         {
             // The loop variable is copied so each button captures its own slot index.
             uint btnID = i;
-            GameObject goItem = diamond.transform.FindChild("item_" + i).gameObject;
+            GameObject goItem = item.transform.FindChild("item_" + i).gameObject;
             goItem.GetComponent<Button>().onClick.AddListener(() =>
             {
                 onBtnSellItem(btnID);
@@ -1402,9 +1402,9 @@ public class ShopPanelCtrl : MonoBehaviour
 
     void initGoldCtrl()
     {
-        const int rmbIndex = 2;
+        const int goldIndex = 2;
 
-        GameObject gold = storeTypeObj[rmbIndex];
+        GameObject gold = storeTypeObj[goldIndex];
         goldScrollContent = (GameObject)gold.transform.FindChild("ScrollView/Viewport/Content").gameObject;
 
         scrollGoldView.initData();
