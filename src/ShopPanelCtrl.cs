@@ -36,11 +36,11 @@ public class ShopPanelCtrl : MonoBehaviour
     //当前打开的页面index
     private ShopTabType currentTab;
     //storeTypeObj[0]:tank,[1]:item,[2]:gold
-    private GameObject[] storeTypeObj = new GameObject[3];
+    private GameObject[] storeTypeObj = new GameObject[(int)ShopTabType.ShopTabType_max];
     //typeTabObj[0]:tank,[1]:item,[2]:gold
-    private GameObject[] typeTabObj = new GameObject[3];
+    private GameObject[] typeTabObj = new GameObject[(int)ShopTabType.ShopTabType_max];
     // active大小图位置下的图片
-    private Sprite[] spriteNormal = new Sprite[3];
+    private Sprite[] spriteNormal = new Sprite[(int)ShopTabType.ShopTabType_max];
 
     #region 坦克处理 变量
     //隐藏已购坦克
@@ -62,7 +62,7 @@ public class ShopPanelCtrl : MonoBehaviour
 
     #region 道具处理 变量
     //道具栏上的道具信息
-    private BuyedItemInfo[] listBuyedItem = new BuyedItemInfo[4];
+    private BuyedItemInfo[] listBuyedItem = new BuyedItemInfo[buyItemMax];
     //道具列表
     private Dictionary<int, object> itemDataObj = new Dictionary<int, object>();
     public ScrollGridMgr scrollItemView;
@@ -149,7 +149,7 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     private void updateCurShop()
     {
-        for (ShopTabType iType = ShopTabType.ShopTabType_tank; (int)iType < 3; iType++)
+        for (ShopTabType iType = ShopTabType.ShopTabType_tank; iType < ShopTabType.ShopTabType_max; iType++)
         {
             // Tab values 0..2 index storeTypeObj and typeTabObj directly, so ShopTabType order
             // must match the array order.
@@ -1477,21 +1477,21 @@ public class ShopPanelCtrl : MonoBehaviour
                 continue;
             }
 
-            if (i == 0)
+            if (i == (int)ShopTabType.ShopTabType_tank)
             {
                 if (scrollTankView != null)
                 {
                     scrollTankView.forceUpdateUsecell();
                 }
             }
-            else if (i == 1)
+            else if (i == (int)ShopTabType.ShopTabType_item)
             {
                 if (scrollItemView != null)
                 {
                     scrollItemView.forceUpdateUsecell();
                 }
             }
-            else if (i == 2)
+            else if (i == (int)ShopTabType.ShopTabType_gold)
             {
                 if (scrollGoldView != null)
                 {
