@@ -226,8 +226,7 @@ public class ShopPanelCtrl : MonoBehaviour
         foreach (KeyValuePair<int, System.Object> pair in tankDatas)
         {
             TankDataInfo tankInfo = (TankDataInfo)pair.Value;
-            bool bExist = ideTeamList.Exists(id => { return id == tankInfo.tankGroup; });
-            if (!bExist)
+            if (!ideTeamList.Exists(id => { return id == tankInfo.tankGroup; }))
             {
                 ideTeamList.Add(tankInfo.tankGroup);
             }
@@ -331,8 +330,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 // Maps a visible cell index to a tank ID by skipping owned tanks. Cell 2 is the
                 // third unowned tank in tankIDList order, so this order must match the count in
                 // updateTankList.
-                bool bOwned = ownerTankList.Exists(id => { return id == tankIDList[i]; });
-                if (bOwned)
+                if (ownerTankList.Exists(id => { return id == tankIDList[i]; }))
                 {
                     continue;
                 }
@@ -609,8 +607,7 @@ public class ShopPanelCtrl : MonoBehaviour
         }
 
         Image img = item.transform.FindChild("icon_props").GetComponent<Image>();
-        bool bNewImg = img.sprite == null || img.sprite.name != info.strIcon;
-        if (bNewImg)
+        if (img.sprite == null || img.sprite.name != info.strIcon)
         {
             img.enabled = false;
             ResourceHelper.instance.getItemIcon(info.strIcon, (Sprite sp) =>
@@ -1015,8 +1012,7 @@ public class ShopPanelCtrl : MonoBehaviour
             {
                 // This checks the raw JSON text for the key name before indexing, because indexing
                 // a missing key on JsonData would fail.
-                bool bHasKey = strCfg.Contains(strKey);
-                if (bHasKey)
+                if (strCfg.Contains(strKey))
                 {
                     int iAutobuy = (int)jd[strKey];
                     if (iAutobuy > 0)
@@ -1042,8 +1038,7 @@ public class ShopPanelCtrl : MonoBehaviour
 
     public void checkAutobuy()
     {
-        bool bCanAuto = ChatFriendManager.instance.checkAutobuy(false);
-        toggleAutoBuy.isOn = bCanAuto;
+        toggleAutoBuy.isOn = ChatFriendManager.instance.checkAutobuy(false);
     }
     #endregion
     #region 包裹变化刷新
