@@ -500,7 +500,7 @@ public class ShopPanelCtrl : MonoBehaviour
             }
             else
             {
-                this.tankAttrObj = (GameObject)GameObject.Instantiate(tankAttrPrefab);
+                this.tankAttrObj = GameObject.Instantiate(tankAttrPrefab);
                 this.tankAttrObj.name = tankAttrPrefab.name;
             }
 
@@ -746,7 +746,7 @@ public class ShopPanelCtrl : MonoBehaviour
         }
         else
         {
-            goDetail = (GameObject)GameObject.Instantiate(ItemDetailPrefab);
+            goDetail = GameObject.Instantiate(ItemDetailPrefab);
             goDetail.name = ItemDetailPrefab.name;
             goDetail.transform.SetParent(UIManager.instance.getTipUIRoot());
             goDetail.transform.localPosition = Vector3.zero;
@@ -1324,7 +1324,7 @@ public class ShopPanelCtrl : MonoBehaviour
         toggleHideTank.isOn = bHideBuyTank;
         toggleHideTank.onValueChanged.AddListener(this.onToggleHideTank);
 
-        tankScrollContent = (GameObject)tank.transform.FindChild("ScrollView/Viewport/Content").gameObject;
+        tankScrollContent = tank.transform.FindChild("ScrollView/Viewport/Content").gameObject;
         scrollTankView.initData();
         scrollTankView.cellTemplate.node = tankPrefab;
         // The cell adapter is set only if none exists, so a second init does not replace it.
@@ -1335,7 +1335,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 if (cell == null)
                 {
                     cell = new ScrollGridCell();
-                    cell.node = ((UnityEngine.GameObject)GameObject.Instantiate(scrollTankView.cellTemplate.node));
+                    cell.node = GameObject.Instantiate(scrollTankView.cellTemplate.node);
                 }
                 this.updateTankCell(cell.node, idx);
                 return cell;
@@ -1387,7 +1387,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 if (cell == null)
                 {
                     cell = new ScrollGridCell();
-                    cell.node = ((UnityEngine.GameObject)GameObject.Instantiate(scrollItemView.cellTemplate.node));
+                    cell.node = GameObject.Instantiate(scrollItemView.cellTemplate.node);
                 }
                 this.onUpdateItem(cell.node, idx);
                 return cell;
@@ -1400,7 +1400,7 @@ public class ShopPanelCtrl : MonoBehaviour
         const int goldIndex = 2;
 
         GameObject gold = storeTypeObj[goldIndex];
-        goldScrollContent = (GameObject)gold.transform.FindChild("ScrollView/Viewport/Content").gameObject;
+        goldScrollContent = gold.transform.FindChild("ScrollView/Viewport/Content").gameObject;
 
         scrollGoldView.initData();
         scrollGoldView.cellTemplate.node = goldPrefab;
@@ -1411,7 +1411,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 if (cell == null)
                 {
                     cell = new ScrollGridCell();
-                    cell.node = ((UnityEngine.GameObject)GameObject.Instantiate(scrollGoldView.cellTemplate.node));
+                    cell.node = GameObject.Instantiate(scrollGoldView.cellTemplate.node);
                 }
                 this.updateGoldCell(cell.node, idx);
                 return cell;
