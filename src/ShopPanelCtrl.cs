@@ -221,22 +221,22 @@ public class ShopPanelCtrl : MonoBehaviour
         }
         tankIDList.Clear();
 
-        List<int> ideTeamList = new List<int>();
+        List<int> tankGroupList = new List<int>();
         Dictionary<int, object> tankDatas = TableDataManager.instance.getTableData("TankDataInfoTable");
         foreach (KeyValuePair<int, System.Object> pair in tankDatas)
         {
             TankDataInfo tankInfo = (TankDataInfo)pair.Value;
-            if (!ideTeamList.Exists(id => { return id == tankInfo.tankGroup; }))
+            if (!tankGroupList.Exists(id => { return id == tankInfo.tankGroup; }))
             {
-                ideTeamList.Add(tankInfo.tankGroup);
+                tankGroupList.Add(tankInfo.tankGroup);
             }
         }
         // Groups are sorted, so tanks appear grouped by tankGroup in ascending order. Inside a
         // group they keep the table's enumeration order.
-        ideTeamList.Sort();
+        tankGroupList.Sort();
 
         Dictionary<int, object> tankBuyDatas = TableDataManager.instance.getTableData("TankDataBuyTable");
-        foreach (int group in ideTeamList)
+        foreach (int group in tankGroupList)
         {
             foreach (KeyValuePair<int, object> pair in tankDatas)
             {
@@ -463,8 +463,8 @@ public class ShopPanelCtrl : MonoBehaviour
         {
             // The load is asynchronous, so the check runs again in the callback. Another request
             // for the same cell may have finished first.
-            Transform goFindAnim2 = go.transform.FindChild(strAnim);
-            if (goFindAnim2 != null)
+            Transform goFindAnimOnLoad = go.transform.FindChild(strAnim);
+            if (goFindAnimOnLoad != null)
             {
                 return;
             }
@@ -683,12 +683,12 @@ public class ShopPanelCtrl : MonoBehaviour
 
                 if (itemDataObj.ContainsKey((int)iItemID))
                 {
-                    System.Object obj = itemDataObj[(int)iItemID];
-                    if (obj == null)
+                    System.Object itemData = itemDataObj[(int)iItemID];
+                    if (itemData == null)
                     {
                         continue;
                     }
-                    ItemDataInfo info = (ItemDataInfo)obj;
+                    ItemDataInfo info = (ItemDataInfo)itemData;
 
                     Image img = listBuyedItem[keyID].go.GetComponent<Image>();
                     if (img.sprite == null || img.sprite.name != info.strIcon)
@@ -806,16 +806,16 @@ public class ShopPanelCtrl : MonoBehaviour
     * itemID:道具ID
     * useCash:是否使用钻购买
     */
-    public bool onReallyBuyItem(uint itemID, uint useCash = 0, ShopTabType butType = ShopTabType.ShopTabType_item)
+    public bool onReallyBuyItem(uint itemID, uint useCash = 0, ShopTabType buyType = ShopTabType.ShopTabType_item)
     {
         //buyItem (道具ID，是否用钻购买， 道具购买类型)
-        KBEngine.Event.fireIn("buyItem", itemID, useCash, (uint)butType);
+        KBEngine.Event.fireIn("buyItem", itemID, useCash, (uint)buyType);
 
         // Only tank and currency purchases are recorded for statistics. Battle items are not.
-        if (butType == ShopTabType.ShopTabType_gold || butType == ShopTabType.ShopTabType_tank)
+        if (buyType == ShopTabType.ShopTabType_gold || buyType == ShopTabType.ShopTabType_tank)
         {
             //统计引导购买的数据
-            StatisticsManager.Instance.Buy(itemID, 1, butType);
+            StatisticsManager.Instance.Buy(itemID, 1, buyType);
         }
         return true;
     }
@@ -1235,25 +1235,25 @@ public class ShopPanelCtrl : MonoBehaviour
         string strContent = LocalImgUtil.getText("Shop.btnTankSelect");
         if (!string.IsNullOrEmpty(strContent))
         {
-            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (go) =>
+            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (asset) =>
             {
-                spriteTankSelect = go as Sprite;
+                spriteTankSelect = asset as Sprite;
             });
         }
         strContent = LocalImgUtil.getText("Shop.btnItemSelect");
         if (!string.IsNullOrEmpty(strContent))
         {
-            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (go) =>
+            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (asset) =>
             {
-                spriteItemSelect = go as Sprite;
+                spriteItemSelect = asset as Sprite;
             });
         }
         strContent = LocalImgUtil.getText("Shop.btnGoldSelect");
         if (!string.IsNullOrEmpty(strContent))
         {
-            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (go) =>
+            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (asset) =>
             {
-                spriteGoldSelect = go as Sprite;
+                spriteGoldSelect = asset as Sprite;
             });
         }
     }
