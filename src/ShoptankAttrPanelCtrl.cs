@@ -74,31 +74,31 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 		tempMaxAttr.gunAngleMax = tempMaxAttr.gunAngleMax == 0 ? 90f : tempMaxAttr.gunAngleMax;
 		tempMaxAttr.mainGunHurtMax = tempMaxAttr.mainGunHurtMax == 0 ? 450f : tempMaxAttr.mainGunHurtMax;
 		tempMaxAttr.vicGunHurtMax = tempMaxAttr.vicGunHurtMax == 0 ? 450f : tempMaxAttr.vicGunHurtMax;
-    	Slider lifeSlider = tankObj.transform.Find("slider0").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.hp / tempMaxAttr.hpMax;
+    	Slider attrSlider = tankObj.transform.Find("slider0").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tempAttr.hp / tempMaxAttr.hpMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider1").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.moveDist / tempMaxAttr.moveDistMax;
+    	attrSlider = tankObj.transform.Find("slider1").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tempAttr.moveDist / tempMaxAttr.moveDistMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider2").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
+    	attrSlider = tankObj.transform.Find("slider2").GetComponent<Slider>();
+    	attrSlider.interactable = false;
     	// The bar shows the width of the gun angle range, e.g. 10 to 55 degrees over a 90 maximum
     	// gives 0.5.
-    	lifeSlider.value = (tempAttr.maxGunAngle - tempAttr.minGunAngle) / tempMaxAttr.gunAngleMax;
+    	attrSlider.value = (tempAttr.maxGunAngle - tempAttr.minGunAngle) / tempMaxAttr.gunAngleMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider3").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.mainGunHurt / tempMaxAttr.mainGunHurtMax;
+    	attrSlider = tankObj.transform.Find("slider3").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tempAttr.mainGunHurt / tempMaxAttr.mainGunHurtMax;
 
-		lifeSlider = tankObj.transform.Find("slider4").GetComponent<Slider>();
-		lifeSlider.interactable = false;
-		lifeSlider.value = tempAttr.vicGunHurt / tempMaxAttr.vicGunHurtMax;
+		attrSlider = tankObj.transform.Find("slider4").GetComponent<Slider>();
+		attrSlider.interactable = false;
+		attrSlider.value = tempAttr.vicGunHurt / tempMaxAttr.vicGunHurtMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider5").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.maxPower / tempMaxAttr.maxPowerMax;
+    	attrSlider = tankObj.transform.Find("slider5").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tempAttr.maxPower / tempMaxAttr.maxPowerMax;
 		
 		updateBtnInfo();
 		updateTankAnimotion(tankID);
@@ -110,8 +110,8 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 		string strPrefab = getTankAnimotion(tankid);
 		// The loaded preview is named after its prefab, so a matching child means this tank is
 		// already shown and nothing is reloaded.
-		GameObject tmp = tankrender.transform.FindChild(strPrefab)==null?null:tankrender.transform.FindChild(strPrefab).gameObject;
-		if (tmp != null)
+		GameObject shownTank = tankrender.transform.FindChild(strPrefab)==null?null:tankrender.transform.FindChild(strPrefab).gameObject;
+		if (shownTank != null)
 		{
 			return;
 		}
@@ -128,25 +128,25 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 			goTank.transform.localPosition = new Vector3(0, -50, -0.01f);
 			goTank.transform.localScale = new Vector3(95, 95, 1);
 			goTank.layer = LayerMask.NameToLayer("UI");
-			Renderer[] ren = goTank.GetComponents<Renderer>();
-			foreach(Renderer rt in ren)
+			Renderer[] renderers = goTank.GetComponents<Renderer>();
+			foreach(Renderer tankRenderer in renderers)
 			{
-				rt.sortingLayerName = "Tip";
+				tankRenderer.sortingLayerName = "Tip";
 			}
 		});
 
     }
-    private string getTankAnimotion(int tank)
+    private string getTankAnimotion(int tankID)
     {
     	Dictionary<int, object> tankAttrTable = TableDataManager.instance.getTableData("TankDataInfoTable");
     	
-    	if (!tankAttrTable.ContainsKey(tank))
+    	if (!tankAttrTable.ContainsKey(tankID))
     	{
     		Debug.LogError("错误的坦克编号");
     		return string.Empty;
     	}
     	object info;
-    	if (tankAttrTable.TryGetValue(tank, out info))
+    	if (tankAttrTable.TryGetValue(tankID, out info))
     	{
     		return ((TankDataInfo)info).tankAnimotion;
     	}
@@ -173,28 +173,28 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 			{
 				buyinfo = (tankDataBuyInfo)tankBuyTable[curTankID];
 			}
-		GameObject Textbt = tankObj.transform.FindChild("bt_ok/tx_ok").gameObject;
-		GameObject PriceText = tankObj.transform.FindChild("txt_price").gameObject;
-		GameObject ifHavetext = tankObj.transform.FindChild("txt_have").gameObject;
+		GameObject okTextObj = tankObj.transform.FindChild("bt_ok/tx_ok").gameObject;
+		GameObject priceTextObj = tankObj.transform.FindChild("txt_price").gameObject;
+		GameObject haveTextObj = tankObj.transform.FindChild("txt_have").gameObject;
     	if(owner)
     	{
-	    	Textbt.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Common.Sure");
-			ifHavetext.SetActive(true);
-			PriceText.SetActive(false);
+	    	okTextObj.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Common.Sure");
+			haveTextObj.SetActive(true);
+			priceTextObj.SetActive(false);
 		
     	}
     	else
     	{
-    		Textbt.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Shop.strBuy");
-    		ifHavetext.SetActive(false);
-    		PriceText.SetActive(true);
+    		okTextObj.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Shop.strBuy");
+    		haveTextObj.SetActive(false);
+    		priceTextObj.SetActive(true);
     		
-    		PriceText.GetComponent<UnityEngine.UI.Text>().text = shopPanelCtrl.getPriceText(buyinfo.price, PriceType.PriceType_diamond);
+    		priceTextObj.GetComponent<UnityEngine.UI.Text>().text = shopPanelCtrl.getPriceText(buyinfo.price, PriceType.PriceType_diamond);
     	}
-		Action<Sprite> AtCallBack = (sp) => {
+		Action<Sprite> nameImgCallback = (sp) => {
 			tankObj.transform.Find("img_name").GetComponent<Image>().sprite = sp;
 		};
-		ResourceHelper.instance.getTankNameImg(buyinfo.imgName, AtCallBack);
+		ResourceHelper.instance.getTankNameImg(buyinfo.imgName, nameImgCallback);
 
     }
     
