@@ -45,20 +45,20 @@ public class EnsureBuyCtrl : MonoBehaviour
         {
             return;
         }
-        var buyCountDic = TableDataManager.instance.getTableData("ResDataBuyTable");
-        if (buyCountDic.ContainsKey(itemID))
+        var resBuyTable = TableDataManager.instance.getTableData("ResDataBuyTable");
+        if (resBuyTable.ContainsKey(itemID))
         {
-            resDataBuyInfo info = (resDataBuyInfo)buyCountDic[itemID];
+            resDataBuyInfo info = (resDataBuyInfo)resBuyTable[itemID];
             // Rows whose buyType is 1 are not shown here, so the buy button keeps its previous
             // listener.
             if (info.buyType == 1)
             {
                 return;
             }
-            string need = LocalUtil.getText(info.getType == 1 ? "Common.Diamond" : "Common.Gold");
+            string currencyName = LocalUtil.getText(info.getType == 1 ? "Common.Diamond" : "Common.Gold");
             transform.FindChild("img_bg/txt_desc").GetComponent<Text>().text = info.name;
-            string value = shopCtrl.getPriceText(info.getNum, PriceType.PriceType_none);
-            transform.FindChild("img_bg/txt_buyGold").GetComponent<Text>().text = value + " " + need;
+            string amountText = shopCtrl.getPriceText(info.getNum, PriceType.PriceType_none);
+            transform.FindChild("img_bg/txt_buyGold").GetComponent<Text>().text = amountText + " " + currencyName;
             // When the item is not in the table, needMoney stays 0 and the popup shows a price of
             // 0.
             needMoney = (uint)info.price;
@@ -68,7 +68,7 @@ public class EnsureBuyCtrl : MonoBehaviour
         btBuyObj.GetComponent<Button>().onClick.RemoveAllListeners();
         btBuyObj.GetComponent<Button>().onClick.AddListener(() => { onBtnBuyGoldItem(buyType, itemID); });
         string showPrice = needMoney.ToString();
-        if ((bool)shopCtrl)
+        if (shopCtrl)
         {
             showPrice = shopCtrl.getPriceText(needMoney ,PriceType.PriceType_diamond);
         }
