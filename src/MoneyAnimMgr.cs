@@ -138,8 +138,8 @@ public class MoneyAnimMgr : MonoBehaviour
 
             // The normalized random vector gives each icon a spread direction. A zero vector stays
             // zero after normalizing.
-            Vector2 pos = UnityEngine.Random.insideUnitCircle;
-            animObj.transform.GetComponent<DiamondCreateCtrl>().setInitData(endPos, addNumList[i], pos.normalized, imageType);
+            Vector2 spreadDir = UnityEngine.Random.insideUnitCircle;
+            animObj.transform.GetComponent<DiamondCreateCtrl>().setInitData(endPos, addNumList[i], spreadDir.normalized, imageType);
             animObj.transform.GetComponent<DiamondCreateCtrl>().enabled = true;
 
             objList.Add(animObj);
@@ -162,7 +162,7 @@ public class MoneyAnimMgr : MonoBehaviour
     {
         //钻石：1~9个：5个  10~99个：6个 100~XX个：10个
         //金币：1~9个：5个  10~99个：6个 100~XX个：10个
-        uint tmpSum = addSum;
+        uint remainSum = addSum;
         uint animNum = 0;
         uint oneAnimNum = 1;
         if (addSum < 10)
@@ -170,7 +170,7 @@ public class MoneyAnimMgr : MonoBehaviour
             animNum = 5;
             // For a sum under 10, the step is 2 only when the sum exceeds 5. Example with sum 7:
             // steps 2,2,2,1 and a remainder of 0.
-            oneAnimNum = tmpSum > animNum ? 2u : 1u;
+            oneAnimNum = remainSum > animNum ? 2u : 1u;
         }
         else if (addSum < 100)
         {
@@ -190,16 +190,16 @@ public class MoneyAnimMgr : MonoBehaviour
         }
         // The current balance is taken to already include the reward, so it is rolled back first.
         // A balance no greater than the sum is left as it is.
-        if(startNum > tmpSum)
-            startNum = startNum - tmpSum;
+        if(startNum > remainSum)
+            startNum = startNum - remainSum;
         for (int i = 0; i < animNum - 1; i++)
         {
-            uint value = tmpSum > oneAnimNum ? oneAnimNum : tmpSum;
+            uint value = remainSum > oneAnimNum ? oneAnimNum : remainSum;
             startNum = startNum + value;
             addNumList.Add(startNum);
-            tmpSum = tmpSum - value;
+            remainSum = remainSum - value;
         }
-        addNumList.Add(tmpSum);
+        addNumList.Add(remainSum);
         // Every entry spawns exactly one icon, so this count matches the number of icons that will
         // report back.
         destroyAnimNum = addNumList.Count;
