@@ -57,7 +57,7 @@ public class LevelUpgradeCtrl : MonoBehaviour
         upgradeBtn.onClick.AddListener(onUpgradeClick);
 
         upgradeBtnImp = transform.FindChild("bg/upgradeImp").GetComponent<Button>();
-        upgradeBtnImp.onClick.AddListener(onClick);
+        upgradeBtnImp.onClick.AddListener(onUpgradeImpClick);
 
         // There are exactly three reward slots; every index used in showReward must stay below 3.
         for (int i = 0; i < 3; ++i)
@@ -347,10 +347,10 @@ public class LevelUpgradeCtrl : MonoBehaviour
             return null;
         }
 
-        object rdo;
-        table.TryGetValue((int)level, out rdo);
+        object levelObj;
+        table.TryGetValue((int)level, out levelObj);
 
-        return rdo;
+        return levelObj;
     }
 
     int getExp(UInt32 level)
@@ -366,7 +366,7 @@ public class LevelUpgradeCtrl : MonoBehaviour
         return info.exp;
     }
 
-    void onClick()
+    void onUpgradeImpClick()
     {
         //引导：升级按钮置灰
         if (RoomManager.instance.isGuideMode())
