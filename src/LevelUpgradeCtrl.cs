@@ -282,7 +282,7 @@ public class LevelUpgradeCtrl : MonoBehaviour
         LevelRewardDataInfo info = (LevelRewardDataInfo)dataInfo;
 
         // A zero diamond or gold amount counts as no reward, so that slot is not shown.
-        return !(info.diamond == 0);
+        return info.diamond != 0;
     }
 
     bool hasGoldReward(UInt32 level)
@@ -295,7 +295,7 @@ public class LevelUpgradeCtrl : MonoBehaviour
 
         LevelRewardDataInfo info = (LevelRewardDataInfo)dataInfo;
 
-        return !(info.gold == 0);
+        return info.gold != 0;
     }
 
     bool hasTaskReward(UInt32 level)

@@ -290,7 +290,7 @@ public class ShopPanelCtrl : MonoBehaviour
         updateOwnerTank();
         // A change in the owned count means cells now map to different tanks, so the grid is
         // reloaded even if the cell count stays the same.
-        bool bReload = !(iOldCount == ownerTankList.Count);
+        bool bReload = iOldCount != ownerTankList.Count;
 
         // When hiding owned tanks, the cell count is the listed tanks the player does not own; owned
         // tanks that are not for sale (no buy entry) are not in tankIDList and do not count.
@@ -304,7 +304,7 @@ public class ShopPanelCtrl : MonoBehaviour
         scrollTankView.cellsCount = iTankCount;
         // A changed cell count also forces a full reload. Otherwise only the visible cells are
         // refreshed.
-        bReload |= !(cellsCount == scrollTankView.cellsCount);
+        bReload |= cellsCount != scrollTankView.cellsCount;
         if (bReload)
         {
             scrollTankView.reloadData();
