@@ -6,7 +6,7 @@ using System;
 
 public class ShoptankAttrPanelCtrl : MonoBehaviour
 {
-    private GameObject tankObj;
+    private GameObject bgObj;
 	void Awake()
 	{
 		gameObject.AddComponent<DisableEasytouch>();
@@ -15,9 +15,9 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        tankObj = gameObject.transform.FindChild("img_bg").gameObject;
-        tankObj.transform.Find("bt_ok").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnBuy);
-        tankObj.transform.Find("bt_close").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
+        bgObj = gameObject.transform.FindChild("img_bg").gameObject;
+        bgObj.transform.Find("bt_ok").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnBuy);
+        bgObj.transform.Find("bt_close").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
         // The root button covers the backdrop, so a click outside the panel closes it.
         gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
         initShopPanel();
@@ -74,29 +74,29 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 		tempMaxAttr.gunAngleMax = tempMaxAttr.gunAngleMax == 0 ? 90f : tempMaxAttr.gunAngleMax;
 		tempMaxAttr.mainGunHurtMax = tempMaxAttr.mainGunHurtMax == 0 ? 450f : tempMaxAttr.mainGunHurtMax;
 		tempMaxAttr.vicGunHurtMax = tempMaxAttr.vicGunHurtMax == 0 ? 450f : tempMaxAttr.vicGunHurtMax;
-    	Slider attrSlider = tankObj.transform.Find("slider0").GetComponent<Slider>();
+    	Slider attrSlider = bgObj.transform.Find("slider0").GetComponent<Slider>();
     	attrSlider.interactable = false;
     	attrSlider.value = tempAttr.hp / tempMaxAttr.hpMax;
     	
-    	attrSlider = tankObj.transform.Find("slider1").GetComponent<Slider>();
+    	attrSlider = bgObj.transform.Find("slider1").GetComponent<Slider>();
     	attrSlider.interactable = false;
     	attrSlider.value = tempAttr.moveDist / tempMaxAttr.moveDistMax;
     	
-    	attrSlider = tankObj.transform.Find("slider2").GetComponent<Slider>();
+    	attrSlider = bgObj.transform.Find("slider2").GetComponent<Slider>();
     	attrSlider.interactable = false;
     	// The bar shows the width of the gun angle range, e.g. 10 to 55 degrees over a 90 maximum
     	// gives 0.5.
     	attrSlider.value = (tempAttr.maxGunAngle - tempAttr.minGunAngle) / tempMaxAttr.gunAngleMax;
     	
-    	attrSlider = tankObj.transform.Find("slider3").GetComponent<Slider>();
+    	attrSlider = bgObj.transform.Find("slider3").GetComponent<Slider>();
     	attrSlider.interactable = false;
     	attrSlider.value = tempAttr.mainGunHurt / tempMaxAttr.mainGunHurtMax;
 
-		attrSlider = tankObj.transform.Find("slider4").GetComponent<Slider>();
+		attrSlider = bgObj.transform.Find("slider4").GetComponent<Slider>();
 		attrSlider.interactable = false;
 		attrSlider.value = tempAttr.vicGunHurt / tempMaxAttr.vicGunHurtMax;
     	
-    	attrSlider = tankObj.transform.Find("slider5").GetComponent<Slider>();
+    	attrSlider = bgObj.transform.Find("slider5").GetComponent<Slider>();
     	attrSlider.interactable = false;
     	attrSlider.value = tempAttr.maxPower / tempMaxAttr.maxPowerMax;
 		
@@ -105,7 +105,7 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
     }
     private void updateTankAnimotion(int tankid)
     {
-		GameObject tankrender = tankObj.transform.Find("img_tankselect").gameObject;
+		GameObject tankrender = bgObj.transform.Find("img_tankselect").gameObject;
 		tankrender.GetComponent<Image>().enabled = false;
 		string strPrefab = getTankAnimotion(tankid);
 		// The loaded preview is named after its prefab, so a matching child means this tank is
@@ -173,9 +173,9 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 			{
 				buyinfo = (tankDataBuyInfo)tankBuyTable[curTankID];
 			}
-		GameObject okTextObj = tankObj.transform.FindChild("bt_ok/tx_ok").gameObject;
-		GameObject priceTextObj = tankObj.transform.FindChild("txt_price").gameObject;
-		GameObject haveTextObj = tankObj.transform.FindChild("txt_have").gameObject;
+		GameObject okTextObj = bgObj.transform.FindChild("bt_ok/tx_ok").gameObject;
+		GameObject priceTextObj = bgObj.transform.FindChild("txt_price").gameObject;
+		GameObject haveTextObj = bgObj.transform.FindChild("txt_have").gameObject;
     	if(owner)
     	{
 	    	okTextObj.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Common.Sure");
@@ -192,7 +192,7 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
     		priceTextObj.GetComponent<UnityEngine.UI.Text>().text = shopPanelCtrl.getPriceText(buyinfo.price, PriceType.PriceType_diamond);
     	}
 		Action<Sprite> nameImgCallback = (sp) => {
-			tankObj.transform.Find("img_name").GetComponent<Image>().sprite = sp;
+			bgObj.transform.Find("img_name").GetComponent<Image>().sprite = sp;
 		};
 		ResourceHelper.instance.getTankNameImg(buyinfo.imgName, nameImgCallback);
 
