@@ -46,14 +46,14 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
     {
     	Dictionary<int, object> tankAttrTable = TableDataManager.instance.getTableData("TankDataInfoTable");
     	Dictionary<int, object> tankAttrMaxTable = TableDataManager.instance.getTableData("TankDataMaxInfoTable");
-    	TankDataInfo tempAttr = new TankDataInfo();
-    	TankDataMaxInfo tempMaxAttr = new TankDataMaxInfo();
+    	TankDataInfo tankAttr = new TankDataInfo();
+    	TankDataMaxInfo maxAttr = new TankDataMaxInfo();
     	if (tankAttrTable.ContainsKey(tankID))
     	{
-    		object tempinfo;
-    		if (tankAttrTable.TryGetValue(tankID, out tempinfo))
+    		object attrInfo;
+    		if (tankAttrTable.TryGetValue(tankID, out attrInfo))
     		{
-    			tempAttr = (TankDataInfo)tempinfo;
+    			tankAttr = (TankDataInfo)attrInfo;
     		}
     	}
     	else
@@ -64,41 +64,41 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
     	{
     		// Only row key 1 holds the maximums; with an empty table the fresh instance is kept
     		// and the zero fallbacks below apply.
-    		tempMaxAttr = (TankDataMaxInfo)tankAttrMaxTable[1];
+    		maxAttr = (TankDataMaxInfo)tankAttrMaxTable[1];
     	}
     	// A zero maximum falls back to a fixed value so the ratios below never divide by zero,
     	// e.g. hp 600 over the 1200 fallback fills half the bar.
-    	tempMaxAttr.hpMax = tempMaxAttr.hpMax == 0 ? 1200f : tempMaxAttr.hpMax;
-		tempMaxAttr.moveDistMax = tempMaxAttr.moveDistMax == 0 ? 2.5f : tempMaxAttr.moveDistMax;
-		tempMaxAttr.maxPowerMax = tempMaxAttr.maxPowerMax == 0 ? 25f : tempMaxAttr.maxPowerMax;
-		tempMaxAttr.gunAngleMax = tempMaxAttr.gunAngleMax == 0 ? 90f : tempMaxAttr.gunAngleMax;
-		tempMaxAttr.mainGunHurtMax = tempMaxAttr.mainGunHurtMax == 0 ? 450f : tempMaxAttr.mainGunHurtMax;
-		tempMaxAttr.vicGunHurtMax = tempMaxAttr.vicGunHurtMax == 0 ? 450f : tempMaxAttr.vicGunHurtMax;
+    	maxAttr.hpMax = maxAttr.hpMax == 0 ? 1200f : maxAttr.hpMax;
+		maxAttr.moveDistMax = maxAttr.moveDistMax == 0 ? 2.5f : maxAttr.moveDistMax;
+		maxAttr.maxPowerMax = maxAttr.maxPowerMax == 0 ? 25f : maxAttr.maxPowerMax;
+		maxAttr.gunAngleMax = maxAttr.gunAngleMax == 0 ? 90f : maxAttr.gunAngleMax;
+		maxAttr.mainGunHurtMax = maxAttr.mainGunHurtMax == 0 ? 450f : maxAttr.mainGunHurtMax;
+		maxAttr.vicGunHurtMax = maxAttr.vicGunHurtMax == 0 ? 450f : maxAttr.vicGunHurtMax;
     	Slider attrSlider = bgObj.transform.Find("slider0").GetComponent<Slider>();
     	attrSlider.interactable = false;
-    	attrSlider.value = tempAttr.hp / tempMaxAttr.hpMax;
+    	attrSlider.value = tankAttr.hp / maxAttr.hpMax;
     	
     	attrSlider = bgObj.transform.Find("slider1").GetComponent<Slider>();
     	attrSlider.interactable = false;
-    	attrSlider.value = tempAttr.moveDist / tempMaxAttr.moveDistMax;
+    	attrSlider.value = tankAttr.moveDist / maxAttr.moveDistMax;
     	
     	attrSlider = bgObj.transform.Find("slider2").GetComponent<Slider>();
     	attrSlider.interactable = false;
     	// The bar shows the width of the gun angle range, e.g. 10 to 55 degrees over a 90 maximum
     	// gives 0.5.
-    	attrSlider.value = (tempAttr.maxGunAngle - tempAttr.minGunAngle) / tempMaxAttr.gunAngleMax;
+    	attrSlider.value = (tankAttr.maxGunAngle - tankAttr.minGunAngle) / maxAttr.gunAngleMax;
     	
     	attrSlider = bgObj.transform.Find("slider3").GetComponent<Slider>();
     	attrSlider.interactable = false;
-    	attrSlider.value = tempAttr.mainGunHurt / tempMaxAttr.mainGunHurtMax;
+    	attrSlider.value = tankAttr.mainGunHurt / maxAttr.mainGunHurtMax;
 
 		attrSlider = bgObj.transform.Find("slider4").GetComponent<Slider>();
 		attrSlider.interactable = false;
-		attrSlider.value = tempAttr.vicGunHurt / tempMaxAttr.vicGunHurtMax;
+		attrSlider.value = tankAttr.vicGunHurt / maxAttr.vicGunHurtMax;
     	
     	attrSlider = bgObj.transform.Find("slider5").GetComponent<Slider>();
     	attrSlider.interactable = false;
-    	attrSlider.value = tempAttr.maxPower / tempMaxAttr.maxPowerMax;
+    	attrSlider.value = tankAttr.maxPower / maxAttr.maxPowerMax;
 		
 		updateBtnInfo();
 		updateTankAnimotion(tankID);
