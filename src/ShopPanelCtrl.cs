@@ -36,11 +36,11 @@ public class ShopPanelCtrl : MonoBehaviour
     //当前打开的页面index
     private ShopTabType currentTab;
     //storeTypeObj[0]:tank,[1]:item,[2]:gold
-    private GameObject[] storeTypeObj = new GameObject[3];
+    private GameObject[] storeTypeObj = new GameObject[(int)ShopTabType.ShopTabType_max];
     //typeTabObj[0]:tank,[1]:item,[2]:gold
-    private GameObject[] typeTabObj = new GameObject[3];
+    private GameObject[] typeTabObj = new GameObject[(int)ShopTabType.ShopTabType_max];
     // active大小图位置下的图片
-    private Sprite[] spriteNormal = new Sprite[3];
+    private Sprite[] spriteNormal = new Sprite[(int)ShopTabType.ShopTabType_max];
 
     #region 坦克处理 变量
     //隐藏已购坦克
@@ -62,7 +62,7 @@ public class ShopPanelCtrl : MonoBehaviour
 
     #region 道具处理 变量
     //道具栏上的道具信息
-    private BuyedItemInfo[] listBuyedItem = new BuyedItemInfo[4];
+    private BuyedItemInfo[] listBuyedItem = new BuyedItemInfo[buyItemMax];
     //道具列表
     private Dictionary<int, object> itemDataObj = new Dictionary<int, object>();
     public ScrollGridMgr scrollItemView;
@@ -149,7 +149,7 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     private void updateCurShop()
     {
-        for (ShopTabType iType = ShopTabType.ShopTabType_tank; (int)iType < 3; iType++)
+        for (ShopTabType iType = ShopTabType.ShopTabType_tank; iType < ShopTabType.ShopTabType_max; iType++)
         {
             // Tab values 0..2 index storeTypeObj and typeTabObj directly, so ShopTabType order
             // must match the array order.
@@ -221,23 +221,22 @@ public class ShopPanelCtrl : MonoBehaviour
         }
         tankIDList.Clear();
 
-        List<int> ideTeamList = new List<int>();
+        List<int> tankGroupList = new List<int>();
         Dictionary<int, object> tankDatas = TableDataManager.instance.getTableData("TankDataInfoTable");
         foreach (KeyValuePair<int, System.Object> pair in tankDatas)
         {
             TankDataInfo tankInfo = (TankDataInfo)pair.Value;
-            bool bExist = ideTeamList.Exists(id => { return id == tankInfo.tankGroup; });
-            if (!bExist)
+            if (!tankGroupList.Exists(id => { return id == tankInfo.tankGroup; }))
             {
-                ideTeamList.Add(tankInfo.tankGroup);
+                tankGroupList.Add(tankInfo.tankGroup);
             }
         }
         // Groups are sorted, so tanks appear grouped by tankGroup in ascending order. Inside a
         // group they keep the table's enumeration order.
-        ideTeamList.Sort();
+        tankGroupList.Sort();
 
         Dictionary<int, object> tankBuyDatas = TableDataManager.instance.getTableData("TankDataBuyTable");
-        foreach (int group in ideTeamList)
+        foreach (int group in tankGroupList)
         {
             foreach (KeyValuePair<int, object> pair in tankDatas)
             {
@@ -291,7 +290,7 @@ public class ShopPanelCtrl : MonoBehaviour
         updateOwnerTank();
         // A change in the owned count means cells now map to different tanks, so the grid is
         // reloaded even if the cell count stays the same.
-        bool bReload = !(iOldCount == ownerTankList.Count);
+        bool bReload = iOldCount != ownerTankList.Count;
 
         // When hiding owned tanks, the cell count is the listed tanks the player does not own; owned
         // tanks that are not for sale (no buy entry) are not in tankIDList and do not count.
@@ -305,7 +304,7 @@ public class ShopPanelCtrl : MonoBehaviour
         scrollTankView.cellsCount = iTankCount;
         // A changed cell count also forces a full reload. Otherwise only the visible cells are
         // refreshed.
-        bReload |= !(cellsCount == scrollTankView.cellsCount);
+        bReload |= cellsCount != scrollTankView.cellsCount;
         if (bReload)
         {
             scrollTankView.reloadData();
@@ -331,8 +330,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 // Maps a visible cell index to a tank ID by skipping owned tanks. Cell 2 is the
                 // third unowned tank in tankIDList order, so this order must match the count in
                 // updateTankList.
-                bool bOwned = ownerTankList.Exists(id => { return id == tankIDList[i]; });
-                if (bOwned)
+                if (ownerTankList.Exists(id => { return id == tankIDList[i]; }))
                 {
                     continue;
                 }
@@ -465,8 +463,8 @@ public class ShopPanelCtrl : MonoBehaviour
         {
             // The load is asynchronous, so the check runs again in the callback. Another request
             // for the same cell may have finished first.
-            Transform goFindAnim2 = go.transform.FindChild(strAnim);
-            if (goFindAnim2 != null)
+            Transform goFindAnimOnLoad = go.transform.FindChild(strAnim);
+            if (goFindAnimOnLoad != null)
             {
                 return;
             }
@@ -502,7 +500,7 @@ public class ShopPanelCtrl : MonoBehaviour
             }
             else
             {
-                this.tankAttrObj = (GameObject)GameObject.Instantiate(tankAttrPrefab);
+                this.tankAttrObj = GameObject.Instantiate(tankAttrPrefab);
                 this.tankAttrObj.name = tankAttrPrefab.name;
             }
 
@@ -609,8 +607,7 @@ public class ShopPanelCtrl : MonoBehaviour
         }
 
         Image img = item.transform.FindChild("icon_props").GetComponent<Image>();
-        bool bNewImg = img.sprite == null || img.sprite.name != info.strIcon;
-        if (bNewImg)
+        if (img.sprite == null || img.sprite.name != info.strIcon)
         {
             img.enabled = false;
             ResourceHelper.instance.getItemIcon(info.strIcon, (Sprite sp) =>
@@ -686,12 +683,12 @@ public class ShopPanelCtrl : MonoBehaviour
 
                 if (itemDataObj.ContainsKey((int)iItemID))
                 {
-                    System.Object obj = itemDataObj[(int)iItemID];
-                    if (obj == null)
+                    System.Object itemData = itemDataObj[(int)iItemID];
+                    if (itemData == null)
                     {
                         continue;
                     }
-                    ItemDataInfo info = (ItemDataInfo)obj;
+                    ItemDataInfo info = (ItemDataInfo)itemData;
 
                     Image img = listBuyedItem[keyID].go.GetComponent<Image>();
                     if (img.sprite == null || img.sprite.name != info.strIcon)
@@ -749,7 +746,7 @@ public class ShopPanelCtrl : MonoBehaviour
         }
         else
         {
-            goDetail = (GameObject)GameObject.Instantiate(ItemDetailPrefab);
+            goDetail = GameObject.Instantiate(ItemDetailPrefab);
             goDetail.name = ItemDetailPrefab.name;
             goDetail.transform.SetParent(UIManager.instance.getTipUIRoot());
             goDetail.transform.localPosition = Vector3.zero;
@@ -809,16 +806,16 @@ public class ShopPanelCtrl : MonoBehaviour
     * itemID:道具ID
     * useCash:是否使用钻购买
     */
-    public bool onReallyBuyItem(uint itemID, uint useCash = 0, ShopTabType butType = ShopTabType.ShopTabType_item)
+    public bool onReallyBuyItem(uint itemID, uint useCash = 0, ShopTabType buyType = ShopTabType.ShopTabType_item)
     {
         //buyItem (道具ID，是否用钻购买， 道具购买类型)
-        KBEngine.Event.fireIn("buyItem", itemID, useCash, (uint)butType);
+        KBEngine.Event.fireIn("buyItem", itemID, useCash, (uint)buyType);
 
         // Only tank and currency purchases are recorded for statistics. Battle items are not.
-        if (butType == ShopTabType.ShopTabType_gold || butType == ShopTabType.ShopTabType_tank)
+        if (buyType == ShopTabType.ShopTabType_gold || buyType == ShopTabType.ShopTabType_tank)
         {
             //统计引导购买的数据
-            StatisticsManager.Instance.Buy(itemID, 1, butType);
+            StatisticsManager.Instance.Buy(itemID, 1, buyType);
         }
         return true;
     }
@@ -1015,8 +1012,7 @@ public class ShopPanelCtrl : MonoBehaviour
             {
                 // This checks the raw JSON text for the key name before indexing, because indexing
                 // a missing key on JsonData would fail.
-                bool bHasKey = strCfg.Contains(strKey);
-                if (bHasKey)
+                if (strCfg.Contains(strKey))
                 {
                     int iAutobuy = (int)jd[strKey];
                     if (iAutobuy > 0)
@@ -1042,8 +1038,7 @@ public class ShopPanelCtrl : MonoBehaviour
 
     public void checkAutobuy()
     {
-        bool bCanAuto = ChatFriendManager.instance.checkAutobuy(false);
-        toggleAutoBuy.isOn = bCanAuto;
+        toggleAutoBuy.isOn = ChatFriendManager.instance.checkAutobuy(false);
     }
     #endregion
     #region 包裹变化刷新
@@ -1240,25 +1235,25 @@ public class ShopPanelCtrl : MonoBehaviour
         string strContent = LocalImgUtil.getText("Shop.btnTankSelect");
         if (!string.IsNullOrEmpty(strContent))
         {
-            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (go) =>
+            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (asset) =>
             {
-                spriteTankSelect = go as Sprite;
+                spriteTankSelect = asset as Sprite;
             });
         }
         strContent = LocalImgUtil.getText("Shop.btnItemSelect");
         if (!string.IsNullOrEmpty(strContent))
         {
-            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (go) =>
+            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (asset) =>
             {
-                spriteItemSelect = go as Sprite;
+                spriteItemSelect = asset as Sprite;
             });
         }
         strContent = LocalImgUtil.getText("Shop.btnGoldSelect");
         if (!string.IsNullOrEmpty(strContent))
         {
-            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (go) =>
+            ResourceLoader.loadResource("Art/UI/" + strContent + ".png", typeof(Sprite), (asset) =>
             {
-                spriteGoldSelect = go as Sprite;
+                spriteGoldSelect = asset as Sprite;
             });
         }
     }
@@ -1270,22 +1265,22 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     void initShopCtrl()
     {
-        const uint rmbIndex = 0;
-        const uint diamondIndex = 1;
+        const uint tankIndex = 0;
+        const uint itemIndex = 1;
         const uint goldIndex = 2;
 
-        typeTabObj[rmbIndex] = transform.Find("bt_type_tank").gameObject;
-        typeTabObj[diamondIndex] = transform.Find("bt_type_item").gameObject;
+        typeTabObj[tankIndex] = transform.Find("bt_type_tank").gameObject;
+        typeTabObj[itemIndex] = transform.Find("bt_type_item").gameObject;
         typeTabObj[goldIndex] = transform.Find("bt_type_gold").gameObject;
 
         // setup the Tank comsume
-        typeTabObj[rmbIndex].GetComponent<Button>().onClick.AddListener(() =>
+        typeTabObj[tankIndex].GetComponent<Button>().onClick.AddListener(() =>
         {
             onBtnShopItem(ShopTabType.ShopTabType_tank);
         });
 
         // setup the Item comsume
-        typeTabObj[diamondIndex].GetComponent<Button>().onClick.AddListener(() =>
+        typeTabObj[itemIndex].GetComponent<Button>().onClick.AddListener(() =>
         {
             onBtnShopItem(ShopTabType.ShopTabType_item);
         });
@@ -1296,13 +1291,13 @@ public class ShopPanelCtrl : MonoBehaviour
             onBtnShopItem(ShopTabType.ShopTabType_gold);
         });
 
-        spriteNormal[rmbIndex] = typeTabObj[rmbIndex].GetComponent<Image>().sprite;
-        spriteNormal[diamondIndex] = typeTabObj[diamondIndex].GetComponent<Image>().sprite;
+        spriteNormal[tankIndex] = typeTabObj[tankIndex].GetComponent<Image>().sprite;
+        spriteNormal[itemIndex] = typeTabObj[itemIndex].GetComponent<Image>().sprite;
         spriteNormal[goldIndex] = typeTabObj[goldIndex].GetComponent<Image>().sprite;
 
 
-        storeTypeObj[rmbIndex] = transform.Find("bg_storeTank").gameObject;
-        storeTypeObj[diamondIndex] = transform.Find("bg_storeItem").gameObject;
+        storeTypeObj[tankIndex] = transform.Find("bg_storeTank").gameObject;
+        storeTypeObj[itemIndex] = transform.Find("bg_storeItem").gameObject;
         storeTypeObj[goldIndex] = transform.Find("bg_storeGold").gameObject;
     }
 
@@ -1311,7 +1306,7 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     void initTankCtrl()
     {
-        const int rmbIndex = 0;
+        const int tankIndex = 0;
 
         string strHideTank = PlayerPrefs.GetString(keyWord_hidebuy);
         // An empty value means the setting was never saved, so the default of showing owned tanks
@@ -1322,14 +1317,14 @@ public class ShopPanelCtrl : MonoBehaviour
             bHideBuyTank = iHideFlag == 0 ? false : true;
         }
 
-        GameObject tank = storeTypeObj[rmbIndex];
+        GameObject tank = storeTypeObj[tankIndex];
 
         //隐藏已购坦克
         toggleHideTank = tank.transform.FindChild("ScrollView/toggle_hide").GetComponent<Toggle>();
         toggleHideTank.isOn = bHideBuyTank;
         toggleHideTank.onValueChanged.AddListener(this.onToggleHideTank);
 
-        tankScrollContent = (GameObject)tank.transform.FindChild("ScrollView/Viewport/Content").gameObject;
+        tankScrollContent = tank.transform.FindChild("ScrollView/Viewport/Content").gameObject;
         scrollTankView.initData();
         scrollTankView.cellTemplate.node = tankPrefab;
         // The cell adapter is set only if none exists, so a second init does not replace it.
@@ -1340,7 +1335,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 if (cell == null)
                 {
                     cell = new ScrollGridCell();
-                    cell.node = ((UnityEngine.GameObject)GameObject.Instantiate(scrollTankView.cellTemplate.node));
+                    cell.node = GameObject.Instantiate(scrollTankView.cellTemplate.node);
                 }
                 this.updateTankCell(cell.node, idx);
                 return cell;
@@ -1353,17 +1348,17 @@ public class ShopPanelCtrl : MonoBehaviour
     */
     void initItemCtrl()
     {
-        const int rmbIndex = 1;
+        const int itemIndex = 1;
 
-        GameObject diamond = storeTypeObj[rmbIndex];
+        GameObject item = storeTypeObj[itemIndex];
 
         //自动购买按钮事件
-        diamond.transform.Find("bt_autobuy").GetComponent<Button>().onClick.AddListener(() =>
+        item.transform.Find("bt_autobuy").GetComponent<Button>().onClick.AddListener(() =>
         {
             onBtnAutobuyDesc();
         });
 
-        toggleAutoBuy = diamond.transform.Find("toggle_autobuy").GetComponent<Toggle>();
+        toggleAutoBuy = item.transform.Find("toggle_autobuy").GetComponent<Toggle>();
         toggleAutoBuy.onValueChanged.AddListener(this.onToggleAutoBuy);
 
 
@@ -1371,7 +1366,7 @@ public class ShopPanelCtrl : MonoBehaviour
         {
             // The loop variable is copied so each button captures its own slot index.
             uint btnID = i;
-            GameObject goItem = diamond.transform.FindChild("item_" + i).gameObject;
+            GameObject goItem = item.transform.FindChild("item_" + i).gameObject;
             goItem.GetComponent<Button>().onClick.AddListener(() =>
             {
                 onBtnSellItem(btnID);
@@ -1392,7 +1387,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 if (cell == null)
                 {
                     cell = new ScrollGridCell();
-                    cell.node = ((UnityEngine.GameObject)GameObject.Instantiate(scrollItemView.cellTemplate.node));
+                    cell.node = GameObject.Instantiate(scrollItemView.cellTemplate.node);
                 }
                 this.onUpdateItem(cell.node, idx);
                 return cell;
@@ -1402,10 +1397,10 @@ public class ShopPanelCtrl : MonoBehaviour
 
     void initGoldCtrl()
     {
-        const int rmbIndex = 2;
+        const int goldIndex = 2;
 
-        GameObject gold = storeTypeObj[rmbIndex];
-        goldScrollContent = (GameObject)gold.transform.FindChild("ScrollView/Viewport/Content").gameObject;
+        GameObject gold = storeTypeObj[goldIndex];
+        goldScrollContent = gold.transform.FindChild("ScrollView/Viewport/Content").gameObject;
 
         scrollGoldView.initData();
         scrollGoldView.cellTemplate.node = goldPrefab;
@@ -1416,7 +1411,7 @@ public class ShopPanelCtrl : MonoBehaviour
                 if (cell == null)
                 {
                     cell = new ScrollGridCell();
-                    cell.node = ((UnityEngine.GameObject)GameObject.Instantiate(scrollGoldView.cellTemplate.node));
+                    cell.node = GameObject.Instantiate(scrollGoldView.cellTemplate.node);
                 }
                 this.updateGoldCell(cell.node, idx);
                 return cell;
@@ -1477,21 +1472,21 @@ public class ShopPanelCtrl : MonoBehaviour
                 continue;
             }
 
-            if (i == 0)
+            if (i == (int)ShopTabType.ShopTabType_tank)
             {
                 if (scrollTankView != null)
                 {
                     scrollTankView.forceUpdateUsecell();
                 }
             }
-            else if (i == 1)
+            else if (i == (int)ShopTabType.ShopTabType_item)
             {
                 if (scrollItemView != null)
                 {
                     scrollItemView.forceUpdateUsecell();
                 }
             }
-            else if (i == 2)
+            else if (i == (int)ShopTabType.ShopTabType_gold)
             {
                 if (scrollGoldView != null)
                 {

@@ -6,7 +6,7 @@ using System;
 
 public class ShoptankAttrPanelCtrl : MonoBehaviour
 {
-    private GameObject tankObj;
+    private GameObject bgObj;
 	void Awake()
 	{
 		gameObject.AddComponent<DisableEasytouch>();
@@ -15,9 +15,9 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        tankObj = gameObject.transform.FindChild("img_bg").gameObject;
-        tankObj.transform.Find("bt_ok").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnBuy);
-        tankObj.transform.Find("bt_close").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
+        bgObj = gameObject.transform.FindChild("img_bg").gameObject;
+        bgObj.transform.Find("bt_ok").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnBuy);
+        bgObj.transform.Find("bt_close").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
         // The root button covers the backdrop, so a click outside the panel closes it.
         gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onBtnClose);
         initShopPanel();
@@ -46,14 +46,14 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
     {
     	Dictionary<int, object> tankAttrTable = TableDataManager.instance.getTableData("TankDataInfoTable");
     	Dictionary<int, object> tankAttrMaxTable = TableDataManager.instance.getTableData("TankDataMaxInfoTable");
-    	TankDataInfo tempAttr = new TankDataInfo();
-    	TankDataMaxInfo tempMaxAttr = new TankDataMaxInfo();
+    	TankDataInfo tankAttr = new TankDataInfo();
+    	TankDataMaxInfo maxAttr = new TankDataMaxInfo();
     	if (tankAttrTable.ContainsKey(tankID))
     	{
-    		object tempinfo;
-    		if (tankAttrTable.TryGetValue(tankID, out tempinfo))
+    		object attrInfo;
+    		if (tankAttrTable.TryGetValue(tankID, out attrInfo))
     		{
-    			tempAttr = (TankDataInfo)tempinfo;
+    			tankAttr = (TankDataInfo)attrInfo;
     		}
     	}
     	else
@@ -64,54 +64,54 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
     	{
     		// Only row key 1 holds the maximums; with an empty table the fresh instance is kept
     		// and the zero fallbacks below apply.
-    		tempMaxAttr = (TankDataMaxInfo)tankAttrMaxTable[1];
+    		maxAttr = (TankDataMaxInfo)tankAttrMaxTable[1];
     	}
     	// A zero maximum falls back to a fixed value so the ratios below never divide by zero,
     	// e.g. hp 600 over the 1200 fallback fills half the bar.
-    	tempMaxAttr.hpMax = tempMaxAttr.hpMax == 0 ? 1200f : tempMaxAttr.hpMax;
-		tempMaxAttr.moveDistMax = tempMaxAttr.moveDistMax == 0 ? 2.5f : tempMaxAttr.moveDistMax;
-		tempMaxAttr.maxPowerMax = tempMaxAttr.maxPowerMax == 0 ? 25f : tempMaxAttr.maxPowerMax;
-		tempMaxAttr.gunAngleMax = tempMaxAttr.gunAngleMax == 0 ? 90f : tempMaxAttr.gunAngleMax;
-		tempMaxAttr.mainGunHurtMax = tempMaxAttr.mainGunHurtMax == 0 ? 450f : tempMaxAttr.mainGunHurtMax;
-		tempMaxAttr.vicGunHurtMax = tempMaxAttr.vicGunHurtMax == 0 ? 450f : tempMaxAttr.vicGunHurtMax;
-    	Slider lifeSlider = tankObj.transform.Find("slider0").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.hp / tempMaxAttr.hpMax;
+    	maxAttr.hpMax = maxAttr.hpMax == 0 ? 1200f : maxAttr.hpMax;
+		maxAttr.moveDistMax = maxAttr.moveDistMax == 0 ? 2.5f : maxAttr.moveDistMax;
+		maxAttr.maxPowerMax = maxAttr.maxPowerMax == 0 ? 25f : maxAttr.maxPowerMax;
+		maxAttr.gunAngleMax = maxAttr.gunAngleMax == 0 ? 90f : maxAttr.gunAngleMax;
+		maxAttr.mainGunHurtMax = maxAttr.mainGunHurtMax == 0 ? 450f : maxAttr.mainGunHurtMax;
+		maxAttr.vicGunHurtMax = maxAttr.vicGunHurtMax == 0 ? 450f : maxAttr.vicGunHurtMax;
+    	Slider attrSlider = bgObj.transform.Find("slider0").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tankAttr.hp / maxAttr.hpMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider1").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.moveDist / tempMaxAttr.moveDistMax;
+    	attrSlider = bgObj.transform.Find("slider1").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tankAttr.moveDist / maxAttr.moveDistMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider2").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
+    	attrSlider = bgObj.transform.Find("slider2").GetComponent<Slider>();
+    	attrSlider.interactable = false;
     	// The bar shows the width of the gun angle range, e.g. 10 to 55 degrees over a 90 maximum
     	// gives 0.5.
-    	lifeSlider.value = (tempAttr.maxGunAngle - tempAttr.minGunAngle) / tempMaxAttr.gunAngleMax;
+    	attrSlider.value = (tankAttr.maxGunAngle - tankAttr.minGunAngle) / maxAttr.gunAngleMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider3").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.mainGunHurt / tempMaxAttr.mainGunHurtMax;
+    	attrSlider = bgObj.transform.Find("slider3").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tankAttr.mainGunHurt / maxAttr.mainGunHurtMax;
 
-		lifeSlider = tankObj.transform.Find("slider4").GetComponent<Slider>();
-		lifeSlider.interactable = false;
-		lifeSlider.value = tempAttr.vicGunHurt / tempMaxAttr.vicGunHurtMax;
+		attrSlider = bgObj.transform.Find("slider4").GetComponent<Slider>();
+		attrSlider.interactable = false;
+		attrSlider.value = tankAttr.vicGunHurt / maxAttr.vicGunHurtMax;
     	
-    	lifeSlider = tankObj.transform.Find("slider5").GetComponent<Slider>();
-    	lifeSlider.interactable = false;
-    	lifeSlider.value = tempAttr.maxPower / tempMaxAttr.maxPowerMax;
+    	attrSlider = bgObj.transform.Find("slider5").GetComponent<Slider>();
+    	attrSlider.interactable = false;
+    	attrSlider.value = tankAttr.maxPower / maxAttr.maxPowerMax;
 		
 		updateBtnInfo();
 		updateTankAnimotion(tankID);
     }
     private void updateTankAnimotion(int tankid)
     {
-		GameObject tankrender = tankObj.transform.Find("img_tankselect").gameObject;
+		GameObject tankrender = bgObj.transform.Find("img_tankselect").gameObject;
 		tankrender.GetComponent<Image>().enabled = false;
 		string strPrefab = getTankAnimotion(tankid);
 		// The loaded preview is named after its prefab, so a matching child means this tank is
 		// already shown and nothing is reloaded.
-		GameObject tmp = tankrender.transform.FindChild(strPrefab)==null?null:tankrender.transform.FindChild(strPrefab).gameObject;
-		if (tmp != null)
+		GameObject shownTank = tankrender.transform.FindChild(strPrefab)==null?null:tankrender.transform.FindChild(strPrefab).gameObject;
+		if (shownTank != null)
 		{
 			return;
 		}
@@ -128,25 +128,25 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 			goTank.transform.localPosition = new Vector3(0, -50, -0.01f);
 			goTank.transform.localScale = new Vector3(95, 95, 1);
 			goTank.layer = LayerMask.NameToLayer("UI");
-			Renderer[] ren = goTank.GetComponents<Renderer>();
-			foreach(Renderer rt in ren)
+			Renderer[] renderers = goTank.GetComponents<Renderer>();
+			foreach(Renderer tankRenderer in renderers)
 			{
-				rt.sortingLayerName = "Tip";
+				tankRenderer.sortingLayerName = "Tip";
 			}
 		});
 
     }
-    private string getTankAnimotion(int tank)
+    private string getTankAnimotion(int tankID)
     {
     	Dictionary<int, object> tankAttrTable = TableDataManager.instance.getTableData("TankDataInfoTable");
     	
-    	if (!tankAttrTable.ContainsKey(tank))
+    	if (!tankAttrTable.ContainsKey(tankID))
     	{
     		Debug.LogError("错误的坦克编号");
     		return string.Empty;
     	}
     	object info;
-    	if (tankAttrTable.TryGetValue(tank, out info))
+    	if (tankAttrTable.TryGetValue(tankID, out info))
     	{
     		return ((TankDataInfo)info).tankAnimotion;
     	}
@@ -173,28 +173,28 @@ public class ShoptankAttrPanelCtrl : MonoBehaviour
 			{
 				buyinfo = (tankDataBuyInfo)tankBuyTable[curTankID];
 			}
-		GameObject Textbt = tankObj.transform.FindChild("bt_ok/tx_ok").gameObject;
-		GameObject PriceText = tankObj.transform.FindChild("txt_price").gameObject;
-		GameObject ifHavetext = tankObj.transform.FindChild("txt_have").gameObject;
+		GameObject okTextObj = bgObj.transform.FindChild("bt_ok/tx_ok").gameObject;
+		GameObject priceTextObj = bgObj.transform.FindChild("txt_price").gameObject;
+		GameObject haveTextObj = bgObj.transform.FindChild("txt_have").gameObject;
     	if(owner)
     	{
-	    	Textbt.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Common.Sure");
-			ifHavetext.SetActive(true);
-			PriceText.SetActive(false);
+	    	okTextObj.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Common.Sure");
+			haveTextObj.SetActive(true);
+			priceTextObj.SetActive(false);
 		
     	}
     	else
     	{
-    		Textbt.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Shop.strBuy");
-    		ifHavetext.SetActive(false);
-    		PriceText.SetActive(true);
+    		okTextObj.GetComponent<UnityEngine.UI.Text>().text = LocalUtil.getText("Shop.strBuy");
+    		haveTextObj.SetActive(false);
+    		priceTextObj.SetActive(true);
     		
-    		PriceText.GetComponent<UnityEngine.UI.Text>().text = shopPanelCtrl.getPriceText(buyinfo.price, PriceType.PriceType_diamond);
+    		priceTextObj.GetComponent<UnityEngine.UI.Text>().text = shopPanelCtrl.getPriceText(buyinfo.price, PriceType.PriceType_diamond);
     	}
-		Action<Sprite> AtCallBack = (sp) => {
-			tankObj.transform.Find("img_name").GetComponent<Image>().sprite = sp;
+		Action<Sprite> nameImgCallback = (sp) => {
+			bgObj.transform.Find("img_name").GetComponent<Image>().sprite = sp;
 		};
-		ResourceHelper.instance.getTankNameImg(buyinfo.imgName, AtCallBack);
+		ResourceHelper.instance.getTankNameImg(buyinfo.imgName, nameImgCallback);
 
     }
     
