@@ -327,8 +327,6 @@ public class TableDataManager : MonoBehaviour
                 foreach (JsonData jd in table.Values)
                 {
                     int level = (int)jd["level"];
-                    // key is unused. The level itself is the dictionary key.
-                    int key = level;
                     int value = (int)jd["exp"];
                     // The stored value is a boxed int, so readers must unbox it as int. For
                     // example, a row with level 5 and exp 1200 gives entry 5 → 1200.
@@ -353,7 +351,6 @@ public class TableDataManager : MonoBehaviour
                 foreach (JsonData jd in table.Values)
                 {
                     int level = (int)jd["level"];
-                    int key = level;
                     int value = (int)jd["exp"];
                     m_dict.Add(level, value);
 
@@ -431,7 +428,6 @@ public class TableDataManager : MonoBehaviour
                     foreach (KeyValuePair<string, JsonData> kv in jsDic)
                     {
                         List<string> listParam = new List<string>();
-                        JsonData kvData = jsDic[kv.Key];
                         if (kv.Value.IsArray)
                         {
                             for (int i = 0; i < kv.Value.Count; i++)
@@ -477,7 +473,6 @@ public class TableDataManager : MonoBehaviour
                     foreach (KeyValuePair<string, JsonData> kv in composeSkillJs)
                     {
                         List<float> listParam = new List<float>();
-                        JsonData kvData = composeSkillJs[kv.Key];
                         if (kv.Value.IsArray)
                         {
                             for (int i = 0; i < kv.Value.Count; i++)
@@ -707,7 +702,6 @@ public class TableDataManager : MonoBehaviour
                     foreach (KeyValuePair<string, JsonData> item in element)
                     {
                         List<double> arrValue = new List<double>();
-                        JsonData jsonTemp = element[item.Key];
                         if (item.Value.IsArray)
                         {
                             
