@@ -453,12 +453,12 @@ public class TableDataManager : MonoBehaviour
 
                 skillData.destroyPerfab = (string)jd["destroyPerfab"];
                 skillData.destroyParam = new List<float>();
-                JsonData tempDic = jd["destroyParam"];
-                if (tempDic.IsArray)
+                JsonData destroyParamJsonData = jd["destroyParam"];
+                if (destroyParamJsonData.IsArray)
                 {
-                    for (int i = 0; i < tempDic.Count; ++i)
+                    for (int i = 0; i < destroyParamJsonData.Count; ++i)
                     {
-                        skillData.destroyParam.Add((float)(double)tempDic[i]);
+                        skillData.destroyParam.Add((float)(double)destroyParamJsonData[i]);
                     }
                 }
 
@@ -519,22 +519,21 @@ public class TableDataManager : MonoBehaviour
         var data = new SkillData();
         var mgr = TableDataManager.instance;
         var tableName = "SkillDataBaseTable";
-        var _dict = mgr.getTableData(tableName);
+        var table = mgr.getTableData(tableName);
 
         // The uint is cast to int, so IDs above int.MaxValue wrap to negative numbers and will not
         // match.
-        if (!_dict.ContainsKey((int)skillID))
+        if (!table.ContainsKey((int)skillID))
         {
             Debug.LogError("技能表中没有技能" + skillID);
             return data;
         }
 
         object d;
-        _dict.TryGetValue((int)skillID, out d);
+        table.TryGetValue((int)skillID, out d);
         // Returns the stored object itself, not a copy, so changes made by the caller are visible
         // to every other reader.
-        data = (SkillData)d;
-        return data;
+        return (SkillData)d;
     }
 
     //读取ShopTable数据 分为 道具 坦克 资源货币
@@ -918,9 +917,9 @@ public class TableDataManager : MonoBehaviour
         string tableName = "StateDataTable";
         // Goes through the static instance rather than this object, so it depends on the singleton
         // being set.
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             // stateID is compared as a uint against the stored int, so a negative stored ID never
@@ -937,9 +936,9 @@ public class TableDataManager : MonoBehaviour
     public string getStateEffectImp(uint stateID)
     {
         string tableName = "StateDataTable";
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             if (info.stateID == stateID)
@@ -957,9 +956,9 @@ public class TableDataManager : MonoBehaviour
     public float getStateEffectDuration(uint stateID)
     {
         string tableName = "StateDataTable";
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             if (info.stateID == stateID)
@@ -977,9 +976,9 @@ public class TableDataManager : MonoBehaviour
     public int getStateEffectRotate(uint stateID)
     {
         string tableName = "StateDataTable";
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             if (info.stateID == stateID)
@@ -997,18 +996,18 @@ public class TableDataManager : MonoBehaviour
     /// </summary>
     public Dictionary<int, object> getTableData(string tableName)
     {
-        Dictionary<int, object> _dict = new Dictionary<int, object>();
+        Dictionary<int, object> table = new Dictionary<int, object>();
 
         if (!tableDict.ContainsKey(tableName))
         {
-            return _dict;
+            return table;
         }
         
         // Reached only when the key exists, so this replaces the empty fallback with the stored
         // table.
-        tableDict.TryGetValue(tableName, out _dict);
+        tableDict.TryGetValue(tableName, out table);
 
-        return _dict;
+        return table;
     }
 
     //读取玩家等级道具奖励
