@@ -152,7 +152,7 @@ public class TableDataManager : MonoBehaviour
         if (jsonData == null) return;
 
         string tableName = "TankDataInfoTable";
-        Dictionary<int, object> m_dict = new Dictionary<int, object>();
+        Dictionary<int, object> rows = new Dictionary<int, object>();
 
         // Indexing a missing key on LitJson JsonData throws rather than returning null, so the
         // file must contain this table name.
@@ -200,14 +200,14 @@ public class TableDataManager : MonoBehaviour
                 tankInfo.mainGunIcon = (string)jd["mainGunIcon"];
                 tankInfo.vicGunIcon = (string)jd["vicGunIcon"];
                 // A repeated tankID makes Add throw and stops the whole load.
-                m_dict.Add(tankID, tankInfo);
+                rows.Add(tankID, tankInfo);
             }
         }
 
 
         // Registered even when the table is not an object, so the key is always present after a
         // successful load.
-        tableDict.Add(tableName, m_dict);
+        tableDict.Add(tableName, rows);
 
     }
 
@@ -219,7 +219,7 @@ public class TableDataManager : MonoBehaviour
 
         // Read from the same file as TankDataInfoTable.
         string tableName = "TankDataMaxInfoTable";
-        Dictionary<int, object> m_dict = new Dictionary<int, object>();
+        Dictionary<int, object> rows = new Dictionary<int, object>();
 
         JsonData tableJson = jsonData[tableName];
 
@@ -244,13 +244,13 @@ public class TableDataManager : MonoBehaviour
 
                 // Because of the break, only the first row in enumeration order is stored, always
                 // under key 1.
-                m_dict.Add(tankID, tankMaxInfo);
+                rows.Add(tankID, tankMaxInfo);
                 break;
             }
         }
 
 
-        tableDict.Add(tableName, m_dict);
+        tableDict.Add(tableName, rows);
 
     }
 
@@ -261,10 +261,10 @@ public class TableDataManager : MonoBehaviour
         if (jsonData == null) return;
 
         string tableName = "TankLevelAttrTable";
-        Dictionary<int, object> m_dict = new Dictionary<int, object>();
+        Dictionary<int, object> rows = new Dictionary<int, object>();
 
         // Nested map from tankID to level to an attribute string. It is built across all rows.
-        Dictionary<int, Dictionary<int, string>> m_tankLevelAttrDict = new Dictionary<int, Dictionary<int, string>>();
+        Dictionary<int, Dictionary<int, string>> tankLevelAttrDict = new Dictionary<int, Dictionary<int, string>>();
 
         JsonData tableJson = jsonData[tableName];
 
@@ -286,25 +286,25 @@ public class TableDataManager : MonoBehaviour
 
                 // Creates the per-tank level map the first time a tankID appears, then adds later
                 // levels to it.
-                if (!m_tankLevelAttrDict.ContainsKey(tankID))
+                if (!tankLevelAttrDict.ContainsKey(tankID))
                 {
                     Dictionary<int, string> dic = new Dictionary<int, string>();
                     dic.Add(level, attribute);
-                    m_tankLevelAttrDict.Add(tankID, dic);
+                    tankLevelAttrDict.Add(tankID, dic);
                 }
                 else
                 {
                     // Throws if the same tankID and level pair appears twice.
-                    m_tankLevelAttrDict[tankID].Add(level, attribute);
+                    tankLevelAttrDict[tankID].Add(level, attribute);
                 }
 
                 // A repeated tankNum makes Add throw.
-                m_dict.Add(tankNum, m_tankLevelAttrDict);
+                rows.Add(tankNum, tankLevelAttrDict);
 
             }
 
             // Unlike most tables, this one is registered only when the JSON table is an object.
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
     }
 
@@ -321,7 +321,7 @@ public class TableDataManager : MonoBehaviour
 
             if (tableJson.IsObject)
             {
-                Dictionary<int, object> m_dict = new Dictionary<int, object>();
+                Dictionary<int, object> rows = new Dictionary<int, object>();
 
                 Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
                 foreach (JsonData jd in table.Values)
@@ -330,10 +330,10 @@ public class TableDataManager : MonoBehaviour
                     int value = (int)jd["exp"];
                     // The stored value is a boxed int, so readers must unbox it as int. For
                     // example, a row with level 5 and exp 1200 gives entry 5 → 1200.
-                    m_dict.Add(level, value);
+                    rows.Add(level, value);
                 }
 
-                tableDict.Add(tableName, m_dict);
+                tableDict.Add(tableName, rows);
 
             }
         }
@@ -345,18 +345,18 @@ public class TableDataManager : MonoBehaviour
 
             if (tableJson.IsObject)
             {
-                Dictionary<int, object> m_dict = new Dictionary<int, object>();
+                Dictionary<int, object> rows = new Dictionary<int, object>();
 
                 Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
                 foreach (JsonData jd in table.Values)
                 {
                     int level = (int)jd["level"];
                     int value = (int)jd["exp"];
-                    m_dict.Add(level, value);
+                    rows.Add(level, value);
 
                 }
 
-                tableDict.Add(tableName, m_dict);
+                tableDict.Add(tableName, rows);
 
             }
         }
@@ -375,7 +375,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             SkillData skillData = new SkillData();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -504,10 +504,10 @@ public class TableDataManager : MonoBehaviour
                 skillData.delayCollider = ((int)jd["delayCollider"] == 1) ? true : false;
                 skillData.ignoreWindPillar = ((int)jd["ignoreWindPillar"] == 1) ? true : false;
 
-                m_dict.Add(skillId, skillData);
+                rows.Add(skillId, skillData);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -549,7 +549,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             ItemDataInfo itemData = new ItemDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -577,10 +577,10 @@ public class TableDataManager : MonoBehaviour
                     itemData.desc = (string)jd["desc_cn"];
                 }
 
-                m_dict.Add(itemId, itemData);
+                rows.Add(itemId, itemData);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
 
         //坦克数据
@@ -590,7 +590,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             tankDataBuyInfo tankBuyInfo = new tankDataBuyInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -614,10 +614,10 @@ public class TableDataManager : MonoBehaviour
                 tankBuyInfo.anim = (string)jd["anim"];
                 tankBuyInfo.iconDisable = (string)jd["iconDisable"];
 
-                m_dict.Add(tankId, tankBuyInfo);
+                rows.Add(tankId, tankBuyInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -628,7 +628,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             resDataBuyInfo resBuyInfo = new resDataBuyInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -654,10 +654,10 @@ public class TableDataManager : MonoBehaviour
                     resBuyInfo.price = (float)(double)jd["price_cn"];
                 }
 
-                m_dict.Add(resId, resBuyInfo);
+                rows.Add(resId, resBuyInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
     }
 
@@ -673,7 +673,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             StateDataInfo stateInfo = new StateDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             // Rows are keyed by stateID. The getters below search the values linearly instead of
             // using this key.
@@ -722,10 +722,10 @@ public class TableDataManager : MonoBehaviour
                     }
                 }
 
-                m_dict.Add(stateId, stateInfo);
+                rows.Add(stateId, stateInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -742,7 +742,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             ScoreDataInfo scoreInfo = new ScoreDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -756,10 +756,10 @@ public class TableDataManager : MonoBehaviour
 
                 scoreInfo.icon = (string)jd["icon"];                
 
-                m_dict.Add(score, scoreInfo);
+                rows.Add(score, scoreInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -776,7 +776,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             CampDataInfo campInfo = new CampDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -789,10 +789,10 @@ public class TableDataManager : MonoBehaviour
                 campInfo.iconLarge = (string)jd["iconLarge"];
 
 
-                m_dict.Add(campId, campInfo);
+                rows.Add(campId, campInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }    
@@ -809,7 +809,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             SceneDataInfo sceneInfo = new SceneDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -832,10 +832,10 @@ public class TableDataManager : MonoBehaviour
                 // path prefix.
                 sceneInfo.resourceAddr = (string)jd["resourceName"];
 
-                m_dict.Add(sceneId, sceneInfo);
+                rows.Add(sceneId, sceneInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -852,7 +852,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             DailyTaskDataInfo dailyTaskInfo = new DailyTaskDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -878,10 +878,10 @@ public class TableDataManager : MonoBehaviour
                 dailyTaskInfo.useTank = (string)jd["usetank"];
                 dailyTaskInfo.useItem = (string)jd["useItem"];
 
-                m_dict.Add(taskID, dailyTaskInfo);
+                rows.Add(taskID, dailyTaskInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -893,7 +893,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             StarRewardDataInfo starRewardInfo = new StarRewardDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -904,10 +904,10 @@ public class TableDataManager : MonoBehaviour
                 starRewardInfo.rewardNum = (int)jd["rewardNum"];
 
 
-                m_dict.Add(starTimes, starRewardInfo);
+                rows.Add(starTimes, starRewardInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
     }
 
@@ -1022,7 +1022,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             LevelRewardDataInfo levelReward = new LevelRewardDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -1039,10 +1039,10 @@ public class TableDataManager : MonoBehaviour
                 levelReward.task = (bool)jd["task"];
 
 
-                m_dict.Add(level, levelReward);
+                rows.Add(level, levelReward);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -1066,7 +1066,7 @@ public class TableDataManager : MonoBehaviour
 
             //hall中每日任务、新手礼包等的资源
             HallResDataInfo hallResInfo = new HallResDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -1087,10 +1087,10 @@ public class TableDataManager : MonoBehaviour
                 hallResInfo.strIconStarFix = texturePath + (string)jd["strIconStarFix"];
 
                 
-                m_dict.Add(id, hallResInfo);
+                rows.Add(id, hallResInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -1106,7 +1106,7 @@ public class TableDataManager : MonoBehaviour
 
             //hall中聊天相关资源
             HallChatDataInfo hallChatInfo = new HallChatDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -1123,10 +1123,10 @@ public class TableDataManager : MonoBehaviour
                 hallChatInfo.strFriendPerfab = perfabPath + (string)jd["strFriendPerfab"];
                 hallChatInfo.strVoiceTipsPerfab = perfabPath + (string)jd["strVoiceTipsPerfab"];                
 
-                m_dict.Add(id, hallChatInfo);
+                rows.Add(id, hallChatInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }    
