@@ -43,11 +43,11 @@ public class ResourceHelper : MonoBehaviour {
         List<int> keylist = new List<int>();
         foreach (object info in scoreData.Values)
         {
-            ScoreDataInfo sinfo = (ScoreDataInfo)info;
+            ScoreDataInfo scoreInfo = (ScoreDataInfo)info;
             // Tier rows are sorted by their score field, and the table is looked up again by that
             // score, so this only finds rows whose table key equals their score; any other row is
             // silently dropped.
-            keylist.Add(sinfo.score);
+            keylist.Add(scoreInfo.score);
         }
         keylist.Sort();
         for(int i = 0;i<keylist.Count;i++)
@@ -246,10 +246,10 @@ public class ResourceHelper : MonoBehaviour {
                 Destroy(objTankAnim);
             if(action != null)
             {
-                GameObject go2 = GameObject.Instantiate(dictTankObj[strTank]) as GameObject;
-                go2.transform.name = strTank;
-                go2.SetActive(true);
-                action(go2);
+                GameObject clone = GameObject.Instantiate(dictTankObj[strTank]) as GameObject;
+                clone.transform.name = strTank;
+                clone.SetActive(true);
+                action(clone);
             }
         });
     }
@@ -273,11 +273,10 @@ public class ResourceHelper : MonoBehaviour {
             Debug.LogError("错误的坦克编号");
             return info;
         }
-        object obj;
-        if (dicTankData.TryGetValue(tank, out obj))
+        object row;
+        if (dicTankData.TryGetValue(tank, out row))
         {
-            TankDataInfo tankInfo = (TankDataInfo)obj;
-            return tankInfo;
+            return (TankDataInfo)row;
         }
         return info;
     }
@@ -356,10 +355,10 @@ public class ResourceHelper : MonoBehaviour {
     }
 
     // 加载 [scorename] 资源名
-    public void loadSpriteIcon(string strScore, Action<Sprite> action = null)
+    public void loadSpriteIcon(string path, Action<Sprite> action = null)
     {
         // Uncached: the caller passes the full resource path and each call loads again.
-        ResourceLoader.loadResource(strScore, typeof(Sprite), (go) => {
+        ResourceLoader.loadResource(path, typeof(Sprite), (go) => {
             if (action != null)
                 action(go as Sprite);
         });
@@ -374,10 +373,10 @@ public class ResourceHelper : MonoBehaviour {
             Debug.LogError("错误的队伍编号");
             return;
         }
-        object obj;
-        if (dataInfo.TryGetValue(camp, out obj))
+        object row;
+        if (dataInfo.TryGetValue(camp, out row))
         {
-            CampDataInfo campInfo = (CampDataInfo)obj;
+            CampDataInfo campInfo = (CampDataInfo)row;
             // Small and large icons are cached under their own names in the same dictionary.
             string icon = bSmall ? campInfo.iconSmall : campInfo.iconLarge;
 
@@ -402,10 +401,10 @@ public class ResourceHelper : MonoBehaviour {
         Dictionary<int, object> dataInfo = TableDataManager.instance.getTableData("ItemDataTable");
         if (dataInfo.ContainsKey(itemID))
         {
-            object obj = dataInfo[itemID];
-            if (obj != null)
+            object row = dataInfo[itemID];
+            if (row != null)
             {
-                ItemDataInfo itemInfo = (ItemDataInfo)obj;
+                ItemDataInfo itemInfo = (ItemDataInfo)row;
                 getItemIcon(itemInfo.strIcon, action);
             }
         }
@@ -516,20 +515,20 @@ public class ResourceHelper : MonoBehaviour {
         });
     }
 
-    public void getResIcon(string tankIcon,Action<Sprite> action)
+    public void getResIcon(string iconName,Action<Sprite> action)
     {
-        if (dictResIconSprite.ContainsKey(tankIcon))
+        if (dictResIconSprite.ContainsKey(iconName))
         {
             if(action != null)
-                action(dictResIconSprite[tankIcon]);
+                action(dictResIconSprite[iconName]);
             return;
         }
 
-        ResourceLoader.loadResource("Art/UI/Icons/" + tankIcon + ".png", typeof(Sprite), (go) => {
-            if (!dictResIconSprite.ContainsKey(tankIcon))
-                dictResIconSprite.Add(tankIcon, go as Sprite);
+        ResourceLoader.loadResource("Art/UI/Icons/" + iconName + ".png", typeof(Sprite), (go) => {
+            if (!dictResIconSprite.ContainsKey(iconName))
+                dictResIconSprite.Add(iconName, go as Sprite);
             if (action != null)
-                action(dictResIconSprite[tankIcon]);
+                action(dictResIconSprite[iconName]);
         });
     }
 
