@@ -156,12 +156,12 @@ public class MsgboxManager : MonoBehaviour
 
     public void onInviteToGame(UInt64 playerID, UInt32 roomID)
     {
-        List<friendDataInfo> flist = ChatFriendManager.instance.getFriendInfo();
+        List<friendDataInfo> friends = ChatFriendManager.instance.getFriendInfo();
 
         // If the inviter is not in the friend list, the shown name falls back to empty.
-        friendDataInfo info = flist.Find((friendDataInfo id) =>
+        friendDataInfo info = friends.Find((friendDataInfo friend) =>
         {
-            return id.friendID == playerID;
+            return friend.friendID == playerID;
         });
 
         string name = info.friendID == playerID ? info.name : string.Empty;
@@ -176,8 +176,8 @@ public class MsgboxManager : MonoBehaviour
         };
 
         // Accept and reject labels are joined by ':' into one button-text string.
-        string str = LocalUtil.getText("Common.accept") + ":" + LocalUtil.getText("Common.reject");
-        setMsgboxInfo(str, LocalUtil.getText("Common.Tip"), LocalUtil.getText("Room.inviteGame", name), callAccept, callReject);
+        string buttonText = LocalUtil.getText("Common.accept") + ":" + LocalUtil.getText("Common.reject");
+        setMsgboxInfo(buttonText, LocalUtil.getText("Common.Tip"), LocalUtil.getText("Room.inviteGame", name), callAccept, callReject);
         // A 20-count timer runs; when it expires, the invitation is rejected through the same path
         // as the reject button.
         setMsgboxCountDown(20, callReject);

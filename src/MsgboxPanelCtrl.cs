@@ -94,10 +94,10 @@ public class MsgboxPanelCtrl : MonoBehaviour
     {
         if (transform.parent != null)
         {
-            Transform trans = transform.parent.FindChild("loading");
-            if (trans != null)
+            Transform loading = transform.parent.FindChild("loading");
+            if (loading != null)
             {
-                trans.SetAsLastSibling();
+                loading.SetAsLastSibling();
             }
         }
     }
@@ -122,9 +122,9 @@ public class MsgboxPanelCtrl : MonoBehaviour
     /// Hiding clears the icon sprites and stops the countdown, so the next box starts fresh. The
     /// button callbacks are not cleared here.
     /// </summary>
-    private void setPanelActive(bool bAct)
+    private void setPanelActive(bool active)
     {
-        this.gameObject.SetActive(bAct);
+        this.gameObject.SetActive(active);
         imgIconOK.GetComponent<Image>().sprite = null;
         imgIconYes.GetComponent<Image>().sprite = null;
         imgIconCancle.GetComponent<Image>().sprite = null;
@@ -184,10 +184,10 @@ public class MsgboxPanelCtrl : MonoBehaviour
 
         // strBtn uses "Yes:Cancel" for two buttons. A string with no colon gives a single OK
         // button, and any parts after the second are ignored.
-        string[] btnArr = strBtn.Split(':');
-        if (btnArr.Length == 1)
+        string[] buttonTexts = strBtn.Split(':');
+        if (buttonTexts.Length == 1)
         {                  
-            btnOK.transform.Find("Text").GetComponent<Text>().text = btnArr[0]; 
+            btnOK.transform.Find("Text").GetComponent<Text>().text = buttonTexts[0]; 
             btnOK.SetActive(true);
             btnYes.SetActive(false);
             btnCancle.SetActive(false);
@@ -198,8 +198,8 @@ public class MsgboxPanelCtrl : MonoBehaviour
         }
         else
         {
-            btnYes.transform.Find("Text").GetComponent<Text>().text = btnArr[0];
-            btnCancle.transform.Find("Text").GetComponent<Text>().text = btnArr[1];
+            btnYes.transform.Find("Text").GetComponent<Text>().text = buttonTexts[0];
+            btnCancle.transform.Find("Text").GetComponent<Text>().text = buttonTexts[1];
             btnOK.SetActive(false);
             btnYes.SetActive(true);
             btnCancle.SetActive(true);
@@ -242,10 +242,10 @@ public class MsgboxPanelCtrl : MonoBehaviour
             imgIconOK.SetActive(true);
             float textWidth = btnOK.transform.Find("Text").GetComponent<Text>().preferredWidth;
             textWidth += imgIconOK.GetComponent<RectTransform>().sizeDelta.x;
-            Vector3 tmpPos = imgIconOK.transform.localPosition;
+            Vector3 iconPos = imgIconOK.transform.localPosition;
             // Places the icon to the right of the centred label. Example: with a text width of 100
             // and an icon width of 40, x = 140*0.5+10 = 80.
-            imgIconOK.transform.localPosition = new Vector3(textWidth * 0.5f + 10, tmpPos.y, tmpPos.z);
+            imgIconOK.transform.localPosition = new Vector3(textWidth * 0.5f + 10, iconPos.y, iconPos.z);
         }
         if (curIconType > 0 && btnYes.activeSelf)
         {
@@ -255,8 +255,8 @@ public class MsgboxPanelCtrl : MonoBehaviour
             imgIconYes.SetActive(true);
             float textWidth = btnYes.transform.Find("Text").GetComponent<Text>().preferredWidth;
             textWidth += imgIconYes.GetComponent<RectTransform>().sizeDelta.x;
-            Vector3 tmpPos = imgIconYes.transform.localPosition;
-            imgIconYes.transform.localPosition = new Vector3(textWidth * 0.5f + 10, tmpPos.y, tmpPos.z);
+            Vector3 iconPos = imgIconYes.transform.localPosition;
+            imgIconYes.transform.localPosition = new Vector3(textWidth * 0.5f + 10, iconPos.y, iconPos.z);
         }
         // Resetting here means the icon is not carried over to the next box.
         curIconType = 0;
