@@ -53,8 +53,8 @@ public class MsgboxPanelCtrl : MonoBehaviour
 	void Start () 
 	{
         instance = this;
-        txtTitle = (Text)transform.Find("img_bg/txt_title").GetComponent<Text>();
-        txtDesc = (Text)transform.Find("img_bg/txt_desc").GetComponent<Text>();
+        txtTitle = transform.Find("img_bg/txt_title").GetComponent<Text>();
+        txtDesc = transform.Find("img_bg/txt_desc").GetComponent<Text>();
         btnOK = transform.Find("img_bg/bt_ok").gameObject;
         btnYes = transform.Find("img_bg/bt_ensure").gameObject;
         btnCancle = transform.Find("img_bg/bt_cancle").gameObject;
