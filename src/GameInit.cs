@@ -45,15 +45,15 @@ public class GameInit : MonoBehaviour
         // under the "guide_Dialogue" object inside it.
         if (uiName == "ControlPanel.prefab")
         {
-            GameObject trans = GameObject.Find("guide_Dialogue");
+            GameObject guideDialogue = GameObject.Find("guide_Dialogue");
             LanguageType language = GlobalConfig.instance.Language;
             if (language == LanguageType.en_US)
             {
-                UIManager.instance.showUI("DialoguePanelEN.prefab", trans.transform);
+                UIManager.instance.showUI("DialoguePanelEN.prefab", guideDialogue.transform);
             }
             else if (language == LanguageType.zh_CN)
             {
-                UIManager.instance.showUI("DialoguePanelCN.prefab", trans.transform);
+                UIManager.instance.showUI("DialoguePanelCN.prefab", guideDialogue.transform);
             }
 
         }       

@@ -53,15 +53,15 @@ public class StartInit : MonoBehaviour
     IEnumerator loadGuidePanel()
     {
         yield return new WaitForSeconds(0.1f);
-        GameObject diag = GameObject.Find("gui_root/guide_panel/guide_dialog");
-        LanguageType type = GlobalConfig.instance.Language;
-        if (type == LanguageType.en_US)
+        GameObject guideDialog = GameObject.Find("gui_root/guide_panel/guide_dialog");
+        LanguageType language = GlobalConfig.instance.Language;
+        if (language == LanguageType.en_US)
         {
-            UIManager.instance.showUI("Guide_TextPanel_EN.prefab", diag.transform);
+            UIManager.instance.showUI("Guide_TextPanel_EN.prefab", guideDialog.transform);
         }
-        else if (type == LanguageType.zh_CN)
+        else if (language == LanguageType.zh_CN)
         {
-            UIManager.instance.showUI("Guide_TextPanel_CN.prefab", diag.transform);
+            UIManager.instance.showUI("Guide_TextPanel_CN.prefab", guideDialog.transform);
         }
 
     }
@@ -144,10 +144,10 @@ public class StartInit : MonoBehaviour
             CancelInvoke("hideLoading");
         }
 
-        GameObject go = UIManager.instance.getLoading();
-        if (go != null)
+        GameObject loading = UIManager.instance.getLoading();
+        if (loading != null)
         {
-            go.SetActive(false);
+            loading.SetActive(false);
         }
 
         if (GameStateManager.instance.preState == GameState.Gaming)
