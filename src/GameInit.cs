@@ -79,8 +79,7 @@ public class GameInit : MonoBehaviour
         KBEngine.Event.fireOut("onSceneLoaded");
         if (RoomManager.instance.isGuideMode())
         {
-            string eventName = "guide_event_scene_loaded";
-            GuideSectionManager.instance.fireOutGuideEvent(eventName);
+            GuideSectionManager.instance.fireOutGuideEvent("guide_event_scene_loaded");
         }
     }
 
