@@ -175,7 +175,7 @@ public class StatisticsManager : MonoBehaviour
     public void Buy(uint item, int amount, ShopTabType buyType)
     {
         // Price comes from the table for that shop tab. Unknown tabs or ids report 0.
-        double price = getItemInfo(buyType, (int)item);
+        double price = getItemPrice(buyType, (int)item);
         Umeng.GA.Buy(item.ToString(), amount, price);
     }
 
@@ -216,7 +216,7 @@ public class StatisticsManager : MonoBehaviour
     /// Each tab reads its own table and field: tank uses TankDataBuyTable.price, item uses
     /// ItemDataTable.itemPrice, gold uses ResDataBuyTable.price.
     /// </summary>
-    private double getItemInfo(ShopTabType itemType, int itemID)
+    private double getItemPrice(ShopTabType itemType, int itemID)
     {
         if (itemType == ShopTabType.ShopTabType_tank)
         {
@@ -233,8 +233,8 @@ public class StatisticsManager : MonoBehaviour
             Dictionary<int, object> shopDataInfoDic = TableDataManager.instance.getTableData("ItemDataTable");
             if (shopDataInfoDic.ContainsKey(itemID))
             {
-                ItemDataInfo tankInfo = (ItemDataInfo)shopDataInfoDic[itemID];
-                return tankInfo.itemPrice;
+                ItemDataInfo itemInfo = (ItemDataInfo)shopDataInfoDic[itemID];
+                return itemInfo.itemPrice;
             }
         }
         else if (itemType == ShopTabType.ShopTabType_gold)
@@ -242,8 +242,8 @@ public class StatisticsManager : MonoBehaviour
             Dictionary<int, object> shopDataInfoDic = TableDataManager.instance.getTableData("ResDataBuyTable");
             if (shopDataInfoDic.ContainsKey(itemID))
             {
-                resDataBuyInfo tankInfo = (resDataBuyInfo)shopDataInfoDic[itemID];
-                return tankInfo.price;
+                resDataBuyInfo resInfo = (resDataBuyInfo)shopDataInfoDic[itemID];
+                return resInfo.price;
             }
         }
 
