@@ -393,7 +393,7 @@ public class ScrollPanels : MonoBehaviour
     private void onTouchUp(Gesture gesture)
     {
         //锁住手势
-        SwipeStateType tempState = swipeState;
+        SwipeStateType previousState = swipeState;
         swipeState = SwipeStateType.NoSwipe;
 
         //不吸附
@@ -402,7 +402,7 @@ public class ScrollPanels : MonoBehaviour
             return;
         }
         //不在滑动
-        if (tempState != SwipeStateType.Swiping)
+        if (previousState != SwipeStateType.Swiping)
         {
             return;
         }
@@ -526,13 +526,13 @@ public class ScrollPanels : MonoBehaviour
             return;
         }
 
-        int i = getCurIndex();
-        if (i != curIndex)
+        int index = getCurIndex();
+        if (index != curIndex)
         {
             // curIndex starts at -1, so the first Update always reports a change from -1 to the
             // starting page.
-            invokeOnPageChanged(curIndex, i);
-            curIndex = i;
+            invokeOnPageChanged(curIndex, index);
+            curIndex = index;
         }
     }
 
@@ -574,10 +574,10 @@ public class ScrollPanels : MonoBehaviour
         canvasGroup.blocksRaycasts = isEnable;
 
         //设置当前容器下所有滑动列表是否可用
-        ScrollRect[] svs = panelContainers[index].GetComponentsInChildren<ScrollRect>(true);
-        foreach (ScrollRect sv in svs)
+        ScrollRect[] scrollRects = panelContainers[index].GetComponentsInChildren<ScrollRect>(true);
+        foreach (ScrollRect scrollRect in scrollRects)
         {
-            sv.enabled = isEnable;
+            scrollRect.enabled = isEnable;
         }
     }
 
