@@ -625,8 +625,7 @@ public class ScrollPanels : MonoBehaviour
                     {
                         for (int i = 0; i < panelCount; i++)
                         {
-                            bool isActive = true;
-                            panelContainers[i].SetActive(isActive);
+                            panelContainers[i].SetActive(true);
                         }
                         break;
                     }
