@@ -41,9 +41,9 @@ public class ScrollableInputField : MonoBehaviour
             {
                 // Only the text up to the caret is measured, giving the caret's depth for the
                 // scroll offset.
-                string temp = str.Substring(0, inputField.selectionFocusPosition);
-                float h = getTextPrefHeight(temp);
-                float deltaY = h - inputFieldRectTrans.offsetMax.y - scrollRectHeight;
+                string textToCaret = str.Substring(0, inputField.selectionFocusPosition);
+                float caretDepth = getTextPrefHeight(textToCaret);
+                float deltaY = caretDepth - inputFieldRectTrans.offsetMax.y - scrollRectHeight;
                 // The offset is only ever raised, never lowered, when the caret goes past the
                 // visible height.
                 if (deltaY > 0)
