@@ -122,7 +122,7 @@ public class LoginPanelCtrl : MonoBehaviour
         }
     }
 
-    IEnumerator login(int login, string accoutName, string passWord)
+    IEnumerator login(int type, string accoutName, string passWord)
     {
         // The short delay moves the login request to a later frame, after the loading UI set up by
         // the caller.
@@ -131,7 +131,7 @@ public class LoginPanelCtrl : MonoBehaviour
         KBEngine.Event.fireIn("login", accoutName, passWord, System.Text.Encoding.UTF8.GetBytes("tank_client"));
         // The account is saved right after the login request is sent, before the result is known,
         // so a failed login still overwrites the record.
-        saveAccount(login, accoutName, passWord);
+        saveAccount(type, accoutName, passWord);
 
         //统计游戏登录
         string channelName = System.Enum.GetName(typeof(GameChannelType), GlobalConfig.instance.channelType);
@@ -298,9 +298,9 @@ public class LoginPanelCtrl : MonoBehaviour
         reConnectObj.SetActive(false);
     }
 
-    private void saveAccount(int login, string accoutName, string password)
+    private void saveAccount(int type, string accoutName, string password)
     {
-        PlayerPrefs.SetInt("loginType", login);
+        PlayerPrefs.SetInt("loginType", type);
         PlayerPrefs.SetString("accountName", accoutName);
         // Any password key left from older saves is deleted, so a password never stays in
         // PlayerPrefs.
