@@ -25,21 +25,21 @@ public class localImage : MonoBehaviour
             return;
 
         string path = "Art/UI/";
-        string str = string.Empty;
+        string imgName = string.Empty;
         if (GlobalConfig.instance.Language == LanguageType.zh_CN)
         {
             path = path + imgCN + ".png";
-            str = imgCN;
+            imgName = imgCN;
         }
         else
         {
             path = path + imgEN + ".png";
-            str = imgEN;
+            imgName = imgEN;
         }
 
         // The reuse check only applies when the name contains '/'. It compares the last segment
         // with the current sprite name. Otherwise the sprite is always reloaded.
-        string[] names = str.Split(new char[] { '/' });
+        string[] names = imgName.Split(new char[] { '/' });
         
         //检测图片使用
         if (names.Length > 1 && names[names.Length - 1].Length > 0 && img.sprite != null && img.sprite.name == names[names.Length - 1])
