@@ -46,10 +46,10 @@ public class localImage : MonoBehaviour
             return;
         
         // The sprite is assigned in the load callback, not at the point of this call.
-        ResourceLoader.loadResource(path, typeof(Sprite), (System.Action<System.Object>)(go =>
+        ResourceLoader.loadResource(path, typeof(Sprite), go =>
         {
             img.sprite = go as Sprite;
-        }));
+        });
     }
 
     void Update()
