@@ -55,12 +55,12 @@ public class AssetBundleInfo : CustomYieldInstruction
     {
         // Each dependency not yet loaded is awaited in turn before this bundle itself is fetched.
         string [] deps = ResourceManager.instance.getDependences(path);
-        foreach (string res in deps)
+        foreach (string dep in deps)
         {
-            AssetBundleInfo b = ResourceManager.instance.getAssetBundle(res);
-            if (!b.loaded)
+            AssetBundleInfo depBundle = ResourceManager.instance.getAssetBundle(dep);
+            if (!depBundle.loaded)
             {
-                yield return b;
+                yield return depBundle;
             }
         }
 

@@ -141,14 +141,14 @@ public class ResourceLoader : CustomYieldInstruction
 
         if (assetPath != null)
         {
-            AssetBundleInfo asset = ResourceManager.instance.getAssetBundle(assetPath);
-            yield return asset;
-            if (asset.assetBundle != null)
+            AssetBundleInfo bundle = ResourceManager.instance.getAssetBundle(assetPath);
+            yield return bundle;
+            if (bundle.assetBundle != null)
             {
                 // The asset name is the file name without extension: "Prefabs/UI/Login.prefab"
                 // loads asset "Login" of resType.
-                UnityEngine.Object o = asset.assetBundle.LoadAsset(Path.GetFileNameWithoutExtension(resPath), resType);
-                ResourceManager.instance.addResourceRef(getResourceName(), o, asset);
+                UnityEngine.Object asset = bundle.assetBundle.LoadAsset(Path.GetFileNameWithoutExtension(resPath), resType);
+                ResourceManager.instance.addResourceRef(getResourceName(), asset, bundle);
                 resource = ResourceManager.instance.getResource(this);
             }
             else
