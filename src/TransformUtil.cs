@@ -26,7 +26,7 @@ public static class TransformUtil
 	/// </summary>
 	public static T[] findChilds<T> (this Transform trans, string name, bool addComponent = false) where T : Component
 	{
-		List <T> ts = new List<T > ();
+		List <T> components = new List<T > ();
 		int childCount = trans.childCount;
 		for (int i = 0; i < childCount; i++) {
 			Transform childTrans = trans.GetChild (i);
@@ -35,10 +35,10 @@ public static class TransformUtil
 				if (!component && addComponent) {
 					component = childTrans.addComponent<T> ();
 				}
-				ts.Add (component);
+				components.Add (component);
 			}
 		}
-		return ts.ToArray ();
+		return components.ToArray ();
 	}
 
 	public static T addComponent<T> (this Transform trans) where T : Component
