@@ -42,19 +42,19 @@ public sealed class LocalImgUtil
         // Splitting on both \r and \n and dropping empty entries accepts either line ending and
         // skips blank lines. Only the first '=' splits, so "a = x=y" gives key "a" and value
         // "x=y".
-        string[] contents = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-        foreach (string str in contents)
+        string[] lines = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string line in lines)
         {
-            if (string.IsNullOrEmpty(str))
+            if (string.IsNullOrEmpty(line))
                 continue;
-            string[] content = str.Split(new char[] { '=' }, 2);
-            if (content == null || content.Length != 2)
+            string[] keyValue = line.Split(new char[] { '=' }, 2);
+            if (keyValue == null || keyValue.Length != 2)
             {
-                UnityEngine.Debug.LogError(str + "  is error");
+                UnityEngine.Debug.LogError(line + "  is error");
                 continue;
             }
-            string key = content[0].Trim();
-            string value = content[1].TrimStart().TrimEnd();
+            string key = keyValue[0].Trim();
+            string value = keyValue[1].TrimStart().TrimEnd();
 
 
             if (localizationDic.ContainsKey(key))

@@ -44,19 +44,19 @@ public sealed class LocalUtil
         localizationDic = new Dictionary<string, string>();
         // Blank lines and either line ending are accepted; only the first '=' separates key from
         // value.
-        string[] contents = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-        foreach (string str in contents)
+        string[] lines = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string line in lines)
         {
-            if (string.IsNullOrEmpty(str))
+            if (string.IsNullOrEmpty(line))
                 continue;
-            string[] content = str.Split(new char[] { '=' }, 2);
-            if (content == null || content.Length != 2)
+            string[] keyValue = line.Split(new char[] { '=' }, 2);
+            if (keyValue == null || keyValue.Length != 2)
             {
-                UnityEngine.Debug.LogError(str + "  is error");
+                UnityEngine.Debug.LogError(line + "  is error");
                 continue;
             }
-            string key = content[0].Trim();
-            string value = content[1].TrimStart().TrimEnd();
+            string key = keyValue[0].Trim();
+            string value = keyValue[1].TrimStart().TrimEnd();
 
 
             if (localizationDic.ContainsKey(key))
@@ -131,25 +131,25 @@ public sealed class LocalUtil
             return;
         }
         msgTransfomDict = new Dictionary<string, string>();
-        string[] contents = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-        foreach (string str in contents)
+        string[] lines = file.text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string line in lines)
         {
-            if (string.IsNullOrEmpty(str))
+            if (string.IsNullOrEmpty(line))
                 continue;
-            string[] content = str.Split(new char[] { '=' }, 2);
-            if (content == null || content.Length != 2)
+            string[] keyValue = line.Split(new char[] { '=' }, 2);
+            if (keyValue == null || keyValue.Length != 2)
             {
-                UnityEngine.Debug.LogError("parse " +path +" is error, in " + str);
+                UnityEngine.Debug.LogError("parse " +path +" is error, in " + line);
                 continue;
             }
-            string key = content[0].Trim();
+            string key = keyValue[0].Trim();
             // In MsgDict a repeated key keeps its first mapping.
             if (msgTransfomDict.ContainsKey(key))
             {
                 UnityEngine.Debug.LogError("parse " + path + " is error repeat key, key = " +key );
                 continue;
             }
-            string value = content[1].TrimStart().TrimEnd();
+            string value = keyValue[1].TrimStart().TrimEnd();
             msgTransfomDict.Add(key, value.Replace("\\n", "\n"));
         }
     }
