@@ -312,6 +312,6 @@ public class LoginPanelCtrl : MonoBehaviour
     {
         // With no saved record this returns 0, which maps to enLoginNone; any other stored number
         // is cast without a check.
-        return (enLoginType)PlayerPrefs.GetInt("loginType", 0/*default no login*/);
+        return (enLoginType)PlayerPrefs.GetInt("loginType", (int)enLoginType.enLoginNone);
     }
 }
