@@ -494,8 +494,8 @@ public class TableDataManager : MonoBehaviour
 
                 // Only the presence of a hurtParam object is kept, and its contents are discarded.
                 // A non-object value leaves hasHurt false.
-                composeSkillJsData = jd["hurtParam"];
-                Dictionary<string, JsonData> hurtParamJs = (Dictionary<string, JsonData>)composeSkillJsData.ValueAsObject();
+                JsonData hurtParamJsData = jd["hurtParam"];
+                Dictionary<string, JsonData> hurtParamJs = (Dictionary<string, JsonData>)hurtParamJsData.ValueAsObject();
                 skillData.hasHurt = (hurtParamJs == null) ? false : true;
 
                 skillData.triggerParam = (int)jd["triggerParam"];
@@ -529,11 +529,11 @@ public class TableDataManager : MonoBehaviour
             return data;
         }
 
-        object d;
-        table.TryGetValue((int)skillID, out d);
+        object row;
+        table.TryGetValue((int)skillID, out row);
         // Returns the stored object itself, not a copy, so changes made by the caller are visible
         // to every other reader.
-        return (SkillData)d;
+        return (SkillData)row;
     }
 
     //读取ShopTable数据 分为 道具 坦克 资源货币
