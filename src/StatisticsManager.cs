@@ -17,7 +17,7 @@ public class StatisticsManager : MonoBehaviour
     void Awake()
     {
         m_instance = this;
-        initStatic();
+        initUmeng();
     }
     // Use this for initialization
     void Start()
@@ -25,7 +25,7 @@ public class StatisticsManager : MonoBehaviour
         initAppsFlyer();
     }
 
-    private void initStatic()
+    private void initUmeng()
     {
         // The channel sent to Umeng is the enum name of the configured channel type.
         string channelName = Enum.GetName(typeof(GameChannelType), GlobalConfig.instance.channelType);
