@@ -152,7 +152,7 @@ public class TableDataManager : MonoBehaviour
         if (jsonData == null) return;
 
         string tableName = "TankDataInfoTable";
-        Dictionary<int, object> m_dict = new Dictionary<int, object>();
+        Dictionary<int, object> rows = new Dictionary<int, object>();
 
         // Indexing a missing key on LitJson JsonData throws rather than returning null, so the
         // file must contain this table name.
@@ -200,14 +200,14 @@ public class TableDataManager : MonoBehaviour
                 tankInfo.mainGunIcon = (string)jd["mainGunIcon"];
                 tankInfo.vicGunIcon = (string)jd["vicGunIcon"];
                 // A repeated tankID makes Add throw and stops the whole load.
-                m_dict.Add(tankID, tankInfo);
+                rows.Add(tankID, tankInfo);
             }
         }
 
 
         // Registered even when the table is not an object, so the key is always present after a
         // successful load.
-        tableDict.Add(tableName, m_dict);
+        tableDict.Add(tableName, rows);
 
     }
 
@@ -219,7 +219,7 @@ public class TableDataManager : MonoBehaviour
 
         // Read from the same file as TankDataInfoTable.
         string tableName = "TankDataMaxInfoTable";
-        Dictionary<int, object> m_dict = new Dictionary<int, object>();
+        Dictionary<int, object> rows = new Dictionary<int, object>();
 
         JsonData tableJson = jsonData[tableName];
 
@@ -244,13 +244,13 @@ public class TableDataManager : MonoBehaviour
 
                 // Because of the break, only the first row in enumeration order is stored, always
                 // under key 1.
-                m_dict.Add(tankID, tankMaxInfo);
+                rows.Add(tankID, tankMaxInfo);
                 break;
             }
         }
 
 
-        tableDict.Add(tableName, m_dict);
+        tableDict.Add(tableName, rows);
 
     }
 
@@ -261,10 +261,10 @@ public class TableDataManager : MonoBehaviour
         if (jsonData == null) return;
 
         string tableName = "TankLevelAttrTable";
-        Dictionary<int, object> m_dict = new Dictionary<int, object>();
+        Dictionary<int, object> rows = new Dictionary<int, object>();
 
         // Nested map from tankID to level to an attribute string. It is built across all rows.
-        Dictionary<int, Dictionary<int, string>> m_tankLevelAttrDict = new Dictionary<int, Dictionary<int, string>>();
+        Dictionary<int, Dictionary<int, string>> tankLevelAttrDict = new Dictionary<int, Dictionary<int, string>>();
 
         JsonData tableJson = jsonData[tableName];
 
@@ -286,25 +286,25 @@ public class TableDataManager : MonoBehaviour
 
                 // Creates the per-tank level map the first time a tankID appears, then adds later
                 // levels to it.
-                if (!m_tankLevelAttrDict.ContainsKey(tankID))
+                if (!tankLevelAttrDict.ContainsKey(tankID))
                 {
                     Dictionary<int, string> dic = new Dictionary<int, string>();
                     dic.Add(level, attribute);
-                    m_tankLevelAttrDict.Add(tankID, dic);
+                    tankLevelAttrDict.Add(tankID, dic);
                 }
                 else
                 {
                     // Throws if the same tankID and level pair appears twice.
-                    m_tankLevelAttrDict[tankID].Add(level, attribute);
+                    tankLevelAttrDict[tankID].Add(level, attribute);
                 }
 
                 // A repeated tankNum makes Add throw.
-                m_dict.Add(tankNum, m_tankLevelAttrDict);
+                rows.Add(tankNum, tankLevelAttrDict);
 
             }
 
             // Unlike most tables, this one is registered only when the JSON table is an object.
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
     }
 
@@ -321,21 +321,19 @@ public class TableDataManager : MonoBehaviour
 
             if (tableJson.IsObject)
             {
-                Dictionary<int, object> m_dict = new Dictionary<int, object>();
+                Dictionary<int, object> rows = new Dictionary<int, object>();
 
                 Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
                 foreach (JsonData jd in table.Values)
                 {
                     int level = (int)jd["level"];
-                    // key is unused. The level itself is the dictionary key.
-                    int key = level;
                     int value = (int)jd["exp"];
                     // The stored value is a boxed int, so readers must unbox it as int. For
                     // example, a row with level 5 and exp 1200 gives entry 5 → 1200.
-                    m_dict.Add(level, value);
+                    rows.Add(level, value);
                 }
 
-                tableDict.Add(tableName, m_dict);
+                tableDict.Add(tableName, rows);
 
             }
         }
@@ -347,19 +345,18 @@ public class TableDataManager : MonoBehaviour
 
             if (tableJson.IsObject)
             {
-                Dictionary<int, object> m_dict = new Dictionary<int, object>();
+                Dictionary<int, object> rows = new Dictionary<int, object>();
 
                 Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
                 foreach (JsonData jd in table.Values)
                 {
                     int level = (int)jd["level"];
-                    int key = level;
                     int value = (int)jd["exp"];
-                    m_dict.Add(level, value);
+                    rows.Add(level, value);
 
                 }
 
-                tableDict.Add(tableName, m_dict);
+                tableDict.Add(tableName, rows);
 
             }
         }
@@ -378,7 +375,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             SkillData skillData = new SkillData();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -431,7 +428,6 @@ public class TableDataManager : MonoBehaviour
                     foreach (KeyValuePair<string, JsonData> kv in jsDic)
                     {
                         List<string> listParam = new List<string>();
-                        JsonData kvData = jsDic[kv.Key];
                         if (kv.Value.IsArray)
                         {
                             for (int i = 0; i < kv.Value.Count; i++)
@@ -457,12 +453,12 @@ public class TableDataManager : MonoBehaviour
 
                 skillData.destroyPerfab = (string)jd["destroyPerfab"];
                 skillData.destroyParam = new List<float>();
-                JsonData tempDic = jd["destroyParam"];
-                if (tempDic.IsArray)
+                JsonData destroyParamJsonData = jd["destroyParam"];
+                if (destroyParamJsonData.IsArray)
                 {
-                    for (int i = 0; i < tempDic.Count; ++i)
+                    for (int i = 0; i < destroyParamJsonData.Count; ++i)
                     {
-                        skillData.destroyParam.Add((float)(double)tempDic[i]);
+                        skillData.destroyParam.Add((float)(double)destroyParamJsonData[i]);
                     }
                 }
 
@@ -477,7 +473,6 @@ public class TableDataManager : MonoBehaviour
                     foreach (KeyValuePair<string, JsonData> kv in composeSkillJs)
                     {
                         List<float> listParam = new List<float>();
-                        JsonData kvData = composeSkillJs[kv.Key];
                         if (kv.Value.IsArray)
                         {
                             for (int i = 0; i < kv.Value.Count; i++)
@@ -499,8 +494,8 @@ public class TableDataManager : MonoBehaviour
 
                 // Only the presence of a hurtParam object is kept, and its contents are discarded.
                 // A non-object value leaves hasHurt false.
-                composeSkillJsData = jd["hurtParam"];
-                Dictionary<string, JsonData> hurtParamJs = (Dictionary<string, JsonData>)composeSkillJsData.ValueAsObject();
+                JsonData hurtParamJsData = jd["hurtParam"];
+                Dictionary<string, JsonData> hurtParamJs = (Dictionary<string, JsonData>)hurtParamJsData.ValueAsObject();
                 skillData.hasHurt = (hurtParamJs == null) ? false : true;
 
                 skillData.triggerParam = (int)jd["triggerParam"];
@@ -509,10 +504,10 @@ public class TableDataManager : MonoBehaviour
                 skillData.delayCollider = ((int)jd["delayCollider"] == 1) ? true : false;
                 skillData.ignoreWindPillar = ((int)jd["ignoreWindPillar"] == 1) ? true : false;
 
-                m_dict.Add(skillId, skillData);
+                rows.Add(skillId, skillData);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -524,22 +519,21 @@ public class TableDataManager : MonoBehaviour
         var data = new SkillData();
         var mgr = TableDataManager.instance;
         var tableName = "SkillDataBaseTable";
-        var _dict = mgr.getTableData(tableName);
+        var table = mgr.getTableData(tableName);
 
         // The uint is cast to int, so IDs above int.MaxValue wrap to negative numbers and will not
         // match.
-        if (!_dict.ContainsKey((int)skillID))
+        if (!table.ContainsKey((int)skillID))
         {
             Debug.LogError("技能表中没有技能" + skillID);
             return data;
         }
 
-        object d;
-        _dict.TryGetValue((int)skillID, out d);
+        object row;
+        table.TryGetValue((int)skillID, out row);
         // Returns the stored object itself, not a copy, so changes made by the caller are visible
         // to every other reader.
-        data = (SkillData)d;
-        return data;
+        return (SkillData)row;
     }
 
     //读取ShopTable数据 分为 道具 坦克 资源货币
@@ -555,7 +549,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             ItemDataInfo itemData = new ItemDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -583,10 +577,10 @@ public class TableDataManager : MonoBehaviour
                     itemData.desc = (string)jd["desc_cn"];
                 }
 
-                m_dict.Add(itemId, itemData);
+                rows.Add(itemId, itemData);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
 
         //坦克数据
@@ -596,7 +590,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             tankDataBuyInfo tankBuyInfo = new tankDataBuyInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -620,10 +614,10 @@ public class TableDataManager : MonoBehaviour
                 tankBuyInfo.anim = (string)jd["anim"];
                 tankBuyInfo.iconDisable = (string)jd["iconDisable"];
 
-                m_dict.Add(tankId, tankBuyInfo);
+                rows.Add(tankId, tankBuyInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -634,7 +628,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             resDataBuyInfo resBuyInfo = new resDataBuyInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -660,10 +654,10 @@ public class TableDataManager : MonoBehaviour
                     resBuyInfo.price = (float)(double)jd["price_cn"];
                 }
 
-                m_dict.Add(resId, resBuyInfo);
+                rows.Add(resId, resBuyInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
     }
 
@@ -679,7 +673,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             StateDataInfo stateInfo = new StateDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             // Rows are keyed by stateID. The getters below search the values linearly instead of
             // using this key.
@@ -707,7 +701,6 @@ public class TableDataManager : MonoBehaviour
                     foreach (KeyValuePair<string, JsonData> item in element)
                     {
                         List<double> arrValue = new List<double>();
-                        JsonData jsonTemp = element[item.Key];
                         if (item.Value.IsArray)
                         {
                             
@@ -729,10 +722,10 @@ public class TableDataManager : MonoBehaviour
                     }
                 }
 
-                m_dict.Add(stateId, stateInfo);
+                rows.Add(stateId, stateInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -749,7 +742,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             ScoreDataInfo scoreInfo = new ScoreDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -763,10 +756,10 @@ public class TableDataManager : MonoBehaviour
 
                 scoreInfo.icon = (string)jd["icon"];                
 
-                m_dict.Add(score, scoreInfo);
+                rows.Add(score, scoreInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -783,7 +776,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             CampDataInfo campInfo = new CampDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -796,10 +789,10 @@ public class TableDataManager : MonoBehaviour
                 campInfo.iconLarge = (string)jd["iconLarge"];
 
 
-                m_dict.Add(campId, campInfo);
+                rows.Add(campId, campInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }    
@@ -816,7 +809,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             SceneDataInfo sceneInfo = new SceneDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -839,10 +832,10 @@ public class TableDataManager : MonoBehaviour
                 // path prefix.
                 sceneInfo.resourceAddr = (string)jd["resourceName"];
 
-                m_dict.Add(sceneId, sceneInfo);
+                rows.Add(sceneId, sceneInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -859,7 +852,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             DailyTaskDataInfo dailyTaskInfo = new DailyTaskDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -885,10 +878,10 @@ public class TableDataManager : MonoBehaviour
                 dailyTaskInfo.useTank = (string)jd["usetank"];
                 dailyTaskInfo.useItem = (string)jd["useItem"];
 
-                m_dict.Add(taskID, dailyTaskInfo);
+                rows.Add(taskID, dailyTaskInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -900,7 +893,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             StarRewardDataInfo starRewardInfo = new StarRewardDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -911,10 +904,10 @@ public class TableDataManager : MonoBehaviour
                 starRewardInfo.rewardNum = (int)jd["rewardNum"];
 
 
-                m_dict.Add(starTimes, starRewardInfo);
+                rows.Add(starTimes, starRewardInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
         }
     }
 
@@ -924,9 +917,9 @@ public class TableDataManager : MonoBehaviour
         string tableName = "StateDataTable";
         // Goes through the static instance rather than this object, so it depends on the singleton
         // being set.
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             // stateID is compared as a uint against the stored int, so a negative stored ID never
@@ -943,9 +936,9 @@ public class TableDataManager : MonoBehaviour
     public string getStateEffectImp(uint stateID)
     {
         string tableName = "StateDataTable";
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             if (info.stateID == stateID)
@@ -963,9 +956,9 @@ public class TableDataManager : MonoBehaviour
     public float getStateEffectDuration(uint stateID)
     {
         string tableName = "StateDataTable";
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             if (info.stateID == stateID)
@@ -983,9 +976,9 @@ public class TableDataManager : MonoBehaviour
     public int getStateEffectRotate(uint stateID)
     {
         string tableName = "StateDataTable";
-        Dictionary<int, object> _dict = instance.getTableData(tableName);
+        Dictionary<int, object> table = instance.getTableData(tableName);
 
-        foreach (var item in _dict.Values)
+        foreach (var item in table.Values)
         {
             StateDataInfo info = (StateDataInfo)item;
             if (info.stateID == stateID)
@@ -1003,18 +996,18 @@ public class TableDataManager : MonoBehaviour
     /// </summary>
     public Dictionary<int, object> getTableData(string tableName)
     {
-        Dictionary<int, object> _dict = new Dictionary<int, object>();
+        Dictionary<int, object> table = new Dictionary<int, object>();
 
         if (!tableDict.ContainsKey(tableName))
         {
-            return _dict;
+            return table;
         }
         
         // Reached only when the key exists, so this replaces the empty fallback with the stored
         // table.
-        tableDict.TryGetValue(tableName, out _dict);
+        tableDict.TryGetValue(tableName, out table);
 
-        return _dict;
+        return table;
     }
 
     //读取玩家等级道具奖励
@@ -1029,7 +1022,7 @@ public class TableDataManager : MonoBehaviour
         if (tableJson.IsObject)
         {
             LevelRewardDataInfo levelReward = new LevelRewardDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -1046,10 +1039,10 @@ public class TableDataManager : MonoBehaviour
                 levelReward.task = (bool)jd["task"];
 
 
-                m_dict.Add(level, levelReward);
+                rows.Add(level, levelReward);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }
@@ -1073,7 +1066,7 @@ public class TableDataManager : MonoBehaviour
 
             //hall中每日任务、新手礼包等的资源
             HallResDataInfo hallResInfo = new HallResDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -1094,10 +1087,10 @@ public class TableDataManager : MonoBehaviour
                 hallResInfo.strIconStarFix = texturePath + (string)jd["strIconStarFix"];
 
                 
-                m_dict.Add(id, hallResInfo);
+                rows.Add(id, hallResInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
 
@@ -1113,7 +1106,7 @@ public class TableDataManager : MonoBehaviour
 
             //hall中聊天相关资源
             HallChatDataInfo hallChatInfo = new HallChatDataInfo();
-            Dictionary<int, object> m_dict = new Dictionary<int, object>();
+            Dictionary<int, object> rows = new Dictionary<int, object>();
 
             Dictionary<string, JsonData> table = (Dictionary<string, JsonData>)tableJson.ValueAsObject();
 
@@ -1130,10 +1123,10 @@ public class TableDataManager : MonoBehaviour
                 hallChatInfo.strFriendPerfab = perfabPath + (string)jd["strFriendPerfab"];
                 hallChatInfo.strVoiceTipsPerfab = perfabPath + (string)jd["strVoiceTipsPerfab"];                
 
-                m_dict.Add(id, hallChatInfo);
+                rows.Add(id, hallChatInfo);
             }
 
-            tableDict.Add(tableName, m_dict);
+            tableDict.Add(tableName, rows);
 
         }
     }    
